@@ -1,0 +1,1 @@
+namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel;

@@ -1,0 +1,13 @@
+namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
+{
+    /// <summary>
+    /// Progress through the not-found flow.
+    /// </summary>
+    public enum NotFoundStates
+    {
+        NotApplied,
+        Step1,
+        Step2
+    }
+
+}

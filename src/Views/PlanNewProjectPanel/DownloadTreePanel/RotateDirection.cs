@@ -1,0 +1,7 @@
+namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel
+{
+    public enum RotateDirection
+    {
+        CW,CCW
+    }
+}

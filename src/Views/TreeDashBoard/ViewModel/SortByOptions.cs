@@ -1,0 +1,12 @@
+namespace FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel
+{
+    /// <summary>
+    /// Sort keys for the tree dashboard.
+    /// </summary>
+    public enum SortByOptions
+    {
+        Name,
+        ModificationDate,
+        CreationDate,
+    }
+}
