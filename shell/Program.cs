@@ -1,0 +1,43 @@
+using System;
+using System.Windows.Forms;
+using Microsoft.Practices.CompositeUI;
+using Microsoft.Practices.CompositeUI.WinForms;
+using Microsoft.Practices.SmartClient.Library;
+
+namespace FTM
+{
+    /// <summary>The program's start: the root WorkItem, its services and workspaces, and the main form.</summary>
+    public static class Program
+    {
+        /// <summary>The workspace of the main form that shows the module's main panel.</summary>
+        public const string MainWorkspace = "MainWorkspace";
+
+        /// <summary>The workspace that shows dialogs (smart parts with a WindowSmartPartInfo) over the main form.</summary>
+        public const string ModalWindows = "ModalWindows";
+
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            using (MainForm form = new MainForm())
+            {
+                WorkItem root = CreateRootWorkItem(form);
+                Application.Run(form);
+                root.Terminate();
+            }
+        }
+
+        /// <summary>Builds the root WorkItem around the main form, as the program and the tests run it.</summary>
+        public static WorkItem CreateRootWorkItem(MainForm form)
+        {
+            WorkItem root = new WorkItem();
+            root.Services.Add<IWorkItemActivationService>(new WorkItemActivationService());
+            root.Workspaces.Add(form.Workspace, MainWorkspace);
+            root.Workspaces.Add(new WindowWorkspace(form), ModalWindows);
+            root.Items.Add(form);
+            root.Activate();
+            return root;
+        }
+    }
+}
