@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using FTM.UI;
 using Microsoft.Practices.CompositeUI;
 using Microsoft.Practices.CompositeUI.WinForms;
 using Microsoft.Practices.SmartClient.Library;
@@ -36,6 +37,7 @@ namespace FTM
             root.Workspaces.Add(form.Workspace, MainWorkspace);
             root.Workspaces.Add(new WindowWorkspace(form), ModalWindows);
             root.Items.Add(form);
+            root.Items.AddNew<TreeFileController>();
             root.Activate();
             return root;
         }

@@ -73,7 +73,7 @@ namespace FTM.UI.PlanModule.SearchManager.DbInfoReader
                 if (!string.IsNullOrEmpty(unzippedFtmFilePath))
                 {
                     ct.ThrowIfCancellationRequested();
-                    result = await this.LoadVersionInfo(unzippedFtmFilePath, result, ct);
+                    result = await LoadVersionInfo(unzippedFtmFilePath, result, ct);
 
                     if (result == null)
                     {
@@ -404,7 +404,7 @@ namespace FTM.UI.PlanModule.SearchManager.DbInfoReader
                 TreeLocation = TreeLocation.Local
             };
 
-            result = await this.LoadVersionInfo(path, result, cancellationToken);
+            result = await LoadVersionInfo(path, result, cancellationToken);
 
             if (result == null)
             {
@@ -634,8 +634,8 @@ namespace FTM.UI.PlanModule.SearchManager.DbInfoReader
         private async Task LoadCommand(KeyValuePair<CommandName, SQLiteCommand> item, LocalTreeInfoModel modelBase, CancellationToken token)
         {
             object res = null;
-            // The name stays ErrorCode unless the query succeeds, so a failed query is reported as
-            // "DBException code N request ErrorCode", not with its own command name.
+            // The name stays ErrorCode unless the query succeeds or fails with a database error, so
+            // a failed query is reported with its own command name.
             var name = CommandName.ErrorCode;
             var isError = false;
 
@@ -648,6 +648,7 @@ namespace FTM.UI.PlanModule.SearchManager.DbInfoReader
             catch (DbException ex)
             {
                 res = ex.ErrorCode;
+                name = item.Key;
                 isError = true;
             }
             finally

@@ -1,0 +1,53 @@
+using FTM.Shared.Commands;
+using System;
+using FTM.Data.NextDB.SQLite;
+
+namespace FTM.Data.Commands
+{
+    /// <summary>
+    /// A command scope: the rows written through the data layer on this thread, from its creation to its
+    /// Dispose, are journaled with their images from before; if any were, the command is added to
+    /// CommandManager.Current, and undoing it puts them back. A scope opened inside another one adds its
+    /// changes to the outer one.
+    /// </summary>
+    public abstract class DataCommand : Command, IDisposable
+    {
+        private readonly Journal _journal = Journal.Begin();
+        private bool _open = true;
+
+        /// <summary>What the command does, e.g. "Add task"; the description adds the record it was done to.</summary>
+        protected abstract string Action { get; }
+
+        public void Dispose()
+        {
+            if (!_open || _journal == null)
+            {
+                return;
+            }
+
+            _open = false;
+            _journal.End();
+            if (!_journal.IsEmpty)
+            {
+                CommandManager.Current?.Add(this);
+            }
+        }
+
+        public override void Undo()
+        {
+            _journal.Undo();
+        }
+
+        public override void Redo()
+        {
+            _journal.Redo();
+        }
+
+        internal void Describe(CommandOwner owner, int? itemId, string subject)
+        {
+            Owner = owner;
+            ItemId = itemId;
+            Description = string.IsNullOrEmpty(subject) ? Action : Action + ": " + subject;
+        }
+    }
+}

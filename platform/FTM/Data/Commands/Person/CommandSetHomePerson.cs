@@ -1,0 +1,7 @@
+namespace FTM.Data.Commands.Person
+{
+    public class CommandSetHomePerson : DataCommand
+    {
+        protected override string Action => "Set home person";
+    }
+}

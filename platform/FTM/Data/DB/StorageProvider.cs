@@ -1,0 +1,13 @@
+using System.IO;
+
+namespace FTM.Data.DB
+{
+    public static class StorageProvider
+    {
+        /// <summary>A tree's media folder: "&lt;tree name&gt; Media" beside the tree file.</summary>
+        public static string GetMediaDirectory(string treeFileName)
+        {
+            return Path.Combine(Path.GetDirectoryName(treeFileName) ?? string.Empty, Path.GetFileNameWithoutExtension(treeFileName) + " Media");
+        }
+    }
+}

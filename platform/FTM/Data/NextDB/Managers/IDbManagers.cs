@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using FTM.Data.DB;
+using MyFamily.Shared.Interfaces;
+
+namespace FTM.Data.NextDB.Managers
+{
+    /// <summary>The tree's own settings (the Setting table).</summary>
+    public interface IDbSettingsManager
+    {
+        /// <summary>The home person's ID (0 none). Setting it alone leaves the home person's name, sex and picture as they were.</summary>
+        int HomePerson { get; set; }
+
+        string HomePersonName { get; set; }
+
+        /// <summary>Stored by name (an FTM.Services.SexType name).</summary>
+        Sex HomePersonSex { get; set; }
+
+        /// <summary>Thumbnail image bytes, stored as base64 (empty for none).</summary>
+        byte[] HomePersonPicture { get; set; }
+
+        int CurrentPerson { get; set; }
+
+        /// <summary>The tree's GUID, made when the tree is created.</summary>
+        string ProjectId { get; set; }
+
+        /// <summary>The task categories the task list shows, as a list string.</summary>
+        string TasksFilteredCategoriesList { get; set; }
+
+        /// <summary>The name the tree file is being renamed to.</summary>
+        string RenameToFileName { get; set; }
+    }
+
+    public interface IDbPersonManager
+    {
+        /// <summary>Adds a person now: id 0 takes the next number, Guid.Empty a new GUID.</summary>
+        IDbPerson CreatePerson(int id, Guid guid);
+
+        /// <summary>Null when there is no such person.</summary>
+        IDbPerson Get(int id);
+
+        void SaveObject(IDbPerson person);
+    }
+
+    public interface IDbFactManager
+    {
+        IDbFact Get(int id);
+
+        /// <summary>Adds a fact of the person now, not yet preferred.</summary>
+        IDbFact CreateFact(IDbPerson person, FactTypeID factType);
+
+        void SaveObject(IDbFact fact);
+    }
+
+    public interface IDbRelationshipManager
+    {
+        /// <summary>Adds a couple now; either partner may be null.</summary>
+        IDbRelationship CreateRelationship(IDbPerson person1, IDbPerson person2);
+
+        IDbRelationship Get(int id);
+
+        void SaveObject(IDbRelationship relationship);
+    }
+
+    public interface IDbChildRelationshipManager
+    {
+        void SaveObject(IDbChildRelationship childRelationship);
+    }
+
+    public interface IDbPlaceManager
+    {
+        /// <summary>The place of that name, added when there is none.</summary>
+        IDbPlace GetOrCreate(string name);
+    }
+
+    public interface IDbMediaFileManager
+    {
+        IDbMediaFile Get(int id);
+
+        int MediaCount { get; }
+    }
+
+    public interface IDbTagManager
+    {
+        /// <summary>The categories of a table (NextDbUtil.TableID), one per name, sorted by name.</summary>
+        IEnumerable<IDbTag> GetUniqueNameSortedTagsForTable(int tableId);
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+
+namespace FTM.Shared
+{
+    /// <summary>File and folder conventions of the program.</summary>
+    public static class FileUtils
+    {
+        /// <summary>The program's own temporary folder, created on first use.</summary>
+        public static string TempDirectory
+        {
+            get
+            {
+                string dir = Path.Combine(Path.GetTempPath(), "FTM");
+                Directory.CreateDirectory(dir);
+                return dir;
+            }
+        }
+
+        /// <summary>A new, empty folder under the program's temporary folder.</summary>
+        public static string GetNextTempDir()
+        {
+            string dir = Path.Combine(TempDirectory, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>The media folder that belongs to a tree file: "&lt;tree name&gt; Media" beside it.</summary>
+        public static string GetMediaDirectory(string treeFile)
+        {
+            return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(treeFile)), Path.GetFileNameWithoutExtension(treeFile) + " Media");
+        }
+
+        /// <summary>
+        /// A relative path taken from an archive entry or another outside source; refuses a rooted
+        /// path or one that climbs out of the folder it is joined to.
+        /// </summary>
+        public static string GetValidatedFilePath(string path)
+        {
+            if (string.IsNullOrWhiteSpace(path) || path.IndexOfAny(Path.GetInvalidPathChars()) >= 0)
+                throw new ArgumentException("Invalid file path.", nameof(path));
+
+            string normalized = path.Replace('\\', '/');
+            if (normalized.StartsWith("/") || Path.IsPathRooted(path) || normalized.Contains(":"))
+                throw new ArgumentException("The file path must be relative: " + path, nameof(path));
+            foreach (string part in normalized.Split('/'))
+            {
+                if (part == "..")
+                    throw new ArgumentException("The file path leaves its folder: " + path, nameof(path));
+            }
+
+            return normalized.Replace('/', Path.DirectorySeparatorChar);
+        }
+    }
+}

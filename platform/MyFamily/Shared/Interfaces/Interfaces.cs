@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+
+namespace MyFamily.Shared.Interfaces
+{
+    /// <summary>A record or name with formats of its own.</summary>
+    public interface IFormattableEx
+    {
+        /// <summary>"ls" gives a person's life span, e.g. "1900-1975".</summary>
+        string ToString(string format);
+
+        /// <summary>Formatted by the provider's ICustomFormatter when it has one.</summary>
+        string ToString(IFormatProvider formatProvider);
+    }
+
+    public interface IPersonName : IFormattableEx
+    {
+        /// <summary>The name as stored in its Name fact.</summary>
+        string Text { get; }
+    }
+
+    /// <summary>A record that belongs to another one (a task to a person or a place).</summary>
+    public interface IOwned
+    {
+        object Owner { get; }
+    }
+
+    public interface ICategorized2<T>
+    {
+        ICollection<T> Categories { get; }
+
+        void ResetCategoryCache();
+    }
+
+    public interface ITaskContainer
+    {
+        IObjectManager<TaskID, ITask, TaskData> Tasks { get; }
+    }
+
+    /// <summary>The records of one kind in the open tree.</summary>
+    public interface IObjectManager<TId, T>
+    {
+        /// <summary>Null when there is no such record.</summary>
+        T Get(TId id);
+
+        IList<T> GetAll();
+
+        int Count { get; }
+    }
+
+    public interface IObjectManager<TId, T, TData> : IObjectManager<TId, T>
+    {
+        T Create(TData data);
+
+        /// <summary>Deletes the record and returns what it held.</summary>
+        TData Delete(T item);
+    }
+
+    public interface IPerson : IFormattableEx, ITaskContainer
+    {
+        PersonID ID { get; }
+
+        IPersonName Name { get; }
+
+        Sex Sex { get; }
+
+        /// <summary>The preferred media file, or null.</summary>
+        IMedia Photo { get; }
+
+        /// <summary>The part of the photo chosen by hand, or null.</summary>
+        Rectangle? PreferredMediaFileCrop { get; }
+    }
+
+    public interface ITask : IOwned, ICategorized2<string>
+    {
+        TaskID ID { get; }
+
+        string Text { get; set; }
+
+        /// <summary>0 high, 1 medium, 2 low.</summary>
+        int Priority { get; set; }
+
+        DateTime? DueDate { get; set; }
+
+        bool IsComplete { get; set; }
+
+        DateTime CreateDate { get; }
+    }
+
+    public interface IPlace
+    {
+        PlaceID ID { get; }
+
+        string Name { get; }
+    }
+
+    public interface IMedia
+    {
+        MediaID ID { get; }
+
+        string Filename { get; set; }
+
+        /// <summary>The small picture stored with the record, or null.</summary>
+        Image Thumbnail { get; }
+    }
+
+    public interface IMasterSource
+    {
+        SourceID ID { get; }
+
+        string Title { get; }
+    }
+
+    public interface IRepository
+    {
+        RepositoryID ID { get; }
+
+        string Name { get; }
+    }
+
+    public interface ICitation
+    {
+        SourceID ID { get; }
+
+        IMasterSource MasterSource { get; }
+
+        string Page { get; }
+    }
+
+    public interface IFact
+    {
+        FactID ID { get; }
+
+        FactTypeID FactType { get; }
+
+        string Text { get; }
+
+        /// <summary>The date as stored (DateExtensions.EncodeDate), or null.</summary>
+        string Date { get; }
+    }
+
+    public interface INote
+    {
+        NoteID ID { get; }
+
+        string Text { get; }
+    }
+
+    /// <summary>A couple; either partner may be missing.</summary>
+    public interface IRelationship
+    {
+        RelationshipID ID { get; }
+
+        IPerson Primary { get; }
+
+        IPerson Secondary { get; }
+
+        RelationshipStatus Status { get; }
+    }
+
+    /// <summary>The open tree, as the program's views read and change it.</summary>
+    public interface IDataService : ITaskContainer
+    {
+        IObjectManager<PersonID, IPerson, PersonData> People { get; }
+
+        IObjectManager<RelationshipID, IRelationship> Relationships { get; }
+
+        IObjectManager<PlaceID, IPlace> Places { get; }
+
+        IObjectManager<MediaID, IMedia, MediaData> Media { get; }
+
+        IObjectManager<SourceID, IMasterSource> MasterSources { get; }
+
+        IObjectManager<RepositoryID, IRepository> Repositories { get; }
+
+        IObjectManager<SourceID, ICitation> Citations { get; }
+
+        IObjectManager<FactID, IFact> Facts { get; }
+
+        IObjectManager<NoteID, INote> Notes { get; }
+
+        PersonID HomePerson { get; set; }
+
+        PersonID CurrentPerson { get; set; }
+
+        /// <summary>The couples whose status is Marriage.</summary>
+        int MarriageCount { get; }
+
+        bool IsReadOnly { get; }
+
+        string FileName { get; }
+
+        /// <summary>The tree's media folder: "&lt;tree name&gt; Media" beside the file.</summary>
+        string MediaDirectory { get; }
+
+        CategoryType GetCategoryTypeById(int id);
+    }
+}
