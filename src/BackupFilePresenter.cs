@@ -16,7 +16,7 @@ namespace FTM.UI.PlanModule
     {
         [EventPublication("Update_Summary_Panel", PublicationScope.Global)]
         public event EventHandler<EventArgs> UpdateSummaryPanel;
-        private TaldaTor.Shared.Interfaces.IDataService _data;
+        private MyFamily.Shared.Interfaces.IDataService _data;
         private IFtmDatabaseNext _db;
         private ISyncService _syncService;
 
@@ -24,7 +24,7 @@ namespace FTM.UI.PlanModule
         /// Setting the data service also takes its NextDB, so it must be a DataManager or the cast
         /// throws.
         /// </summary>
-        public TaldaTor.Shared.Interfaces.IDataService DataService
+        public MyFamily.Shared.Interfaces.IDataService DataService
         {
             set
             {

@@ -11,7 +11,7 @@ using FTM.Shared.Controls;
 using FTM.Shared.Services;
 using ICSharpCode.SharpZipLib.Zip;
 using InLib;
-using TaldaTor.Shared;
+using MyFamily.Shared;
 using FTM.Sync.Composite;
 using FTM.Sync.Manager;
 using FTM.Data.NextDB;
@@ -452,13 +452,13 @@ namespace FTM.UI.PlanModule
             }
 
             // copy historical facts file
-            _includeHistoricalFacts = includeHistoricalFacts && File.Exists(TaldaTor.Shared.FactServiceAgent._historicalFactsPath);
+            _includeHistoricalFacts = includeHistoricalFacts && File.Exists(MyFamily.Shared.FactServiceAgent._historicalFactsPath);
             if (_includeHistoricalFacts)
             {
-                _historicalFactsPath = Path.Combine(_mediaDirectory, Path.GetFileName(TaldaTor.Shared.FactServiceAgent._historicalFactsPath));
+                _historicalFactsPath = Path.Combine(_mediaDirectory, Path.GetFileName(MyFamily.Shared.FactServiceAgent._historicalFactsPath));
                 try
                 {
-                    File.Copy(TaldaTor.Shared.FactServiceAgent._historicalFactsPath, _historicalFactsPath, true);
+                    File.Copy(MyFamily.Shared.FactServiceAgent._historicalFactsPath, _historicalFactsPath, true);
                 }
                 catch (IOException)
                 {

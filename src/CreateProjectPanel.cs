@@ -8,7 +8,7 @@ using FTM.Shared;
 using FTM.Shared.Controls;
 using FTM.Threading;
 using FTM.UI.Common;
-using TaldaTor.Shared.Interfaces;
+using MyFamily.Shared.Interfaces;
 using FTM.Data.DB;
 using FTM.Data.DF.DataObjectProvider;
 
@@ -54,15 +54,15 @@ namespace FTM.UI.PlanModule
 			txtYouName.NameChanged += YouNameChanged;
             txtFatherName.NameChanged += txtFatherName_NameChanged;
             txtMotherName.NameChanged += txtMotherName_NameChanged;
-			this.txtYouBirthDate.ErrorStatusUpdated += new EventHandler<FTM.Shared.EventArgs<TaldaTor.Shared.DateParseError>>(this.txtYouBirthDate_ErrorStatusUpdated);
+			this.txtYouBirthDate.ErrorStatusUpdated += new EventHandler<FTM.Shared.EventArgs<MyFamily.Shared.DateParseError>>(this.txtYouBirthDate_ErrorStatusUpdated);
             
 
             // Keep this order of Male, Female, Unknown in step with the index mapping in
             // btnSaveProject_Click.
             comboYouSex.Items.Clear();
-            comboYouSex.Items.Add(TaldaTor.Shared.SexFormatInfo.Format(Sex.Male));
-            comboYouSex.Items.Add(TaldaTor.Shared.SexFormatInfo.Format(Sex.Female));
-            comboYouSex.Items.Add(TaldaTor.Shared.SexFormatInfo.Format(Sex.Unknown));
+            comboYouSex.Items.Add(MyFamily.Shared.SexFormatInfo.Format(Sex.Male));
+            comboYouSex.Items.Add(MyFamily.Shared.SexFormatInfo.Format(Sex.Female));
+            comboYouSex.Items.Add(MyFamily.Shared.SexFormatInfo.Format(Sex.Unknown));
 
             dialogFolderBrowse.SelectedPath = Settings.Default.ProjectFolder;
     
@@ -89,7 +89,7 @@ namespace FTM.UI.PlanModule
         }
         #endregion
 
-        private void txtYouBirthDate_ErrorStatusUpdated(object sender, FTM.Shared.EventArgs<TaldaTor.Shared.DateParseError> e)
+        private void txtYouBirthDate_ErrorStatusUpdated(object sender, FTM.Shared.EventArgs<MyFamily.Shared.DateParseError> e)
         {
            _presenter.BirthDateParseError(txtYouName.PersonName, e.Data, sender as Control);
         }

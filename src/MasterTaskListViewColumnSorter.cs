@@ -141,11 +141,11 @@ public class MasterTaskListViewColumnSorter : IComparer
                 compareResult = catX.CompareTo(catY);
                 break;
             case 4: // Due
-                // A task without a due date always counts as greater, even when the other task has
-                // no due date either. Two dateless tasks therefore each rank after the other.
+                // A task without a due date counts as greater than one with a date; two dateless
+                // tasks are equal here and fall through to the tie-breakers.
                 compareResult = tx.Item1.DueDate.HasValue
-                    ? tx.Item1.DueDate.Value.CompareTo(ty.Item1.DueDate)
-                    : 1;
+                    ? (ty.Item1.DueDate.HasValue ? tx.Item1.DueDate.Value.CompareTo(ty.Item1.DueDate.Value) : -1)
+                    : (ty.Item1.DueDate.HasValue ? 1 : 0);
                 break;
             case 5: // Created
                 compareResult = tx.Item1.CreateDate.CompareTo(ty.Item1.CreateDate);
@@ -159,15 +159,13 @@ public class MasterTaskListViewColumnSorter : IComparer
             order = SortOrder.Ascending;
         }
 
-        if (compareResult == 0 && _columnToSort != 1)
+        if (compareResult == 0)
         {
             compareResult = tx.Item1.Priority.CompareTo(ty.Item1.Priority);
             order = SortOrder.Ascending;
         }
 
-        // Column 2 is excluded here, but column 1 (text) is not. A tie on text is therefore
-        // compared on text a second time.
-        if (compareResult == 0 && _columnToSort != 2)
+        if (compareResult == 0 && _columnToSort != PlanProjectTasksPanel.ColumnDescription)
         {
             compareResult = tx.Item1.Text.CompareTo(ty.Item1.Text);
             order = SortOrder.Ascending;

@@ -16,7 +16,7 @@ namespace FTM.UI.PlanModule
     using FTM.Sync.Shared;
     using FTM.UI.PlanModule.Views.PlanProjectSummaryPanel;
     using Microsoft.Win32;
-    using TaldaTor.Shared.Interfaces;
+    using MyFamily.Shared.Interfaces;
     using FTM.UI.PlanModule.Views;
 
 

@@ -16,7 +16,7 @@ using FTM.UI.Common;
 
 using IFormattableEx = MyFamily.Shared.Interfaces.IFormattableEx;
 
-using static FTM.UI.Common.ProgramSettingsInfoChanged;
+using FTM.UI.Common.ProgramSettingsInfoChanged;
 
 
 namespace FTM.UI.PlanModule {

@@ -7,7 +7,7 @@ namespace FTM.UI.PlanModule
     using Microsoft.Practices.CompositeUI.Commands;
     using Microsoft.Practices.CompositeUI.EventBroker;
     using FTM.Data.Commands.CommandCreators;
-    using TaldaTor.Shared.Interfaces;
+    using MyFamily.Shared.Interfaces;
     using Microsoft.Practices.SmartClient.Library;
     using System.IO;
     using FTM.Data;

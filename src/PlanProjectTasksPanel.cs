@@ -1,6 +1,6 @@
 using FTM.Shared;
 using FTM.UI.Common;
-using TaldaTor.Shared.Interfaces;
+using MyFamily.Shared.Interfaces;
 using Microsoft.Practices.ObjectBuilder;
 using System;
 using System.Collections.Generic;
@@ -13,7 +13,8 @@ using FTM.Shared.Controls;
 using FTM.Shared.Controls.CategoryViewsWPF;
 using System.Data;
 using System.Text;
-using TaldaTor.Shared.Data;
+using MyFamily.Shared.Data;
+using ProgramSettingsInfoChanged = FTM.UI.Common.ProgramSettingsInfoChanged;
 
 namespace FTM.UI.PlanModule
 {
@@ -569,7 +570,7 @@ namespace FTM.UI.PlanModule
 
 					var categories = dlg.GetSelectedCategoriesFunc?.Invoke() ?? new List<string>();
 					_bRefreshingList = true;
-					_presenter.CreateTask(dlg.TaskData, dlg.CategoryList);
+					_presenter.CreateTask(dlg.TaskData, categories);
 					_bRefreshingList = false;
 				}
 				else
@@ -665,7 +666,9 @@ namespace FTM.UI.PlanModule
 
 					foreach (ListViewItem selItem in lstTasks.SelectedItems)
 					{
-						var tup = selItem.Tag as Tuple<ITask, object>;
+						var tag = selItem.Tag as Tuple<ITask, object>;
+						// A general task has no owner, and null cannot key the dictionary: the tree's data service stands for it.
+						var tup = Tuple.Create(tag.Item1, tag.Item2 ?? _presenter.DataManager);
 
 						if (!selTrash.ContainsKey(tup.Item2))
 						{
@@ -721,7 +724,9 @@ namespace FTM.UI.PlanModule
 
 				foreach (ListViewItem selItem in lstTasks.CheckedItems)
 				{
-					var tup = selItem.Tag as Tuple<ITask, object>;
+					var tag = selItem.Tag as Tuple<ITask, object>;
+					// A general task has no owner, and null cannot key the dictionary: the tree's data service stands for it.
+					var tup = Tuple.Create(tag.Item1, tag.Item2 ?? _presenter.DataManager);
 
 					if (!selTrash.ContainsKey(tup.Item2))
 					{

@@ -222,7 +222,7 @@ namespace FTM.Data
 
         public bool Contains(string item) => this.Any(name => name == item);
 
-        public void CopyTo(string[] array, int arrayIndex) => this.ToList().CopyTo(array, arrayIndex);
+        public void CopyTo(string[] array, int arrayIndex) => Links().Select(link => (string)link[1]).ToList().CopyTo(array, arrayIndex);
 
         public IEnumerator<string> GetEnumerator() => Links().Select(link => (string)link[1]).GetEnumerator();
 

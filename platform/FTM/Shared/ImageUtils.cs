@@ -15,5 +15,16 @@ namespace FTM.Shared
             string text = Convert.ToBase64String(data);
             return addPrefix ? Base64Prefix + text : text;
         }
+
+        /// <summary>
+        /// The picture fitted to a frame of the size; null for no picture. A picture cropped by hand is
+        /// shown whole; else it is cropped to fill the frame when Settings.CropImages is on.
+        /// </summary>
+        public static System.Drawing.Image AutoOrManualCropImage(System.Drawing.Image image, System.Drawing.Size size, bool manualCrop)
+        {
+            if (image == null || size.Width <= 0 || size.Height <= 0)
+                return null;
+            return Controls.ImageProcessing.ImageScaler.Scale(image, size, !manualCrop && Settings.Default.CropImages);
+        }
     }
 }

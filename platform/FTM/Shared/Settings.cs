@@ -1,4 +1,7 @@
+using System;
 using System.Configuration;
+using System.Drawing;
+using System.IO;
 
 namespace FTM.Shared
 {
@@ -6,6 +9,20 @@ namespace FTM.Shared
     public sealed class Settings : ApplicationSettingsBase
     {
         public static Settings Default { get; } = (Settings)Synchronized(new Settings());
+
+        /// <summary>
+        /// Saves the settings. Each one is read first: Mono writes a setting never read in this run
+        /// as empty, losing its default.
+        /// </summary>
+        public override void Save()
+        {
+            foreach (SettingsProperty property in Properties)
+            {
+                _ = this[property.Name];
+            }
+
+            base.Save();
+        }
 
         /// <summary>Saves the settings; false when they could not be written.</summary>
         public bool TrySave()
@@ -39,6 +56,15 @@ namespace FTM.Shared
             set { this[nameof(LastOpenedProject)] = value; }
         }
 
+        /// <summary>Where the check of the open tree against its online copy stands.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("Valid")]
+        public SyncValidateState SyncValidateState
+        {
+            get { return (SyncValidateState)this[nameof(SyncValidateState)]; }
+            set { this[nameof(SyncValidateState)] = value; }
+        }
+
         /// <summary>The recently used tree files.</summary>
         [UserScopedSetting]
         public MRUList MRU
@@ -50,6 +76,108 @@ namespace FTM.Shared
                 return (MRUList)this[nameof(MRU)];
             }
             set { this[nameof(MRU)] = value; }
+        }
+
+        /// <summary>The extension of tree files, without its dot.</summary>
+        [ApplicationScopedSetting]
+        [DefaultSettingValue("ftm")]
+        public string ProjectExtension => (string)this[nameof(ProjectExtension)];
+
+        /// <summary>The folder new trees go to; "Family Trees" in the user's documents until one is chosen.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string ProjectFolder
+        {
+            get
+            {
+                string folder = (string)this[nameof(ProjectFolder)];
+                return string.IsNullOrEmpty(folder)
+                    ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Family Trees")
+                    : folder;
+            }
+            set { this[nameof(ProjectFolder)] = value; }
+        }
+
+        /// <summary>Whether portraits taller than wide are cropped to fill their frame.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool CropImages
+        {
+            get { return (bool)this[nameof(CropImages)]; }
+            set { this[nameof(CropImages)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("False")]
+        public bool LargeFonts
+        {
+            get { return (bool)this[nameof(LargeFonts)]; }
+            set { this[nameof(LargeFonts)] = value; }
+        }
+
+        // The display colours of the program's panels.
+        [UserScopedSetting]
+        [DefaultSettingValue("Control")]
+        public Color BackgroundPanel
+        {
+            get { return (Color)this[nameof(BackgroundPanel)]; }
+            set { this[nameof(BackgroundPanel)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("Control")]
+        public Color ControlColor
+        {
+            get { return (Color)this[nameof(ControlColor)]; }
+            set { this[nameof(ControlColor)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("ControlLight")]
+        public Color ControlLightColor
+        {
+            get { return (Color)this[nameof(ControlLightColor)]; }
+            set { this[nameof(ControlLightColor)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("ControlDark")]
+        public Color ControlDarkColor
+        {
+            get { return (Color)this[nameof(ControlDarkColor)]; }
+            set { this[nameof(ControlDarkColor)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("ControlDarkDark")]
+        public Color ControlDarkDarkColor
+        {
+            get { return (Color)this[nameof(ControlDarkDarkColor)]; }
+            set { this[nameof(ControlDarkDarkColor)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("ControlText")]
+        public Color ControlTextColor
+        {
+            get { return (Color)this[nameof(ControlTextColor)]; }
+            set { this[nameof(ControlTextColor)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("DimGray")]
+        public Color ControlTextSoft
+        {
+            get { return (Color)this[nameof(ControlTextSoft)]; }
+            set { this[nameof(ControlTextSoft)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("GrayText")]
+        public Color GrayTextColor
+        {
+            get { return (Color)this[nameof(GrayTextColor)]; }
+            set { this[nameof(GrayTextColor)] = value; }
         }
     }
 }

@@ -93,6 +93,11 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel
                     TextRenderer.DrawText(e.Graphics, TMSign.ToString(), TradeMarkFont ?? Font, midTextRect, ForeColor, TextFormatFlags.Right | flags);
                 }
             }
+
+            // the text after the last sign
+            var tailRect = new Rectangle(ClientRectangle.Left + devicePosXOffset, ClientRectangle.Top,
+                Math.Max(0, ClientRectangle.Width - devicePosXOffset), ClientRectangle.Height);
+            TextRenderer.DrawText(e.Graphics, tmpText.Substring(segmentStartIdx), Font, tailRect, ForeColor, TextFormatFlags.Default | flags);
         }
     }
 }

@@ -12,8 +12,8 @@ using FTM.Shared;
 using FTM.Sync.Data;
 using FTM.UI.Common;
 using FTM.UI.PlanModule.Properties;
-using TaldaTor.Shared;
-using TaldaTor.Shared.Interfaces;
+using MyFamily.Shared;
+using MyFamily.Shared.Interfaces;
 using GlobalStrings=FTM.Shared.GlobalStrings;
 using Settings=FTM.UI.PlanModule.Properties.Settings;
 
@@ -862,7 +862,7 @@ namespace FTM.UI.PlanModule.Views.SyncUI
 				}
 				// A value containing "rtf1" is treated as RTF and turned into plain text before
 				// display.
-				if (!string.IsNullOrEmpty(value) && value.Contains("rtf1")) value = TaldaTor.Shared.Data.RtfUtils.RtfToText(value, true);
+				if (!string.IsNullOrEmpty(value) && value.Contains("rtf1")) value = MyFamily.Shared.Data.RtfUtils.RtfToText(value, true);
 			}
 			catch (Exception)
 			{
@@ -956,7 +956,7 @@ namespace FTM.UI.PlanModule.Views.SyncUI
 			sb.AppendLine("</head>");
 			sb.AppendLine("<body style=\"font-size: medium;\">");
 			sb.AppendLine(" <div style=\"padding: 10px; background-color: #eff2d3\">");
-			sb.AppendLine("  <img src=\"" + TaldaTor.Shared.LocationConfiguration.LocationProvider.Current.GetFamilyTreeMakerImageURL("HeaderLogo.gif").AbsoluteUri + "\" alt=\"Family Tree Maker\" />");
+			sb.AppendLine("  <img src=\"" + MyFamily.Shared.LocationConfiguration.LocationProvider.Current.GetFamilyTreeMakerImageURL("HeaderLogo.gif").AbsoluteUri + "\" alt=\"Family Tree Maker\" />");
 			sb.AppendLine(" </div>");
 			sb.AppendLine(" <hr>");
 		}

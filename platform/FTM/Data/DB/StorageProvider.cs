@@ -1,4 +1,4 @@
-using System.IO;
+using FTM.Shared;
 
 namespace FTM.Data.DB
 {
@@ -7,7 +7,7 @@ namespace FTM.Data.DB
         /// <summary>A tree's media folder: "&lt;tree name&gt; Media" beside the tree file.</summary>
         public static string GetMediaDirectory(string treeFileName)
         {
-            return Path.Combine(Path.GetDirectoryName(treeFileName) ?? string.Empty, Path.GetFileNameWithoutExtension(treeFileName) + " Media");
+            return FileUtils.GetMediaDirectory(treeFileName);
         }
     }
 }

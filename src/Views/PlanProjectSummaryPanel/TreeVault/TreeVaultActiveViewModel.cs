@@ -528,7 +528,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
     {
       var viewModel = new UI.Common.TVProblematicMedia.ViewModels.TVProblematicMediaViewModel(
         MediaSizeLimitCanBeUpgraded ?? true,
-        (_workItem.Services.Get<TaldaTor.Shared.Interfaces.IDataService>() as DataManager).Media,
+        (_workItem.Services.Get<MyFamily.Shared.Interfaces.IDataService>() as DataManager).Media,
         GetErrorMediaList(),
         _workItem);
 
@@ -544,7 +544,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
     {
       try
       {
-        var cloudMediaProvider = (_workItem.Services.Get<TaldaTor.Shared.Interfaces.IDataService>() as DataManager)
+        var cloudMediaProvider = (_workItem.Services.Get<MyFamily.Shared.Interfaces.IDataService>() as DataManager)
           ?.NextDB?.Storage?.IDatabaseManager()?.GetCloudMediaProvider();
 
         if (cloudMediaProvider != null)

@@ -42,7 +42,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
     using Microsoft.Practices.CompositeUI.EventBroker;
     using Microsoft.Practices.CompositeUI.Utility;
 
-    using TaldaTor.Shared.Interfaces;
+    using MyFamily.Shared.Interfaces;
 
     using Sync.JALTALOR;
     using Sync.JALTALOR.CloudServices;
@@ -50,7 +50,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
     using Sync.JALTALOR.Services.GeneralClient;
     using Sync.JALTALOR.Utils;
 
-    using TaldaTor.Shared.LocationConfiguration;
+    using MyFamily.Shared.LocationConfiguration;
 
     public class TreeVaultWidgetViewModel : ViewModelBase, IDisposable
     {
@@ -575,7 +575,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
                 return;
             }
 
-            TaldaTor.Shared.ITreeVaultSettings settings = DataManager?.Settings;
+            MyFamily.Shared.ITreeVaultSettings settings = DataManager?.Settings;
             // A null auto-backup setting means the user has never chosen backup for this tree.
             // That is reported as not copied. The status is left alone while an upload is running
             // so the upload's own status stays visible.
@@ -900,7 +900,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
         {
             get
             {
-                TaldaTor.Shared.ITreeVaultSettings settings = DataManager?.Settings;
+                MyFamily.Shared.ITreeVaultSettings settings = DataManager?.Settings;
                 if ((settings?.TreeVaultMediaStartSyncing ?? false) == false)
                 {
                     return null;
@@ -911,7 +911,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
 
             set
             {
-                TaldaTor.Shared.ITreeVaultSettings settings = DataManager?.Settings;
+                MyFamily.Shared.ITreeVaultSettings settings = DataManager?.Settings;
                 if (settings == null)
                 {
                     return;
@@ -944,7 +944,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
         /// </summary>
         private void IncludeMediaCommandExecuted()
         {
-            TaldaTor.Shared.ITreeVaultSettings settings = DataManager?.Settings;
+            MyFamily.Shared.ITreeVaultSettings settings = DataManager?.Settings;
             if (settings == null)
             {
                 return;
@@ -1141,7 +1141,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
                     return;
                 }
 
-                TaldaTor.Shared.ITreeVaultSettings settings = DataManager?.Settings;
+                MyFamily.Shared.ITreeVaultSettings settings = DataManager?.Settings;
 
                 var viewModel = new TreeVaultUploadOptionsViewModel(
                     DataManager?.NextDB?.TreeVaultJournalJournalProvider,
@@ -1190,7 +1190,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
         /// </summary>
         private void UploadTree()
         {
-            TaldaTor.Shared.ITreeVaultSettings settings = DataManager?.Settings;
+            MyFamily.Shared.ITreeVaultSettings settings = DataManager?.Settings;
             settings?.ResetTreeVaultAutoBackup();
             _workItem.RootWorkItem.EventTopics["UpdateTreeVaultSync"].Fire(
                 this,
@@ -1503,7 +1503,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
             this.UpdateTextStatus();
             if (!this.IsBackedUp && this.IsExpired)
             {
-                TaldaTor.Shared.ITreeVaultSettings settings = DataManager?.Settings;
+                MyFamily.Shared.ITreeVaultSettings settings = DataManager?.Settings;
                 if (settings != null)
                 {
                     settings.TreeVaultAutoBackup = false;
@@ -2010,7 +2010,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
             window.ShowDialog();
         }
 
-        private TaldaTor.Shared.ITreeVaultSettings TVSettings => DataManager?.Settings;
+        private MyFamily.Shared.ITreeVaultSettings TVSettings => DataManager?.Settings;
 
         /// <summary>
         /// Media counts only if the journal allows it and the tree's setting includes it. With no

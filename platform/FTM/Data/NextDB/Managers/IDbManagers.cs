@@ -84,5 +84,11 @@ namespace FTM.Data.NextDB.Managers
     {
         /// <summary>The categories of a table (NextDbUtil.TableID), one per name, sorted by name.</summary>
         IEnumerable<IDbTag> GetUniqueNameSortedTagsForTable(int tableId);
+
+        /// <summary>Adds a category of that name to a table, when it has none.</summary>
+        void AddTag(int tableId, string name);
+
+        /// <summary>Takes the categories of that name out of a table, with their links to records.</summary>
+        void DeleteTag(int tableId, string name);
     }
 }

@@ -449,5 +449,26 @@ namespace FTM.Data.NextDB.SQLite
             return _db.Query("SELECT min(ID), Name FROM Tag WHERE TableID = @p0 GROUP BY Name ORDER BY Name", tableId)
                 .Select(row => new DbNamedRow(Convert.ToInt32(row[0]), (string)row[1])).ToList();
         }
+
+        public void AddTag(int tableId, string name)
+        {
+            if (_db.Scalar("SELECT ID FROM Tag WHERE TableID = @p0 AND Name = @p1", tableId, name) == null)
+            {
+                _db.Insert("Tag", ("TableID", tableId), ("Name", name));
+            }
+        }
+
+        public void DeleteTag(int tableId, string name)
+        {
+            foreach (var tag in _db.Query("SELECT ID FROM Tag WHERE TableID = @p0 AND Name = @p1", tableId, name))
+            {
+                foreach (var link in _db.Query("SELECT ID FROM TagLink WHERE TagID = @p0", tag[0]))
+                {
+                    _db.Delete("TagLink", (long)link[0]);
+                }
+
+                _db.Delete("Tag", (long)tag[0]);
+            }
+        }
     }
 }

@@ -14,7 +14,7 @@ using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Data;
-using TaldaTor.Shared.Extensions;
+using MyFamily.Shared.Extensions;
 
 namespace FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.Views
 {

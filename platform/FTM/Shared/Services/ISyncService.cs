@@ -1,0 +1,11 @@
+using FTM.Sync.Shared;
+
+namespace FTM.Shared.Services
+{
+    /// <summary>The service that syncs the open tree with its online copy.</summary>
+    public interface ISyncService
+    {
+        /// <summary>The state of the sync that runs now, or null when none runs.</summary>
+        FtmSyncState GetCurrentState();
+    }
+}
