@@ -13,7 +13,7 @@ namespace FTM.UI.PlanModule
         public override void Run()
         {
             var db = WorkItem.RootWorkItem?.Services?.Get<FTM.Data.NextDB.IFtmDatabaseNext>();
-            var sync = WorkItem.Services?.Get<MyFamily.Shared.IFileSyncJaltalorCloudServiceController>();
+            var sync = WorkItem.Services?.Get<MyFamily.Shared.IFileSyncSmkCloudServiceController>();
 
             try
             {

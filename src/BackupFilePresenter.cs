@@ -105,8 +105,8 @@ namespace FTM.UI.PlanModule
         /// </summary>
         public void JaltalorCloudCreateBackup()
         {
-            WorkItem.RootWorkItem.State["JaltalorCloudCreateBackupFileName"] = View.BackupFileName;
-            WorkItem.RootWorkItem.Commands["JaltalorCloudCreateBackup"].Execute();
+            WorkItem.RootWorkItem.State["SmkCloudCreateBackupFileName"] = View.BackupFileName;
+            WorkItem.RootWorkItem.Commands["SmkCloudCreateBackup"].Execute();
         }
     }
 }

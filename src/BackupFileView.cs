@@ -64,7 +64,7 @@ namespace FTM.UI.PlanModule
             {
                 var path = this._backupDirectory;
                 
-                if (path.IndexOf("[") > -1)
+                if (rbtnRemovableMedia.Checked && path.IndexOf("[") > -1)
                 {
                     path = this._backupDirectory.Substring(0, path.IndexOf("[")).Trim();
                 }
@@ -594,8 +594,8 @@ namespace FTM.UI.PlanModule
                 _backupDirectory = _customDirectory;
 
             // Drive entries look like "E:\  [USB]". Cutting one character before "[" and trimming
-            // turns this into "E:\". A custom folder whose name contains "[" is cut the same way.
-            if (_backupDirectory.IndexOf("[") > -1)
+            // turns this into "E:\". Folders are taken whole, even with "[" in their names.
+            if (rbtnRemovableMedia.Checked && _backupDirectory.IndexOf("[") > -1)
                 _backupDirectory = _backupDirectory.Substring(0, _backupDirectory.IndexOf("[") - 1).Trim();
            
 

@@ -17,7 +17,7 @@ using FTM.Sync.Manager;
 using FTM.Data.NextDB;
 using FTM.UI.Common;
 using FTM.UI.PlanModule.Views;
-using FTM.Sync.JALTALOR;
+using Sync.SMK;
 using FTM.Data.DB.SQLite;
 using System.Linq;
 
@@ -161,10 +161,10 @@ namespace FTM.UI.PlanModule
             }
             #endregion
 
-            BackupFileView.MediaBackupHelper mediaHelper = null;
+            Views.BackupFileView.MediaBackupHelper mediaHelper = null;
             if (_includeMedia)
             {
-                mediaHelper = new BackupFileView.MediaBackupHelper(fileBeforeBackup);
+                mediaHelper = new Views.BackupFileView.MediaBackupHelper(fileBeforeBackup);
 
                 try
                 {
@@ -224,6 +224,7 @@ namespace FTM.UI.PlanModule
                 }
                 catch
                 {
+                    mediaHelper?.RestoreMedia();
                     return false;
                 }
             }

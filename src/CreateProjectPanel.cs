@@ -6,7 +6,6 @@ using System.IO;
 using System.Windows.Forms;
 using FTM.Shared;
 using FTM.Shared.Controls;
-using FTM.Threading;
 using FTM.UI.Common;
 using MyFamily.Shared.Interfaces;
 using FTM.Data.DB;

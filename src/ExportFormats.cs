@@ -23,7 +23,7 @@ namespace FTM.UI.PlanModule
         GedcomFTM16,
         GedcomAncestry,
         GedcomMyCanvas,
-        AcomSyncBulk,
-        AcomSyncIncremental,
+        VeldaniaSyncBulk,
+        VeldaniaSyncIncremental,
     }
 }

@@ -620,7 +620,7 @@ namespace FTM.UI.PlanModule
 			catch (ImportException e)
 			{
 				rslt = false;
-				if (e.Type == ImportExceptionType.NewFormatFile)
+				if (e.Type == ImportExceptionType.UnsupportedVersion)
 					MessageBox.Show(GlobalStrings.ErrorImportingFTW4OrOlder, ImportStrings.ImportErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				else
 				{

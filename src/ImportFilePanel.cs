@@ -8,6 +8,7 @@ namespace FTM.UI.PlanModule {
   using FTM.UI.Common;
   using FTM.UI.PlanModule.Views.PlanNewProjectPanel.ImportFilePanel;
   using InstallerLib;
+  using ProgramSettingsInfoChanged = FTM.UI.Common.ProgramSettingsInfoChanged;
 
   using IO = System.IO;
 

@@ -9,7 +9,6 @@ using FTM.Data;
 using FTM.Data.DB;
 using FTM.Data.NextDB;
 using FTM.Import;
-using FTM.Services.Data;
 using FTM.Shared;
 using FTM.Shared.Controls;
 
@@ -302,7 +301,7 @@ namespace FTM.UI.PlanModule
             {
                 complete = false;
                 // The unsupported-version message is shown even during cancellation.
-                if (imEx.Type == ImportExceptionType.NotSupportedVersion)
+                if (imEx.Type == ImportExceptionType.UnsupportedVersion)
                 {
                     MessageBox.Show(
                         GlobalStrings.ErrorImportingFTW4OrOlder,

@@ -12,6 +12,7 @@ using Microsoft.Practices.ObjectBuilder;
 using FTM.Shared;
 using FTM.Connectivity;
 using FTM.UI.Common;
+using ProgramSettingsInfoChanged = FTM.UI.Common.ProgramSettingsInfoChanged;
 using WebServiceProxies;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel;
@@ -315,9 +316,9 @@ namespace FTM.UI.PlanModule
         {
             // pass-through to all our sub-panels
             if (_createView != null)
-                _createView.PreferencesChanged(info);
+                ((INewProjectPanel)_createView).PreferencesChanged(info);
             if (_importView != null)
-                _importView.PreferencesChanged(info);
+                ((INewProjectPanel)_importView).PreferencesChanged(info);
             if (_ancestryView != null)
                 _ancestryView.PreferencesChanged(info);
             if (_ancestryView != null)
@@ -752,6 +753,7 @@ namespace FTM.UI.PlanModule
             this.rbtnFamilySearch.Name = "rbtnFamilySearch";
             this.rbtnFamilySearch.Tag = "4";
             this.rbtnFamilySearch.UseVisualStyleBackColor = true;
+            this.rbtnFamilySearch.Click += new System.EventHandler(this.rbtnProjectType_Clicked);
             // 
             // contentPanel
             // 

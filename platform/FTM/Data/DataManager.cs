@@ -38,6 +38,7 @@ namespace FTM.Data
             Citations = new Manager<SourceID, ICitation>(this, "Citation", id => (int)id, id => new CitationRecord(this, id));
             Facts = new Manager<FactID, IFact>(this, "Fact", id => (int)id, id => new FactRecord(this, id));
             Notes = new Manager<NoteID, INote>(this, "Note", id => (int)id, id => new NoteRecord(this, id));
+            DynamicFilter = new DynamicFilterManager(this);
         }
 
         public IFtmDatabaseNext NextDB { get; }
@@ -63,6 +64,8 @@ namespace FTM.Data
         public IObjectManager<FactID, IFact> Facts { get; }
 
         public IObjectManager<NoteID, INote> Notes { get; }
+
+        public IDynamicFilterManager DynamicFilter { get; }
 
         /// <summary>Setting it also sets the home person's name, sex and picture that tree summaries show.</summary>
         public PersonID HomePerson
@@ -164,6 +167,13 @@ namespace FTM.Data
         {
             get => _settings["FileBackupDate"] ?? string.Empty;
             set => _settings["FileBackupDate"] = value;
+        }
+
+        /// <summary>The name of whoever submits the tree's GEDCOM exports (their SUBM record); empty when none is set.</summary>
+        public string SubmitterInfo
+        {
+            get => _settings["SubmitterInfo"] ?? string.Empty;
+            set => _settings["SubmitterInfo"] = value;
         }
 
         /// <summary>The tree's GUID.</summary>

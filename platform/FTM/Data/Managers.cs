@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
+using MyFamily.Shared;
 using MyFamily.Shared.Interfaces;
 using TableID = FTM.Data.NextDB.NextDbUtil.TableID;
 
@@ -68,11 +70,39 @@ namespace FTM.Data
         }
     }
 
+    /// <summary>What a list of people is sorted by.</summary>
+    public enum FtmPersonSortOrder
+    {
+        /// <summary>Surname, then given names.</summary>
+        Name,
+
+        /// <summary>The name as a PersonFormatInfo shows it.</summary>
+        DisplayName,
+
+        BirthDate
+    }
+
     public sealed class FtmPersonManager : Manager2<PersonID, IPerson, PersonData>
     {
         internal FtmPersonManager(DataManager data)
             : base(data, "Person", id => (int)id, id => new PersonRecord(data, id))
         {
+        }
+
+        /// <summary>Everyone, sorted by order and then by thenBy, made on a worker thread.</summary>
+        public Task<List<IPerson>> GetSortedBySortOrder(FtmPersonSortOrder order, FtmPersonSortOrder thenBy, PersonFormatInfo formatInfo)
+        {
+            return Task.Run(() =>
+            {
+                var rows = Data.Db.Query("SELECT ID, Name, (SELECT Date FROM Fact WHERE LinkTableID = @p0 AND LinkID = Person.ID AND FactTypeID = @p1 AND Preferred = 1) FROM Person",
+                    TableID.PERSON, FactTypeID.Birth).Select(row => (Person: (IPerson)new PersonRecord(Data, Convert.ToInt32(row[0])), Name: row[1] as string ?? string.Empty, Birth: row[2] as string ?? string.Empty)).ToList();
+                string Key((IPerson Person, string Name, string Birth) row, FtmPersonSortOrder by) =>
+                    by == FtmPersonSortOrder.BirthDate ? row.Birth
+                    : by == FtmPersonSortOrder.DisplayName ? row.Person.ToString(formatInfo)
+                    : row.Name.Split('/').ElementAtOrDefault(1)?.Trim() + "," + row.Name.Split('/')[0].Trim();
+                return rows.OrderBy(row => Key(row, order), StringComparer.CurrentCultureIgnoreCase).ThenBy(row => Key(row, thenBy), StringComparer.CurrentCultureIgnoreCase)
+                    .Select(row => row.Person).ToList();
+            });
         }
 
         /// <summary>A person with a preferred Name fact (when data has a name) and Gender fact.</summary>

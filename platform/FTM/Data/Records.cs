@@ -105,6 +105,8 @@ namespace FTM.Data
 
         public string Text { get; }
 
+        public string FamilyName => Text.Split('/').Length > 2 ? Text.Split('/')[1].Trim() : string.Empty;
+
         public string ToString(string format) => _display;
 
         public string ToString(IFormatProvider formatProvider) =>

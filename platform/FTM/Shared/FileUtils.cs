@@ -25,6 +25,25 @@ namespace FTM.Shared
             return dir;
         }
 
+        /// <summary>The path cut to at most maxLength characters for showing: its root, "...", then as many of its last folders as fit.</summary>
+        public static string GetShortenedPath(string path, int maxLength)
+        {
+            if (path == null || path.Length <= maxLength)
+                return path;
+            const string dots = "...";
+            string root = Path.GetPathRoot(path) ?? string.Empty;
+            string tail = path.Substring(root.Length);
+            while (root.Length + dots.Length + tail.Length > maxLength)
+            {
+                int cut = tail.Length > 1 ? tail.IndexOfAny(new[] { '\\', '/' }, 1) : -1;
+                if (cut < 0)
+                    return dots + path.Substring(path.Length - Math.Max(0, maxLength - dots.Length));
+                tail = tail.Substring(cut);
+            }
+
+            return root + dots + tail;
+        }
+
         /// <summary>The media folder that belongs to a tree file: "&lt;tree name&gt; Media" beside it.</summary>
         public static string GetMediaDirectory(string treeFile)
         {

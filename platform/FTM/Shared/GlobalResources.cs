@@ -26,6 +26,8 @@ namespace FTM.Shared
         public static Bitmap task_new => Image(nameof(task_new), 16);
         public static Bitmap task_view_headers => Image(nameof(task_view_headers), 16);
         public static Bitmap tb_delete => Image(nameof(tb_delete), 16);
+        public static Bitmap infoIcon_sm => Image(nameof(infoIcon_sm), 16);
+        public static Bitmap AncestrySync_mini => Image(nameof(AncestrySync_mini), 16);
 
         // One transparent bitmap a name, made on first use.
         private static Bitmap Image(string name, int size)

@@ -115,6 +115,40 @@ namespace FTM.Shared
             set { this[nameof(LargeFonts)] = value; }
         }
 
+        /// <summary>The folder the last export went to; empty until one is made.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string DefaultExportLocation
+        {
+            get { return (string)this[nameof(DefaultExportLocation)]; }
+            set { this[nameof(DefaultExportLocation)] = value; }
+        }
+
+        // Whether people's names are shown with their also-known-as name, title or married name.
+        [UserScopedSetting]
+        [DefaultSettingValue("False")]
+        public bool NameOptionsUseAKA
+        {
+            get { return (bool)this[nameof(NameOptionsUseAKA)]; }
+            set { this[nameof(NameOptionsUseAKA)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("False")]
+        public bool NameOptionsUseTitle
+        {
+            get { return (bool)this[nameof(NameOptionsUseTitle)]; }
+            set { this[nameof(NameOptionsUseTitle)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("False")]
+        public bool NameOptionsUseMarriedName
+        {
+            get { return (bool)this[nameof(NameOptionsUseMarriedName)]; }
+            set { this[nameof(NameOptionsUseMarriedName)] = value; }
+        }
+
         // The display colours of the program's panels.
         [UserScopedSetting]
         [DefaultSettingValue("Control")]
@@ -156,6 +190,15 @@ namespace FTM.Shared
             set { this[nameof(ControlDarkDarkColor)] = value; }
         }
 
+        /// <summary>The face of a button that finishes a task (save the new tree).</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("255, 200, 120")]
+        public Color ButtonOrangeLightDark
+        {
+            get { return (Color)this[nameof(ButtonOrangeLightDark)]; }
+            set { this[nameof(ButtonOrangeLightDark)] = value; }
+        }
+
         [UserScopedSetting]
         [DefaultSettingValue("ControlText")]
         public Color ControlTextColor
@@ -178,6 +221,15 @@ namespace FTM.Shared
         {
             get { return (Color)this[nameof(GrayTextColor)]; }
             set { this[nameof(GrayTextColor)] = value; }
+        }
+
+        /// <summary>Facts show their own media (switched on once a tree with such media is imported).</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("False")]
+        public bool DisplayFactMedia
+        {
+            get { return (bool)this[nameof(DisplayFactMedia)]; }
+            set { this[nameof(DisplayFactMedia)] = value; }
         }
     }
 }

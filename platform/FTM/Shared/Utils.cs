@@ -1,7 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using MyFamily.Shared.Interfaces;
 
 namespace FTM.Shared
@@ -27,6 +29,98 @@ namespace FTM.Shared
 
         // Characters a file name may hold that the program still keeps out of the names it makes.
         private static readonly char[] ExtraFileNameChars = { '#', '%', '&', ';', '{', '}', '~' };
+
+        /// <summary>A folder the program may always write to: the user's documents folder.</summary>
+        public static string GetAllowedSpecialFolder()
+        {
+            return Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+        }
+
+        /// <summary>Whether a file can be made in the folder: makes one and deletes it; when it cannot, tells the user so.</summary>
+        public static bool TestFileCreation(string folder)
+        {
+            try
+            {
+                string file = Path.Combine(folder, Path.GetRandomFileName());
+                File.Create(file).Close();
+                File.Delete(file);
+                return true;
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                MessageBox.Show(string.Format(GlobalStrings.CannotCreateAFileInBecauseYouDoNotHaveRightsInThatDirectory, folder),
+                    GlobalStrings.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
+            }
+        }
+
+        /// <summary>The free bytes, for this user, of the drive that holds the path.</summary>
+        public static ulong AvailableDiskSpace(string path)
+        {
+            return (ulong)new DriveInfo(Path.GetPathRoot(Path.GetFullPath(path))).AvailableFreeSpace;
+        }
+
+        public static bool IsOSVistaOrNewer()
+        {
+            return Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major >= 6;
+        }
+
+        /// <summary>Records what the user does with the program in the trace source "FTM.Instrumentation" (off unless the configuration turns it on).</summary>
+        public static class InstrumentationTracer
+        {
+            private static readonly TraceSource Source = new TraceSource("FTM.Instrumentation", SourceLevels.Off);
+
+            public static void TraceEvent(TraceEventType eventType, int id, string message, object data = null)
+            {
+                if (data == null)
+                    Source.TraceEvent(eventType, id, message);
+                else
+                    Source.TraceData(eventType, id, message, data);
+            }
+        }
+
+        /// <summary>The path of a file of that name and extension in the folder that does not exist yet: "name.ext", else "name-1.ext", "name-2.ext"...</summary>
+        public static string FindNextAvailableFileName(string folder, string name, string extension, string separator = "-")
+        {
+            string path = Path.Combine(folder, name + extension);
+            for (int n = 1; File.Exists(path); n++)
+            {
+                path = Path.Combine(folder, name + separator + n + extension);
+            }
+
+            return path;
+        }
+
+        public static string FileNameWithoutExtension(string path)
+        {
+            return Path.GetFileNameWithoutExtension(path);
+        }
+
+        /// <summary>The path without a separator at its end (a drive's root keeps it).</summary>
+        public static string PathRemoveSeparator(string path)
+        {
+            string trimmed = path?.TrimEnd('\\', '/');
+            return string.IsNullOrEmpty(trimmed) || trimmed.EndsWith(":") ? path : trimmed;
+        }
+
+        /// <summary>Whether the folder of the file exists; createIfDirNotExists makes it (failing as Directory.CreateDirectory fails).</summary>
+        public static bool CheckIfPathForFileExists(string filePath, bool createIfDirNotExists)
+        {
+            string folder = Path.GetDirectoryName(Path.GetFullPath(filePath));
+            if (!Directory.Exists(folder) && createIfDirNotExists)
+            {
+                Directory.CreateDirectory(folder);
+            }
+
+            return Directory.Exists(folder);
+        }
+
+        /// <summary>Whether the program runs in English, or in the other language given (e.g. "de").</summary>
+        public static bool CurrentLangIsEnglish(string otherLanguage)
+        {
+            string language = System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+            return language == "en" || language == otherLanguage;
+        }
 
         /// <summary>The program's help file, beside the program.</summary>
         public static string GetHelpFilePath()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace FTM.Data.DB
 {
@@ -39,5 +40,14 @@ namespace FTM.Data.DB
 
         /// <summary>Adds the indexes (an import leaves them out of an in-memory tree until it is done).</summary>
         void IndexTables();
+
+        /// <summary>The parts of the open file that other layers keep in it (sync, sticky notes, filters).</summary>
+        DatabaseManager IDatabaseManager();
+
+        /// <summary>Checks the open file (extended: every page, row and index); the problems found, none when it is sound.</summary>
+        IList<string> CheckIntegrity(bool extended);
+
+        /// <summary>Rebuilds the open file without its free space (SQLite VACUUM), and first its indexes when rebuildIndexes.</summary>
+        void Compact(bool rebuildIndexes);
     }
 }

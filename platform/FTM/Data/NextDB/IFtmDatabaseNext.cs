@@ -23,6 +23,10 @@ namespace FTM.Data.NextDB
         IDbMediaFileManager DbMediaFileManager { get; }
 
         IDbTagManager DbTagManager { get; }
+
+        IDbSourceManager DbSourceManager { get; }
+
+        IDbNoteManager DbNoteManager { get; }
     }
 
     /// <summary>An open tree file, row by row. Writes are saved at once (or at Commit inside a transaction).</summary>

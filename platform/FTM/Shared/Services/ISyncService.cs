@@ -1,11 +1,9 @@
-using FTM.Sync.Shared;
-
 namespace FTM.Shared.Services
 {
     /// <summary>The service that syncs the open tree with its online copy.</summary>
     public interface ISyncService
     {
-        /// <summary>The state of the sync that runs now, or null when none runs.</summary>
-        FtmSyncState GetCurrentState();
+        /// <summary>The state of the sync that runs now, or null when none runs; refresh reads it again rather than giving the one last read.</summary>
+        FtmSyncState GetCurrentState(bool refresh = true);
     }
 }

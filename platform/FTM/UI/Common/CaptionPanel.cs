@@ -31,6 +31,9 @@ namespace FTM.UI.Common
         /// <summary>Raised when the panel has finished expanding or collapsing.</summary>
         public event EventHandler PanelExpandedCollapsed;
 
+        /// <summary>Raised when the caption is shown or hidden.</summary>
+        public event EventHandler CaptionVisibleChanged;
+
         [DefaultValue("")]
         public string CaptionText
         {
@@ -49,7 +52,15 @@ namespace FTM.UI.Common
         public bool CaptionVisible
         {
             get { return _captionVisible; }
-            set { _captionVisible = value; UpdatePadding(); Invalidate(); }
+            set
+            {
+                bool changed = _captionVisible != value;
+                _captionVisible = value;
+                UpdatePadding();
+                Invalidate();
+                if (changed)
+                    CaptionVisibleChanged?.Invoke(this, EventArgs.Empty);
+            }
         }
 
         /// <summary>The caption's font; null takes the panel's font in bold.</summary>

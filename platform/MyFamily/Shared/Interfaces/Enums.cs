@@ -7,6 +7,30 @@ namespace MyFamily.Shared.Interfaces
         Gender = 2,
         Birth = 3,
         Death = 4,
+
+        // The other events and facts a GEDCOM file brings (GedcomImportProvider maps its tags to these).
+        Burial = 5,
+        Christening = 6,
+        Baptism = 7,
+        Cremation = 8,
+        Residence = 9,
+        Occupation = 10,
+        Education = 11,
+        Religion = 12,
+        Emigration = 13,
+        Immigration = 14,
+        Naturalization = 15,
+        Census = 16,
+        Marriage = 17,
+        Divorce = 18,
+        Engagement = 19,
+
+        /// <summary>Any other event; its kind is in the fact's text.</summary>
+        Event = 20,
+
+        /// <summary>A title (Dr., Rev.) and a nickname, taken out of a typed name by its fixes (PersonName.Parse).</summary>
+        Title = 21,
+        Nickname = 22,
         ADNATestID = 91,
 
         /// <summary>The link of a person to FamilySearch (tree summaries count these facts).</summary>

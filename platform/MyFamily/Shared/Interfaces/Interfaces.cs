@@ -18,6 +18,20 @@ namespace MyFamily.Shared.Interfaces
     {
         /// <summary>The name as stored in its Name fact.</summary>
         string Text { get; }
+
+        /// <summary>The surname: the part of Text between slashes.</summary>
+        string FamilyName { get; }
+    }
+
+    /// <summary>A date as the user gave it (MyFamily.Shared.Date).</summary>
+    public interface IDate
+    {
+    }
+
+    /// <summary>A place name as standardized for the tree ("Town, County, State, Country").</summary>
+    public interface IPlaceName
+    {
+        string Text { get; }
     }
 
     /// <summary>A record that belongs to another one (a task to a person or a place).</summary>
@@ -159,6 +173,16 @@ namespace MyFamily.Shared.Interfaces
         RelationshipStatus Status { get; }
     }
 
+    /// <summary>The saved lists of people of the tree (FilterGroup, FilterGroupPerson).</summary>
+    public interface IDynamicFilterManager
+    {
+        /// <summary>The saved lists: ID and name, by name.</summary>
+        IList<KeyValuePair<long, string>> GetGroups();
+
+        /// <summary>The IDs of the people of a saved list, in the list's order.</summary>
+        IList<long> GetPersonsForGroup(long groupId);
+    }
+
     /// <summary>The open tree, as the program's views read and change it.</summary>
     public interface IDataService : ITaskContainer
     {
@@ -179,6 +203,9 @@ namespace MyFamily.Shared.Interfaces
         IObjectManager<FactID, IFact> Facts { get; }
 
         IObjectManager<NoteID, INote> Notes { get; }
+
+        /// <summary>The tree's saved lists of people.</summary>
+        IDynamicFilterManager DynamicFilter { get; }
 
         PersonID HomePerson { get; set; }
 

@@ -17,7 +17,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.ImportFilePanel
         /// </summary>
         /// <param name="path2ImportingFile">The path to the file being imported</param>
         /// <returns>The path of whatever the user chose. (If the user cancels - the path is empty string)</returns>
-        (string filePath, bool exists) BrowseForFile(string path2ImportingFile);
+        (string newFileToImport, bool shouldClear) BrowseForFile(string path2ImportingFile);
         /// <summary>
         /// Import a gedcom file to ftm
         /// </summary>

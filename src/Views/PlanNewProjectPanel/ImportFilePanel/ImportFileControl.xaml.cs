@@ -3,12 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
-using FTM.UI.Common.PeopleFilterDialogWPF;
 using FTM.Shared;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel;
-using FTM.Shared.Interfaces;
 using FTM.UI.PlanModule;
-using FTM.Shared.Utilities;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel.ImportFilePanel;
 using FTM.UI.Common.ProgramSettingsInfoChanged;
 using FTM.UI.Extra;

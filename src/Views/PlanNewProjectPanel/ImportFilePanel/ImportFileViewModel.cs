@@ -285,21 +285,21 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.ImportFilePanel
         }
 
         /// <summary>
-        /// Checks SystemKey only, which is the key reported when the event's Key is Key.System.
+        /// Whether the modifier is held with the key (SystemKey names only a key pressed with Alt).
         /// </summary>
         private static bool IsCtrlPressed(KeyEventArgs arg)
         {
-            return arg.SystemKey == Key.LeftCtrl || arg.SystemKey == Key.RightCtrl;
+            return (arg.KeyboardDevice.Modifiers & ModifierKeys.Control) != 0;
         }
 
         private static bool IsShiftPressed(KeyEventArgs arg)
         {
-            return arg.SystemKey == Key.LeftShift || arg.SystemKey == Key.RightShift;
+            return (arg.KeyboardDevice.Modifiers & ModifierKeys.Shift) != 0;
         }
 
         private static bool IsAltPressed(KeyEventArgs arg)
         {
-            return arg.SystemKey == Key.LeftAlt || arg.SystemKey == Key.RightAlt;
+            return (arg.KeyboardDevice.Modifiers & ModifierKeys.Alt) != 0;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using FTM.Data.DF.Utils;
@@ -180,6 +181,38 @@ namespace FTM.Data.DB.SQLite
             lock (SyncRoot)
             {
                 Execute(Schema.Indexes);
+            }
+        }
+
+        public DatabaseManager IDatabaseManager()
+        {
+            return new DatabaseManager(this);
+        }
+
+        public IList<string> CheckIntegrity(bool extended)
+        {
+            var problems = new List<string>();
+            lock (SyncRoot)
+            {
+                using (var command = new SQLiteCommand(extended ? "PRAGMA integrity_check" : "PRAGMA quick_check", Connection))
+                using (var reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        problems.Add(reader.GetString(0));
+                    }
+                }
+            }
+
+            problems.Remove("ok");
+            return problems;
+        }
+
+        public void Compact(bool rebuildIndexes)
+        {
+            lock (SyncRoot)
+            {
+                Execute((rebuildIndexes ? "REINDEX; " : string.Empty) + "VACUUM");
             }
         }
 

@@ -29,6 +29,8 @@ CREATE TABLE Task (ID INTEGER PRIMARY KEY, LinkTableID INTEGER, LinkID INTEGER, 
 CREATE TABLE Tag (ID INTEGER PRIMARY KEY, TableID INTEGER NOT NULL, Name TEXT NOT NULL);
 CREATE TABLE TagLink (ID INTEGER PRIMARY KEY, TagID INTEGER NOT NULL, LinkID INTEGER NOT NULL);
 CREATE TABLE Versions (ID INTEGER PRIMARY KEY, TreeVaultSyncID TEXT, VersionMergedToTreeVault TEXT, TreeVaultPendingJobID TEXT);
+CREATE TABLE FilterGroup (ID INTEGER PRIMARY KEY, Name TEXT NOT NULL);
+CREATE TABLE FilterGroupPerson (ID INTEGER PRIMARY KEY, FilterGroupID INTEGER NOT NULL, PersonID INTEGER NOT NULL);
 INSERT INTO Setting (Name, StringValue) VALUES ('HomePerson', '0'), ('HomePersonName', ''), ('HomePersonSex', 'Unknown'),
     ('HomePersonPicture', ''), ('CurrentPerson', '0'), ('TreeVaultAutoBackup', '0');";
 

@@ -49,6 +49,9 @@ namespace FTM.Data.NextDB.Managers
         /// <summary>Adds a fact of the person now, not yet preferred.</summary>
         IDbFact CreateFact(IDbPerson person, FactTypeID factType);
 
+        /// <summary>Adds a fact (an event) of the couple now.</summary>
+        IDbFact CreateFact(IDbRelationship relationship, FactTypeID factType);
+
         void SaveObject(IDbFact fact);
     }
 
@@ -78,6 +81,30 @@ namespace FTM.Data.NextDB.Managers
         IDbMediaFile Get(int id);
 
         int MediaCount { get; }
+
+        /// <summary>Adds a media file record now; returns its ID.</summary>
+        int CreateMediaFile(string fileName, string caption);
+
+        /// <summary>Links the media file to a record of a table (NextDbUtil.TableID).</summary>
+        void LinkMediaFile(int mediaFileId, NextDbUtil.TableID linkTable, int linkId);
+    }
+
+    /// <summary>Repositories, sources and the citations of sources; each Create adds a row now and returns its ID.</summary>
+    public interface IDbSourceManager
+    {
+        int CreateRepository(string name);
+
+        /// <summary>A source (MasterSource) of that title, kept at the repository (0 none).</summary>
+        int CreateMasterSource(string title, int repositoryId);
+
+        /// <summary>Cites the source, at that page, for a record of a table (NextDbUtil.TableID).</summary>
+        int CreateCitation(int masterSourceId, string page, NextDbUtil.TableID linkTable, int linkId);
+    }
+
+    public interface IDbNoteManager
+    {
+        /// <summary>Adds a note of a record of a table (NextDbUtil.TableID) now; returns its ID.</summary>
+        int CreateNote(NextDbUtil.TableID linkTable, int linkId, string text);
     }
 
     public interface IDbTagManager

@@ -270,6 +270,11 @@ namespace FTM.Data.NextDB.SQLite
             return Get((int)_db.Insert("Fact", ("LinkTableID", TableID.PERSON), ("LinkID", person.ID), ("FactTypeID", factType)));
         }
 
+        public IDbFact CreateFact(IDbRelationship relationship, FactTypeID factType)
+        {
+            return Get((int)_db.Insert("Fact", ("LinkTableID", TableID.RELATIONSHIP), ("LinkID", relationship.ID), ("FactTypeID", factType)));
+        }
+
         public void SaveObject(IDbFact fact)
         {
             var dbFact = (DbFact)fact;
@@ -432,6 +437,58 @@ namespace FTM.Data.NextDB.SQLite
         {
             var row = _db.Query("SELECT ID, FileName, Thumbnail FROM MediaFile WHERE ID = @p0", id).FirstOrDefault();
             return row == null ? null : new DbMediaFile(row);
+        }
+
+        public int CreateMediaFile(string fileName, string caption)
+        {
+            return (int)_db.Insert("MediaFile", ("FileName", fileName), ("Caption", caption));
+        }
+
+        public void LinkMediaFile(int mediaFileId, TableID linkTable, int linkId)
+        {
+            _db.Insert("MediaLink", ("MediaFileID", mediaFileId), ("LinkTableID", linkTable), ("LinkID", linkId));
+        }
+    }
+
+    internal sealed class DbSourceManager : IDbSourceManager
+    {
+        private readonly SQLiteDatabaseNext _db;
+
+        public DbSourceManager(SQLiteDatabaseNext db)
+        {
+            _db = db;
+        }
+
+        public int CreateRepository(string name)
+        {
+            return (int)_db.Insert("Repository", ("Name", name));
+        }
+
+        public int CreateMasterSource(string title, int repositoryId)
+        {
+            return (int)_db.Insert("MasterSource", ("Title", title), ("RepositoryID", repositoryId == 0 ? (object)null : repositoryId));
+        }
+
+        public int CreateCitation(int masterSourceId, string page, TableID linkTable, int linkId)
+        {
+            var id = (int)_db.Insert("Citation", ("MasterSourceID", masterSourceId), ("Page", page));
+            _db.Insert("CitationLink", ("CitationID", id), ("LinkTableID", linkTable), ("LinkID", linkId));
+            return id;
+        }
+    }
+
+    internal sealed class DbNoteManager : IDbNoteManager
+    {
+        private readonly SQLiteDatabaseNext _db;
+
+        public DbNoteManager(SQLiteDatabaseNext db)
+        {
+            _db = db;
+        }
+
+        public int CreateNote(TableID linkTable, int linkId, string text)
+        {
+            return (int)_db.Insert("Note", ("LinkTableID", linkTable), ("LinkID", linkId), ("Text", text));
         }
     }
 

@@ -36,6 +36,8 @@ namespace FTM.Data.NextDB.SQLite
             DbPlaceManager = new DbPlaceManager(this);
             DbMediaFileManager = new DbMediaFileManager(this);
             DbTagManager = new DbTagManager(this);
+            DbSourceManager = new DbSourceManager(this);
+            DbNoteManager = new DbNoteManager(this);
         }
 
         public IFtmFileDatabase Storage => _storage;
@@ -61,6 +63,10 @@ namespace FTM.Data.NextDB.SQLite
         public IDbMediaFileManager DbMediaFileManager { get; }
 
         public IDbTagManager DbTagManager { get; }
+
+        public IDbSourceManager DbSourceManager { get; }
+
+        public IDbNoteManager DbNoteManager { get; }
 
         internal DbSettingsManager Settings { get; }
 

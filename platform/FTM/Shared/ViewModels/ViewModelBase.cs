@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using System.Windows.Input;
+
+namespace FTM.Shared.ViewModels
+{
+    /// <summary>A view model whose properties keep their values by name and tell the view when they change.</summary>
+    public abstract class ViewModelBase : INotifyPropertyChanged
+    {
+        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected T Get<T>([CallerMemberName] string name = null)
+        {
+            return _values.TryGetValue(name, out var value) ? (T)value : default(T);
+        }
+
+        /// <summary>Stores the value of the calling property; a change is told to the view.</summary>
+        protected void Set<T>(T value, [CallerMemberName] string name = null)
+        {
+            if (_values.TryGetValue(name, out var old) && Equals(old, value))
+            {
+                return;
+            }
+
+            _values[name] = value;
+            RaisePropertyChanged(name);
+        }
+
+        protected void RaisePropertyChanged(string name)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+        }
+    }
+
+    /// <summary>A command that runs an action.</summary>
+    public class RelayCommand : ICommand
+    {
+        private readonly Action _execute;
+
+        public RelayCommand(Action execute)
+        {
+            _execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter) => true;
+
+        public void Execute(object parameter) => _execute();
+    }
+
+    /// <summary>A command that runs an action with the command's parameter.</summary>
+    public class RelayCommand<T> : ICommand
+    {
+        private readonly Action<T> _execute;
+
+        public RelayCommand(Action<T> execute)
+        {
+            _execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter) => true;
+
+        public void Execute(object parameter) => _execute((T)parameter);
+    }
+}
