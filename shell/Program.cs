@@ -1,6 +1,10 @@
 using System;
 using System.Windows.Forms;
+using FTM.Connectivity;
+using FTM.Services;
+using FTM.Shared.Services;
 using FTM.UI;
+using FTM.UI.PlanModule.Views.WeatherChecker;
 using Microsoft.Practices.CompositeUI;
 using Microsoft.Practices.CompositeUI.WinForms;
 using Microsoft.Practices.SmartClient.Library;
@@ -34,6 +38,10 @@ namespace FTM
         {
             WorkItem root = new WorkItem();
             root.Services.Add<IWorkItemActivationService>(new WorkItemActivationService());
+            root.Services.Add<ISyncService>(new FTM.Sync.Composite.SyncManager());
+            root.Services.Add<IConnectionManager>(root.Items.AddNew<ConnectionManager>());
+            root.Services.Add<ILocatorService>(new LocatorService());
+            root.Services.AddNew<WeatherChecker, IWeatherChecker>();
             root.Workspaces.Add(form.Workspace, MainWorkspace);
             root.Workspaces.Add(new WindowWorkspace(form), ModalWindows);
             root.Items.Add(form);

@@ -2,21 +2,14 @@
 
 using FTM.Data;
 using FTM.Services;
-using FTM.Services.Data;
-using FTM.Services.Sync;
 using FTM.Shared;
 using FTM.Shared.Services;
-using FTM.Sync.Composite;
-using FTM.Sync.DatabaseContext;
 using FTM.Sync.Manager;
-using FTM.Sync.NextDb;
 using FTM.Sync.Shared;
 using FTM.UI.Extra.BulkDownloadProgressDialog.Tabs;
 using FTM.UI.Extra.BulkDownloadProgressDialog.ViewModels;
 using FTM.UI.Extra.BulkDownloadProgressDialog.Views;
 using FTM.UI.Extra.Sync;
-using FTM.UI.PeopleListObjects;
-using FTM.Utils;
 using MyFamily.Shared.Data;
 using MyFamily.Shared.Interfaces;
 using Sync.ATM3.JSON;

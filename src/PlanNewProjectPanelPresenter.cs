@@ -326,7 +326,7 @@ namespace FTM.UI.PlanModule
                     // Read before the project is removed, so the path is still known when deleting
                     // the file.
                     string downloadFile = syncState.DownloadFile;
-                    SyncProjects projects = new SyncProjects(true, false);
+                    SyncProjects projects = new SyncProjects(false, false);
                     FtmSyncState state = projects.FindProject(syncState.TreeId);
                     if (state != null)
                     {

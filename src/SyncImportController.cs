@@ -599,7 +599,7 @@ namespace FTM.UI.PlanModule
                 File.Delete(_dbFileToSave);
                 if (!string.IsNullOrEmpty(_syncDbToSave) && File.Exists(_syncDbToSave))
                 {
-                    File.Delete(FileUtils.GetSyncMappingsDbFilePath(_syncDbToSave));
+                    File.Delete(_syncDbToSave);
                 }
             }
             catch (Exception)
@@ -696,9 +696,9 @@ namespace FTM.UI.PlanModule
         }
 
         /// <summary>
-        /// Runs at most once, and only for a new tree. For a tree that was not linked, it stamps
-        /// the sync state with the project id, the file path and the times, saves the settings and
-        /// bumps the sync version.
+        /// Runs at most once, and only for a new tree. For a linked download, it stamps the sync
+        /// state with the project id, the file path and the times, saves the settings and bumps
+        /// the sync version.
         /// </summary>
         private void FinalizeSync()
         {
@@ -711,7 +711,7 @@ namespace FTM.UI.PlanModule
                 
                 GetOrSetProjectId();
 
-                if (_linkAction == LinkedUnlinkedAction.Unlinked && _syncedState != null)
+                if (_linkAction == LinkedUnlinkedAction.Linked && _syncedState != null)
                 {
                     // UPDATE ALL OF THE SYNCED_STATE DATA...
                     MemberTreeAttributes lastAttr;

@@ -169,6 +169,9 @@ namespace FTM.Data
             set => _settings["FileBackupDate"] = value;
         }
 
+        /// <summary>The tree is a privatized copy (living people hidden): it is read-only for imports and merges.</summary>
+        public bool FilePrivitized => _settings["FilePrivitized"] == "1";
+
         /// <summary>The name of whoever submits the tree's GEDCOM exports (their SUBM record); empty when none is set.</summary>
         public string SubmitterInfo
         {

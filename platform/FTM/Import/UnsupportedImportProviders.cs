@@ -72,15 +72,6 @@ namespace FTM.Import
         }
     }
 
-    /// <summary>The import of a downloaded online tree; written with the online tree download (SyncImportController).</summary>
-    public abstract class VeldaniaSyncImportProvider : ImportProvider
-    {
-        protected VeldaniaSyncImportProvider(string fileToImport)
-            : base(fileToImport)
-        {
-        }
-    }
-
     /// <summary>The bulk import of a downloaded online tree; written with the online tree download.</summary>
     public abstract class VeldaniaSyncBulkImportProvider : ImportProvider
     {

@@ -6,6 +6,20 @@ namespace FTM.Shared
     /// <summary>File and folder conventions of the program.</summary>
     public static class FileUtils
     {
+        /// <summary>The ProjectId of the open tree (Settings.CurrentProject); empty when there is none.</summary>
+        public static Guid FtmProjectId
+        {
+            get
+            {
+                string tree = Settings.Default.CurrentProject;
+                if (string.IsNullOrEmpty(tree) || !File.Exists(tree))
+                    return Guid.Empty;
+                using (var connection = FTM.Data.DF.Utils.ConnectionGenerator.Open(tree, true))
+                using (var command = new System.Data.SQLite.SQLiteCommand("SELECT StringValue FROM Setting WHERE Name = 'ProjectId'", connection))
+                    return Guid.TryParse(command.ExecuteScalar() as string, out Guid id) ? id : Guid.Empty;
+            }
+        }
+
         /// <summary>The program's own temporary folder, created on first use.</summary>
         public static string TempDirectory
         {
@@ -48,6 +62,12 @@ namespace FTM.Shared
         public static string GetMediaDirectory(string treeFile)
         {
             return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(treeFile)), Path.GetFileNameWithoutExtension(treeFile) + " Media");
+        }
+
+        /// <summary>The database of a linked tree file's mappings between its own and its online tree's IDs: "&lt;tree file&gt;.sync" beside it.</summary>
+        public static string GetSyncMappingsDbFilePath(string treeFile)
+        {
+            return treeFile + ".sync";
         }
 
         /// <summary>

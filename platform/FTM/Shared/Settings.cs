@@ -231,5 +231,23 @@ namespace FTM.Shared
             get { return (bool)this[nameof(DisplayFactMedia)]; }
             set { this[nameof(DisplayFactMedia)] = value; }
         }
+
+        /// <summary>What the program says when the online tree service cannot be used.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("Tree sync is not available right now. Try again later.")]
+        public string SyncNotAvailableMessage
+        {
+            get { return (string)this[nameof(SyncNotAvailableMessage)]; }
+            set { this[nameof(SyncNotAvailableMessage)] = value; }
+        }
+
+        /// <summary>A tree downloaded from the online service syncs with it automatically (the download dialog's choice).</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool SyncAuto
+        {
+            get { return (bool)this[nameof(SyncAuto)]; }
+            set { this[nameof(SyncAuto)] = value; }
+        }
     }
 }

@@ -11,6 +11,18 @@ namespace FTM.Shared
     /// <summary>Small helpers shared by the program's modules.</summary>
     public static class Utils
     {
+        /// <summary>Opens the page in the user's browser.</summary>
+        public static void OpenUrlInBrowser(this string url)
+        {
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(url) { UseShellExecute = true });
+        }
+
+        /// <summary>The program's language, as its locale ID.</summary>
+        public static int GetLocalization()
+        {
+            return System.Globalization.CultureInfo.CurrentUICulture.LCID;
+        }
+
         /// <summary>
         /// A sex stored as text (its name, its number, or M/F) as a Sex; anything else is Unknown.
         /// </summary>
@@ -69,6 +81,9 @@ namespace FTM.Shared
         public static class InstrumentationTracer
         {
             private static readonly TraceSource Source = new TraceSource("FTM.Instrumentation", SourceLevels.Off);
+
+            /// <summary>The configuration turned the tracing on.</summary>
+            public static bool InstrumentationOn => Source.Switch.Level != SourceLevels.Off;
 
             public static void TraceEvent(TraceEventType eventType, int id, string message, object data = null)
             {

@@ -62,5 +62,36 @@ namespace FTM.Data.NextDB
 
         /// <summary>Closes the tree, and its storage when the provider was made to own it.</summary>
         void Close();
+
+        /// <summary>Who is told of the errors of the tree's background work (null: nobody).</summary>
+        IExceptionNotifyee GetExceptionNotifyee();
+
+        void SetExceptionNotifyee(IExceptionNotifyee notifyee);
+
+        /// <summary>The live filters that follow each change of the tree (null: the tree keeps none).</summary>
+        IDbDynamicFilterManager DbDynamicFilterManager { get; }
+
+        /// <summary>Counts the changes that sync has taken into the tree.</summary>
+        ISyncVersionManager SyncVersionManager { get; }
+    }
+
+    /// <summary>Told of an error of the tree's background work.</summary>
+    public interface IExceptionNotifyee
+    {
+        void Notify(Exception exception);
+    }
+
+    /// <summary>Live filters, held back during a long import.</summary>
+    public interface IDbDynamicFilterManager
+    {
+        void PauseFiltersUpdate();
+
+        void ResumeFiltersUpdate();
+    }
+
+    public interface ISyncVersionManager
+    {
+        /// <summary>The tree's sync version (the Setting SyncVersion), raised each time sync writes the tree.</summary>
+        int Version { get; set; }
     }
 }

@@ -59,10 +59,6 @@ namespace FTM.Shared.Commands
         /// <summary>Undone commands, oldest first (the last one is redone first).</summary>
         public IReadOnlyList<Command> RedoCommands => _redo;
 
-        public bool CanUndo => _undo.Count > 0;
-
-        public bool CanRedo => _redo.Count > 0;
-
         public void Add(Command command)
         {
             _undo.Add(command);

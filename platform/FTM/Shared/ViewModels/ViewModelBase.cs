@@ -40,15 +40,23 @@ namespace FTM.Shared.ViewModels
     public class RelayCommand : ICommand
     {
         private readonly Action _execute;
+        private readonly Func<bool> _canExecute;
 
-        public RelayCommand(Action execute)
+        public RelayCommand(Action execute, Func<bool> canExecute = null)
         {
             _execute = execute;
+            _canExecute = canExecute;
         }
 
         public event EventHandler CanExecuteChanged;
 
-        public bool CanExecute(object parameter) => true;
+        public bool CanExecute(object parameter) => _canExecute?.Invoke() ?? true;
+
+        /// <summary>Tells the controls bound to the command to ask CanExecute again.</summary>
+        public void RaiseCanExecuteChanged()
+        {
+            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         public void Execute(object parameter) => _execute();
     }

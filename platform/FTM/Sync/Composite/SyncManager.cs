@@ -1,53 +1,48 @@
-using System;
-using System.Data.SQLite;
-using FTM.Data.DB;
-using FTM.Data.DB.SQLite;
-using FTM.Data.DF.Utils;
-using FTM.Shared;
-using FTM.Shared.Services;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using FTM.Services;
+using FTM.Sync.Shared;
+using WebServiceProxies;
 
 namespace FTM.Sync.Composite
 {
-    /// <summary>The sync state of one tree file, read from the file's Sync_State table (none when the tree is not linked).</summary>
-    public class SyncManager : ISyncService
+    /// <summary>The sync manager the program runs: the sync of the open tree and the queue of media files to fetch from the online tree.</summary>
+    public class SyncManager : Manager.SyncManager
     {
-        private SQLiteStorageProviderNext _database;
-        private Guid _ftmId;
-        private FtmSyncState _state;
+        private readonly ConcurrentQueue<MediaDownloadInfo> _mediaQueue = new ConcurrentQueue<MediaDownloadInfo>();
+        private Task _mediaWorker = Task.CompletedTask;
 
-        /// <summary>Takes the open tree file of that ID; loadOnDemand leaves reading its state to the first GetCurrentState.</summary>
-        public void OpenDatabase(IFtmFileDatabase database, Guid ftmId, bool loadOnDemand)
-        {
-            _database = (SQLiteStorageProviderNext)database;
-            _ftmId = ftmId;
-            _state = loadOnDemand ? null : ReadState();
-        }
+        /// <summary>Where the online service is.</summary>
+        public ILocatorService LocatorService { get; set; }
 
-        public void CloseDatabase()
+        /// <summary>Queues media files to fetch into the tree's media folder; startNow starts fetching them unless that runs already.</summary>
+        public void AddMediaToDownload(List<MediaDownloadInfo> items, bool startNow)
         {
-            _database = null;
-            _state = null;
-        }
-
-        public FtmSyncState GetCurrentState(bool refresh = true)
-        {
-            if (refresh || _state == null)
-                _state = ReadState();
-            return _state;
-        }
-
-        private FtmSyncState ReadState()
-        {
-            if (_database == null || !_database.IsOpen)
-                return null;
-            lock (_database.SyncRoot)
+            foreach (var item in items)
+                _mediaQueue.Enqueue(item);
+            lock (_mediaQueue)
             {
-                if (!_database.Connection.IsTableExist("Sync_State", false))
-                    return null;
-                using (var command = new SQLiteCommand("SELECT TreeId FROM Sync_State LIMIT 1", _database.Connection))
+                if (startNow && _mediaWorker.IsCompleted)
+                    _mediaWorker = Task.Run(() => DownloadMedia());
+            }
+        }
+
+        private void DownloadMedia()
+        {
+            MediaDownloadInfo item;
+            while (_mediaQueue.TryDequeue(out item))
+            {
+                try
                 {
-                    object treeId = command.ExecuteScalar();
-                    return treeId == null || treeId is DBNull ? null : new FtmSyncState { FtmId = _ftmId, TreeId = Convert.ToInt64(treeId) };
+                    string source = Path.Combine(OnlineTreeStore.MediaFolder(item.TreeId), item.FileName);
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(item.TargetPath)));
+                    File.Copy(source, item.TargetPath, true);
+                }
+                catch (System.Exception ex)
+                {
+                    SyncLog.AddLogEntry(ex, "Media download failed: " + item.FileName);
                 }
             }
         }

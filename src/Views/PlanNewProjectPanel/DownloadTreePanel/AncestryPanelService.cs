@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Windows;
 using System.Windows.Forms;
+using static FTM.Shared.Utils;
 using Microsoft.Practices.CompositeUI;
 using Microsoft.Practices.CompositeUI.EventBroker;
 using Microsoft.Practices.ObjectBuilder;
@@ -14,7 +15,6 @@ using FTM.Shared;
 using FTM.Shared.Helpers;
 using FTM.Shared.Interfaces;
 using FTM.Shared.Services;
-using FTM.Shared.Utils;
 using FTM.UI.Common.CustomMessageBoxes;
 using FTM.UI.Common.Services;
 using FTM.UI.Extra.BulkDownloadDialog.Views;
@@ -483,7 +483,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel
                 // Read before the record is removed, so the file can still be located afterwards.
                 var ftmFilePath = syncState.DownloadFile;
                 // new DB
-                    var syncProjects = new SyncProjects(readOnly: true);
+                    var syncProjects = new SyncProjects();
                     var projectRecord = syncProjects.FindProject(syncState.TreeId);
                     if (projectRecord != null)
                     {

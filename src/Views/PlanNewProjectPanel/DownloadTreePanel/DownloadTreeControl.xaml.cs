@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using FTM.UI.PlanModule.Properties;
-using FTM.UI.PlanModule.Views.PlanNewProjectPanel.AttachFiles;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel.ViewModel;
 
 namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel
@@ -51,10 +50,10 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel
         /// </summary>
         public static IEnumerable<SortByOptionsItem> SortByOptionsItems { get; } = new[]
         {
-            new SortByOptionsItem(AncestrySortByOptions.Name, Resources.TreeNameSortByOption),
-            new SortByOptionsItem(AncestrySortByOptions.CreationDate, Resources.DateCreatedSortByOption),
-            new SortByOptionsItem(AncestrySortByOptions.ModificationDate, Resources.DateModifiedSortByOption),
-            new SortByOptionsItem(AncestrySortByOptions.Status, Resources.StatusSortByOption),
+            new SortByOptionsItem(AncestrySortByOptions.Name, Properties.Resources.TreeNameSortByOption),
+            new SortByOptionsItem(AncestrySortByOptions.CreationDate, Properties.Resources.DateCreatedSortByOption),
+            new SortByOptionsItem(AncestrySortByOptions.ModificationDate, Properties.Resources.DateModifiedSortByOption),
+            new SortByOptionsItem(AncestrySortByOptions.Status, Properties.Resources.StatusSortByOption),
         };
     }
 }

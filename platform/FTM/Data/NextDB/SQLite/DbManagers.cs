@@ -9,7 +9,7 @@ using TableID = FTM.Data.NextDB.NextDbUtil.TableID;
 
 namespace FTM.Data.NextDB.SQLite
 {
-    internal sealed class DbSettingsManager : IDbSettingsManager
+    internal sealed class DbSettingsManager : IDbSettingsManager, ISyncVersionManager
     {
         private readonly SQLiteDatabaseNext _db;
 
@@ -34,6 +34,12 @@ namespace FTM.Data.NextDB.SQLite
                     _db.Update("Setting", Convert.ToInt64(id), ("StringValue", value));
                 }
             }
+        }
+
+        public int Version
+        {
+            get => GetInt("SyncVersion");
+            set => this["SyncVersion"] = value.ToString(CultureInfo.InvariantCulture);
         }
 
         public int HomePerson

@@ -23,6 +23,7 @@ namespace FTM.Data.NextDB.SQLite
         private readonly bool _ownsStorage;
         private readonly ManualResetEventSlim _updatesAllowed = new ManualResetEventSlim(true);
         private SQLiteTransaction _transaction;
+        private IExceptionNotifyee _exceptionNotifyee;
 
         internal SQLiteDatabaseNext(SQLiteStorageProviderNext storage, bool ownsStorage)
         {
@@ -130,9 +131,25 @@ namespace FTM.Data.NextDB.SQLite
                     {
                         return; // the tree was closed
                     }
+                    catch (Exception e)
+                    {
+                        _exceptionNotifyee?.Notify(e);
+                    }
                 }
             }) { IsBackground = true, Name = "Media thumbnails" }.Start();
         }
+
+        public IExceptionNotifyee GetExceptionNotifyee() => _exceptionNotifyee;
+
+        public void SetExceptionNotifyee(IExceptionNotifyee notifyee)
+        {
+            _exceptionNotifyee = notifyee;
+        }
+
+        /// <summary>None: this tree's saved lists are read when asked for, nothing follows each change.</summary>
+        public IDbDynamicFilterManager DbDynamicFilterManager => null;
+
+        public ISyncVersionManager SyncVersionManager => Settings;
 
         public void SuspendUpdateOperations()
         {

@@ -1,0 +1,7 @@
+namespace FTM.Shared.Helpers
+{
+    /// <summary>Keeps the logs of failed syncs, for error reports.</summary>
+    public interface ISyncErrorLogManager
+    {
+    }
+}

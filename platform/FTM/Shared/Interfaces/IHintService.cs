@@ -1,0 +1,7 @@
+namespace FTM.Shared.Interfaces
+{
+    /// <summary>The online hints (possible records) for the people of a linked tree.</summary>
+    public interface IHintService
+    {
+    }
+}

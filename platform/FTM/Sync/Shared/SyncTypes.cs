@@ -1,0 +1,66 @@
+using System;
+using FTM.Shared;
+
+namespace FTM.Sync.Shared
+{
+    /// <summary>This machine's record of its link to an online tree, kept with the online tree.</summary>
+    public class SyncAttributes
+    {
+        public Guid SyncId { get; set; }
+        public DateTime DateLastSync { get; set; } = FtmSyncState.Epoch;
+        public string ClientFilename { get; set; }
+    }
+
+    /// <summary>The sync settings of a linked tree file.</summary>
+    public class FtmSyncSetting
+    {
+        public bool AutoUpdate { get; set; }
+        public string SyncErrorLogID { get; set; }
+    }
+
+    /// <summary>A finished download: its state and the file it wrote.</summary>
+    public class FtmSyncProject
+    {
+        public FtmSyncState State { get; set; }
+    }
+
+    /// <summary>A media file of an online tree to fetch into the tree's media folder.</summary>
+    public class MediaDownloadInfo
+    {
+        public long TreeId { get; set; }
+        public string MediaGid { get; set; }
+        /// <summary>The file's name in the online tree.</summary>
+        public string FileName { get; set; }
+        /// <summary>Where the file goes on this machine.</summary>
+        public string TargetPath { get; set; }
+    }
+
+    public enum SyncOperation
+    {
+        Download
+    }
+
+    public enum ServiceType
+    {
+        All
+    }
+
+    /// <summary>The sync service cannot be used.</summary>
+    public class SyncException : Exception
+    {
+        public SyncException(ServiceType service, string message) : base(message)
+        {
+            Service = service;
+        }
+
+        public ServiceType Service { get; }
+    }
+
+    /// <summary>The online tree has no people to download.</summary>
+    public class EmptyTreeException : Exception
+    {
+        public EmptyTreeException() : base("The online tree is empty.")
+        {
+        }
+    }
+}

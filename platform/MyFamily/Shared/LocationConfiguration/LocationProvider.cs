@@ -1,0 +1,22 @@
+using System;
+using FTM.Services;
+
+namespace MyFamily.Shared.LocationConfiguration
+{
+    /// <summary>The online service's help pages the program links to.</summary>
+    public interface ILocationSet
+    {
+        Uri TreeSyncGetAssistanceSyncURL { get; }
+        Uri TreeSyncBestPracticesDownloadURL { get; }
+    }
+
+    /// <summary>The addresses of the online service's pages, under the service's base address (LocatorService.BaseAddress: this machine unless a setting names another).</summary>
+    public class LocationProvider : ILocationSet
+    {
+        public static LocationProvider Current { get; } = new LocationProvider();
+
+        public Uri TreeSyncGetAssistanceSyncURL => new Uri(LocatorService.BaseAddress + "help/sync-assistance");
+
+        public Uri TreeSyncBestPracticesDownloadURL => new Uri(LocatorService.BaseAddress + "help/sync-best-practices");
+    }
+}
