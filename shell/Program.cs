@@ -8,6 +8,8 @@ using FTM.UI.PlanModule.Views.WeatherChecker;
 using Microsoft.Practices.CompositeUI;
 using Microsoft.Practices.CompositeUI.WinForms;
 using Microsoft.Practices.SmartClient.Library;
+using Sync.SMK;
+using Sync.SMK.FTMCloud;
 
 namespace FTM
 {
@@ -42,6 +44,7 @@ namespace FTM
             root.Services.Add<IConnectionManager>(root.Items.AddNew<ConnectionManager>());
             root.Services.Add<ILocatorService>(new LocatorService());
             root.Services.AddNew<WeatherChecker, IWeatherChecker>();
+            root.Services.Add<ICloudSyncService>(new CloudSyncService());
             root.Workspaces.Add(form.Workspace, MainWorkspace);
             root.Workspaces.Add(new WindowWorkspace(form), ModalWindows);
             root.Items.Add(form);

@@ -6,7 +6,7 @@ using FTM.UI.PlanModule.SearchManager.Interfaces;
 using FTM.UI.PlanModule.SearchManager.Models;
 using FTM.Services;
 using WebServiceProxies.Utils;
-using static FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel;
+using FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel;
 using FTM.Services.Contracts;
 using FTM.Sync.Manager;
 using Microsoft.Practices.CompositeUI;
