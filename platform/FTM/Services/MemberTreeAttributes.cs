@@ -21,6 +21,6 @@ namespace FTM.Services
         public Uri HomePersonThumbnailUri { get; set; }
         public string RootPersonGid { get; set; }
         /// <summary>The users the tree is shared with.</summary>
-        public List<string> Invitees { get; set; }
+        public List<TreeInvitee> Invitees { get; set; }
     }
 }

@@ -4,6 +4,10 @@ namespace FTM.Shared
     public static class GlobalStrings
     {
         public static string Loading => "Loading...";
+        public static string SyncMediaNotFoundTitle => "Media Files Not Found";
+        public static string SyncMediaNotFoundText => "These media files could not be synced because they are not where the tree expects them. Put them back (or relink them in the Media workspace), then click Retry. Cancel skips them for now.";
+        public static string SyncMediaNotFoundRetry => "Retry";
+        public static string SyncMediaNotFoundOpenMedia => "Open Media";
         public static string SyncStatus => "Sync Status";
         public static string ThereWasAnErrorUploadingYourTreeToAncestry => "There was an error uploading your tree: ";
         public static string TheLastProcessWasAborted => "The last process was aborted.";

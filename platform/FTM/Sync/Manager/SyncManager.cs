@@ -402,7 +402,12 @@ namespace FTM.Sync.Manager
             attributes.PeopleCount = tree.Persons.Count;
             attributes.MediaCount = tree.Media.Count;
             attributes.RootPersonGid = tree.RootPersonGid;
-            attributes.Invitees = tree.Invitees.Select(i => i.UserName).ToList();
+            attributes.Invitees = tree.Invitees.Select(i => new TreeInvitee
+            {
+                Nickname = i.UserName, Status = "accepted", RequestDate = tree.DateCreated,
+                Role = (int)(i.Role == "Editor" ? TreeRights.Editor | TreeRights.Contribute | TreeRights.Read | TreeRights.Viewliving
+                    : i.Role == "Contributor" ? TreeRights.Contribute | TreeRights.Read : TreeRights.Read)
+            }).ToList();
             if (home != null)
             {
                 attributes.HomePerson = (home.GivenName + " " + home.Surname).Trim();
