@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using FTM.Connectivity;
 using FTM.Services;
+using FTM.Shared.Controls.ResearchService;
 using FTM.Shared.Services;
 using FTM.UI;
 using FTM.UI.PlanModule.Views.WeatherChecker;
@@ -45,6 +46,7 @@ namespace FTM
             root.Services.Add<ILocatorService>(new LocatorService());
             root.Services.AddNew<WeatherChecker, IWeatherChecker>();
             root.Services.Add<ICloudSyncService>(new CloudSyncService());
+            root.Services.Add<IFamilySearchService>(new FamilySearchService());
             root.Workspaces.Add(form.Workspace, MainWorkspace);
             root.Workspaces.Add(new WindowWorkspace(form), ModalWindows);
             root.Items.Add(form);

@@ -633,7 +633,7 @@ namespace FTM.UI.PlanModule
                 ok = false;
                 // An incompatible file version is reported even while cancelling, unlike the other
                 // import errors.
-                if (ex.Type == ImportExceptionType.IncompatibleFileVersionFTM)
+                if (ex.Type == ImportExceptionType.UnsupportedVersion)
                 {
                     System.Windows.Forms.MessageBox.Show(GlobalStrings.ErrorImportingFTW4OrOlder, ImportStrings.ImportErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }

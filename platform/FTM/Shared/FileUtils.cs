@@ -58,6 +58,11 @@ namespace FTM.Shared
             return root + dots + tail;
         }
 
+        public static string GetFileNameWithoutExtension(string path)
+        {
+            return Path.GetFileNameWithoutExtension(path);
+        }
+
         /// <summary>The media folder that belongs to a tree file: "&lt;tree name&gt; Media" beside it.</summary>
         public static string GetMediaDirectory(string treeFile)
         {

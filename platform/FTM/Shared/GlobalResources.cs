@@ -28,6 +28,7 @@ namespace FTM.Shared
         public static Bitmap tb_delete => Image(nameof(tb_delete), 16);
         public static Bitmap infoIcon_sm => Image(nameof(infoIcon_sm), 16);
         public static Bitmap AncestrySync_mini => Image(nameof(AncestrySync_mini), 16);
+        public static Bitmap FS_logo_win_big => Image(nameof(FS_logo_win_big), 48);
 
         // One transparent bitmap a name, made on first use.
         private static Bitmap Image(string name, int size)

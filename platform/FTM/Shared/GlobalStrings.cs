@@ -206,5 +206,28 @@ namespace FTM.Shared
         public static string OnlineTreeMissing => "The online tree \"{0}\" no longer exists.";
         public static string OnlineTreeDownloaded => "Your online tree has been downloaded. The new tree is linked to it: changes made in either can be synced.";
         public static string ViewOnlineTree => "View the tree online";
+
+        // The FamilySearch download (the new tree panel's FamilySearch option).
+        public static string DownloadingDataFromFamilySearch => "Downloading data from FamilySearch";
+        public static string FTMTree => "Tree:";
+        public static string Progress => "Progress";
+        public static string Cancel => "Cancel";
+        public static string ButtonHelp => "Help";
+        public static string ButtonImport => "Import";
+        public static string OpenFile => "Opening the new tree";
+        public static string CannotFindFormatter1 => "Cannot find the person {0}";
+        public static string FamilySearchIDNotFoundDescr => "FamilySearch has no person with this ID. Check the ID and try again.";
+        public static string FamilySearchSafeConnectionFailOnUploadDetailedMessage => "No tree was made. Check your connection to FamilySearch, then download the tree again.";
+        public static string FamilySearchServersAreBusyRightNow => "FamilySearch is busy right now";
+        public static string TheOperationYouAreTryingToPerformCannotBeProcessed => "The download cannot be processed at the moment. Try again in a few minutes.";
+        public static string IncompleteDownloadFromFamilySearch => "Incomplete download from FamilySearch";
+        public static string AnErrorOccurredSomePartsOfTheTreeHaveNotBeenDownloaded => "Some people of the tree could not be downloaded. Import the people that were downloaded?";
+        public static string FamilySearchTree => "FamilySearch Tree";
+        public static string EnterIDCorrectly => "Enter the ID as XXXX-XXX";
+        public static string NoResultsFound => "No results found";
+        public static string IncorrectPersonIDCaption => "Incorrect Person ID";
+        public static string CannotCreateTreeInFolderDesc => "A tree cannot be created in the folder {0}. Choose another folder or name.";
+        public static string SaveFileDialogImportExportTree => "Family Tree Maker trees (*.ftm)|*.ftm";
+        public static string FTMProjectExtension => ".ftm";
     }
 }

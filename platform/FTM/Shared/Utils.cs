@@ -106,6 +106,26 @@ namespace FTM.Shared
             return path;
         }
 
+        /// <summary>As above, also skipping the paths in reserved; alwaysNumber starts at "name-1"; isTaken says of a path whether it is taken too.</summary>
+        public static string FindNextAvailableFileName(string folder, string name, string extension, string separator, System.Collections.Generic.ICollection<string> reserved,
+            bool alwaysNumber, Func<string, bool> isTaken)
+        {
+            string path = alwaysNumber ? Path.Combine(folder, name + separator + 1 + extension) : Path.Combine(folder, name + extension);
+            for (int n = alwaysNumber ? 2 : 1; File.Exists(path) || reserved?.Contains(path) == true || isTaken?.Invoke(path) == true; n++)
+            {
+                path = Path.Combine(folder, name + separator + n + extension);
+            }
+
+            return path;
+        }
+
+        /// <summary>A path of a file that does not exist yet, in the folder of path: its name, else "name-1", "name-2"...; defaultName names a nameless file.</summary>
+        public static string GetUniqueFilename(string path, Func<string> defaultName)
+        {
+            string name = Path.GetFileNameWithoutExtension(path);
+            return FindNextAvailableFileName(Path.GetDirectoryName(path), string.IsNullOrWhiteSpace(name) ? defaultName() : name, Path.GetExtension(path));
+        }
+
         public static string FileNameWithoutExtension(string path)
         {
             return Path.GetFileNameWithoutExtension(path);

@@ -209,8 +209,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
             progress.TotalProgressValue = progress.TotalProgressMax;
             progress.IsProgressIndeterminate = true;
             progress.ProgressValue = 100.0;
-            // The "open file" text only shows when the import succeeded and no cancel arrived, but
-            // the method still returns true either way. The caller relies on _canceled.
+            // The "open file" text only shows when the import succeeded and no cancel arrived.
             if (isSuccess && !_canceled && !_cancellationTokenSource.IsCancellationRequested)
             {
                 progress.ProgressText = GlobalStrings.OpenFile;
@@ -219,8 +218,8 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
             (result.response?.Sources as IDisposable)?.Dispose();
             (result.response?.ChildRelations as IDisposable)?.Dispose();
             (result.response?.Relations as IDisposable)?.Dispose();
-            // Returns true even when ImportTree returned false.
-            return true;
+            // A failed import has removed its file: false keeps DownloadTree from opening it.
+            return isSuccess;
         }
 
         private void ShowErrorMessagePersonNotFound(string rootId)

@@ -308,7 +308,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
                     flag = false;
                     // A wrong-version error is shown even after a cancel. Every other failure
                     // stays silent once cancel is requested.
-                    if (ex.Type == ImportExceptionType.IncorrectFtwVersion)
+                    if (ex.Type == ImportExceptionType.UnsupportedVersion)
                     {
                         System.Windows.Forms.MessageBox.Show(GlobalStrings.ErrorImportingFTW4OrOlder, global::FTM.Import.ImportStrings.ImportErrorTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
                     }

@@ -37,6 +37,74 @@ namespace FTM.UI.Common.CustomMessageBoxes
             form.Controls.Add(row);
             return form;
         }
+
+        /// <summary>A message box with the message and an OK button.</summary>
+        public static CustomMessageBox CreateSimpleDialog(IFTMMessageBoxService service, string title, string message)
+        {
+            var ok = MessageBoxButtonFactory.CreateClosingButton("OK");
+            return new CustomMessageBox(service, title, message, null, new[] { ok }, ok);
+        }
+
+        /// <summary>A message box with a message, its details and the buttons; Enter clicks defaultButton.</summary>
+        public static CustomMessageBox CreateStandardDialog(IFTMMessageBoxService service, string title, string message, string detailedMessage,
+            MessageBoxService.Image image, ButtonInfo[] buttons, ButtonInfo defaultButton, ButtonInfo cancelButton)
+        {
+            return new CustomMessageBox(service, title, message, detailedMessage, buttons, defaultButton);
+        }
+    }
+
+    /// <summary>A message box made by CustomMessageBoxHelper; the message box service shows it, or, without one, a dialog of its own.</summary>
+    public class CustomMessageBox
+    {
+        private readonly IFTMMessageBoxService _service;
+
+        public CustomMessageBox(IFTMMessageBoxService service, string title, string message, string detailedMessage, ButtonInfo[] buttons, ButtonInfo defaultButton)
+        {
+            _service = service;
+            Title = title;
+            Message = message;
+            DetailedMessage = detailedMessage;
+            Buttons = buttons;
+            DefaultButton = defaultButton;
+        }
+
+        public string Title { get; }
+
+        public string Message { get; }
+
+        public string DetailedMessage { get; }
+
+        public ButtonInfo[] Buttons { get; }
+
+        public ButtonInfo DefaultButton { get; }
+
+        /// <summary>The index of the button clicked, null when the box was closed.</summary>
+        public int? ShowDialog()
+        {
+            if (_service != null)
+            {
+                return _service.Show(this);
+            }
+
+            int? clicked = null;
+            var buttons = Buttons.Select((b, i) => new ButtonInfo(b.Text, () => { clicked = i; b.Click?.Invoke(); }, b.Alignment)).ToArray();
+            int index = Array.IndexOf(Buttons, DefaultButton);
+            using (var form = CustomMessageBoxHelper.CreateAncestrySyncDialog(null, Title, Message, DetailedMessage, buttons, index < 0 ? null : buttons[index]))
+            {
+                form.ShowDialog();
+            }
+
+            return clicked;
+        }
+    }
+
+    public static class MessageBoxButtonFactory
+    {
+        /// <summary>A button that only closes the message box.</summary>
+        public static ButtonInfo CreateClosingButton(string text)
+        {
+            return new ButtonInfo(text, null, ButtonInfo.HorizontalAlignment.Right);
+        }
     }
 
     /// <summary>The buttons message boxes share.</summary>

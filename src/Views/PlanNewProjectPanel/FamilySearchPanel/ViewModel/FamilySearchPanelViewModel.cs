@@ -17,6 +17,7 @@ using System.Windows.Input;
 using Microsoft.Practices.CompositeUI;
 using System.IO;
 using FTM.Communication;
+using Settings = FTM.Shared.Settings;
 
 namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel.ViewModel
 {
