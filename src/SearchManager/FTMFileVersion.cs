@@ -24,5 +24,15 @@ namespace FTM.UI.PlanModule.SearchManager
         /// An alias that must move whenever a newer version is added after FTM2019.
         /// </summary>
         LAST_VERSION = FTM2019,
+
+        /// <summary>
+        /// The version could not be read (the file is missing or unreadable).
+        /// </summary>
+        None = -1,
+
+        /// <summary>
+        /// Another program's file the tree lists show but only import can read (.paf, .leg, .fdb).
+        /// </summary>
+        Unsupported = -2,
     }
 }

@@ -30,6 +30,9 @@ namespace FTM.Connectivity
     public interface IConnectionManager
     {
         ConnectionState ConnectionState { get; }
+
+        /// <summary>The state changed (raised on a timer thread).</summary>
+        event EventHandler<ConnectionStateChangedEventArgs> ConnectionStateChangedEvent;
     }
 
     /// <summary>
@@ -50,6 +53,8 @@ namespace FTM.Connectivity
         [EventPublication("ConnectivityChanged")]
         public event EventHandler<ConnectionStateChangedEventArgs> ConnectivityChanged;
 
+        public event EventHandler<ConnectionStateChangedEventArgs> ConnectionStateChangedEvent;
+
         public ConnectionState ConnectionState => OnlineTreeStore.IsAvailable ? ConnectionState.Online : ConnectionState.Offline;
 
         public void Dispose()
@@ -63,7 +68,9 @@ namespace FTM.Connectivity
             if (state == _lastState)
                 return;
             _lastState = state;
-            ConnectivityChanged?.Invoke(this, new ConnectionStateChangedEventArgs(state));
+            var args = new ConnectionStateChangedEventArgs(state);
+            ConnectivityChanged?.Invoke(this, args);
+            ConnectionStateChangedEvent?.Invoke(this, args);
         }
     }
 }

@@ -124,6 +124,9 @@ namespace FTM.Shared
         public static string GettingStartedDownloadTree => "Start a new tree from one of your online trees.";
         public static string Lets_Start_Download_From_FamilySearch => "Start a new tree from the FamilySearch Family Tree.";
         public static string Lets_Start_Download_From_TreeVault => "Start from a tree you backed up to the cloud.";
+        public static string TreeVaultIndicatorUsageText => "{0:0.##} GB of {1:0.##} GB used ({2:P0})";
+        public static string MB => "MB";
+        public static string GB => "GB";
         public static string PlanCreateInfoTip => "Type your name, sex and birth, and your parents' names. These people become the first people of your new tree; you can change them later.";
         public static string CannotCreateFileInvalidCharacters => "The tree file \"{0}\" cannot be made. Its name may contain characters a file name cannot hold.";
         public static string CreatingFTMTree => "New Tree";
@@ -229,5 +232,50 @@ namespace FTM.Shared
         public static string CannotCreateTreeInFolderDesc => "A tree cannot be created in the folder {0}. Choose another folder or name.";
         public static string SaveFileDialogImportExportTree => "Family Tree Maker trees (*.ftm)|*.ftm";
         public static string FTMProjectExtension => ".ftm";
+
+        // The tree dashboard (the window that lists trees from every source).
+        public static string TreeDashboardWindowTitle => "Trees";
+        public static string TreesExplorer_Recent => "Recent";
+        public static string TreesExplorer_FtmFolder => "Tree folder";
+        public static string TreesExplorer_AllFiles => "All files";
+        public static string RecentTrees => "Recent trees";
+        public static string FtmFolder => "Tree folder";
+        public static string FtmFolderTitle => "Trees in your tree folder";
+        public static string AllTreesLabel => "All trees on this computer";
+        public static string SearchTreeHeader => "Search results for \"{0}\"";
+        public static string Ancestry => "Online";
+        public static string TreeVault => "Cloud backups";
+        public static string TreeName => "Name";
+        public static string DateModified => "Date modified";
+        public static string DateCreated => "Date created";
+        public static string OpenTree => "Open tree";
+        public static string DownloadTree => "Download tree";
+        public static string ShowAncestryTree => "View online";
+        public static string ShowInExplorer => "Show in folder";
+        public static string AncestryStatusInSync => "Synced with an online tree";
+        public static string AncestryStatusNotInSync => "Not synced with an online tree";
+        public static string FamilySearchStatusLinked => "Linked to FamilySearch";
+        public static string FamilySearchStatusNotLinked => "Not linked to FamilySearch";
+        public static string TreeVaultStatusLinked => "Backed up to the cloud";
+        public static string TreeVaultStatusNotLinked => "Not backed up to the cloud";
+        public static string FTMTreesLinkedToThisAncestryTree => "Tree file on this computer linked to this online tree:";
+        public static string FTMTreesNotLinkedToAncestryTree => "No tree file on this computer is linked to this online tree.";
+        public static string YouDoNotHaveRightsDirectory => "You do not have permission to use this folder. Choose another folder.";
+        public static string TreeFilters_All => "All trees";
+        public static string TreeFilters_Ftm => "Family Tree Maker trees";
+        public static string TreeFilters_Gedcom => "GEDCOM files";
+        public static string TreeFilters_AncestryLinked => "Synced with online trees";
+        public static string TreeFilters_TreeVaultLinked => "Backed up to the cloud";
+        public static string TreeFilters_Backups => "Backup files";
+
+        /// <summary>Looks texts up by name (for keys built at run time, e.g. "TreeFilters_" + a filter); null for an unknown name.</summary>
+        public static System.Resources.ResourceManager ResourceManager { get; } = new GlobalStringsResourceManager();
+
+        private class GlobalStringsResourceManager : System.Resources.ResourceManager
+        {
+            public override string GetString(string name) => typeof(GlobalStrings).GetProperty(name)?.GetValue(null) as string;
+
+            public override string GetString(string name, System.Globalization.CultureInfo culture) => GetString(name);
+        }
     }
 }

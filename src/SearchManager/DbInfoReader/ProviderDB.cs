@@ -210,6 +210,10 @@ namespace FTM.UI.PlanModule.SearchManager.DbInfoReader
                 {
                     model = await this.LoadModelFromFTW(path, token);
                 }
+                else if (!Utils.DocumentExtensions.Contains(extension) && Utils.LocalSupportedExtensions.Contains(extension))
+                {
+                    model = LoadFromFileAttributes(path, new LocalTreeInfoModel { FtmVersion = FTMFileVersion.Unsupported, TreeLocation = TreeLocation.Local });
+                }
                 else
                 {
                     model = await this.LoadModel(path, token);

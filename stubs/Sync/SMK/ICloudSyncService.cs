@@ -1,4 +1,4 @@
-// Stand-in for the cloud backup store's client (a server): the account and the documents it keeps.
+// Stand-in for the cloud backup store's client (a server): the account, the documents it keeps and the subscription.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -13,11 +13,59 @@ namespace Sync.SMK
         bool IsLoggedIn { get; }
 
         IDocumentsCloudService Documents { get; }
+
+        /// <summary>Signed in or out (the flag and the user's name).</summary>
+        event EventHandler<Tuple<bool, string>> LoginStateChanged;
+
+        /// <summary>The signed-in user's subscription; null when nobody is signed in.</summary>
+        IUserProfileService GetUserProfileService();
     }
 
     public interface IDocumentsCloudService
     {
         /// <summary>The signed-in user's documents; a list read less than maxAge ago may be given again.</summary>
         Task<List<DocumentGetResponse>> GetListOfDocuments(TimeSpan maxAge, CancellationToken cancellationToken);
+
+        IDocumentCloudService GetDocument(string documentId);
+
+        /// <summary>Stores a tree file and its media folder (null: none) as a document described by model; a model with the SyncId of a stored document replaces it.</summary>
+        Task<DocumentGetResponse> UploadDocument(DocumentGetResponse model, string treeFile, string mediaFolder, CancellationToken cancellationToken);
+
+        Task DeleteDocument(string documentId);
+
+        event EventHandler DocumentDeleted;
+    }
+
+    /// <summary>One document of the store.</summary>
+    public interface IDocumentCloudService
+    {
+        string DocumentId { get; }
+
+        Task<DocumentGetResponse> GetModel(TimeSpan maxAge = default(TimeSpan));
+
+        Task<DocumentStatusResponse> GetDocumentStatus(TimeSpan maxAge, CancellationToken cancellationToken = default(CancellationToken));
+
+        Task<SyncStatusResponse> GetSyncStatus(TimeSpan maxAge, CancellationToken cancellationToken = default(CancellationToken));
+    }
+
+    /// <summary>The signed-in user's subscription (billing).</summary>
+    public interface IUserProfileService
+    {
+        bool? IsGuestAccount { get; }
+
+        /// <summary>Whether the plan lets media be backed up.</summary>
+        bool? IsMediaAllowed { get; }
+
+        event EventHandler<bool?> IsMediaAllowedChanged;
+
+        /// <summary>The storage used and allowed, in kilobytes.</summary>
+        Task<UserSizeResponse> GetUserSizeAsync(TimeSpan maxAge, CancellationToken cancellationToken);
+    }
+
+    /// <summary>Keeps the open tree's file in step with its document in the store.</summary>
+    public interface IFileSyncSmkCloudService
+    {
+        /// <summary>A sync of the tree with this sync id finished.</summary>
+        event Action<Guid> SyncFinished;
     }
 }

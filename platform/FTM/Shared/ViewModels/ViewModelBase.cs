@@ -34,6 +34,28 @@ namespace FTM.Shared.ViewModels
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
+
+        /// <summary>Makes the command of the calling property (or the one named) and keeps it there.</summary>
+        protected RelayCommand CreateCommand(Action execute, Func<bool> canExecute = null, [CallerMemberName] string name = null)
+        {
+            var command = new RelayCommand(execute, canExecute);
+            Set(command, name);
+            return command;
+        }
+
+        /// <summary>Makes the command kept under the name given and keeps it there.</summary>
+        protected RelayCommand CreateCommand(Action execute, string name)
+        {
+            return CreateCommand(execute, null, name);
+        }
+
+        /// <summary>Makes the command with a parameter of the calling property (or the one named) and keeps it there.</summary>
+        protected RelayCommand<T> CreateCommand<T>(Action<T> execute, [CallerMemberName] string name = null)
+        {
+            var command = new RelayCommand<T>(execute);
+            Set(command, name);
+            return command;
+        }
     }
 
     /// <summary>A command that runs an action.</summary>
@@ -65,15 +87,23 @@ namespace FTM.Shared.ViewModels
     public class RelayCommand<T> : ICommand
     {
         private readonly Action<T> _execute;
+        private readonly Func<T, bool> _canExecute;
 
-        public RelayCommand(Action<T> execute)
+        public RelayCommand(Action<T> execute, Func<T, bool> canExecute = null)
         {
             _execute = execute;
+            _canExecute = canExecute;
         }
 
         public event EventHandler CanExecuteChanged;
 
-        public bool CanExecute(object parameter) => true;
+        public bool CanExecute(object parameter) => _canExecute?.Invoke((T)parameter) ?? true;
+
+        /// <summary>Tells the controls bound to the command to ask CanExecute again.</summary>
+        public void RaiseCanExecuteChanged()
+        {
+            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         public void Execute(object parameter) => _execute((T)parameter);
     }

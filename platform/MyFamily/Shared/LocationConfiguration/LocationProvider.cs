@@ -18,5 +18,8 @@ namespace MyFamily.Shared.LocationConfiguration
         public Uri TreeSyncGetAssistanceSyncURL => new Uri(LocatorService.BaseAddress + "help/sync-assistance");
 
         public Uri TreeSyncBestPracticesDownloadURL => new Uri(LocatorService.BaseAddress + "help/sync-best-practices");
+
+        /// <summary>The page that tells what the cloud backup is, shown to a user who is not signed in to it.</summary>
+        public Uri TreeVaultAssistanceWelcomeScreenURL => new Uri(LocatorService.BaseAddress + "help/treevault-welcome");
     }
 }

@@ -334,10 +334,10 @@ namespace FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel
 
 		private GroupItemViewModel TreeVaultItemFactory()
 		{
-			// The vault group is told whether the original file is available by asking the
-			// file-watcher service each time; a missing work item or service counts as
-			// unavailable.
-			return new GroupItemTreeVaultViewModel(() => _workItem?.Services?.Get<IExistenceOriginalFileWatcher>()?.OriginalFileStatus == OriginalFileStatus.Available, 
+			// The vault group alerts, until its panel is opened, when the file-watcher service says
+			// the original file was removed (as the panel's own alert does); a missing work item
+			// or service means no alert.
+			return new GroupItemTreeVaultViewModel(() => _workItem?.Services?.Get<IExistenceOriginalFileWatcher>()?.OriginalFileStatus == OriginalFileStatus.AbruptlyRemoved, 
 				() => new TreeVaultDashboardPanelViewModel(_workItem));
 		}
 

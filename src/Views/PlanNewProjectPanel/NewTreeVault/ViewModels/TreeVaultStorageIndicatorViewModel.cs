@@ -319,9 +319,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.NewTreeVault.ViewModels
                 int storageInKb = userSizeResponse?.MaxSizeAvailable ?? 5 * 1024 * 1024;
                 // Capacity has a floor of 0.01 GB, so the display never shows zero capacity.
                 StorageCapacity = Math.Max(0.01, storageInKb / 1024.0 / 1024.0);
-                // Unlike the lines around it, this dereferences userSizeResponse without ?., so a
-                // null response throws here and goes to the general catch.
-                DeadLimitSizeGB = (userSizeResponse.DeadLimitSize ?? 0) / 1024.0 / 1024.0;
+                DeadLimitSizeGB = (userSizeResponse?.DeadLimitSize ?? 0) / 1024.0 / 1024.0;
                 // Used space is the sum of the database, media and album walk sizes; any missing
                 // part counts as 0.
                 int usedSizeInKb = (userSizeResponse?.DocumentsDBSize??0) + (userSizeResponse?.DocumentsMediaSize ?? 0) + (userSizeResponse?.AlbumWalkMediaSize??0);
@@ -364,7 +362,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.NewTreeVault.ViewModels
                 // shows as 100%.
                 PercentageUsage = Math.Min(1, storageInKb > 0 ? (double)usedSizeInKb / storageInKb : 0);
             }
-            catch (HttpApiException httpApiException) when(httpApiException.HasErrorCode(Error.CodeEnum._74))
+            catch (HttpApiException httpApiException) when(httpApiException.HasErrorCode(global::Sync.SMK.FTMCloud.Model.Error.CodeEnum._74))
             {
                 // silently
             }

@@ -17,7 +17,7 @@ namespace FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.Views
     {
         private readonly WorkItem _workItem;
         public RecentTreesViewModel(WorkItem workItem)
-            : base(workItem, treeVaultAvailable: false)
+            : base(workItem, useEditDistanceForSort: false)
         {
             Header = GlobalStrings.RecentTrees;
 

@@ -1,0 +1,9 @@
+namespace FTM.Data.DF.DataObjectProvider.Journal
+{
+    /// <summary>The tree's record of its cloud backup, kept in the tree file.</summary>
+    public interface ITreeVaultJournalProvider
+    {
+        /// <summary>Whether the account let media be backed up when the tree was last backed up (null: not known yet).</summary>
+        bool? IsMediaAllowed { get; }
+    }
+}

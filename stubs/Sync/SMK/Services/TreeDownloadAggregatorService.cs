@@ -1,0 +1,135 @@
+// Stand-in for the cloud backup store's client (a server): downloads of documents into files on this
+// machine, one download service a document, with progress and cancel.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Sync.SMK.FTMCloud;
+
+namespace Sync.SMK.Services
+{
+    /// <summary>Told how far a download is: (done, total, what).</summary>
+    public interface IDownloadProgress : IProgress<(long, long, string)>
+    {
+    }
+
+    public interface ITreeDownloadService
+    {
+        bool IsDownloading { get; }
+
+        int CurrentProgressStep { get; }
+
+        /// <summary>Copies the document's tree file (and its media when asked) to the files given; throws OperationCanceledException when cancelled, leaving nothing behind.</summary>
+        Task DownloadAsync(bool overwrite);
+
+        void Cancel();
+    }
+
+    public interface ITreeDownloadAggregatorService
+    {
+        ITreeDownloadService CreateDownloadService(IDocumentCloudService document, string treeFile, string mediaFolder, IDownloadProgress progress, bool withMedias);
+
+        bool IsDownloadingDocument(string documentId);
+
+        /// <summary>Cancels the downloads that run.</summary>
+        void CancelAllDownloads();
+
+        /// <summary>Cancels the downloads and forgets them.</summary>
+        void DropAllDownloads();
+    }
+
+    public class TreeDownloadAggregatorService : ITreeDownloadAggregatorService
+    {
+        private readonly Dictionary<string, TreeDownloadService> _downloads = new Dictionary<string, TreeDownloadService>();
+
+        public ITreeDownloadService CreateDownloadService(IDocumentCloudService document, string treeFile, string mediaFolder, IDownloadProgress progress, bool withMedias)
+        {
+            var service = new TreeDownloadService(document.DocumentId, treeFile, mediaFolder, progress, withMedias);
+            lock (_downloads)
+                _downloads[document.DocumentId] = service;
+            return service;
+        }
+
+        public bool IsDownloadingDocument(string documentId)
+        {
+            lock (_downloads)
+                return _downloads.TryGetValue(documentId, out var service) && service.IsDownloading;
+        }
+
+        public void CancelAllDownloads()
+        {
+            lock (_downloads)
+                foreach (var service in _downloads.Values)
+                    service.Cancel();
+        }
+
+        public void DropAllDownloads()
+        {
+            CancelAllDownloads();
+            lock (_downloads)
+                _downloads.Clear();
+        }
+
+        private class TreeDownloadService : ITreeDownloadService
+        {
+            private readonly CancellationTokenSource _cancel = new CancellationTokenSource();
+            private readonly string _documentId, _treeFile, _mediaFolder;
+            private readonly IDownloadProgress _progress;
+            private readonly bool _withMedias;
+
+            public TreeDownloadService(string documentId, string treeFile, string mediaFolder, IDownloadProgress progress, bool withMedias)
+            {
+                _documentId = documentId;
+                _treeFile = treeFile;
+                _mediaFolder = mediaFolder;
+                _progress = progress;
+                _withMedias = withMedias;
+            }
+
+            public bool IsDownloading { get; private set; }
+
+            public int CurrentProgressStep { get; private set; }
+
+            public void Cancel() => _cancel.Cancel();
+
+            public Task DownloadAsync(bool overwrite)
+            {
+                IsDownloading = true;
+                return Task.Run(() =>
+                {
+                    var document = new CloudSyncService.CloudDocument(_documentId);
+                    var stored = document.Read() ?? throw new FileNotFoundException("The cloud store has no document " + _documentId);
+                    string media = Path.Combine(document.FilesFolder, "media");
+                    var files = new List<(string From, string To)> { (Path.Combine(document.FilesFolder, stored.TreeFileName), _treeFile) };
+                    if (_withMedias && Directory.Exists(media))
+                        files.AddRange(Directory.GetFiles(media, "*", SearchOption.AllDirectories)
+                            .Select(f => (f, Path.Combine(_mediaFolder, f.Substring(media.Length).TrimStart('\\', '/')))));
+                    var written = new List<string>();
+                    try
+                    {
+                        foreach (var file in files)
+                        {
+                            _cancel.Token.ThrowIfCancellationRequested();
+                            Directory.CreateDirectory(Path.GetDirectoryName(file.To));
+                            File.Copy(file.From, file.To, overwrite);
+                            written.Add(file.To);
+                            CurrentProgressStep++;
+                            _progress?.Report((CurrentProgressStep, files.Count, Path.GetFileName(file.To)));
+                        }
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        written.ForEach(File.Delete);
+                        throw;
+                    }
+                    finally
+                    {
+                        IsDownloading = false;
+                    }
+                });
+            }
+        }
+    }
+}

@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using FTM.Data;
+using FTM.Data.DB;
+using FTM.Data.NextDB;
+using FTM.UI.PlanModule.Views.PlanNewProjectPanel.NewTreeVault.ViewModels;
+using Microsoft.Practices.CompositeUI;
+using MyFamily.Shared.Interfaces;
+using Sync.SMK;
+using Sync.SMK.FTMCloud;
+using Sync.SMK.FTMCloud.Model;
+using Xunit;
+
+namespace FTM.Tests.Cloud
+{
+    public class CloudStoreTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "ftm-tests-" + Guid.NewGuid().ToString("N"));
+
+        public CloudStoreTests()
+        {
+            Directory.CreateDirectory(_folder);
+            Environment.SetEnvironmentVariable("FTM_CLOUD_STORE", Path.Combine(_folder, "store"));
+            Environment.SetEnvironmentVariable("FTM_CLOUD_USER", "tester");
+            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", Path.Combine(_folder, "online"));
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("FTM_CLOUD_STORE", null);
+            Environment.SetEnvironmentVariable("FTM_CLOUD_USER", null);
+            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", null);
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void AnUploadedTreeIsListedWithItsCountsCountsAgainstTheUnpaidCapacityAndIsGoneOnceDeleted()
+        {
+            string file = Path.Combine(_folder, "Smith.ftm");
+            CreateTree(file, "Ann /Smith/", "John /Smith/");
+            TreeFileInfo info = DbProviderFactory.Default.GetFileInfo(file);
+
+            using (MainForm form = new MainForm())
+            {
+                WorkItem root = Program.CreateRootWorkItem(form);
+                ICloudSyncService cloud = root.Services.Get<ICloudSyncService>();
+                var model = new DocumentGetResponse { DocName = "Smith", PersonsCount = info.PeopleCount, HomePerson = info.HomePersonName, LastFileLocationURI = file };
+                DocumentGetResponse uploaded = cloud.Documents.UploadDocument(model, file, null, CancellationToken.None).Result;
+
+                DocumentGetResponse listed = cloud.Documents.GetListOfDocuments(TimeSpan.Zero, CancellationToken.None).Result.Single();
+                Assert.Equal(new object[] { "Smith", 2, "Ann /Smith/", true }, new object[] { listed.DocName, listed.PersonsCount, listed.HomePerson, listed.DatabaseAlreadyUploaded });
+                Assert.Equal((new FileInfo(file).Length + 1023) / 1024, listed.DBSize);
+
+                // Online (the online service answers), the indicator asks for the sizes as it is made.
+                var indicator = new TreeVaultStorageIndicatorViewModel(root);
+                Assert.True(indicator.IsVisible);
+                Pump(() => indicator.PercentageUsage > 0);
+                Assert.Equal(0.01, indicator.Usage);
+                Assert.Equal((double)listed.DBSize / UserProfileService.FreeCapacityKb, indicator.PercentageUsage, 9);
+                Assert.StartsWith("0.01 GB of 2 GB used", indicator.UsageText);
+                Assert.False(indicator.IsStorageAboutToFullAndCanBeUpgrade);
+
+                cloud.Documents.DeleteDocument(uploaded.SyncId).Wait();
+                Assert.Empty(cloud.Documents.GetListOfDocuments(TimeSpan.Zero, CancellationToken.None).Result);
+                Pump(() => indicator.Usage == 0);
+                Assert.Equal(0, indicator.Usage);
+                indicator.Dispose();
+                root.Terminate();
+            }
+        }
+
+        /// <summary>Runs the UI thread's messages (the indicator's refresh goes on there) until done holds.</summary>
+        private static void Pump(Func<bool> done)
+        {
+            for (int i = 0; i < 500 && !done(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        private static void CreateTree(string file, params string[] names)
+        {
+            IFtmFileDatabase storage = DbProviderFactory.Default.CreateStorageProvider(file);
+            Assert.True(storage.Create());
+            IFtmDatabaseNext db = DbProviderFactory.Default.CreateDataProvider(storage, true);
+            var people = names.Select(name =>
+            {
+                IDbPerson person = db.DbPersonManager.CreatePerson(0, Guid.Empty);
+                IDbFact fact = db.DbFactManager.CreateFact(person, FactTypeID.Name);
+                fact.Text = name;
+                db.DbFactManager.SaveObject(fact);
+                person.SetFactPreferred(fact);
+                return person;
+            }).ToList();
+            var data = new DataManager(db);
+            data.HomePerson = people[0].ID;
+            data.Close();
+        }
+    }
+}
