@@ -1,6 +1,4 @@
 using System;
-using System.Windows.Media;
-using FTM.Services;
 using FTM.UI.PlanModule.SearchManager.Interfaces;
 
 namespace FTM.UI.PlanModule.SearchManager.Models
@@ -8,18 +6,12 @@ namespace FTM.UI.PlanModule.SearchManager.Models
     /// <summary>
     /// Summary of an online tree, filled by AncestrySearchEngine.
     /// </summary>
-    public class AncestryTreeInfoModel : IAncestryTreeInfoModel
+    public class AncestryTreeInfoModel : TreeInfoModelBase, IAncestryTreeInfoModel
     {
-        public DateTime DateModification { get; set; }
-        public DateTime DateCreation { get; set; }
-        public uint MediaCount { get; set; }
-        public uint PeopleCount { get; set; }
-        public string PersonHome { get; set; }
-        public SexType HomePersonSex { get; set; }
-        public string TreeName { get; set; }
-        public TreeLocation TreeLocation { get; set; } = TreeLocation.Ancestry;
-        public bool IsIconLoaded { get; set; }
-        public ImageSource Icon { get; set; }
+        public AncestryTreeInfoModel()
+            : base(TreeLocation.Ancestry)
+        {
+        }
 
         public long TreeId { get; set; }
         public Uri IconUri { get; set; }

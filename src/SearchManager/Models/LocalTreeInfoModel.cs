@@ -1,7 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Windows.Media;
-using FTM.Services;
 using FTM.UI.PlanModule.SearchManager.Interfaces;
 
 namespace FTM.UI.PlanModule.SearchManager.Models
@@ -9,18 +6,12 @@ namespace FTM.UI.PlanModule.SearchManager.Models
     /// <summary>
     /// Summary of a tree file on this machine, filled by ProviderDB.
     /// </summary>
-    public class LocalTreeInfoModel : ILocalTreeInfoModel
+    public class LocalTreeInfoModel : TreeInfoModelBase, ILocalTreeInfoModel
     {
-        public DateTime DateModification { get; set; }
-        public DateTime DateCreation { get; set; }
-        public uint MediaCount { get; set; }
-        public uint PeopleCount { get; set; }
-        public string PersonHome { get; set; }
-        public SexType HomePersonSex { get; set; }
-        public string TreeName { get; set; }
-        public TreeLocation TreeLocation { get; set; }
-        public bool IsIconLoaded { get; set; }
-        public ImageSource Icon { get; set; }
+        public LocalTreeInfoModel()
+            : base(TreeLocation.Local)
+        {
+        }
 
         public long Length { get; set; }
         public LocalTreeGroup Group { get; set; }
