@@ -73,6 +73,11 @@ namespace FTM.Shared
         public static string CompactBackupFirst => "Back up the tree before compacting";
         public static string CompactExtendedAnalysis => "Check every record and index (slower)";
         public static string OK => "OK";
+        public static string PlanDeleteDB => "Delete Tree";
+        public static string DeleteDialog_Tree => "The tree \"{0}\" will be deleted:\n{1}";
+        public static string DeleteDialog_Media => "These media files will be deleted too (uncheck the ones to keep):";
+        public static string LogIn => "Sign in";
+        public static string LogOut => "Sign out";
         public static string CompactTreeErrors => "The tree file has errors, so it was not compacted:";
         public static string CompactTreeFailed => "The tree file could not be compacted: {0}";
         public static string CompactTreeSummary => "The tree file was compacted from {0:N0} KB to {1:N0} KB.";

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Sync.SMK.FTMCloud;
+using Sync.SMK.Services.Common;
 
 namespace Sync.SMK.Services
 {
@@ -25,6 +26,11 @@ namespace Sync.SMK.Services
         Task DownloadAsync(bool overwrite);
 
         void Cancel();
+
+        /// <summary>Tells the watcher of this download's start, progress and end.</summary>
+        void AttachDownloadEventHandlers(IProgressExtender handler);
+
+        void DetachDownloadEventHandlers(IProgressExtender handler);
     }
 
     public interface ITreeDownloadAggregatorService
@@ -78,6 +84,7 @@ namespace Sync.SMK.Services
             private readonly string _documentId, _treeFile, _mediaFolder;
             private readonly IDownloadProgress _progress;
             private readonly bool _withMedias;
+            private readonly List<IProgressExtender> _handlers = new List<IProgressExtender>();
 
             public TreeDownloadService(string documentId, string treeFile, string mediaFolder, IDownloadProgress progress, bool withMedias)
             {
@@ -94,6 +101,27 @@ namespace Sync.SMK.Services
 
             public void Cancel() => _cancel.Cancel();
 
+            public void AttachDownloadEventHandlers(IProgressExtender handler)
+            {
+                lock (_handlers)
+                    _handlers.Add(handler);
+            }
+
+            public void DetachDownloadEventHandlers(IProgressExtender handler)
+            {
+                lock (_handlers)
+                    _handlers.Remove(handler);
+            }
+
+            private void Tell(Action<IProgressExtender> action)
+            {
+                IProgressExtender[] handlers;
+                lock (_handlers)
+                    handlers = _handlers.ToArray();
+                foreach (var handler in handlers)
+                    action(handler);
+            }
+
             public Task DownloadAsync(bool overwrite)
             {
                 IsDownloading = true;
@@ -107,6 +135,9 @@ namespace Sync.SMK.Services
                         files.AddRange(Directory.GetFiles(media, "*", SearchOption.AllDirectories)
                             .Select(f => (f, Path.Combine(_mediaFolder, f.Substring(media.Length).TrimStart('\\', '/')))));
                     var written = new List<string>();
+                    var success = false;
+                    (_progress as IProgressExtender)?.OnDownloadStarted(files.Count);
+                    Tell(h => h.DownloadService_DownloadStarted(this));
                     try
                     {
                         foreach (var file in files)
@@ -117,7 +148,9 @@ namespace Sync.SMK.Services
                             written.Add(file.To);
                             CurrentProgressStep++;
                             _progress?.Report((CurrentProgressStep, files.Count, Path.GetFileName(file.To)));
+                            Tell(h => h.DownloadService_DownloadProgressChanged(this, CurrentProgressStep, files.Count, Path.GetFileName(file.To)));
                         }
+                        success = true;
                     }
                     catch (OperationCanceledException)
                     {
@@ -127,6 +160,7 @@ namespace Sync.SMK.Services
                     finally
                     {
                         IsDownloading = false;
+                        Tell(h => h.DownloadService_DownloadFinished(this, new TreeVaultDownloadArgs { IsSuccessfull = success }));
                     }
                 });
             }
