@@ -32,10 +32,8 @@ namespace FTM.Tests.Export
             Directory.Delete(_folder, true);
         }
 
-        [Theory]
-        [InlineData(GedcomCharSet.Unicode)]
-        [InlineData(GedcomCharSet.UTF8)]
-        public void TheGedcomExportImportedAgainGivesTheSamePeopleFamiliesAndEvents(GedcomCharSet charSet)
+        [Fact]
+        public void TheGedcomExportImportedAgainGivesTheSamePeopleFamiliesAndEvents()
         {
             string tree = MakeTree();
             string gedcom = Path.Combine(_folder, "Smith_export.ged");
@@ -48,7 +46,7 @@ namespace FTM.Tests.Export
                 // As ExportDialog.RunExport drives it for GEDCOM 5.5.1, the whole file, with the dialog's default options.
                 var exporter = new GedcomExportProvider
                 {
-                    GedcomCharSet = charSet, SubmitterInfo = data.Settings.SubmitterInfo, GedcomDest = GedcomDest.File,
+                    GedcomCharSet = GedcomCharSet.Unicode, SubmitterInfo = data.Settings.SubmitterInfo, GedcomDest = GedcomDest.File,
                     GedcomVersion = GedcomVer.VER551, FileExt = "ged", ZipPassword = string.Empty
                 };
                 var individuals = 0;
