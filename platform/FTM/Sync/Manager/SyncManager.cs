@@ -26,7 +26,7 @@ namespace FTM.Sync.Manager
     /// machine's record of each link (kept with the online tree), and the mappings between local
     /// and online IDs (the mappings database beside the tree file).
     /// </summary>
-    public class SyncManager : ISyncService
+    public partial class SyncManager : ISyncService
     {
         private static readonly string MachineKey = "sync:" + Environment.MachineName;
         private SQLiteStorageProviderNext _database;
