@@ -34,9 +34,56 @@ namespace FTM.Shared
         /// <summary>A new, empty folder under the program's temporary folder.</summary>
         public static string GetNextTempDir()
         {
+            return GetNextTempDir(true);
+        }
+
+        /// <summary>A new folder path under the program's temporary folder, made when create is set.</summary>
+        public static string GetNextTempDir(bool create)
+        {
             string dir = Path.Combine(TempDirectory, Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
+            if (create)
+                Directory.CreateDirectory(dir);
             return dir;
+        }
+
+        /// <summary>The system's temporary folder (where trees opened from mail or archives land).</summary>
+        public static string SystemTempDirectory => Path.GetTempPath();
+
+        /// <summary>A new empty file "name-&lt;unique&gt;.ext" in the program's temporary folder.</summary>
+        public static string CreateTempFile(string name, string extension)
+        {
+            string file = Path.Combine(TempDirectory, name + "-" + Guid.NewGuid().ToString("N") + extension);
+            File.Create(file).Dispose();
+            return file;
+        }
+
+        /// <summary>Whether this user may read (or, when asked, write in) the folder or file.</summary>
+        public static bool HasPermissionOnFile(string path, System.Security.AccessControl.FileSystemRights rights)
+        {
+            const System.Security.AccessControl.FileSystemRights write = System.Security.AccessControl.FileSystemRights.Write | System.Security.AccessControl.FileSystemRights.Modify;
+            try
+            {
+                if (Directory.Exists(path))
+                {
+                    Directory.GetFileSystemEntries(path);
+                    if ((rights & write) != 0)
+                    {
+                        string probe = Path.Combine(path, Guid.NewGuid().ToString("N") + ".tmp");
+                        File.Create(probe).Dispose();
+                        File.Delete(probe);
+                    }
+                }
+                else
+                {
+                    File.Open(path, FileMode.Open, (rights & write) != 0 ? FileAccess.ReadWrite : FileAccess.Read, FileShare.ReadWrite).Dispose();
+                }
+
+                return true;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return false;
+            }
         }
 
         /// <summary>The path cut to at most maxLength characters for showing: its root, "...", then as many of its last folders as fit.</summary>

@@ -47,7 +47,9 @@ namespace FTM.Shared
     {
         UserStarted,
         TreeShare,
-        InitialDownload
+        InitialDownload,
+        /// <summary>The online tree list was synced.</summary>
+        Tree
     }
 
     /// <summary>Where a sync has got to.</summary>

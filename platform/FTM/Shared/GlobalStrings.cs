@@ -273,6 +273,25 @@ namespace FTM.Shared
         public static string TreeFilters_TreeVaultLinked => "Backed up to the cloud";
         public static string TreeFilters_Backups => "Backup files";
 
+        public static string Continue => "Continue";
+        public static string TreeVault_FreeUpperCase => "FREE";
+        public static string ResultsForOriginalFTMTrees => "Results for the original tree files";
+        public static string RestoreTreeButton => "Restore Tree";
+        public static string TVRestoreTreeAlertText => "Restore this tree from its cloud backup?";
+        public static string TVRestoreTreeAlertDesc => "The backup is downloaded and saved as a tree file where you choose, and the tree is opened.";
+        public static string RemoveBackupTitle => "Delete Cloud Backup";
+        public static string RemoveBackupDescription => "The backup of this tree is deleted from the cloud. The tree files on your computer are not changed.";
+        public static string TreeVaultOperationFailedTitle => "Cloud Backup";
+        public static string TreeVaultOperationFailedMessage => "The cloud backup could not do what you asked. Try again?";
+        public static string CannotDownloadFromTreeVault => "The tree could not be downloaded from the cloud";
+        public static string DownloadFromTreeVaultFailedMessageReasonOtherProccess => "Another task on this tree is running in the cloud. Wait for it to finish, then try again.";
+        public static string DownloadToTreeVaultFailedMessage => "The download failed. Check your connection, then try again.";
+        public static string MaintainceWork_Description => "The cloud backup is being serviced until {0} UTC. Your trees are safe; try again later.";
+        public static string MaintainceWorkWithoutTime_Description => "The cloud backup is being serviced. Your trees are safe; try again later.";
+        public static string LearnMore => "Learn More";
+        public static string CannotRestoreTreeMediaNotSupported => "This tree's media are too large for your cloud plan, so the tree cannot be restored with them. Restore it without media.";
+        public static string TreeVaultDbErrorReport => "The downloaded tree could not be written (job {0}, database error {1}: {2}). {3}";
+
         /// <summary>Looks texts up by name (for keys built at run time, e.g. "TreeFilters_" + a filter); null for an unknown name.</summary>
         public static System.Resources.ResourceManager ResourceManager { get; } = new GlobalStringsResourceManager();
 

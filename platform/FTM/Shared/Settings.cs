@@ -98,6 +98,15 @@ namespace FTM.Shared
             set { this[nameof(ProjectFolder)] = value; }
         }
 
+        /// <summary>Whether the cloud backup panel keeps quiet when the original of the open tree's backup is missing.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("False")]
+        public bool DoNotAlertAboutMissingTVLinkedTree
+        {
+            get { return (bool)this[nameof(DoNotAlertAboutMissingTVLinkedTree)]; }
+            set { this[nameof(DoNotAlertAboutMissingTVLinkedTree)] = value; }
+        }
+
         /// <summary>Whether portraits taller than wide are cropped to fill their frame.</summary>
         [UserScopedSetting]
         [DefaultSettingValue("True")]

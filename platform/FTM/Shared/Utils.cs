@@ -94,16 +94,37 @@ namespace FTM.Shared
             }
         }
 
-        /// <summary>The path of a file of that name and extension in the folder that does not exist yet: "name.ext", else "name-1.ext", "name-2.ext"...</summary>
-        public static string FindNextAvailableFileName(string folder, string name, string extension, string separator = "-")
+        /// <summary>The path of a file of that name and extension in the folder that does not exist yet: "name.ext" (unless allowZeroEnd is false), else "name-1.ext", "name-2.ext"...</summary>
+        public static string FindNextAvailableFileName(string folder, string name, string extension, string separator = "-", bool allowZeroEnd = true)
         {
-            string path = Path.Combine(folder, name + extension);
-            for (int n = 1; File.Exists(path); n++)
+            string path = Path.Combine(folder, name + (allowZeroEnd ? string.Empty : separator + 1) + extension);
+            for (int n = allowZeroEnd ? 1 : 2; File.Exists(path); n++)
             {
                 path = Path.Combine(folder, name + separator + n + extension);
             }
 
             return path;
+        }
+
+        public static string GetComputerName()
+        {
+            return Environment.MachineName;
+        }
+
+        /// <summary>Opens the tree file in another run of the program (relinkPath: the file its cloud backup is to be linked to).</summary>
+        public static void StartFTMFileInNewProcess(string filePath, string relinkPath)
+        {
+            Process.Start(System.Windows.Forms.Application.ExecutablePath, "\"" + filePath + "\"" + (string.IsNullOrEmpty(relinkPath) ? string.Empty : " \"" + relinkPath + "\""));
+        }
+
+        /// <summary>Copies the folder's files and subfolders into the target folder (made when missing), replacing files of the same name.</summary>
+        public static void CopyFolder(string sourceFolder, string targetFolder)
+        {
+            Directory.CreateDirectory(targetFolder);
+            foreach (string file in Directory.GetFiles(sourceFolder))
+                File.Copy(file, Path.Combine(targetFolder, Path.GetFileName(file)), true);
+            foreach (string folder in Directory.GetDirectories(sourceFolder))
+                CopyFolder(folder, Path.Combine(targetFolder, Path.GetFileName(folder)));
         }
 
         /// <summary>As above, also skipping the paths in reserved; alwaysNumber starts at "name-1"; isTaken says of a path whether it is taken too.</summary>

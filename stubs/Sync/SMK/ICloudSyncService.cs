@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using Sync.SMK.CloudServices;
 using Sync.SMK.FTMCloud.Model;
 
 namespace Sync.SMK
@@ -16,6 +17,9 @@ namespace Sync.SMK
 
         /// <summary>Signed in or out (the flag and the user's name).</summary>
         event EventHandler<Tuple<bool, string>> LoginStateChanged;
+
+        /// <summary>A document was uploaded or deleted.</summary>
+        event EventHandler<(string DocumentId, CloudDocumentOperation Operation)> DocumentsChanged;
 
         /// <summary>The signed-in user's subscription; null when nobody is signed in.</summary>
         IUserProfileService GetUserProfileService();
@@ -58,8 +62,32 @@ namespace Sync.SMK
 
         event EventHandler<bool?> IsMediaAllowedChanged;
 
+        bool? IsExpired { get; }
+
+        bool? IsTrialAccount { get; }
+
+        /// <summary>The store no longer serves this version of the program; the page that says why.</summary>
+        bool? IsClientOutOfDate { get; }
+
+        string ClientOutOfDateDetailsUrl { get; }
+
+        /// <summary>The paid plan's name; null on the free plan.</summary>
+        string UserSubscriptionTitle { get; }
+
+        SubscriptionService SubscriptionService { get; }
+
+        /// <summary>Asks the store again whether the subscription has expired.</summary>
+        Task UpdateIsExpired(CancellationToken cancellationToken);
+
         /// <summary>The storage used and allowed, in kilobytes.</summary>
         Task<UserSizeResponse> GetUserSizeAsync(TimeSpan maxAge, CancellationToken cancellationToken);
+    }
+
+    /// <summary>The plans the store sells.</summary>
+    public class SubscriptionService
+    {
+        /// <summary>The price of the basic plan as shown to the user; null when the store has not told it.</summary>
+        public string BasicPlanPrice { get; set; }
     }
 
     /// <summary>Keeps the open tree's file in step with its document in the store.</summary>
@@ -67,5 +95,15 @@ namespace Sync.SMK
     {
         /// <summary>A sync of the tree with this sync id finished.</summary>
         event Action<Guid> SyncFinished;
+
+        bool HasConnectionError { get; set; }
+
+        /// <summary>No sync starts until ResumeSync.</summary>
+        void SuspendSync();
+
+        void ResumeSync();
+
+        /// <summary>Stops the sync that runs.</summary>
+        Task Cancel();
     }
 }

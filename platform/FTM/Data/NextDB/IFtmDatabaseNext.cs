@@ -34,6 +34,9 @@ namespace FTM.Data.NextDB
     {
         IFtmFileDatabase Storage { get; }
 
+        /// <summary>The tree's record of its cloud backup.</summary>
+        DF.DataObjectProvider.Journal.ITreeVaultJournalProvider TreeVaultJournalJournalProvider { get; }
+
         string FileName { get; }
 
         bool IsOpen { get; }

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 
 namespace FTM.Shared.ViewModels
@@ -20,6 +21,39 @@ namespace FTM.Shared.ViewModels
             {
                 _dispatcher.BeginInvoke(action);
             }
+        }
+
+        /// <summary>Runs the action on the view's thread; the task ends when it has run.</summary>
+        protected Task ExecuteTask(Action action)
+        {
+            return ExecuteTask(() =>
+            {
+                action();
+                return Task.FromResult(0);
+            });
+        }
+
+        /// <summary>Runs the asynchronous action on the view's thread; the task ends when the action's task ends.</summary>
+        protected Task ExecuteTask(Func<Task> action)
+        {
+            if (_dispatcher.CheckAccess())
+            {
+                return action();
+            }
+
+            var started = new TaskCompletionSource<Task>();
+            _dispatcher.BeginInvoke(new Action(() =>
+            {
+                try
+                {
+                    started.SetResult(action());
+                }
+                catch (Exception e)
+                {
+                    started.SetException(e);
+                }
+            }));
+            return started.Task.Unwrap();
         }
 
         /// <summary>Makes the command of the calling property and keeps it there.</summary>

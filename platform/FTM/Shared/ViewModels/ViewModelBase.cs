@@ -30,7 +30,7 @@ namespace FTM.Shared.ViewModels
             RaisePropertyChanged(name);
         }
 
-        protected void RaisePropertyChanged(string name)
+        protected void RaisePropertyChanged([CallerMemberName] string name = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }

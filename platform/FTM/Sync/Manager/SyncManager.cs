@@ -269,7 +269,7 @@ namespace FTM.Sync.Manager
         }
 
         /// <summary>The attributes of an online tree that must exist (throws when it cannot be read).</summary>
-        public MemberTreeAttributes GetSyncAttributes(long treeId, bool refresh)
+        public MemberTreeAttributes GetSyncAttributes(long treeId, bool refresh = false)
         {
             var attributes = GetTreeAttributes(treeId, refresh);
             if (attributes == null || attributes.TreeId == 0)
@@ -278,7 +278,7 @@ namespace FTM.Sync.Manager
         }
 
         /// <summary>This machine's record of its link to the tree; use2012Db falls back to the older local record.</summary>
-        public SyncAttributes GetSyncRecordForMachine(MemberTreeAttributes tree, bool use2012Db, bool refresh)
+        public SyncAttributes GetSyncRecordForMachine(MemberTreeAttributes tree, bool use2012Db = false, bool refresh = false)
         {
             var online = FTMSecurity.IsLoggedIn && OnlineTreeStore.IsAvailable ? OnlineTreeStore.GetTree(tree.TreeId) : null;
             string json;

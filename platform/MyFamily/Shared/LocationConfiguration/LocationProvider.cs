@@ -21,5 +21,18 @@ namespace MyFamily.Shared.LocationConfiguration
 
         /// <summary>The page that tells what the cloud backup is, shown to a user who is not signed in to it.</summary>
         public Uri TreeVaultAssistanceWelcomeScreenURL => new Uri(LocatorService.BaseAddress + "help/treevault-welcome");
+
+        public Uri TreeVaultAssistanceURL => new Uri(LocatorService.BaseAddress + "help/treevault");
+        public Uri TreeVaultAssistanceLearnMoreURL => new Uri(LocatorService.BaseAddress + "help/treevault-restore");
+        public Uri TreeVaultAssistanceMyHardDriveCrashedURL => new Uri(LocatorService.BaseAddress + "help/treevault-hard-drive-crashed");
+        public Uri TreeVaultAssistanceDeleteMyTreeByAccidentURL => new Uri(LocatorService.BaseAddress + "help/treevault-deleted-by-accident");
+        public Uri TreeVaultAssistanceOtherReasonURL => new Uri(LocatorService.BaseAddress + "help/treevault-other-reason");
+        public Uri TreeVaultAssistanceLostMediaFolderURL => new Uri(LocatorService.BaseAddress + "help/treevault-lost-media");
+        public Uri TreeVaultAssistanceLiveChatTreeRecoveryURL => new Uri(LocatorService.BaseAddress + "chat/treevault-recovery");
+        public Uri TreeVaultAssistanceLiveChatFindSourceURL => new Uri(LocatorService.BaseAddress + "chat/treevault-find-source");
+        public Uri TreeVaultAssistanceLiveChatSourceNotFoundURL => new Uri(LocatorService.BaseAddress + "chat/treevault-source-not-found");
+        public Uri TreeVaultLearnMoreAboutUploadTreeURL => new Uri(LocatorService.BaseAddress + "help/treevault-upload");
+        public Uri TreeVaultLearnMoreAboutSubscription => new Uri(LocatorService.BaseAddress + "help/treevault-subscriptions");
+        public Uri TVClientOutOfDateURL => new Uri(LocatorService.BaseAddress + "help/treevault-update-program");
     }
 }

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
 using FTM.Shared;
+using FTM.Shared.ViewModels;
 using FTM.Shared.Interfaces;
 using FTM.Shared.TreeVault;
 using FTM.UI.Common.ClosableBase;

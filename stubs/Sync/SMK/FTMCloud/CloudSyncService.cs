@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using Sync.SMK.CloudServices;
 using Sync.SMK.FTMCloud.Model;
 
 namespace Sync.SMK.FTMCloud
@@ -43,6 +44,8 @@ namespace Sync.SMK.FTMCloud
         public event EventHandler<Tuple<bool, string>> LoginStateChanged;
 
         public event EventHandler DocumentDeleted;
+
+        public event EventHandler<(string DocumentId, CloudDocumentOperation Operation)> DocumentsChanged;
 
         public IUserProfileService GetUserProfileService() => IsLoggedIn ? _profile : null;
 
@@ -107,6 +110,7 @@ namespace Sync.SMK.FTMCloud
                 stored.Version = (old?.Version ?? 0) + 1;
                 File.WriteAllText(document.RecordFile, JsonConvert.SerializeObject(stored));
                 _documents = null;
+                DocumentsChanged?.Invoke(this, (id, CloudDocumentOperation.Upload));
                 return (DocumentGetResponse)stored;
             }, cancellationToken);
         }
@@ -123,6 +127,7 @@ namespace Sync.SMK.FTMCloud
                     Directory.Delete(document.FilesFolder, true);
                 _documents = null;
                 DocumentDeleted?.Invoke(this, EventArgs.Empty);
+                DocumentsChanged?.Invoke(this, (documentId, CloudDocumentOperation.Delete));
             });
         }
 
@@ -169,7 +174,7 @@ namespace Sync.SMK.FTMCloud
 
             public Task<SyncStatusResponse> GetSyncStatus(TimeSpan maxAge, CancellationToken cancellationToken = default(CancellationToken))
             {
-                return Task.Run(() => new SyncStatusResponse { Version = Read()?.Version ?? 0 }, cancellationToken);
+                return Task.Run(() => new SyncStatusResponse { Version = (Read()?.Version ?? 0).ToString() }, cancellationToken);
             }
         }
     }

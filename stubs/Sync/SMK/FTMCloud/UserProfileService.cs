@@ -28,6 +28,20 @@ namespace Sync.SMK.FTMCloud
 
         public event EventHandler<bool?> IsMediaAllowedChanged;
 
+        public bool? IsExpired => false;
+
+        public bool? IsTrialAccount => false;
+
+        public bool? IsClientOutOfDate => false;
+
+        public string ClientOutOfDateDetailsUrl => null;
+
+        public string UserSubscriptionTitle => _capacityKb > FreeCapacityKb ? "PAID" : null;
+
+        public SubscriptionService SubscriptionService { get; } = new SubscriptionService();
+
+        public Task UpdateIsExpired(CancellationToken cancellationToken) => Task.FromResult(0);
+
         /// <summary>For tests only: a paid plan with this capacity and media allowance.</summary>
         public void SetPlan(int capacityKb, bool mediaAllowed)
         {

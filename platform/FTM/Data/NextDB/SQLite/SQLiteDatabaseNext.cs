@@ -43,6 +43,8 @@ namespace FTM.Data.NextDB.SQLite
 
         public IFtmFileDatabase Storage => _storage;
 
+        public DF.DataObjectProvider.Journal.ITreeVaultJournalProvider TreeVaultJournalJournalProvider => new TreeVaultJournalProvider(this);
+
         public string FileName => _storage.FileName;
 
         public bool IsOpen => _storage.IsOpen;

@@ -45,6 +45,13 @@ namespace FTM.UI.Common.CustomMessageBoxes
             return new CustomMessageBox(service, title, message, null, new[] { ok }, ok);
         }
 
+        /// <summary>A message box with the message in bold over its details and the buttons; Escape means cancelButton.</summary>
+        public static CustomMessageBox CreateMessageBoxBoldHeader(IFTMMessageBoxService service, string title, string message, string detailedMessage,
+            MessageBoxService.Image image, ButtonInfo[] buttons, ButtonInfo cancelButton)
+        {
+            return new CustomMessageBox(service, title, message, detailedMessage, buttons, buttons.FirstOrDefault());
+        }
+
         /// <summary>A message box with a message, its details and the buttons; Enter clicks defaultButton.</summary>
         public static CustomMessageBox CreateStandardDialog(IFTMMessageBoxService service, string title, string message, string detailedMessage,
             MessageBoxService.Image image, ButtonInfo[] buttons, ButtonInfo defaultButton, ButtonInfo cancelButton)
@@ -115,10 +122,25 @@ namespace FTM.UI.Common.CustomMessageBoxes
             return new ButtonInfo("OK", click, alignment);
         }
 
+        public static ButtonInfo CreateCancel()
+        {
+            return new ButtonInfo("Cancel", null, ButtonInfo.HorizontalAlignment.Right);
+        }
+
         /// <summary>A button that opens the page in the browser.</summary>
         public static ButtonInfo CreateOpenUriButton(string text, Uri uri, ButtonInfo.HorizontalAlignment alignment)
         {
             return new ButtonInfo(text, () => uri.AbsoluteUri.OpenUrlInBrowser(), alignment);
+        }
+    }
+
+    /// <summary>The buttons of the program's own message boxes.</summary>
+    public static class FTMMessageBoxPredefinedButtonInfoFactory
+    {
+        /// <summary>A button on the left that opens the help topic.</summary>
+        public static ButtonInfo CreateHelp(string topic)
+        {
+            return new ButtonInfo("Help", () => HelpUtility.ShowHelp(Utils.GetHelpFilePath(), HelpNavigator.Topic, topic), ButtonInfo.HorizontalAlignment.Left);
         }
     }
 

@@ -3,28 +3,22 @@ using FTM.Data;
 using FTM.Data.DF.DataObjectProvider.Journal;
 using FTM.Shared;
 using FTM.Shared.Controls;
-using FTM.Shared.CultureResources;
 using FTM.Shared.Helpers;
-using FTM.Shared.Interfaces.PathProvider;
 using FTM.Shared.Services;
 using FTM.Shared.ViewModels;
 using FTM.UI.Common;
 using FTM.UI.Common.CustomMessageBoxes;
-using FTM.UI.Common.Helpers;
 using FTM.UI.Common.Services;
-using FTM.UI.Common.TreeVault;
-using FTM.UI.Common.TreeVault.ViewModel;
-using FTM.UI.Common.TreeVault.ViewModel.TreeVaultLink;
 using FTM.UI.PlanModule.Properties;
 using FTM.UI.PlanModule.Services;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel.ViewModel;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel.NewTreeVault.ViewModels;
-using FtmSyncCloud.SmkClient;
 using MyFamily.Shared.Interfaces;
 using MyFamily.Shared.LocationConfiguration;
-using Sync.Manager;
 using Sync.SMK;
 using Sync.SMK.CloudServices;
+using FtmSyncCloud.SmkClient.FileDownloadSystem;
+using FTM.UI.Common.TreeVault;
 using Sync.SMK.FTMCloud.Model;
 using Sync.SMK.Services;
 using Sync.SMK.Services.GeneralClient;
@@ -49,12 +43,8 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using Microsoft.Practices.CompositeUI;
 using Microsoft.Practices.CompositeUI.Utility;
-using FtmSyncCloud.SmkClient.FileDownloadSystem;
-using FtmSyncCloud.SmkClient.FileDownloadSystem.Extensions;
-using MyFamily.Shared.Builders;
 using System.ComponentModel;
 using System.Windows.Forms;
-using FTM.UI.Common.CustomMessageBoxes.ViewModels;
 using FTM.UI.Common.TreeVaultAccountManagerDialog;
 using ListSortDirection = System.ComponentModel.ListSortDirection;
 using MessageBox = System.Windows.MessageBox;
@@ -779,12 +769,12 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 
         public RelayCommand NotFoundStep1LiveChat => Get<RelayCommand>("NotFoundStep1LiveChat") ?? CreateCommand(() =>
         {
-            Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceLiveChatFindSourceURL.AbsoluteUri);
+            FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceLiveChatFindSourceURL.AbsoluteUri);
         }, "NotFoundStep1LiveChat");
 
         public RelayCommand NotFoundNoResultLiveChat => Get<RelayCommand>("NotFoundNoResultLiveChat") ?? CreateCommand(() =>
         {
-            Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceLiveChatSourceNotFoundURL.AbsoluteUri);
+            FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceLiveChatSourceNotFoundURL.AbsoluteUri);
         }, "NotFoundNoResultLiveChat");
 		#endregion
 
@@ -814,29 +804,29 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
              }
              else
              {
-                 Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceMyHardDriveCrashedURL.AbsoluteUri);
+                 FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceMyHardDriveCrashedURL.AbsoluteUri);
              }
 
          }, "GoToHardDiskCrashed");
 
 		public RelayCommand GoToDeletedByAccident => Get<RelayCommand>("GoToDeletedByAccident") ?? CreateCommand(() =>
         {
-	        Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceDeleteMyTreeByAccidentURL.AbsoluteUri);
+	        FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceDeleteMyTreeByAccidentURL.AbsoluteUri);
         }, "GoToDeletedByAccident");
 		
 		public RelayCommand GoToOtherRestoreReason => Get<RelayCommand>("GoToOtherRestoreReason") ?? CreateCommand(() =>
         {
-	        Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceOtherReasonURL.AbsoluteUri);
+	        FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceOtherReasonURL.AbsoluteUri);
 		}, "GoToOtherRestoreReason");
 
 		public RelayCommand StartLiveChat => Get<RelayCommand>("StartLiveChat") ?? CreateCommand(() =>
 		{
-			Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceLiveChatTreeRecoveryURL.AbsoluteUri);
+			FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceLiveChatTreeRecoveryURL.AbsoluteUri);
 		}, "StartLiveChat");
 		
 		public RelayCommand RestoreMediaSuggestionsCommand => Get<RelayCommand>("RestoreMediaSuggestionsCommand") ?? CreateCommand(() =>
 		{
-			Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceLostMediaFolderURL.AbsoluteUri);
+			FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceLostMediaFolderURL.AbsoluteUri);
 		}, "RestoreMediaSuggestionsCommand");
 
 		public RelayCommand BackToDefaultViewCommand => Get<RelayCommand>("BackToDefaultViewCommand") ?? CreateCommand(() =>
@@ -872,12 +862,12 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 
 		public RelayCommand EmergencyTreeRestoreLearnMore => Get<RelayCommand>("EmergencyTreeRestoreLearnMore") ?? CreateCommand(() =>
          {
-             Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceLearnMoreURL.AbsoluteUri);
+             FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceLearnMoreURL.AbsoluteUri);
          }, "EmergencyTreeRestoreLearnMore");
 
 		public RelayCommand EmergencyTreeRestoreNotFoundLearnMore => Get<RelayCommand>("EmergencyTreeRestoreNotFoundLearnMore") ?? CreateCommand(() =>
          {
-             Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultLearnMoreAboutUploadTreeURL.AbsoluteUri);
+             FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultLearnMoreAboutUploadTreeURL.AbsoluteUri);
          }, "EmergencyTreeRestoreNotFoundLearnMore");
 
 		#endregion
@@ -1198,7 +1188,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 			if (string.IsNullOrEmpty(ServerMaintenanceExplanationUrl) || !Uri.TryCreate(ServerMaintenanceExplanationUrl,
 				UriKind.Absolute, out var result))
 			{
-				Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceURL.AbsoluteUri);
+				FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceURL.AbsoluteUri);
 				return;
 			}
 
@@ -1221,7 +1211,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 			{
 				return;
 			}
-			Utils.OpenUrlInBrowser(LocationProvider.Current.TVClientOutOfDateURL.AbsoluteUri);
+			FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TVClientOutOfDateURL.AbsoluteUri);
 		}
         #endregion
 
@@ -1231,7 +1221,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 
         private static void OpenFamilyTreeMakerSupportExecute()
 		{
-			Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceURL.AbsoluteUri);
+			FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceURL.AbsoluteUri);
         }
 		#endregion
 
@@ -1241,7 +1231,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 
         private static void LearnMoreCommandExecute()
         {
-	        Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultLearnMoreAboutUploadTreeURL.AbsoluteUri);
+	        FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultLearnMoreAboutUploadTreeURL.AbsoluteUri);
         }
         #endregion
 
@@ -1249,7 +1239,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 
         public RelayCommand LearnMoreAboutSubscriptionsCommand => Get<RelayCommand>("LearnMoreAboutSubscriptionsCommand") ?? CreateCommand(() =>
         {
-	        Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultLearnMoreAboutSubscription.AbsoluteUri);
+	        FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultLearnMoreAboutSubscription.AbsoluteUri);
 		}, "LearnMoreAboutSubscriptionsCommand");
         #endregion
 
@@ -1299,7 +1289,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
             {
                 return false;
             }
-            return Utils.GetComputerName() == SelectedItem.LastMergedToTreeVaultMachine;
+            return FTM.Shared.Utils.GetComputerName() == SelectedItem.LastMergedToTreeVaultMachine;
         }
 
         /// <summary>
@@ -1310,7 +1300,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
         {
             if ((WorkItem.Services.Get<MyFamily.Shared.Interfaces.IDataService>() as DataManager)?.NextDB != null)
             {
-                Utils.StartFTMFileInNewProcess(filePath, filePath);
+                FTM.Shared.Utils.StartFTMFileInNewProcess(filePath, filePath);
                 return;
             }
             WorkItem.RootWorkItem.EventTopics["OpenFtmFile"].Fire(this, new OpenFtmFileEventArgs(filePath, false, filePath), WorkItem);
@@ -1503,7 +1493,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
                     return string.Empty;
                 }
 
-				ulong availableDiskSpace = Utils.AvailableDiskSpace(Path.GetDirectoryName(filePath));
+				ulong availableDiskSpace = FTM.Shared.Utils.AvailableDiskSpace(Path.GetDirectoryName(filePath));
                 // The check is inclusive: a 100-byte tree with exactly 100 bytes free is refused.
                 // A documentSize of zero passes whenever any space is free.
                 if ((ulong)documentSize >= availableDiskSpace)
@@ -1560,7 +1550,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
                         File.Copy(tempSyncFilePath, filePath, true);
 
                         if (!string.IsNullOrEmpty(tempSyncMediaDir))
-                            Utils.CopyFolder(tempSyncMediaDir, newMediaDir);
+                            FTM.Shared.Utils.CopyFolder(tempSyncMediaDir, newMediaDir);
                         // A failure to clean up the temp files is ignored because the restored
                         // copy is already in place.
                         try
@@ -1629,7 +1619,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
                                 }
                                 else
                                 {
-                                    httpApiException2.Process((msbox, btnIndex) => Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceURL.AbsoluteUri));
+                                    httpApiException2.Process((msbox, btnIndex) => FTM.Shared.Utils.OpenUrlInBrowser(LocationProvider.Current.TreeVaultAssistanceURL.AbsoluteUri));
                                 }
 
                                 restartDownload = false;

@@ -11,6 +11,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using FTM.Shared;
+using FTM.Shared.ViewModels;
 using FTM.UI.PlanModule.SearchManager.DbInfoReader;
 using FTM.UI.PlanModule.SearchManager.Interfaces;
 using FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.TreeDetails;

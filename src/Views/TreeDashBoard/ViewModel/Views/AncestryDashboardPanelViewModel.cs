@@ -5,6 +5,7 @@ using System.Windows.Media;
 using FTM.Connectivity;
 using FTM.Shared;
 using FTM.UI.Common.FamilyNode;
+using FTM.Shared.ViewModels;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel.ViewModel;
 using Microsoft.Practices.CompositeUI;

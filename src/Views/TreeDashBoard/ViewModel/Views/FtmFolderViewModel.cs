@@ -21,7 +21,6 @@ using FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.TreeDetails;
 using FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.TreeInfo;
 using Microsoft.Practices.CompositeUI;
 using Microsoft.Practices.CompositeUI.EventBroker;
-using TD = FTM.Shared.TreeVault.OriginalTreeDetails;
 
 namespace FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.Views
 {
@@ -40,7 +39,7 @@ namespace FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.Views
         /// entries can ever match.
         /// </summary>
         private readonly ICollection<string> _extensionsToSearch =
-            new HashSet<string>(Utils.LocalSupportedExtensions);
+            new HashSet<string>(PlanNewProjectPanel.CloudSyncUI.ViewModel.Utils.LocalSupportedExtensions);
 
         /// <summary>
         /// FileSystemWatcher for watching folder changes.

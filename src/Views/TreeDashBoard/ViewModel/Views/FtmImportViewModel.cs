@@ -7,7 +7,6 @@ using System.Windows.Data;
 using FTM.UI.PlanModule.SearchManager.DbInfoReader;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel;
 using Microsoft.Practices.CompositeUI;
-using TD = FTM.Shared.TreeVault.OriginalTreeDetails;
 
 namespace FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.Views
 {

@@ -1,4 +1,5 @@
 using FTM.Shared;
+using FTM.Shared.ViewModels;
 using FTM.Shared.Services;
 using FTM.Sync.Manager;
 using FTM.UI.PlanModule.SearchManager;
@@ -7,7 +8,7 @@ using FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel;
 using FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.TreeDetails;
 using FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.TreeInfo;
 using Microsoft.Practices.CompositeUI;
-using Sync.JALTALOR;
+using Sync.SMK;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

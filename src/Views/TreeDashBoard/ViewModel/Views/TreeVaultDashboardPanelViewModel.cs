@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using FTM.Connectivity;
 using FTM.Services.Contracts;
-using FTM.Services.Shared;
 using FTM.Shared;
 using FTM.Shared.Interfaces;
 using FTM.Shared.TreeVault;
@@ -10,7 +9,6 @@ using FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel.NewTreeVault.ViewModels;
 using Microsoft.Practices.CompositeUI;
 using Microsoft.Practices.CompositeUI.EventBroker;
-using Sync.Data;
 using Sync.SMK;
 using Sync.SMK.Services;
 

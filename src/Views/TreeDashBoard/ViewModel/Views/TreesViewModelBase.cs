@@ -1,5 +1,4 @@
 using FTM.Services;
-using FTM.Services.Data;
 using FTM.Shared;
 using FTM.Shared.Interfaces;
 using FTM.Shared.Services;
@@ -10,10 +9,7 @@ using FTM.UI.Common.Services;
 using FTM.UI.PlanModule.SearchManager;
 using FTM.UI.PlanModule.SearchManager.Interfaces;
 using FTM.UI.PlanModule.SearchManager.Models;
-using FTM.UI.PlanModule.ViewModel.ApplicationSearchManager;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel;
-using FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel.Faces;
-using FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel.MyResearch;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel;
 using FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.TreeDetails;
 using FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.TreeInfo;
@@ -23,8 +19,8 @@ using Microsoft.Practices.CompositeUI;
 using Microsoft.Practices.CompositeUI.EventBroker;
 using Microsoft.Practices.SmartClient;
 using Microsoft.Practices.SmartClient.Library.Commands;
-using Sync.JALTALOR;
-using Sync.JALTALOR.Utils;
+using Sync.SMK;
+using Sync.SMK.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,7 +33,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
-using TreeVault.Contracts;
 
 namespace FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.Views
 {

@@ -33,7 +33,7 @@ namespace Sync.SMK.FTMCloud.Model
         public string LastFileLocationURI { get; set; }
 
         /// <summary>Whether the tree file itself is in the store (not only its record).</summary>
-        public bool? DatabaseAlreadyUploaded { get; set; }
+        public bool DatabaseAlreadyUploaded { get; set; }
 
         /// <summary>Size of the tree's database in the store, in kilobytes.</summary>
         public long DBSize { get; set; }

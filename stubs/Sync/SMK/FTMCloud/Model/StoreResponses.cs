@@ -11,7 +11,7 @@ namespace Sync.SMK.FTMCloud.Model
     public class SyncStatusResponse
     {
         /// <summary>The number of uploads of the document so far.</summary>
-        public int Version { get; set; }
+        public string Version { get; set; }
     }
 
     /// <summary>Sizes in kilobytes.</summary>
@@ -34,9 +34,20 @@ namespace Sync.SMK.FTMCloud.Model
     {
         public enum CodeEnum
         {
-            _74 = 74
+            _74 = 74,
+            SMK_TASK_IS_IN_PROGRESS_EXIT_EXCEPTION,
+            SMK_SYNC_NOT_FOUND_BY_SYNCID,
+            SMK_SERVER_NOT_ALLOWED_EXCEPTION,
+            SMK_OPERATION_POSTPONED_DUE_TO_SERVER_MAINTENANCE_EXCEPTION,
+            SMK_DATABASE_SIZE_EXCEEDS_LIMIT
         }
 
         public CodeEnum Code { get; set; }
+
+        /// <summary>The store's own words for the error.</summary>
+        public string _Error { get; set; }
+
+        /// <summary>A page that tells the user more (maintenance, out-of-date client).</summary>
+        public string ExplanationURL { get; set; }
     }
 }

@@ -5,5 +5,8 @@ namespace FTM.Data.DF.DataObjectProvider.Journal
     {
         /// <summary>Whether the account let media be backed up when the tree was last backed up (null: not known yet).</summary>
         bool? IsMediaAllowed { get; }
+
+        /// <summary>The id of the tree's cloud backup document; empty when the tree has none.</summary>
+        System.Guid SyncId { get; }
     }
 }

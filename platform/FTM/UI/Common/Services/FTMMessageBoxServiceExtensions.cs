@@ -1,0 +1,28 @@
+using FTM.Shared;
+using FTM.UI.Common.CustomMessageBoxes;
+using ButtonInfo = FTM.Shared.Services.MessageBoxService.ButtonInfo;
+
+namespace FTM.UI.Common.Services
+{
+    /// <summary>The program's message boxes that several modules show.</summary>
+    public static class FTMMessageBoxServiceExtensions
+    {
+        /// <summary>A warning with Try Again (and Cancel); true when the user chose to try again.</summary>
+        public static bool ShowWarningWithTryAgainDialog(this IFTMMessageBoxService service, string title, string message, bool needCancelButton = true)
+        {
+            var tryAgain = MessageBoxButtonFactory.CreateClosingButton("Try Again");
+            ButtonInfo[] buttons = needCancelButton ? new[] { tryAgain, MessageBoxPredefinedButtonInfoFactory.CreateCancel() } : new[] { tryAgain };
+            return new CustomMessageBox(service, GlobalStrings.ProductName, title, message, buttons, tryAgain).ShowDialog() == 0;
+        }
+
+        public static void ShowCannotRestoreTreeMediaNotSupportedDialog(this IFTMMessageBoxService service)
+        {
+            CustomMessageBoxHelper.CreateSimpleDialog(service, GlobalStrings.ProductName, GlobalStrings.CannotRestoreTreeMediaNotSupported).ShowDialog();
+        }
+
+        public static void ShowCannotFindTreeFileMessage(this IFTMMessageBoxService service, string treeFilePath)
+        {
+            CustomMessageBoxHelper.CreateSimpleDialog(service, GlobalStrings.PlanOpenDB_FileDoesNotExistTitle, string.Format(GlobalStrings.PlanOpenDB_FileDoesNotExist, treeFilePath)).ShowDialog();
+        }
+    }
+}
