@@ -2,15 +2,18 @@ using System;
 using System.Windows.Forms;
 using FTM.Connectivity;
 using FTM.Services;
+using FTM.Shared;
 using FTM.Shared.Controls.ResearchService;
 using FTM.Shared.Services;
 using FTM.UI;
+using FTM.UI.Common.Services;
 using FTM.UI.PlanModule.Views.WeatherChecker;
 using Microsoft.Practices.CompositeUI;
 using Microsoft.Practices.CompositeUI.WinForms;
 using Microsoft.Practices.SmartClient.Library;
 using Sync.SMK;
 using Sync.SMK.FTMCloud;
+using Sync.SMK.Services;
 
 namespace FTM
 {
@@ -40,12 +43,15 @@ namespace FTM
         public static WorkItem CreateRootWorkItem(MainForm form)
         {
             WorkItem root = new WorkItem();
+            FTMApplicationContext.Instance.MainForm = form;
             root.Services.Add<IWorkItemActivationService>(new WorkItemActivationService());
             root.Services.Add<ISyncService>(new FTM.Sync.Composite.SyncManager());
             root.Services.Add<IConnectionManager>(root.Items.AddNew<ConnectionManager>());
             root.Services.Add<ILocatorService>(new LocatorService());
             root.Services.AddNew<WeatherChecker, IWeatherChecker>();
             root.Services.Add<ICloudSyncService>(new CloudSyncService());
+            root.Services.Add<ITreeDownloadAggregatorService>(new TreeDownloadAggregatorService());
+            root.Services.AddNew<TreeVaultSharingService, ITreeVaultSharingService>();
             root.Services.Add<IFamilySearchService>(new FamilySearchService());
             root.Workspaces.Add(form.Workspace, MainWorkspace);
             root.Workspaces.Add(new WindowWorkspace(form), ModalWindows);

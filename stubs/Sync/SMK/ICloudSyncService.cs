@@ -50,6 +50,9 @@ namespace Sync.SMK
         Task<DocumentStatusResponse> GetDocumentStatus(TimeSpan maxAge, CancellationToken cancellationToken = default(CancellationToken));
 
         Task<SyncStatusResponse> GetSyncStatus(TimeSpan maxAge, CancellationToken cancellationToken = default(CancellationToken));
+
+        /// <summary>The users the document is shared with.</summary>
+        Task<List<string>> GetGuests();
     }
 
     /// <summary>The signed-in user's subscription (billing).</summary>

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using FTM.Services.Contracts;
-using FTM.Shared.Win;
 
 namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI
 {

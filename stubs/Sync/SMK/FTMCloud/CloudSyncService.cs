@@ -106,6 +106,7 @@ namespace Sync.SMK.FTMCloud
                 stored.DBSize = (new FileInfo(treeFile).Length + 1023) / 1024;
                 stored.MediaSize = (mediaBytes + 1023) / 1024;
                 stored.CreateDate = old?.CreateDate ?? DateTime.UtcNow;
+                stored.Guests = old?.Guests;
                 stored.ModifyDate = DateTime.UtcNow;
                 stored.Version = (old?.Version ?? 0) + 1;
                 File.WriteAllText(document.RecordFile, JsonConvert.SerializeObject(stored));
@@ -137,6 +138,9 @@ namespace Sync.SMK.FTMCloud
             public string TreeFileName { get; set; }
 
             public int Version { get; set; }
+
+            /// <summary>The users the document is shared with (the store's sharing page fills it).</summary>
+            public List<string> Guests { get; set; }
         }
 
         /// <summary>One document of the signed-in user.</summary>
@@ -175,6 +179,11 @@ namespace Sync.SMK.FTMCloud
             public Task<SyncStatusResponse> GetSyncStatus(TimeSpan maxAge, CancellationToken cancellationToken = default(CancellationToken))
             {
                 return Task.Run(() => new SyncStatusResponse { Version = (Read()?.Version ?? 0).ToString() }, cancellationToken);
+            }
+
+            public Task<List<string>> GetGuests()
+            {
+                return Task.Run(() => Read()?.Guests ?? new List<string>());
             }
         }
     }
