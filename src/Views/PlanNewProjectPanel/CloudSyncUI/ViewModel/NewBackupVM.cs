@@ -891,16 +891,15 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
         public RelayCommand DeleteCommand => _deleteCommand ?? (_deleteCommand = new RelayCommand(DeleteExecute, RemoveCanExecute));
 
 		/// <summary>
-		/// Sets IsBusy and _processingExecute before checking the selection. An early return here
-		/// skips the finally block, so both flags stay set.
+		/// Sets IsBusy and _processingExecute once a tree is selected; the finally block clears both.
 		/// </summary>
 		private async void DeleteExecute()
 		{
-			IsBusy = true;
-			_processingExecute = true;
             TreeItem2 treeItem2 = SelectedItem as TreeItem2;
 			if (treeItem2 == null)
 				return;
+			IsBusy = true;
+			_processingExecute = true;
 
             try
 			{
@@ -1031,14 +1030,13 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 				{
 					return;
 				}
-				// _processingExecute is set only after the dialog confirms, and the login is
-				// re-checked because the state may have changed while the dialog was open. That
-				// early return skips the finally block, leaving the flag set.
-				_processingExecute = true;
+				// _processingExecute is set only after the dialog confirms and the login is
+				// re-checked, because the state may have changed while the dialog was open.
 				if (!IsLoggedIn || _cloudService.Documents == null)
 				{
 					return;
 				}
+				_processingExecute = true;
 			}
 			try
 			{
@@ -1727,6 +1725,10 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
             _smkCloudTreeUploadService = WorkItem.Services.Get<ISmkCloudTreeUploadService>();
             _connectionManager = WorkItem.Services.Get<IConnectionManager>();
             _fileSyncSmkCloudService = WorkItem.Services.Get<IFileSyncSmkCloudService>();
+            if (_fileSyncSmkCloudService != null)
+            {
+                _fileSyncSmkCloudService.SyncFinished += OnSyncSmkCloudService_SyncFinished;
+            }
             UserProfileService = _cloudService.GetUserProfileService();
             if (UserProfileService != null)
             {
@@ -2139,8 +2141,8 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 
 	        // Only documents whose database is already uploaded are listed. CreateSnapshotTask
 	        // returns null for documents without a name or sync id, or for documents that fail to
-	        // load, so the result can contain nulls.
-	        return docs.Where(d => d.DatabaseAlreadyUploaded).Select(CreateSnapshotTask).ToArray();
+	        // load; those are left out.
+	        return docs.Where(d => d.DatabaseAlreadyUploaded).Select(CreateSnapshotTask).Where(item => item != null).ToArray();
 		}
 
         /// <summary>
