@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -6,12 +7,14 @@ using System.Windows.Forms;
 using FTM.Data;
 using FTM.Data.DB;
 using FTM.Data.NextDB;
+using FTM.Shared;
 using FTM.UI.PlanModule.Views.PlanNewProjectPanel.NewTreeVault.ViewModels;
 using Microsoft.Practices.CompositeUI;
 using MyFamily.Shared.Interfaces;
 using Sync.SMK;
 using Sync.SMK.FTMCloud;
 using Sync.SMK.FTMCloud.Model;
+using Sync.SMK.Services;
 using Xunit;
 
 namespace FTM.Tests.Cloud
@@ -68,6 +71,46 @@ namespace FTM.Tests.Cloud
                 Pump(() => indicator.Usage == 0);
                 Assert.Equal(0, indicator.Usage);
                 indicator.Dispose();
+                root.Terminate();
+            }
+        }
+
+        /// <summary>
+        /// The restore of NewBackupVM, step by step: its view model needs WPF as it is made (its sort view), so the
+        /// steps it takes are run here: the download through the program's aggregator into temporary files, the copy
+        /// to the chosen place, and the open through OpenFtmFile with the link path.
+        /// </summary>
+        [Fact]
+        public void ARestoredBackupIsATreeFileWithTheSamePeople()
+        {
+            string file = Path.Combine(_folder, "Smith.ftm");
+            CreateTree(file, "Ann /Smith/", "John /Smith/");
+            string target = Path.Combine(_folder, "Restored", "Smith.ftm");
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+
+            using (MainForm form = new MainForm())
+            {
+                WorkItem root = Program.CreateRootWorkItem(form);
+                ICloudSyncService cloud = root.Services.Get<ICloudSyncService>();
+                string id = cloud.Documents.UploadDocument(new DocumentGetResponse { DocName = "Smith" }, file, null, CancellationToken.None).Result.SyncId;
+                var aggregator = root.Services.Get<ITreeDownloadAggregatorService>();
+                var events = new List<string>();
+                aggregator.DownloadStarted += (sender, e) => events.Add("started " + e.Data);
+                aggregator.DownloadFinished += (sender, e) => events.Add("finished " + e.Data);
+
+                string tempFile = FileUtils.CreateTempFile("Smith", ".ftm"), tempMedia = FileUtils.GetNextTempDir(true);
+                aggregator.CreateDownloadService(cloud.Documents.GetDocument(id), tempFile, tempMedia, null, false).DownloadAsync(true).Wait();
+                File.Copy(tempFile, target, true);
+                File.Delete(tempFile);
+                Directory.Delete(tempMedia, true);
+                root.EventTopics["OpenFtmFile"].Fire(this, new OpenFtmFileEventArgs(target, false, target), root);
+
+                Assert.Equal(new[] { "started " + id, "finished " + id }, events);
+                Assert.False(aggregator.HasAnyDownloads);
+                IDataService data = root.Services.Get<IDataService>();
+                Assert.Equal(target, data.FileName);
+                Assert.Equal(new[] { "Ann /Smith/", "John /Smith/" }, ((DataManager)data).People.GetAll().Select(p => p.Name.Text).OrderBy(n => n));
+                root.Commands["CloseFtmDatabase"].Execute();
                 root.Terminate();
             }
         }
