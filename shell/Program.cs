@@ -34,6 +34,8 @@ namespace FTM
             using (MainForm form = new MainForm())
             {
                 WorkItem root = CreateRootWorkItem(form);
+                if (args.Length > 0)
+                    root.EventTopics["OpenFtmFile"].Fire(null, new OpenFtmFileEventArgs(args[0], false, args.Length > 1 ? args[1] : null), root);
                 Application.Run(form);
                 root.Terminate();
             }
