@@ -10,7 +10,7 @@ namespace FTM.Shared.ViewModels
     {
         private readonly Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
 
-        /// <summary>Runs the action on the view's thread: at once when called there, else queued.</summary>
+        /// <summary>Runs the action on the view's thread and returns when it has run (callers read what it found).</summary>
         protected void Execute(Action action)
         {
             if (_dispatcher.CheckAccess())
@@ -19,7 +19,7 @@ namespace FTM.Shared.ViewModels
             }
             else
             {
-                _dispatcher.BeginInvoke(action);
+                _dispatcher.Invoke((Delegate)action);
             }
         }
 
