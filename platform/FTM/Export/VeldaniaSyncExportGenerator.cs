@@ -13,7 +13,7 @@ namespace FTM.Export
     public class VeldaniaSyncExportProvider : ExportProvider
     {
         /// <summary>The tree in the sync model, made by the last export.</summary>
-        public Identity Project { get; protected set; }
+        public Project Project { get; protected set; }
 
         protected override string EntryExtension => "xml";
 

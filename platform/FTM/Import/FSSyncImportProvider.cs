@@ -7,6 +7,7 @@ using FTM.Data.NextDB;
 using FTM.Shared;
 using FTM.Sync.ATM3;
 using FTM.Sync.Data;
+using Date = MyFamily.Shared.Date;
 using MyFamily.Shared;
 using MyFamily.Shared.Interfaces;
 using TableID = FTM.Data.NextDB.NextDbUtil.TableID;

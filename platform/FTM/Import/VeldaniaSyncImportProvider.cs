@@ -9,6 +9,7 @@ using FTM.Data.NextDB;
 using FTM.Services;
 using FTM.Shared;
 using FTM.Sync.Data;
+using Date = MyFamily.Shared.Date;
 using FTM.Sync.Shared;
 using FTM.Sync.Shared.API3;
 using MyFamily.Shared;

@@ -18,7 +18,7 @@ namespace FTM.Sync.Shared
             Instance = null;
         }
 
-        public void WriteZip(long projectId, IDictionary<string, string> extraData, Func<int, bool> progress)
+        public void WriteZip(string projectId, IDictionary<string, string> extraData, Func<int, bool> progress)
         {
             throw new NotSupportedException("The sync's project data is not written by this build.");
         }
