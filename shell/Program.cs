@@ -52,6 +52,7 @@ namespace FTM
             root.Items.Add(form);
             root.Items.AddNew<TreeFileController>();
             root.Items.AddNew<TreeBackupController<FTM.UI.PlanModule.BackupFileController>>();
+            root.Items.AddNew<InitialSyncController>().CreateDialog = () => new FTM.UI.PlanModule.BulkUploadProgressDialog(false, root.Services.Get<FTM.Shared.Services.IMessageBoxService>());
             root.Activate();
             return root;
         }

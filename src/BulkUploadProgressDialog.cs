@@ -18,7 +18,7 @@ using FTM.Shared;
 using FTM.Shared.Controls;
 using FTM.Shared.Services;
 using FTM.Shared.SyncService;
-using FTM.Shared.Utils;
+using static FTM.Shared.Utils;
 using FTM.Sync.Data;
 using FTM.Sync.Manager;
 using FTM.Sync.Shared;
@@ -43,7 +43,7 @@ namespace FTM.UI.PlanModule
   {
     private Guid _projectId;
     private DataManager _dataManager;
-    private AcomSyncExportGenerator _exporter;
+    private VeldaniaSyncExportGenerator _exporter;
     private ISyncService _syncService;
     private SyncManager _syncManager;
     private ITransferService _transferService;
@@ -140,7 +140,7 @@ namespace FTM.UI.PlanModule
       {
       }
 
-      _exporter = new AcomSyncExportGenerator();
+      _exporter = new VeldaniaSyncExportGenerator();
       _exporter.GenerateProjectOnly = true;
       _exporter.IncludeGUID = true;
       _exporter.SyncManager = _syncManager;

@@ -143,7 +143,7 @@ namespace FTM.UI.PlanModule
         }
 
         /// <summary>Starts a new current step: its text, length and bar style.</summary>
-        public void SetupCurrentProgress(string text, int maximum, ProgressBarStyle style)
+        public void SetupCurrentProgress(string text, int maximum, ProgressBarStyle style = ProgressBarStyle.Blocks)
         {
             _stepText = text ?? string.Empty;
             _stepMax = Math.Max(1, maximum);

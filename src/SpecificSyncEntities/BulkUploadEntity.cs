@@ -3,13 +3,12 @@ using FTM.Data.DB;
 using FTM.Data.NextDB;
 using FTM.Services;
 using FTM.Shared;
-using FTM.Shared.PowerManagment;
+using static FTM.Shared.PowerManagment;
 using FTM.Sync.Data;
 using FTM.Sync.Manager;
 using FTM.Sync.Manager.SpecificSyncEntities;
 using FTM.Sync.Shared;
 using FTM.Sync.Shared.API3;
-using FTM.UI.Common.Shared;
 using Sync.ATM3;
 using Sync.ATM3.JSON;
 using Sync.ATM3.Model;
@@ -21,6 +20,7 @@ using System.Threading.Tasks;
 using WebServiceProxies;
 using WebServiceProxies.API3;
 using WebServiceProxies.API3.Exception;
+using ServiceProvider = WebServiceProxies.API3.ServiceProvider;
 using Person = FTM.Sync.Data.Person;
 
 namespace FTM.UI.PlanModule.SpecificSyncEntities
@@ -658,7 +658,7 @@ namespace FTM.UI.PlanModule.SpecificSyncEntities
 
             syncState.HintsSyncState = HintsSyncState.Completed;
             syncState.IsSyncing = true;
-            syncState.Status = new FTM.Services.SyncStatus
+            syncState.Status = new FTM.Shared.SyncStatus
             {
                 State = SyncState.Completed,
             };

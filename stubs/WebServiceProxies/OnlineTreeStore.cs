@@ -101,6 +101,50 @@ namespace WebServiceProxies
             }
         }
 
+        /// <summary>Reads a tree, changes it and stores it (stamped as modified) in one step; null when there is no such tree.</summary>
+        public static T ChangeTree<T>(long treeId, Func<OnlineTree, T> change) where T : class
+        {
+            lock (Lock)
+            {
+                var tree = GetTree(treeId);
+                if (tree == null)
+                    return null;
+                T result = change(tree);
+                tree.DateModified = DateTime.UtcNow;
+                Write(tree);
+                return result;
+            }
+        }
+
+        /// <summary>Whether the service refuses requests of that kind (a file "refuse" lists the kinds, one a line).</summary>
+        public static bool Refuses(string kind)
+        {
+            string path = Path.Combine(Folder, "refuse");
+            return File.Exists(path) && File.ReadAllLines(path).Contains(kind);
+        }
+
+        /// <summary>Keeps an uploaded media file until a tree takes it; returns its ID.</summary>
+        public static string UploadMedia(string file)
+        {
+            CheckAvailable();
+            string id = Guid.NewGuid().ToString("N") + Path.GetExtension(file);
+            File.Copy(file, Path.Combine(Directory.CreateDirectory(Path.Combine(Folder, "uploads")).FullName, id));
+            return id;
+        }
+
+        /// <summary>Moves an uploaded media file into a tree's media folder (once); false when there is no such upload.</summary>
+        public static bool TakeUploadedMedia(string mediaId, long treeId)
+        {
+            string source = Path.Combine(Folder, "uploads", mediaId ?? "");
+            string target = Path.Combine(Directory.CreateDirectory(MediaFolder(treeId)).FullName, mediaId ?? "");
+            if (File.Exists(target))
+                return true;
+            if (string.IsNullOrEmpty(mediaId) || !File.Exists(source))
+                return false;
+            File.Copy(source, target);
+            return true;
+        }
+
         /// <summary>Sets (null: removes) one attribute of a tree, leaving its modification date as it is.</summary>
         public static void SetAttribute(long treeId, string key, string value)
         {

@@ -54,7 +54,7 @@ namespace FTM.Export
     /// </summary>
     public class GedcomExportProvider : ExportProvider
     {
-        private static readonly Dictionary<FactTypeID, string> Tags = new Dictionary<FactTypeID, string>
+        internal static readonly Dictionary<FactTypeID, string> Tags = new Dictionary<FactTypeID, string>
         {
             [FactTypeID.Birth] = "BIRT", [FactTypeID.Death] = "DEAT", [FactTypeID.Burial] = "BURI", [FactTypeID.Christening] = "CHR",
             [FactTypeID.Baptism] = "BAPM", [FactTypeID.Cremation] = "CREM", [FactTypeID.Residence] = "RESI", [FactTypeID.Occupation] = "OCCU",

@@ -19,23 +19,6 @@ using TableID = FTM.Data.NextDB.NextDbUtil.TableID;
 
 namespace FTM.Import
 {
-    /// <summary>A step of an import (its text, the records it has and how its bar looks), or a new text of the step.</summary>
-    public class ProcessEventArgs : EventArgs
-    {
-        public ProcessEventArgs(string processText, int totalCount = 0, ProgressBarStyle progressStyle = ProgressBarStyle.Blocks)
-        {
-            ProcessText = processText;
-            TotalCount = totalCount;
-            ProgressStyle = progressStyle;
-        }
-
-        public string ProcessText { get; }
-
-        public int TotalCount { get; }
-
-        public ProgressBarStyle ProgressStyle { get; }
-    }
-
     /// <summary>
     /// Writes a downloaded online tree into a new tree: repositories, sources, media, people with their names,
     /// sex and facts (with their citations and media links), and families with their children. It keeps which

@@ -47,7 +47,9 @@ namespace FTM.Shared
     {
         UserStarted,
         TreeShare,
-        InitialDownload
+        InitialDownload,
+        Upload,
+        BulkUpload
     }
 
     /// <summary>Where a sync has got to.</summary>
@@ -58,7 +60,8 @@ namespace FTM.Shared
         Downloading,
         Downloaded,
         Completed,
-        Aborted
+        Aborted,
+        Success
     }
 
     /// <summary>Where a sync has got to, and how far (percent).</summary>

@@ -273,6 +273,26 @@ namespace FTM.Shared
         public static string TreeFilters_TreeVaultLinked => "Backed up to the cloud";
         public static string TreeFilters_Backups => "Backup files";
 
+        public static string UploadProgress => "Upload Tree";
+        public static string UploadingToAncestryFromFTM => "Uploading your tree to the online tree service";
+        public static string UploadingFTMTreeToAncestry => "Uploading your tree file to a new online tree";
+        public static string PreparingDataToBeUploadedToAncestry => "Preparing the data to upload";
+        public static string ConnectingToServers => "Connecting to the online tree service";
+        public static string UploadingMediaFiles => "Uploading media files";
+        public static string UploadMediaFilesFormatter => "Uploading media files: {0} of {1}";
+        public static string CreatingYourFamilyTreeOnAncestry => "Creating your online tree";
+        public static string BulkUploadAttachingMedia => "Adding the media to the online tree";
+        public static string UploadingDataToAncestry => "Uploading data";
+        public static string BulkUploadCreateEmptyPeople => "Creating people: {0} of {1}";
+        public static string BulkUploadCitations => "Uploading citations: {0} of {1}";
+        public static string BulkUploadPeople => "Uploading {2}: {0} of {1}";
+        public static string CancelUploading => "Cancelling the upload";
+        /// <summary>The given name of the people an upload makes before it sends their data (left-over ones are removed by that name).</summary>
+        public static string UploadingPersonFakePrefix => "FTMUploadPlaceholder";
+        public static string AnErrorOccurredDuringDataExportInitialization => "An error occurred while preparing the tree for the upload.";
+        public static string AnErrorOccurredDuringTheDataExportProcessFromFTM => "An error occurred while reading the tree for the upload.";
+        public static string AnErrorOccurredDuringTheDataUploadToAncestry => "An error occurred while uploading the tree. The online tree was not made.";
+
         /// <summary>Looks texts up by name (for keys built at run time, e.g. "TreeFilters_" + a filter); null for an unknown name.</summary>
         public static System.Resources.ResourceManager ResourceManager { get; } = new GlobalStringsResourceManager();
 

@@ -94,6 +94,18 @@ namespace FTM.Shared
             }
         }
 
+        /// <summary>Starts count tasks that each run the action (which takes its work from a shared queue); the caller waits for them.</summary>
+        public static System.Threading.Tasks.Task[] RunParallelTasksWithAction(Action action, int count)
+        {
+            return Enumerable.Range(0, Math.Max(1, count)).Select(_ => System.Threading.Tasks.Task.Factory.StartNew(action, System.Threading.Tasks.TaskCreationOptions.LongRunning)).ToArray();
+        }
+
+        /// <summary>The end (exclusive) of the batch of count items from start, within total.</summary>
+        public static int GetEndItem(int start, int count, int total)
+        {
+            return Math.Min(start + count, total);
+        }
+
         /// <summary>The path of a file of that name and extension in the folder that does not exist yet: "name.ext", else "name-1.ext", "name-2.ext"...</summary>
         public static string FindNextAvailableFileName(string folder, string name, string extension, string separator = "-")
         {

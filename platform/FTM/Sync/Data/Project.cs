@@ -25,6 +25,9 @@ namespace FTM.Sync.Data
         /// <summary>When the tree file was last changed.</summary>
         public DateTime ProjectModificationDate { get; set; }
 
+        /// <summary>The tree's sync version when the project was made.</summary>
+        public int ProjectSyncVersion { get; set; }
+
         public List<Person> People { get; } = new List<Person>();
 
         public List<Artifact> Artifacts { get; } = new List<Artifact>();

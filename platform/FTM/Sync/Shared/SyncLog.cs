@@ -13,12 +13,24 @@ namespace FTM.Sync.Shared
         /// <summary>Starts the log of the online tree of that ID (the entries go to Sync_{treeId}.log).</summary>
         public static void CreateSyncLog(long treeId)
         {
+            Open("Sync_" + treeId + ".log");
+        }
+
+        /// <summary>Starts the log of a sync of the tree file of that ID (an upload: the file has no online tree yet), Sync_{projectId}.log.</summary>
+        public static void CreateSyncLog(Guid projectId, DateTime started, SyncType type)
+        {
+            Open("Sync_" + projectId + ".log");
+            AddLogEntry(type + " started " + started.ToString("u"));
+        }
+
+        private static void Open(string name)
+        {
             lock (Lock)
             {
                 Close();
                 string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "FTM", "Logs");
                 Directory.CreateDirectory(folder);
-                _writer = new StreamWriter(Path.Combine(folder, "Sync_" + treeId + ".log"), true) { AutoFlush = true };
+                _writer = new StreamWriter(Path.Combine(folder, name), true) { AutoFlush = true };
             }
         }
 

@@ -55,6 +55,11 @@ namespace FTM.Sync.Shared
             _projects.RemoveAll(p => p.TreeId == state.TreeId);
         }
 
+        public void RemoveProject(long treeId)
+        {
+            _projects.RemoveAll(p => p.TreeId == treeId);
+        }
+
         /// <summary>Writes the record (nothing when read-only).</summary>
         public void SaveChanges()
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using FTM.Shared;
 
 namespace FTM.Sync.Shared
@@ -16,6 +17,12 @@ namespace FTM.Sync.Shared
     {
         public bool AutoUpdate { get; set; }
         public string SyncErrorLogID { get; set; }
+
+        /// <summary>The ID of the last upload, sent with each change it makes.</summary>
+        public string FTMSyncID { get; set; }
+
+        /// <summary>The media the online service does not take (by media ID); they are not sent again.</summary>
+        public List<int> IgnoredMediaIds { get; set; } = new List<int>();
     }
 
     /// <summary>A finished download: its state and the file it wrote.</summary>
@@ -37,7 +44,8 @@ namespace FTM.Sync.Shared
 
     public enum SyncOperation
     {
-        Download
+        Download,
+        Add
     }
 
     public enum ServiceType

@@ -12,6 +12,9 @@ namespace FTM.Sync.Shared
         public long TreeId { get; set; }
         public int BulkAttemptCount { get; set; }
         public int BulkSuccessCount { get; set; }
+
+        /// <summary>The tree file an upload is counted for (Guid.Empty for a download's record).</summary>
+        public Guid FtmId { get; set; }
     }
 
     /// <summary>The download counts of the online trees, kept in a JSON file under the user's application data.</summary>
@@ -33,6 +36,15 @@ namespace FTM.Sync.Shared
             var stats = _stats.FirstOrDefault(s => s.TreeId == treeId);
             if (stats == null && create)
                 _stats.Add(stats = new TreeStats { TreeId = treeId });
+            return stats;
+        }
+
+        /// <summary>The upload counts of the tree file; create adds a zero record when there is none.</summary>
+        public TreeStats FindProject(Guid ftmId, bool create)
+        {
+            var stats = _stats.FirstOrDefault(s => s.FtmId == ftmId && s.TreeId == 0);
+            if (stats == null && create)
+                _stats.Add(stats = new TreeStats { FtmId = ftmId });
             return stats;
         }
 

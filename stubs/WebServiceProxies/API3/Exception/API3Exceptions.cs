@@ -7,12 +7,21 @@ namespace WebServiceProxies.API3.Exception
         public API3ResponseException(string message) : base(message)
         {
         }
+
+        /// <summary>The service answered with that error answer (null: none).</summary>
+        public API3ResponseException(object response) : base("The service answered with an error: " + (response == null ? "no answer" : Newtonsoft.Json.JsonConvert.SerializeObject(response)))
+        {
+        }
     }
 
     /// <summary>The service could not be reached.</summary>
     public class RestServiceProviderException : System.Exception
     {
         public RestServiceProviderException(string message) : base(message)
+        {
+        }
+
+        public RestServiceProviderException(System.Exception inner) : base(inner.Message, inner)
         {
         }
 

@@ -29,6 +29,9 @@ namespace FTM.Data.NextDB.Managers
 
         /// <summary>The name the tree file is being renamed to.</summary>
         string RenameToFileName { get; set; }
+
+        /// <summary>The online tree an upload made and has not finished (empty: none), so a later upload can remove it.</summary>
+        string AncestryTempTree { get; set; }
     }
 
     public interface IDbPersonManager

@@ -90,6 +90,12 @@ namespace FTM.Data.NextDB.SQLite
             set => this["RenameToFileName"] = value;
         }
 
+        public string AncestryTempTree
+        {
+            get => this["AncestryTempTree"];
+            set => this["AncestryTempTree"] = value;
+        }
+
         private int GetInt(string name)
         {
             return int.TryParse(this[name], NumberStyles.Integer, CultureInfo.InvariantCulture, out var value) ? value : 0;

@@ -15,25 +15,4 @@ namespace FTM.Sync.Manager.SpecificSyncEntities
 
         Task<bool> ExecuteAsync(CancellationToken cancellationToken);
     }
-
-    /// <summary>A new text of a step, a step restarted with its bar's range, or the bar's new value.</summary>
-    public class ProcessEventArgs : EventArgs
-    {
-        public ProcessEventArgs(string processText, int value = 0, int maxValue = 0)
-        {
-            ProcessText = processText;
-            Value = value;
-            MaxValue = maxValue;
-        }
-
-        public ProcessEventArgs(int value) : this(null, value)
-        {
-        }
-
-        public string ProcessText { get; }
-
-        public int Value { get; }
-
-        public int MaxValue { get; }
-    }
 }
