@@ -29,7 +29,7 @@ namespace FTM.Sync.Manager
             SetSyncState(state, false);
         }
 
-        /// <summary>Keeps the state; a finished sync that completed is saved (the tree file is then linked).</summary>
+        /// <summary>Keeps the state; a finished sync that completed is saved (the tree file is then linked, and the link recorded in SyncProjects whatever saveProjects says).</summary>
         public void UpdateFtmState(FtmSyncState state, bool syncFinished = false, bool saveProjects = false)
         {
             bool completed = state.Status?.State == SyncState.Completed || state.Status?.State == SyncState.Success;

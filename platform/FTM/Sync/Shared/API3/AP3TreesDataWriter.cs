@@ -6,6 +6,7 @@ using FTM.Sync.Data;
 using Sync.ATM3.Model;
 using WebServiceProxies.API3;
 using Person = FTM.Sync.Data.Person;
+using Sex = FTM.Sync.Data.Sex;
 
 namespace FTM.Sync.Shared.API3
 {
@@ -238,6 +239,8 @@ namespace FTM.Sync.Shared.API3
                         item.Events.Add(Event(fact));
                     }
                 }
+                if (item.Genders.Count == 0)
+                    item.Genders.Add(new GenderItem { Id = "g" + person.Id, V = person.Sex == Sex.Male ? "M" : person.Sex == Sex.Female ? "F" : "U" });
                 foreach (var relationship in person.Relationships.Where(r => r.Role != Role.Child && MapGid.ContainsKey(TempPerson(r.Target))))
                 {
                     var relative = new RelativeItem { Gid = MapGid[TempPerson(relationship.Target)], T = relationship.Role == Role.Father ? "F" : relationship.Role == Role.Mother ? "M" : "S" };
