@@ -17,7 +17,6 @@ using FTM.Services;
 using FTM.Shared;
 using FTM.Shared.Controls;
 using FTM.Shared.Services;
-using FTM.Shared.SyncService;
 using static FTM.Shared.Utils;
 using FTM.Sync.Data;
 using FTM.Sync.Manager;

@@ -15,8 +15,16 @@ namespace WebServiceProxies.API3
 
         public static API3MediaFilesUploader Instance { get; } = new API3MediaFilesUploader();
 
+        /// <summary>The media files of the upload that runs.</summary>
+        public int MediaToUploadCout { get; protected set; }
+
         /// <summary>Raised after each file (from the worker tasks) with the number done so far.</summary>
         public event Action<int> MediaFileProcessed;
+
+        protected void OnMediaFileProcessed(int processedCount)
+        {
+            MediaFileProcessed?.Invoke(processedCount);
+        }
 
         /// <summary>
         /// Uploads the files: successMedias gets each uploaded file's online ID by its media ID, failedMediaIDs
@@ -26,7 +34,8 @@ namespace WebServiceProxies.API3
         public void ProcessUploadMediaToAncestry(ref Project project, List<MediaUploaded> mediaToUpload, List<Tuple<int, System.Exception>> failedMediaIDs,
             Dictionary<string, string> successMedias, Action<int> unsupported, int maxTaskCount, int maxFailCount, CancellationToken cancellationToken = default(CancellationToken))
         {
-            if (mediaToUpload == null || mediaToUpload.Count == 0)
+            MediaToUploadCout = mediaToUpload?.Count ?? 0;
+            if (MediaToUploadCout == 0)
                 return;
             var queue = new Queue<MediaUploaded>(mediaToUpload);
             int done = 0;
@@ -42,15 +51,16 @@ namespace WebServiceProxies.API3
                         media = queue.Dequeue();
                     }
                     var error = Upload(media, unsupported, Math.Max(1, maxFailCount));
+                    int processed;
                     lock (queue)
                     {
                         if (error == null)
                             successMedias[media.Id.ToString()] = media.AmtId;
                         else
                             failedMediaIDs.Add(Tuple.Create(media.Id, error));
-                        done++;
+                        processed = ++done;
                     }
-                    MediaFileProcessed?.Invoke(done);
+                    OnMediaFileProcessed(processed);
                 }
             })).ToArray();
             Task.WaitAll(workers);

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Sync.ATM3.JSON;
+using Sync.ATM3;
 using Sync.ATM3.Model;
 
 namespace WebServiceProxies.API3

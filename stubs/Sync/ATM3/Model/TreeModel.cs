@@ -42,24 +42,6 @@ namespace Sync.ATM3.Model
         }
     }
 
-    /// <summary>Builds Gids: the kinds of record and the temporary Gids of new records.</summary>
-    public static class GidHelper
-    {
-        public const int PersonType = 1030;
-        public const int CitationType = 1040;
-        public const int SourceType = 1050;
-        public const int RepositoryType = 1060;
-        public const int MediaType = 1070;
-        public const int FactType = 1080;
-        public const int TreeType = 1090;
-
-        public static string GenerateTreeGID(long treeId) => treeId + ":" + TreeType + ":" + treeId;
-
-        public static Gid GenerateMemberTreeGID(string treeGid) => new Gid(treeGid);
-
-        public static Gid Create(string id, int type, long treeId) => new Gid(id + ":" + type + ":" + treeId);
-    }
-
     /// <summary>Something a request or an answer carries; ToJson writes it for the log.</summary>
     public abstract class JsonItem
     {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using FTM.Shared;
 using FTM.Sync.Data;
+using Sync.ATM3;
 using Sync.ATM3.Model;
 using WebServiceProxies.API3;
 using Person = FTM.Sync.Data.Person;
