@@ -49,7 +49,9 @@ namespace FTM.Shared
         TreeShare,
         InitialDownload,
         /// <summary>The online tree list was synced.</summary>
-        Tree
+        Tree,
+        Upload,
+        BulkUpload
     }
 
     /// <summary>Where a sync has got to.</summary>
@@ -60,7 +62,8 @@ namespace FTM.Shared
         Downloading,
         Downloaded,
         Completed,
-        Aborted
+        Aborted,
+        Success
     }
 
     /// <summary>Where a sync has got to, and how far (percent).</summary>
