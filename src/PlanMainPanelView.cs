@@ -18,6 +18,7 @@ using Microsoft.Practices.CompositeUI.WinForms;
 using Microsoft.Practices.ObjectBuilder;
 using FTM.UI.PlanModule.Views.PlanProjectTabView;
 using static MyFamily.Shared.TaskExtensions;
+using ProgramSettingsInfoChanged = FTM.UI.Common.ProgramSettingsInfoChanged;
 
 namespace FTM.UI.PlanModule
 {
@@ -508,7 +509,7 @@ namespace FTM.UI.PlanModule
 
         void IPlanMainPanelView.ActivateTab(TabName tab, string importFilename)
         {
-            if (tab == TabName.New)
+            if (tab == TabName.NewProject)
             {
                 DisplayProjectTab(tabNewProject);
                 if (!String.IsNullOrEmpty(importFilename))

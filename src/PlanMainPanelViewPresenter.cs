@@ -5,7 +5,7 @@ using FTM.Data.NextDB;
 using FTM.Services;
 using FTM.Shared;
 using FTM.Shared.Services;
-using FTM.Shared.Utils;
+using static FTM.Shared.Utils;
 using FTM.Sync.Shared;
 using FTM.UI.Common;
 using FTM.UI.Common.AlbumWalkGallery;
@@ -903,7 +903,7 @@ namespace FTM.UI.PlanModule
             else
             {
                 // The date cache is cleared before any open, restore or import action.
-                DateExtensions.ClearDateHash();
+                MyFamily.Shared.DateExtensions.ClearDateHash();
                 var action = FTM.UI.PlanModule.SearchManager.OpenActionUtils.GetOpenActionForFile(fi.Name);
                 switch (action)
                 {
@@ -925,7 +925,7 @@ namespace FTM.UI.PlanModule
                         }
                     case FTM.UI.PlanModule.SearchManager.OpenAction.Import:
                         {
-                            View.ActivateTab(UI.PlanModule.Views.TabName.NewProject, ftmFile);
+                            View.ActivateTab(TabName.NewProject, ftmFile);
                             // Fix Issue 77715: automatically launch Import Wizard
                             ((Microsoft.Practices.SmartClient.Library.Commands.MyCommand)WorkItem.RootWorkItem.Commands["ImportNewDatabase"]).Execute(new FTM.Shared.EventArgs<bool>(false));
                             break;
@@ -985,7 +985,7 @@ namespace FTM.UI.PlanModule
                     dlg.FileName = "";
                     // InitialDirectory is set to the project extension setting here, not to a
                     // folder path.
-                    dlg.InitialDirectory = FTM.Shared.Settings.Default.ProjectExtension;
+                    dlg.InitialDirectory = FTM.Shared.Settings.Default.ProjectFolder;
                 }
 
                 if (dlg.ShowDialog() == DialogResult.OK)
@@ -1539,9 +1539,9 @@ namespace FTM.UI.PlanModule
                 FileInfo fi = new FileInfo(filename);
 
                 // Remove '.FTM' suffix from project name
-                if (-1 != fi.Name.ToUpper().LastIndexOf(GlobalStrings.FTMProjectExtension))
+                if (-1 != fi.Name.ToUpper().LastIndexOf(GlobalStrings.FTMProjectExtension.ToUpper()))
                 {
-                    dlg.ProjectName = fi.Name.Substring(0, fi.Name.ToUpper().LastIndexOf(GlobalStrings.FTMProjectExtension));
+                    dlg.ProjectName = fi.Name.Substring(0, fi.Name.ToUpper().LastIndexOf(GlobalStrings.FTMProjectExtension.ToUpper()));
                 }
                 else
                 {

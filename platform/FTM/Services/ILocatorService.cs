@@ -7,6 +7,9 @@ namespace FTM.Services
     {
         /// <summary>The address of the place; data (a tree ID as BitConverter bytes) names the tree where the place is one tree's.</summary>
         Endpoint GetEndpoint(Location location, byte[] data = null);
+
+        /// <summary>Looks the address up off the caller's thread, then calls done with whether it was found and the address.</summary>
+        void GetEndpoint(Location location, byte[] data, Action<bool, string> done);
     }
 
     /// <summary>The places of the online service the program links to.</summary>
@@ -64,9 +67,27 @@ namespace FTM.Services
                     return new Endpoint(BaseAddress + "tree/" + tree + "/privacy");
                 case Location.LearnMoreSync:
                     return new Endpoint(BaseAddress + "help/sync");
+                case Location.AncestryDashboard:
+                    return new Endpoint(WebServiceProxies.DashboardPage.Url + (data == null ? string.Empty : System.Text.Encoding.UTF8.GetString(data)));
                 default:
                     return new Endpoint(BaseAddress + "dashboard");
             }
+        }
+
+        public void GetEndpoint(Location location, byte[] data, Action<bool, string> done)
+        {
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                string address = null;
+                try
+                {
+                    address = GetEndpoint(location, data).Location;
+                }
+                catch (Exception)
+                {
+                }
+                done(address != null, address);
+            });
         }
     }
 }

@@ -75,6 +75,20 @@ namespace FTM.Shared
             return treeFile + ".sync";
         }
 
+        /// <summary>Windows error codes the program tells apart.</summary>
+        public static class ErrorCodes
+        {
+            public const int ERROR_SHARING_VIOLATION = 32;
+            public const int ERROR_HANDLE_DISK_FULL = 39;
+            public const int ERROR_DISK_FULL = 112;
+
+            /// <summary>The Windows error code held in an HRESULT (its low word).</summary>
+            public static int MaskErrorCode(int hresult)
+            {
+                return hresult & 0xFFFF;
+            }
+        }
+
         /// <summary>
         /// A relative path taken from an archive entry or another outside source; refuses a rooted
         /// path or one that climbs out of the folder it is joined to.

@@ -16,6 +16,30 @@ namespace FTM.Shared
         public static string PlanOpenDB_FileDoesNotExistTitle => "Tree Not Found";
         public static string MruListFileNowOpen => "Open now";
 
+        // The main panel: open, rename and delete trees, the online gallery.
+        public static string Version => "{0} {1}";
+        public static string Warning => "Warning";
+        public static string Download => "Download";
+        public static string Processing => "Processing...";
+        public static string SelectFTMFile => "Select a Tree File";
+        public static string PlanOpenDialogFileFilter => "Tree files (*.ftm;*.ftmb)|*.ftm;*.ftmb|Tree files (*.ftm)|*.ftm|Backup files (*.ftmb)|*.ftmb|All files (*.*)|*.*";
+        public static string PlanOpenDB_FileAlreadyOpen => "The tree \"{0}\" is already open.";
+        public static string PlanOpenDB_FileAlreadyOpenTitle => "Tree Already Open";
+        public static string Project_FileNotFound => "The tree file \"{0}\" could not be found. It is removed from the list of recent trees.";
+        public static string PlanRenameDB_UnableToRename => "Unable to Rename Tree";
+        public static string DeleteProject => "Delete Tree";
+        public static string PlanDeleteDB_UnableToDelete => "Unable to Delete Tree";
+        public static string PlanDeleteDB_UnableToGetMediaList => "The media files of this tree could not be listed.";
+        public static string FileDoesNotExistItWillBeRemovedFromTheMyprojectsList => "The tree file \"{0}\" does not exist. It is removed from the list of recent trees.";
+        public static string UploadingTreePrefix => "[Uploading] ";
+        public static string CannotFindTreeFileForDelete => "The tree file \"{0}\" cannot be found, so it cannot be deleted.";
+        public static string BackupWarningTitle => "Back Up Your Tree";
+        public static string BackupWarningMessage => "Importing changes your tree. Do you want to back it up first?";
+        public static string BackUpFirst => "Back Up First";
+        public static string ContinueWithoutBackup => "Continue";
+        public static string CannotDownloadFileAlbumWALKTitle => "Cannot Download Media";
+        public static string CannotDownloadFileAlbumWALKMessage => "A media file could not be downloaded from the online gallery. Check your connection and try again.";
+
         public static string PlanRenameDB => "Rename Tree";
         public static string PlanRenameDB_NameEmpty => "Please enter a name for the tree.";
         public static string PlanRenameDB_TooLong => "The name \"{0}\" is too long for a file name.";

@@ -98,6 +98,58 @@ namespace FTM.Shared
             set { this[nameof(ProjectFolder)] = value; }
         }
 
+        /// <summary>The last tree reopens when the program starts; off for one launch only.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool OpenDocumentAtLaunch
+        {
+            get { return (bool)this[nameof(OpenDocumentAtLaunch)]; }
+            set { this[nameof(OpenDocumentAtLaunch)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("Window")]
+        public Color WindowColor
+        {
+            get { return (Color)this[nameof(WindowColor)]; }
+            set { this[nameof(WindowColor)] = value; }
+        }
+
+        /// <summary>The remembered user name and password of the online account; empty when none is remembered.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string AncUN
+        {
+            get { return (string)this[nameof(AncUN)]; }
+            set { this[nameof(AncUN)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string AncPD
+        {
+            get { return (string)this[nameof(AncPD)]; }
+            set { this[nameof(AncPD)] = value; }
+        }
+
+        /// <summary>The export shows the card about protecting the tree file until the user turns it off.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool ShowFileProtectionCard
+        {
+            get { return (bool)this[nameof(ShowFileProtectionCard)]; }
+            set { this[nameof(ShowFileProtectionCard)] = value; }
+        }
+
+        /// <summary>Importing into the open tree first offers a backup until the user turns it off.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool ShowBackupWarningDialog
+        {
+            get { return (bool)this[nameof(ShowBackupWarningDialog)]; }
+            set { this[nameof(ShowBackupWarningDialog)] = value; }
+        }
+
         /// <summary>Whether portraits taller than wide are cropped to fill their frame.</summary>
         [UserScopedSetting]
         [DefaultSettingValue("True")]

@@ -64,6 +64,13 @@ namespace MyFamily.Shared
         /// </summary>
         public static Date Parse(string text, out DateParseError error)
         {
+            var parsed = DateExtensions.ParsedDates.GetOrAdd(text ?? string.Empty, t => Tuple.Create(ParseText(t, out DateParseError e), e));
+            error = parsed.Item2;
+            return parsed.Item1;
+        }
+
+        private static Date ParseText(string text, out DateParseError error)
+        {
             error = null;
             string rest = (text ?? string.Empty).Trim();
             if (rest.Length == 0)
@@ -129,6 +136,16 @@ namespace MyFamily.Shared
     public static class DateExtensions
     {
         private static readonly string[] GedcomModifiers = { string.Empty, "ABT", "BEF", "AFT" };
+
+        /// <summary>The dates parsed so far, by their text.</summary>
+        internal static readonly System.Collections.Concurrent.ConcurrentDictionary<string, Tuple<Date, DateParseError>> ParsedDates =
+            new System.Collections.Concurrent.ConcurrentDictionary<string, Tuple<Date, DateParseError>>();
+
+        /// <summary>Forgets the dates parsed so far, as a tree opens.</summary>
+        public static void ClearDateHash()
+        {
+            ParsedDates.Clear();
+        }
 
         /// <summary>The date as the tree stores it: GEDCOM form ("ABT 1 MAR 1950"), as imported dates are.</summary>
         public static string EncodeDate(Date date)

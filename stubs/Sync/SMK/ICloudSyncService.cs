@@ -14,6 +14,8 @@ namespace Sync.SMK
 
         IDocumentsCloudService Documents { get; }
 
+        IAlbumWalkGalleryCloudService AlbumWalkGallery { get; }
+
         /// <summary>Signed in or out (the flag and the user's name).</summary>
         event EventHandler<Tuple<bool, string>> LoginStateChanged;
 

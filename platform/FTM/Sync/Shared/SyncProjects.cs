@@ -37,9 +37,10 @@ namespace FTM.Sync.Shared
             return _projects.FirstOrDefault(p => p.TreeId == treeId);
         }
 
-        public List<FtmSyncState> GetAllProjects()
+        /// <summary>Every state, keyed by the ID of its online tree.</summary>
+        public List<KeyValuePair<long, FtmSyncState>> GetAllProjects()
         {
-            return _projects.ToList();
+            return _projects.Select(p => new KeyValuePair<long, FtmSyncState>(p.TreeId, p)).ToList();
         }
 
         /// <summary>Puts the state in place of the one of its tree and saves.</summary>

@@ -19,6 +19,19 @@ namespace MyFamily.Shared.LocationConfiguration
 
         public Uri TreeSyncBestPracticesDownloadURL => new Uri(LocatorService.BaseAddress + "help/sync-best-practices");
 
+        // The account pages the dashboard links to.
+        public Uri AncestryURL => new Uri(LocatorService.BaseAddress);
+        public Uri AncestryAccountURL => new Uri(LocatorService.BaseAddress + "account");
+        public Uri AncestryTreesURL => new Uri(LocatorService.BaseAddress + "trees");
+        public Uri AncestryCommunityURL => new Uri(LocatorService.BaseAddress + "community");
+        public Uri AncestryMessagesURL => new Uri(LocatorService.BaseAddress + "messages");
+        public Uri AncestryMessageBoardsURL => new Uri(LocatorService.BaseAddress + "boards");
+        public Uri AncestryConnectActivityURL => new Uri(LocatorService.BaseAddress + "connect");
+        public Uri AncestryRecentActivityURL => new Uri(LocatorService.BaseAddress + "activity");
+
+        /// <summary>The page of the online tree whose global ID group (its tree ID) is given.</summary>
+        public Uri GetAncestryURLForTree(string treeGroup) => new Uri(LocatorService.BaseAddress + "tree/" + treeGroup);
+
         /// <summary>The page that tells what the cloud backup is, shown to a user who is not signed in to it.</summary>
         public Uri TreeVaultAssistanceWelcomeScreenURL => new Uri(LocatorService.BaseAddress + "help/treevault-welcome");
     }

@@ -40,6 +40,8 @@ namespace Sync.SMK.FTMCloud
 
         public IDocumentsCloudService Documents => this;
 
+        public IAlbumWalkGalleryCloudService AlbumWalkGallery { get; } = new AlbumWalkGalleryService();
+
         public event EventHandler<Tuple<bool, string>> LoginStateChanged;
 
         public event EventHandler DocumentDeleted;

@@ -45,6 +45,12 @@ namespace FTM.UI.Common.CustomMessageBoxes
             return new CustomMessageBox(service, title, message, null, new[] { ok }, ok);
         }
 
+        /// <summary>A message box that alerts the user: the message and an OK button.</summary>
+        public static CustomMessageBox CreateAlert(IFTMMessageBoxService service, string title, string message, MessageBoxService.Image image)
+        {
+            return CreateSimpleDialog(service, title, message);
+        }
+
         /// <summary>A message box with a message, its details and the buttons; Enter clicks defaultButton.</summary>
         public static CustomMessageBox CreateStandardDialog(IFTMMessageBoxService service, string title, string message, string detailedMessage,
             MessageBoxService.Image image, ButtonInfo[] buttons, ButtonInfo defaultButton, ButtonInfo cancelButton)
