@@ -40,6 +40,7 @@ namespace FTM
         public static WorkItem CreateRootWorkItem(MainForm form)
         {
             WorkItem root = new WorkItem();
+            FTM.Shared.FTMApplicationContext.Instance.MainForm = form;
             root.Services.Add<IWorkItemActivationService>(new WorkItemActivationService());
             root.Services.Add<ISyncService>(new FTM.Sync.Composite.SyncManager());
             root.Services.Add<IConnectionManager>(root.Items.AddNew<ConnectionManager>());

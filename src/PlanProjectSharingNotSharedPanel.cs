@@ -13,7 +13,6 @@ namespace FTM.UI.PlanModule
     using FTM.Shared.Controls.WPFUtils;
     using FTM.UI.Common;
     using FTM.UI.Common.ProgramSettingsInfoChanged;
-    using FTM.UI.UIModules;
     using FTM.Services;
     using FTM.WNotifier;
     using FTM.WPFControls;

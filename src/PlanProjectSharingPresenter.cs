@@ -5,7 +5,6 @@ using System.Text;
 using FTM.Shared.Services;
 using Microsoft.Practices.CompositeUI.EventBroker;
 using FTM.Shared;
-using FTM.Shared.Eventing;
 using FTM.Sync.Manager;
 using MyFamily.Shared.Interfaces;
 using FTM.Data;
@@ -15,7 +14,6 @@ using FTM.Sync.Shared;
 using System.Windows.Forms;
 using FTM.Connectivity;
 using FTM.UI.Common;
-using FTM.Shared.Trees;
 using System.Security.Principal;
 using FTM.UI.Common.Services;
 using Microsoft.Practices.SmartClient.Library;
@@ -26,6 +24,7 @@ using FTM.Data.DF.Sync.DataObjects;
 using FTM.Services;
 using MyFamily.Shared;
 using FTM.UI.PlanModule.Properties;
+using Settings = FTM.Shared.Settings;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using System.Threading;
@@ -412,10 +411,8 @@ namespace FTM.UI.PlanModule
 					break;
 			}
 
-			// Missing files still count as a valid status for the link. Only transfer failures
-			// mark it as an error.
-			var isValidStatus = syncMediaErrorStatus == SyncMediaErrorStatus.NoErrors || syncMediaErrorStatus == SyncMediaErrorStatus.FilesNotFound;
-			View.UpdateMediaDetailsLink(desc, isValidStatus);
+			// Any failure makes the link clickable, so HandleSyncMediaErrors can retry it.
+			View.UpdateMediaDetailsLink(desc, syncMediaErrorStatus != SyncMediaErrorStatus.NoErrors);
 
 			if (SyncMediaRefreshNeeded != null) SyncMediaRefreshNeeded(this, EventArgs.Empty);
 		}		

@@ -12,7 +12,7 @@ using FTM.Shared.Controls.WPFConverters;
 using FTM.UI.Common;
 using FTM.UI.Common.CustomMessageBoxes;
 using FTM.UI.Common.Services;
-using FTM.UI.Controls.WPF;
+using ProgramSettingsInfoChanged = FTM.UI.Common.ProgramSettingsInfoChanged;
 using FTM.WNotifier;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Practices.CompositeUI.EventBroker;
@@ -397,7 +397,7 @@ namespace FTM.UI.PlanModule
             // The count shown is the number of rows actually added, after placeholder entries are
             // skipped.
             lblShareStatus.Text = GlobalStrings.SharedWith + lstInvitees.Items.Count.ToString();
-            lblShareDetail.Text = GlobalStrings.OnlineTreeHas + lstInvitees.Items.Count.ToString() + (invitees.Count == 1 ? GlobalStrings.Invitee : GlobalStrings.Invitees);
+            lblShareDetail.Text = GlobalStrings.OnlineTreeHas + lstInvitees.Items.Count.ToString() + (lstInvitees.Items.Count == 1 ? GlobalStrings.Invitee : GlobalStrings.Invitees);
         }
 
         public void HideMediaStatus()

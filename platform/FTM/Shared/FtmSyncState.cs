@@ -39,6 +39,10 @@ namespace FTM.Shared
 
         public HintsSyncState HintsSyncState { get; set; }
 
+        /// <summary>Status.State as a number.</summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public int State => (int)(Status?.State ?? SyncState.None);
+
         public static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
     }
 
@@ -47,7 +51,15 @@ namespace FTM.Shared
     {
         UserStarted,
         TreeShare,
-        InitialDownload
+        InitialDownload,
+        InitialUpload,
+        UploadTree,
+        ExplicitUpload,
+        ExplicitDownload,
+        Syncronize,
+        CheckForChanges,
+        FileUpload,
+        FileBackUp
     }
 
     /// <summary>Where a sync has got to.</summary>

@@ -27,6 +27,18 @@ namespace FTM.Shared
         public static Bitmap task_view_headers => Image(nameof(task_view_headers), 16);
         public static Bitmap tb_delete => Image(nameof(tb_delete), 16);
         public static Bitmap infoIcon_sm => Image(nameof(infoIcon_sm), 16);
+        public static Bitmap Sync_Arrows => Image(nameof(Sync_Arrows), 16);
+        public static Bitmap Sync_Arrows_disabled => Image(nameof(Sync_Arrows_disabled), 16);
+        public static Bitmap link_downavail => Image(nameof(link_downavail), 32);
+        public static Bitmap link_error => Image(nameof(link_error), 32);
+        public static Bitmap link_noconnection => Image(nameof(link_noconnection), 32);
+        public static Bitmap link_noconnection_disabled => Image(nameof(link_noconnection_disabled), 32);
+        public static Bitmap link_notlinked => Image(nameof(link_notlinked), 32);
+        public static Bitmap link_syncd => Image(nameof(link_syncd), 32);
+        public static Bitmap link_syncing => Image(nameof(link_syncing), 32);
+        public static Bitmap link_upavail => Image(nameof(link_upavail), 32);
+        public static Bitmap link_updownavail => Image(nameof(link_updownavail), 32);
+        public static Bitmap link_validating => Image(nameof(link_validating), 32);
         public static Bitmap AncestrySync_mini => Image(nameof(AncestrySync_mini), 16);
         public static Bitmap FS_logo_win_big => Image(nameof(FS_logo_win_big), 48);
 

@@ -216,6 +216,23 @@ namespace FTM.Shared
         }
 
         [UserScopedSetting]
+        [DefaultSettingValue("Firebrick")]
+        public Color ControlTextAlert
+        {
+            get { return (Color)this[nameof(ControlTextAlert)]; }
+            set { this[nameof(ControlTextAlert)] = value; }
+        }
+
+        /// <summary>The open tree's last check against its online copy found them matching.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool SyncIsValid
+        {
+            get { return (bool)this[nameof(SyncIsValid)]; }
+            set { this[nameof(SyncIsValid)] = value; }
+        }
+
+        [UserScopedSetting]
         [DefaultSettingValue("GrayText")]
         public Color GrayTextColor
         {

@@ -27,6 +27,11 @@ namespace FTM.Data.NextDB
         IDbSourceManager DbSourceManager { get; }
 
         IDbNoteManager DbNoteManager { get; }
+
+        /// <summary>Counts the changes that sync has taken into the tree.</summary>
+        ISyncVersionManager SyncVersionManager { get; }
+
+        bool IsPrivitized { get; }
     }
 
     /// <summary>An open tree file, row by row. Writes are saved at once (or at Commit inside a transaction).</summary>
@@ -71,8 +76,9 @@ namespace FTM.Data.NextDB
         /// <summary>The live filters that follow each change of the tree (null: the tree keeps none).</summary>
         IDbDynamicFilterManager DbDynamicFilterManager { get; }
 
-        /// <summary>Counts the changes that sync has taken into the tree.</summary>
-        ISyncVersionManager SyncVersionManager { get; }
+        long GetLatestVersion();
+
+        DateTime GetLatestChange();
     }
 
     /// <summary>Told of an error of the tree's background work.</summary>

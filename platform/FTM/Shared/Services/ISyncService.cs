@@ -5,5 +5,18 @@ namespace FTM.Shared.Services
     {
         /// <summary>The state of the sync that runs now, or null when none runs; refresh reads it again rather than giving the one last read.</summary>
         FtmSyncState GetCurrentState(bool refresh = true);
+
+        bool SyncIsInProgress { get; }
+
+        /// <summary>The last error of a sync (null: none).</summary>
+        System.Exception GetLastError();
+
+        FTM.Services.MemberTreeAttributes GetTreeAttributes(long treeId, bool refresh = true);
+
+        FTM.Sync.Shared.SyncAttributes GetSyncRecordForMachine(FTM.Services.MemberTreeAttributes tree, bool use2012Db = false, bool refresh = true);
+
+        FTM.Data.DF.Sync.DataObjects.SyncEditLockState GetEditLockState(long treeId);
+
+        void SetEditLockState(FTM.Data.DF.Sync.DataObjects.SyncEditLockState state);
     }
 }

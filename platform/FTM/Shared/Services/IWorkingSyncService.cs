@@ -8,5 +8,9 @@ namespace FTM.Shared.Services
 
         /// <summary>Stops the sync that runs; the tree keeps what the sync wrote so far.</summary>
         void CancelSync();
+
+        event System.Action OnSyncBegin;
+
+        event System.Action OnSyncEnd;
     }
 }

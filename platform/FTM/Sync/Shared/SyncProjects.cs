@@ -37,6 +37,12 @@ namespace FTM.Sync.Shared
             return _projects.FirstOrDefault(p => p.TreeId == treeId);
         }
 
+        /// <summary>The state of the tree file of that ProjectId, or null.</summary>
+        public FtmSyncState FindProject(Guid projectId)
+        {
+            return _projects.FirstOrDefault(p => p.FtmId == projectId);
+        }
+
         public List<FtmSyncState> GetAllProjects()
         {
             return _projects.ToList();
@@ -69,6 +75,7 @@ namespace FTM.Sync.Shared
 
         public void Dispose()
         {
+            SaveChanges();
         }
     }
 }

@@ -151,6 +151,28 @@ namespace FTM.Data.NextDB.SQLite
 
         public ISyncVersionManager SyncVersionManager => Settings;
 
+        /// <summary>The tree is a privatized copy (living people hidden), which is not synced.</summary>
+        public bool IsPrivitized => Settings["Privatized"] == "True";
+
+        /// <summary>The count of writes to the tree's records (the Setting DataVersion).</summary>
+        public long GetLatestVersion() => Convert.ToInt64(Scalar("SELECT StringValue FROM Setting WHERE Name = 'DataVersion'") ?? 0);
+
+        /// <summary>When a record of the tree was last written (UTC; MinValue: never).</summary>
+        public DateTime GetLatestChange() => Scalar("SELECT StringValue FROM Setting WHERE Name = 'DataChanged'") is string date
+            ? DateTime.Parse(date, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind) : DateTime.MinValue;
+
+        /// <summary>Counts a write to a record (settings are not records) for GetLatestVersion and GetLatestChange.</summary>
+        private void Changed(string table)
+        {
+            if (table == "Setting")
+                return;
+            using (var command = Command("INSERT INTO Setting (Name, StringValue) VALUES ('DataVersion', '1') ON CONFLICT(Name) DO UPDATE SET StringValue = CAST(StringValue AS INTEGER) + 1; "
+                + "INSERT INTO Setting (Name, StringValue) VALUES ('DataChanged', @p0) ON CONFLICT(Name) DO UPDATE SET StringValue = @p0", new object[] { DateTime.UtcNow.ToString("o") }))
+            {
+                command.ExecuteNonQuery();
+            }
+        }
+
         public void SuspendUpdateOperations()
         {
             _updatesAllowed.Reset();
@@ -227,6 +249,7 @@ namespace FTM.Data.NextDB.SQLite
 
                 var id = _storage.Connection.LastInsertRowId;
                 Journal.Record(this, table, id, false);
+                Changed(table);
                 return id;
             }
         }
@@ -241,6 +264,8 @@ namespace FTM.Data.NextDB.SQLite
                 {
                     command.ExecuteNonQuery();
                 }
+
+                Changed(table);
             }
         }
 
@@ -253,6 +278,8 @@ namespace FTM.Data.NextDB.SQLite
                 {
                     command.ExecuteNonQuery();
                 }
+
+                Changed(table);
             }
         }
 

@@ -130,7 +130,7 @@ namespace FTM.UI.Common.CustomMessageBoxes
             MessageBox.Show(string.Format(GlobalStrings.OnlineTreeMissing, treeName), GlobalStrings.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
 
-        public static void ShowNoNetworkAlert(IFTMMessageBoxService service)
+        public static void ShowNoNetworkAlert(IMessageBoxService service)
         {
             MessageBox.Show(GlobalStrings.MakeSureYourComputerIsConnectedToTheInternetAndThenTryAgain, GlobalStrings.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
