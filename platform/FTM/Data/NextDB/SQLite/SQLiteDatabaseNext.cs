@@ -166,8 +166,10 @@ namespace FTM.Data.NextDB.SQLite
         {
             if (table == "Setting")
                 return;
-            using (var command = Command("INSERT INTO Setting (Name, StringValue) VALUES ('DataVersion', '1') ON CONFLICT(Name) DO UPDATE SET StringValue = CAST(StringValue AS INTEGER) + 1; "
-                + "INSERT INTO Setting (Name, StringValue) VALUES ('DataChanged', @p0) ON CONFLICT(Name) DO UPDATE SET StringValue = @p0", new object[] { DateTime.UtcNow.ToString("o") }))
+            using (var command = Command("UPDATE Setting SET StringValue = CAST(StringValue AS INTEGER) + 1 WHERE Name = 'DataVersion'; "
+                + "INSERT INTO Setting (Name, StringValue) SELECT 'DataVersion', '1' WHERE changes() = 0; "
+                + "UPDATE Setting SET StringValue = @p0 WHERE Name = 'DataChanged'; "
+                + "INSERT INTO Setting (Name, StringValue) SELECT 'DataChanged', @p0 WHERE changes() = 0", new object[] { DateTime.UtcNow.ToString("o") }))
             {
                 command.ExecuteNonQuery();
             }
