@@ -302,11 +302,10 @@ namespace FTM.UI.PlanModule
 		private void HandleSyncMediaDownloadProgress(object sender, EventArgs<Tuple<int, int>> e)
 		{
 			View.UpdateMediaStatus(e.Data.Item1, e.Data.Item2);
-			var completedCount = e.Data.Item1;
-			var totalCount = e.Data.Item2;
+			var remainingCount = e.Data.Item1;
 			// Refreshes are sent only from the shared panel, so the not-shared panel never
 			// triggers library reloads.
-			if ((totalCount - completedCount) % DownloadedMediaRefreshInterval == 0 && this.View is PlanProjectSharingSharedPanel) {
+			if (remainingCount % DownloadedMediaRefreshInterval == 0 && this.View is PlanProjectSharingSharedPanel) {
 				SyncMediaRefreshNeeded.Raise(this);
 			}
 		}

@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using FTM.Services;
 using FTM.Sync.Shared;
@@ -13,6 +14,7 @@ namespace FTM.Sync.Composite
     {
         private readonly ConcurrentQueue<MediaDownloadInfo> _mediaQueue = new ConcurrentQueue<MediaDownloadInfo>();
         private Task _mediaWorker = Task.CompletedTask;
+        private int _mediaTotal;
 
         /// <summary>Where the online service is.</summary>
         public ILocatorService LocatorService { get; set; }
@@ -22,6 +24,7 @@ namespace FTM.Sync.Composite
         {
             foreach (var item in items)
                 _mediaQueue.Enqueue(item);
+            Interlocked.Add(ref _mediaTotal, items.Count);
             lock (_mediaQueue)
             {
                 if (startNow && _mediaWorker.IsCompleted)
@@ -44,6 +47,11 @@ namespace FTM.Sync.Composite
                 {
                     SyncLog.AddLogEntry(ex, "Media download failed: " + item.FileName);
                 }
+
+                int total = _mediaTotal;
+                if (_mediaQueue.IsEmpty)
+                    Interlocked.Add(ref _mediaTotal, -total);
+                OnSyncMediaProgress(false, _mediaQueue.Count, total);
             }
         }
     }

@@ -12,7 +12,7 @@ namespace FTM.Sync.Manager
     {
         private const string EditLockKey = "editlock";
 
-        /// <summary>Media files transferred so far and in all (uploads, downloads).</summary>
+        /// <summary>Media files still to transfer and in all (uploads, downloads).</summary>
         public event EventHandler<EventArgs<Tuple<int, int>>> SyncMediaUploadProgress;
 
         public event EventHandler<EventArgs<Tuple<int, int>>> SyncMediaDownloadProgress;
@@ -89,11 +89,11 @@ namespace FTM.Sync.Manager
                 Execute("DELETE FROM Sync_Media WHERE FtmMediaID = @p0", id);
         }
 
-        protected void OnSyncMediaProgress(bool upload, int done, int total)
+        protected void OnSyncMediaProgress(bool upload, int remaining, int total)
         {
-            var args = new EventArgs<Tuple<int, int>>(Tuple.Create(done, total));
+            var args = new EventArgs<Tuple<int, int>>(Tuple.Create(remaining, total));
             (upload ? SyncMediaUploadProgress : SyncMediaDownloadProgress)?.Invoke(this, args);
-            if (done == total)
+            if (remaining == 0)
                 AllSyncMediaCompleted?.Invoke(this, EventArgs.Empty);
         }
     }
