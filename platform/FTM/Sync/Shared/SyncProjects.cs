@@ -37,6 +37,12 @@ namespace FTM.Sync.Shared
             return _projects.FirstOrDefault(p => p.TreeId == treeId);
         }
 
+        /// <summary>The state of the tree file of that ProjectId, or null.</summary>
+        public FtmSyncState FindProject(Guid projectId)
+        {
+            return _projects.FirstOrDefault(p => p.FtmId == projectId);
+        }
+
         /// <summary>Every state, keyed by the ID of its online tree.</summary>
         public List<KeyValuePair<long, FtmSyncState>> GetAllProjects()
         {
@@ -70,6 +76,7 @@ namespace FTM.Sync.Shared
 
         public void Dispose()
         {
+            SaveChanges();
         }
     }
 }

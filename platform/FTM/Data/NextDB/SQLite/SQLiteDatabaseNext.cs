@@ -153,6 +153,30 @@ namespace FTM.Data.NextDB.SQLite
 
         public ISyncVersionManager SyncVersionManager => Settings;
 
+        /// <summary>The tree is a privatized copy (living people hidden), which is not synced.</summary>
+        public bool IsPrivitized => Settings["Privatized"] == "True";
+
+        /// <summary>The count of writes to the tree's records (the Setting DataVersion).</summary>
+        public long GetLatestVersion() => Convert.ToInt64(Scalar("SELECT StringValue FROM Setting WHERE Name = 'DataVersion'") ?? 0);
+
+        /// <summary>When a record of the tree was last written (UTC; MinValue: never).</summary>
+        public DateTime GetLatestChange() => Scalar("SELECT StringValue FROM Setting WHERE Name = 'DataChanged'") is string date
+            ? DateTime.Parse(date, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind) : DateTime.MinValue;
+
+        /// <summary>Counts a write to a record (settings are not records) for GetLatestVersion and GetLatestChange.</summary>
+        private void Changed(string table)
+        {
+            if (table == "Setting")
+                return;
+            using (var command = Command("UPDATE Setting SET StringValue = CAST(StringValue AS INTEGER) + 1 WHERE Name = 'DataVersion'; "
+                + "INSERT INTO Setting (Name, StringValue) SELECT 'DataVersion', '1' WHERE changes() = 0; "
+                + "UPDATE Setting SET StringValue = @p0 WHERE Name = 'DataChanged'; "
+                + "INSERT INTO Setting (Name, StringValue) SELECT 'DataChanged', @p0 WHERE changes() = 0", new object[] { DateTime.UtcNow.ToString("o") }))
+            {
+                command.ExecuteNonQuery();
+            }
+        }
+
         public void SuspendUpdateOperations()
         {
             _updatesAllowed.Reset();
@@ -229,6 +253,7 @@ namespace FTM.Data.NextDB.SQLite
 
                 var id = _storage.Connection.LastInsertRowId;
                 Journal.Record(this, table, id, false);
+                Changed(table);
                 return id;
             }
         }
@@ -243,6 +268,8 @@ namespace FTM.Data.NextDB.SQLite
                 {
                     command.ExecuteNonQuery();
                 }
+
+                Changed(table);
             }
         }
 
@@ -255,6 +282,8 @@ namespace FTM.Data.NextDB.SQLite
                 {
                     command.ExecuteNonQuery();
                 }
+
+                Changed(table);
             }
         }
 
