@@ -69,6 +69,8 @@ namespace FTM.Data
 
         public IObjectManager<TaskID, ITask, TaskData> Tasks => new TaskManager(Data, this);
 
+        public IPersonFactManager Facts => new PersonFactManager(Data, Id);
+
         internal int PreferredMediaFileId => GetInt("PreferredMediaFileID");
 
         /// <summary>The years of the preferred birth and death facts, e.g. "1900-1975"; empty when neither has one.</summary>
@@ -345,7 +347,7 @@ namespace FTM.Data
         public override string ToString() => string.IsNullOrEmpty(Page) ? MasterSource?.Title ?? string.Empty : MasterSource?.Title + ", " + Page;
     }
 
-    internal sealed class FactRecord : Record, IFact
+    internal sealed class FactRecord : Record, IFact, IText
     {
         public FactRecord(DataManager data, int id)
             : base(data, "Fact", id)

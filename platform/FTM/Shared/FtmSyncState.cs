@@ -78,6 +78,9 @@ namespace FTM.Shared
     /// <summary>Where a sync has got to, and how far (percent).</summary>
     public class SyncStatus
     {
+        /// <summary>The ID of the online tree the status is of.</summary>
+        public long TreeId { get; set; }
+
         public SyncState State { get; set; }
         public int Progress { get; set; }
     }

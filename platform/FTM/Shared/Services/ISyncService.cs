@@ -18,5 +18,8 @@ namespace FTM.Shared.Services
         FTM.Data.DF.Sync.DataObjects.SyncEditLockState GetEditLockState(long treeId);
 
         void SetEditLockState(FTM.Data.DF.Sync.DataObjects.SyncEditLockState state);
+
+        /// <summary>The open tree's person that the online person of that ID is (0: none).</summary>
+        int GetPersonFtmId(string personId);
     }
 }

@@ -52,8 +52,6 @@ namespace FTM.Sync.Manager
         /// <summary>True while a sync changes the online tree (an interruption then leaves it half changed).</summary>
         public bool IsCriticalPhase { get; private set; }
 
-        public bool SyncIsInProgress { get; set; }
-
         /// <summary>Whether the service status lets sync run now.</summary>
         public bool IsSyncAvailable => ServiceStatus.IsSyncAvailable(out _);
 
@@ -363,7 +361,7 @@ namespace FTM.Sync.Manager
                 SyncStarted?.Invoke(this, new EventArgs<FtmSyncState>(state));
                 AmtRequestProcessingChanged?.Invoke(this, new EventArgs<SyncStatus>(new SyncStatus { State = SyncState.Working, Progress = 100 }));
                 DownloadStarting?.Invoke(this, new EventArgs<FtmSyncState>(state));
-                var provider = new DownloadFullTreeServiceProvider(treeId);
+                var provider = _runningDownload = new DownloadFullTreeServiceProvider(treeId);
                 var response = provider.SendRequest();
                 Error = provider.DownloadException;
                 if (response != null)
@@ -518,6 +516,8 @@ namespace FTM.Sync.Manager
                     state.FtmId = _ftmId;
                     state.TreeId = Convert.ToInt64(reader["TreeId"]);
                     state.TreeName = reader["TreeName"] as string;
+                    if (state.Status != null)
+                        state.Status.TreeId = state.TreeId;
                     return state;
                 }
             }

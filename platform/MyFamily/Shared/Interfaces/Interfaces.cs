@@ -84,6 +84,8 @@ namespace MyFamily.Shared.Interfaces
 
         /// <summary>The part of the photo chosen by hand, or null.</summary>
         Rectangle? PreferredMediaFileCrop { get; }
+
+        IPersonFactManager Facts { get; }
     }
 
     public interface ITask : IOwned, ICategorized2<string>
