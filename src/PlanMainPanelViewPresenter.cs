@@ -158,11 +158,11 @@ namespace FTM.UI.PlanModule
                 #endregion
                 if (this._controlLogin_SearchService == SearchService.Ancestry)
                 {
-                    View.UpdateLoggedInState(args.Data, FTMSecurity.GetCredentials().UserName.UserName, this._controlLogin_SearchService);
+                    View.UpdateLoggedInState(args.Data, FTMSecurity.GetCredentials()?.UserName?.UserName, this._controlLogin_SearchService);
                 }
                 else if (this._controlLogin_SearchService == SearchService.FamilySearch)
                 {
-                    View.UpdateLoggedInState(args.Data,FamilySearchSecurity.GetCredentials().UserName.UserName,this._controlLogin_SearchService);
+                    View.UpdateLoggedInState(args.Data,FamilySearchSecurity.GetCredentials()?.UserName?.UserName,this._controlLogin_SearchService);
                 }
             }
         }
@@ -1724,7 +1724,7 @@ namespace FTM.UI.PlanModule
                     // Not to create history again within RenameFtmDatabase
                     this.OpenFtmDatabase(newFile, true, newFile);
                 }
-                else
+                else if (this._currFtmDatabase != null)
                 {
                     // The default rename action shifted the current DB from position 1 in the MRU.
                     // Remove and add to position 1
@@ -1984,16 +1984,15 @@ namespace FTM.UI.PlanModule
         /// <returns></returns>
         private static bool HandleSharingViolationError(Exception ex)
         {
-            // Looks at the first Win32Exception, either directly or inside an AggregateException.
-            // The path is read from the outer exception's Data, so an aggregate only matches if
-            // its own Data holds the path.
+            // Looks at the first Win32Exception, either directly or inside an AggregateException,
+            // and reads the path from its Data.
             var winEx = ex is AggregateException aggEx ?
                 aggEx.InnerExceptions.FirstOrDefault(iex => iex is Win32Exception) as Win32Exception :
                 ex as Win32Exception;
 
-            if (winEx != null && winEx.NativeErrorCode == FileUtils.ErrorCodes.ERROR_SHARING_VIOLATION && ex.Data.Contains(ExceptionDataFilePathKey))
+            if (winEx != null && winEx.NativeErrorCode == FileUtils.ErrorCodes.ERROR_SHARING_VIOLATION && winEx.Data.Contains(ExceptionDataFilePathKey))
             {
-                ShowFileAlreadyOpenErrorDlg((string)ex.Data[ExceptionDataFilePathKey]);
+                ShowFileAlreadyOpenErrorDlg((string)winEx.Data[ExceptionDataFilePathKey]);
                 return true;
             }
 
