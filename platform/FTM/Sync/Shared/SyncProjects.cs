@@ -18,6 +18,7 @@ namespace FTM.Sync.Shared
         private readonly bool _readOnly;
         private readonly string _path;
         private readonly List<FtmSyncState> _projects;
+        private bool _changed;
 
         public SyncProjects(bool readOnly = false, bool use2012Db = false)
         {
@@ -54,18 +55,20 @@ namespace FTM.Sync.Shared
         {
             _projects.RemoveAll(p => p.TreeId == state.TreeId);
             _projects.Add(state);
+            _changed = true;
             SaveChanges();
         }
 
         public void RemoveProject(FtmSyncState state)
         {
             _projects.RemoveAll(p => p.TreeId == state.TreeId);
+            _changed = true;
         }
 
-        /// <summary>Writes the record (nothing when read-only).</summary>
+        /// <summary>Writes the record (when read-only, only after the caller changed it: a rename or a removal).</summary>
         public void SaveChanges()
         {
-            if (_readOnly)
+            if (_readOnly && !_changed)
                 return;
             lock (FileLock)
             {
