@@ -283,6 +283,8 @@ namespace FTM.Data
             set => Set("FileName", value);
         }
 
+        public string Caption => Get("Caption") as string;
+
         public Image Thumbnail
         {
             get

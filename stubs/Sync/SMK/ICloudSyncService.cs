@@ -46,6 +46,9 @@ namespace Sync.SMK
         Task<DocumentStatusResponse> GetDocumentStatus(TimeSpan maxAge, CancellationToken cancellationToken = default(CancellationToken));
 
         Task<SyncStatusResponse> GetSyncStatus(TimeSpan maxAge, CancellationToken cancellationToken = default(CancellationToken));
+
+        /// <summary>Keeps other clients off the document until the result is disposed; throws IOException when another holds it.</summary>
+        Task<IDisposable> LockDocument(CancellationToken cancellationToken = default(CancellationToken));
     }
 
     /// <summary>The signed-in user's subscription (billing).</summary>

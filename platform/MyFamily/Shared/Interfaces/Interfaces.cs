@@ -115,6 +115,8 @@ namespace MyFamily.Shared.Interfaces
 
         string Filename { get; set; }
 
+        string Caption { get; }
+
         /// <summary>The small picture stored with the record, or null.</summary>
         Image Thumbnail { get; }
     }

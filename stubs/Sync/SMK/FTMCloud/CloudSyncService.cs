@@ -171,6 +171,17 @@ namespace Sync.SMK.FTMCloud
             {
                 return Task.Run(() => new SyncStatusResponse { Version = Read()?.Version ?? 0 }, cancellationToken);
             }
+
+            public Task<IDisposable> LockDocument(CancellationToken cancellationToken = default(CancellationToken))
+            {
+                return Task.Run(() =>
+                {
+                    if (Read() == null)
+                        throw new FileNotFoundException("The cloud store has no document " + DocumentId);
+                    string lockFile = Path.Combine(UserFolder, DocumentId + ".lock");
+                    return (IDisposable)new FileStream(lockFile, FileMode.Create, FileAccess.Write, FileShare.None, 1, FileOptions.DeleteOnClose);
+                }, cancellationToken);
+            }
         }
     }
 }

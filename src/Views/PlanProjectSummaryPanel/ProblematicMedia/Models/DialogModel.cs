@@ -8,12 +8,12 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.ProblematicMedia.Model
 {
     public class DialogModel
     {
-        private MyFamily.Shared.MediaManager _mediaManager;
+        private FTM.Data.MediaManager _mediaManager;
         private FTM.Sync.Composite.SyncManager _syncManager;
 
         public event EventHandler<ItemsEventArgs> ItemsChanged;
 
-        public DialogModel(MyFamily.Shared.MediaManager mediaManager, FTM.Sync.Composite.SyncManager syncManager)
+        public DialogModel(FTM.Data.MediaManager mediaManager, FTM.Sync.Composite.SyncManager syncManager)
         {
             _mediaManager = mediaManager;
             _syncManager = syncManager;

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
 using FTM.Shared;
+using FTM.Shared.ViewModels;
 using FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.ProblematicMedia.EventsArgs;
 using FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.ProblematicMedia.Models;
 

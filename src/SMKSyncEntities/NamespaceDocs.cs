@@ -1,0 +1,7 @@
+namespace Sync.SMK.PageData
+{
+}
+
+namespace Sync.SMK.Ancestry.ChangeLog
+{
+}

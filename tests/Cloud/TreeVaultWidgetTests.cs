@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using FTM.Data;
+using FTM.Data.DB;
+using FTM.Data.NextDB;
+using FTM.Shared;
+using FTM.UI.PlanModule.SMKSyncEntities;
+using Microsoft.Practices.CompositeUI;
+using MyFamily.Shared.Interfaces;
+using Sync.SMK;
+using Sync.SMK.FTMCloud.Model;
+using Sync.SMK.Merge;
+using Xunit;
+
+namespace FTM.Tests.Cloud
+{
+    public class TreeVaultWidgetTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "ftm-tests-" + Guid.NewGuid().ToString("N"));
+
+        public TreeVaultWidgetTests()
+        {
+            Directory.CreateDirectory(_folder);
+            Environment.SetEnvironmentVariable("FTM_CLOUD_STORE", Path.Combine(_folder, "store"));
+            Environment.SetEnvironmentVariable("FTM_CLOUD_USER", "tester");
+            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", Path.Combine(_folder, "online"));
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("FTM_CLOUD_STORE", null);
+            Environment.SetEnvironmentVariable("FTM_CLOUD_USER", null);
+            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", null);
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void ANewerVersionInTheStoreDownloadedThroughTheEntityReplacesTheTreesPeople()
+        {
+            string file = Path.Combine(_folder, "Smith.ftm");
+            CreateTree(file, "Ann /Smith/");
+            string newer = Path.Combine(_folder, "elsewhere", "Smith.ftm");
+            CreateTree(newer, "Ann /Smith/", "John /Smith/", "Mary /Smith/");
+
+            using (MainForm form = new MainForm())
+            {
+                WorkItem root = Program.CreateRootWorkItem(form);
+                IDocumentsCloudService documents = root.Services.Get<ICloudSyncService>().Documents;
+                DocumentGetResponse first = documents.UploadDocument(new DocumentGetResponse { DocName = "Smith" }, file, null, CancellationToken.None).Result;
+                documents.UploadDocument(new DocumentGetResponse { DocName = "Smith", SyncId = first.SyncId }, newer, null, CancellationToken.None).Wait();
+
+                // Off the UI thread, whose messages nobody pumps while the test waits.
+                Task.Run(async () =>
+                {
+                    using (var entity = new SMKDownloadSyncEntity(documents, first.SyncId))
+                    {
+                        await entity.LockDocument();
+                        await entity.DownloadDocument(file);
+                        entity.InitiateDefferedMediaDownloading();
+                        await entity.SendChanges(new List<Change>());
+                    }
+                }).Wait();
+
+                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
+                IDataService tree = root.Services.Get<IDataService>();
+                Assert.Equal(new[] { "Ann /Smith/", "John /Smith/", "Mary /Smith/" }, tree.People.GetAll().Select(p => p.Name.Text).OrderBy(n => n));
+                root.Commands["CloseFtmDatabase"].Execute();
+                root.Terminate();
+            }
+        }
+
+        private static void CreateTree(string file, params string[] names)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            IFtmFileDatabase storage = DbProviderFactory.Default.CreateStorageProvider(file);
+            Assert.True(storage.Create());
+            IFtmDatabaseNext db = DbProviderFactory.Default.CreateDataProvider(storage, true);
+            foreach (string name in names)
+            {
+                IDbPerson person = db.DbPersonManager.CreatePerson(0, Guid.Empty);
+                IDbFact fact = db.DbFactManager.CreateFact(person, FactTypeID.Name);
+                fact.Text = name;
+                db.DbFactManager.SaveObject(fact);
+                person.SetFactPreferred(fact);
+            }
+
+            new DataManager(db).Close();
+        }
+    }
+}
