@@ -2,9 +2,11 @@ using System.Windows.Forms;
 
 namespace FTM.Shared
 {
-    /// <summary>The program's application context: its main window is the owner of the module's dialogs.</summary>
-    public class FTMApplicationContext : ApplicationContext
+    /// <summary>The running program: its main window (dialogs of the modules are owned by it).</summary>
+    public class FTMApplicationContext
     {
         public static FTMApplicationContext Instance { get; } = new FTMApplicationContext();
+
+        public Form MainForm { get; set; }
     }
 }

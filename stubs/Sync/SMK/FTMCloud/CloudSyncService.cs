@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using Sync.SMK.CloudServices;
 using Sync.SMK.FTMCloud.Model;
 
 namespace Sync.SMK.FTMCloud
@@ -43,6 +44,8 @@ namespace Sync.SMK.FTMCloud
         public event EventHandler<Tuple<bool, string>> LoginStateChanged;
 
         public event EventHandler DocumentDeleted;
+
+        public event EventHandler<(string DocumentId, CloudDocumentOperation Operation)> DocumentsChanged;
 
         public IUserProfileService GetUserProfileService() => IsLoggedIn ? _profile : null;
 
@@ -103,10 +106,12 @@ namespace Sync.SMK.FTMCloud
                 stored.DBSize = (new FileInfo(treeFile).Length + 1023) / 1024;
                 stored.MediaSize = (mediaBytes + 1023) / 1024;
                 stored.CreateDate = old?.CreateDate ?? DateTime.UtcNow;
+                stored.Guests = old?.Guests;
                 stored.ModifyDate = DateTime.UtcNow;
                 stored.Version = (old?.Version ?? 0) + 1;
                 File.WriteAllText(document.RecordFile, JsonConvert.SerializeObject(stored));
                 _documents = null;
+                DocumentsChanged?.Invoke(this, (id, CloudDocumentOperation.Upload));
                 return (DocumentGetResponse)stored;
             }, cancellationToken);
         }
@@ -123,6 +128,7 @@ namespace Sync.SMK.FTMCloud
                     Directory.Delete(document.FilesFolder, true);
                 _documents = null;
                 DocumentDeleted?.Invoke(this, EventArgs.Empty);
+                DocumentsChanged?.Invoke(this, (documentId, CloudDocumentOperation.Delete));
             });
         }
 
@@ -132,6 +138,9 @@ namespace Sync.SMK.FTMCloud
             public string TreeFileName { get; set; }
 
             public int Version { get; set; }
+
+            /// <summary>The users the document is shared with (the store's sharing page fills it).</summary>
+            public List<string> Guests { get; set; }
         }
 
         /// <summary>One document of the signed-in user.</summary>
@@ -169,7 +178,12 @@ namespace Sync.SMK.FTMCloud
 
             public Task<SyncStatusResponse> GetSyncStatus(TimeSpan maxAge, CancellationToken cancellationToken = default(CancellationToken))
             {
-                return Task.Run(() => new SyncStatusResponse { Version = Read()?.Version ?? 0 }, cancellationToken);
+                return Task.Run(() => new SyncStatusResponse { Version = (Read()?.Version ?? 0).ToString() }, cancellationToken);
+            }
+
+            public Task<List<string>> GetGuests()
+            {
+                return Task.Run(() => Read()?.Guests ?? new List<string>());
             }
 
             public Task<IDisposable> LockDocument(CancellationToken cancellationToken = default(CancellationToken))
