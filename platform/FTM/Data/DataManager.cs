@@ -45,6 +45,8 @@ namespace FTM.Data
 
         public DataSettings Settings { get; }
 
+        public StickyNoteManager StickyNoteManager => new StickyNoteManager(this);
+
         public IObjectManager<PersonID, IPerson, PersonData> People { get; }
 
         public IObjectManager<TaskID, ITask, TaskData> Tasks { get; }
@@ -150,7 +152,7 @@ namespace FTM.Data
     }
 
     /// <summary>The tree's own settings that the views use.</summary>
-    public sealed class DataSettings
+    public sealed class DataSettings : MyFamily.Shared.ITreeVaultSettings
     {
         private readonly DbSettingsManager _settings;
 
@@ -182,15 +184,38 @@ namespace FTM.Data
         /// <summary>The tree's GUID.</summary>
         public Guid ProjectID => Guid.TryParse(_settings.ProjectId, out var id) ? id : Guid.Empty;
 
-        /// <summary>Whether the tree is backed up to the cloud on its own ("1" in the file).</summary>
-        public bool TreeVaultAutoBackup
+        /// <summary>Whether the tree is backed up to the cloud on its own ("1" in the file; null: not chosen).</summary>
+        public bool? TreeVaultAutoBackup
         {
-            get => _settings["TreeVaultAutoBackup"] == "1";
+            get => Flag("TreeVaultAutoBackup");
+            set => SetFlag("TreeVaultAutoBackup", value);
+        }
+
+        /// <summary>Whether the tree's media go to the cloud with it (null: not chosen); including them starts their backup.</summary>
+        public bool? TreeVaultIncludeMedia
+        {
+            get => Flag("TreeVaultIncludeMedia");
             set
             {
-                _settings["TreeVaultAutoBackup"] = value ? "1" : "0";
-                TreeVaultChanged?.Invoke();
+                if (value == true)
+                {
+                    _settings["TreeVaultMediaStartSyncing"] = "1";
+                }
+
+                SetFlag("TreeVaultIncludeMedia", value);
             }
+        }
+
+        public bool TreeVaultMediaStartSyncing => _settings["TreeVaultMediaStartSyncing"] == "1";
+
+        public void ResetTreeVaultAutoBackup() => TreeVaultAutoBackup = null;
+
+        private bool? Flag(string name) => _settings[name] is string value && value.Length > 0 ? value == "1" : (bool?)null;
+
+        private void SetFlag(string name, bool? value)
+        {
+            _settings[name] = value == null ? string.Empty : value.Value ? "1" : "0";
+            TreeVaultChanged?.Invoke();
         }
     }
 }

@@ -20,6 +20,9 @@ namespace FTM.Shared
             }
         }
 
+        /// <summary>The open tree's file (Settings.CurrentProject).</summary>
+        public static string FtmTreeDataFilePath => Settings.Default.CurrentProject;
+
         /// <summary>The program's own temporary folder, created on first use.</summary>
         public static string TempDirectory
         {

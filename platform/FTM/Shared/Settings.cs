@@ -98,6 +98,15 @@ namespace FTM.Shared
             set { this[nameof(ProjectFolder)] = value; }
         }
 
+        /// <summary>Whether the cloud backup is offered.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool TreeVaultEnabled
+        {
+            get { return (bool)this[nameof(TreeVaultEnabled)]; }
+            set { this[nameof(TreeVaultEnabled)] = value; }
+        }
+
         /// <summary>Whether the cloud backup panel keeps quiet when the original of the open tree's backup is missing.</summary>
         [UserScopedSetting]
         [DefaultSettingValue("False")]

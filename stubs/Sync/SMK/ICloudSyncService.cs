@@ -23,6 +23,22 @@ namespace Sync.SMK
 
         /// <summary>The signed-in user's subscription; null when nobody is signed in.</summary>
         IUserProfileService GetUserProfileService();
+
+        /// <summary>The store could not be reached on the last request.</summary>
+        bool HasConnectionError { get; }
+
+        event EventHandler<bool> HasConnectionErrorChanged;
+
+        /// <summary>A request to the store ended (whether it succeeded, and the service it went to).</summary>
+        event EventHandler<(bool Success, FtmServiceId Id)> ServiceRequestCompleted;
+
+        event EventHandler<(bool Success, FtmServiceId Id)> CloudServiceRequestCompleted;
+
+        /// <summary>The store refused a request.</summary>
+        event EventHandler<(Services.GeneralClient.HttpApiException Exception, FtmServiceId Id)> HttpApiException;
+
+        /// <summary>The store ended the session.</summary>
+        event EventHandler LogoutedByCloud;
     }
 
     public interface IDocumentsCloudService
@@ -56,6 +72,10 @@ namespace Sync.SMK
 
         /// <summary>The users the document is shared with.</summary>
         Task<List<string>> GetGuests();
+
+        event EventHandler SharingOperationExecuted;
+
+        event EventHandler<TreeSharingOperationCompletedEventArgs> SharingOperationCompleted;
     }
 
     /// <summary>The signed-in user's subscription (billing).</summary>
@@ -67,6 +87,8 @@ namespace Sync.SMK
         bool? IsMediaAllowed { get; }
 
         event EventHandler<bool?> IsMediaAllowedChanged;
+
+        event EventHandler<bool?> IsExpiredChanged;
 
         bool? IsExpired { get; }
 
@@ -111,5 +133,47 @@ namespace Sync.SMK
 
         /// <summary>Stops the sync that runs.</summary>
         Task Cancel();
+
+        event EventHandler<bool> HasConnectionErrorChanged;
+
+        /// <summary>Changes are sent to the store as they are made.</summary>
+        bool AutoSyncEnabled { get; set; }
+
+        event Action<bool> AutoSyncEnabledChanged;
+
+        /// <summary>Works out again whether changes may be sent as they are made (signed in, connected, backed up).</summary>
+        void UpdateAutoSyncEnabled();
+
+        bool IsSyncing { get; }
+
+        bool IsInitialServiceDataSyncing { get; }
+
+        bool IsServiceDataSyncing { get; }
+
+        bool IsMediaSyncing { get; }
+
+        /// <summary>The tree file as the store records where it is.</summary>
+        Uri LocalFileLocationURI { get; }
+
+        /// <summary>Sends the tree's changes now (force: even when none are known).</summary>
+        Task SyncNow(bool force);
+
+        /// <summary>Stops retrying after a failed sync.</summary>
+        void StopErrorTimer();
+
+        event Action SyncStarted;
+
+        /// <summary>Items done and items in all.</summary>
+        event Action<(int, int)> SyncProgress;
+
+        event Action<Exception> SyncFailed;
+
+        /// <summary>The media no longer fit; true when no plan can give more room.</summary>
+        event Action<bool?> SyncMediaSizeLimitChanged;
+
+        event Action DocumentNotFound;
+
+        /// <summary>The tree is to be uploaded again (true: its document is gone).</summary>
+        event Action<bool> KeepCloudDialogShowing;
     }
 }

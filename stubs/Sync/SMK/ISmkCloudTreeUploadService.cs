@@ -31,5 +31,10 @@ namespace Sync.SMK
 
         /// <summary>Stops the upload that runs; the store keeps the tree as it was before it.</summary>
         void CancelUploading();
+
+        /// <summary>Stops the upload that runs, for the reason given.</summary>
+        System.Threading.Tasks.Task Cancel(CancellationReason reason = CancellationReason.None);
+
+        FTM.Shared.TreeVault.ArgsEvent.IUploadProgressReporter ProgressUpload { get; }
     }
 }

@@ -21,6 +21,8 @@ namespace FTM.Data.DB
 
         public DynamicFilterProvider GetDynamicFilterProvider() => new DynamicFilterProvider(this);
 
+        public CloudMediaProvider GetCloudMediaProvider() => new CloudMediaProvider(this);
+
         private void ExecuteIfTableExists(string table, string sql)
         {
             lock (_storage.SyncRoot)

@@ -8,6 +8,7 @@ namespace MyFamily.Shared.LocationConfiguration
     {
         Uri TreeSyncGetAssistanceSyncURL { get; }
         Uri TreeSyncBestPracticesDownloadURL { get; }
+        Uri TreeVaultDownloadFamousTreesURL { get; }
     }
 
     /// <summary>The addresses of the online service's pages, under the service's base address (LocatorService.BaseAddress: this machine unless a setting names another).</summary>
@@ -18,6 +19,9 @@ namespace MyFamily.Shared.LocationConfiguration
         public Uri TreeSyncGetAssistanceSyncURL => new Uri(LocatorService.BaseAddress + "help/sync-assistance");
 
         public Uri TreeSyncBestPracticesDownloadURL => new Uri(LocatorService.BaseAddress + "help/sync-best-practices");
+
+        /// <summary>The page of famous people's trees that can be downloaded into the cloud backup.</summary>
+        public Uri TreeVaultDownloadFamousTreesURL => new Uri(LocatorService.BaseAddress + "treevault/famous-trees");
 
         /// <summary>The page that tells what the cloud backup is, shown to a user who is not signed in to it.</summary>
         public Uri TreeVaultAssistanceWelcomeScreenURL => new Uri(LocatorService.BaseAddress + "help/treevault-welcome");

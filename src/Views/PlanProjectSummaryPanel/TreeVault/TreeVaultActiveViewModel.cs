@@ -7,7 +7,7 @@ using System.Threading;
 using System.ComponentModel;
 using System.Windows.Input;
 using System.Windows;
-using Sync.JALTALOR;
+using Sync.SMK;
 using Microsoft.Practices.CompositeUI;
 using Microsoft.Practices.CompositeUI.EventBroker;
 using System.Runtime.CompilerServices;
@@ -23,8 +23,8 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
   public class TreeVaultActiveViewModel : ViewModelBase, IDisposable
   {
     private Object _ctsLockObject = new Object();
-    private IFileSyncJaltalorCloudService _fileSyncJaltalorCloudService;
-    private readonly IJaltalorCloudTreeUploadService _cloudTreeUploadService;
+    private IFileSyncSmkCloudService _fileSyncJaltalorCloudService;
+    private readonly ISmkCloudTreeUploadService _cloudTreeUploadService;
     private readonly UI.Common.Services.ITreeVaultSharingService _treeSharingManager;
     private readonly IExistenceOriginalFileWatcher _existenceOriginalFileWatcher;
     private string _progressMessage;
@@ -51,7 +51,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
     public TreeVaultStorageIndicatorViewModel StorageIndicator { get; private set; }
 
     public TreeVaultActiveViewModel(WorkItem workItem,
-      IJaltalorCloudTreeUploadService cloudTreeUploadService,
+      ISmkCloudTreeUploadService cloudTreeUploadService,
       UI.Common.Services.ITreeVaultSharingService treeSharingManager,
       IExistenceOriginalFileWatcher existenceOriginalFileWatcher,
       TreeVaultWidgetViewModel parent,
@@ -271,7 +271,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
       UploadingInfoVisibility = Visibility.Visible;
     }
 
-    public IFileSyncJaltalorCloudService FileSyncJaltalorCloudService
+    public IFileSyncSmkCloudService FileSyncJaltalorCloudService
     {
       get => _fileSyncJaltalorCloudService;
       set
@@ -522,7 +522,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
     public ICommand OpenMediaNotUploadedCommand => new RelayCommand(OpenMediaNotUploaded);
 
     /// <summary>
-    /// The window is created and given its view model, but it is not shown here.
+    /// The window is created, given its view model and shown.
     /// </summary>
     private void OpenMediaNotUploaded()
     {
@@ -534,6 +534,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
 
       UI.Common.TVProblematicMedia.TVProblematicMedia owner = new UI.Common.TVProblematicMedia.TVProblematicMedia();
       owner.DataContext = viewModel;
+      owner.ShowDialog();
     }
 
     /// <summary>
@@ -636,7 +637,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
       _cloudTreeUploadService.Cancel();
     });
 
-    public IJaltalorCloudTreeUploadService CloudTreeUploadService => _cloudTreeUploadService;
+    public ISmkCloudTreeUploadService CloudTreeUploadService => _cloudTreeUploadService;
 
     public void Dispose()
     {
@@ -661,7 +662,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
     {
       // The pattern match fails for null, so attach and detach do nothing while no sync service is
       // set. It also resets progress to 0 of 1 so the bar starts empty.
-      if (FileSyncJaltalorCloudService is IFileSyncJaltalorCloudService fss)
+      if (FileSyncJaltalorCloudService is IFileSyncSmkCloudService fss)
       {
         ProgressMessage = null;
         ProgressCurrentStep = 0;
@@ -709,7 +710,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
 
     void SyncStarted()
     {
-      ProgressMessage = Sync.JALTALOR.Properties.SyncMessages.SyncStarted;
+      ProgressMessage = global::Sync.SMK.Properties.SyncMessages.SyncStarted;
       ProgressCurrentStep = 0;
       ProgressStepCount = 1;
 
@@ -765,7 +766,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
 
     public void DetachSyncHandlers()
     {
-      if (FileSyncJaltalorCloudService is IFileSyncJaltalorCloudService fss)
+      if (FileSyncJaltalorCloudService is IFileSyncSmkCloudService fss)
       {
         fss.SyncStarted -= SyncStarted;
         fss.SyncFinished -= SyncFinished;

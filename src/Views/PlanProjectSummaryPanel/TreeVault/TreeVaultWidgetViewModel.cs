@@ -25,6 +25,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
     using FTM.Shared.TreeVault;
     using FTM.Shared.ViewModels;
     using FTM.UI.Common;
+    using FTM.UI.Common.CustomMessageBoxes;
     using FTM.UI.Common.Services;
     using FTM.UI.Common.TreeVault;
     using FTM.UI.Common.TreeVaultAccountCreate;
@@ -44,11 +45,11 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
 
     using MyFamily.Shared.Interfaces;
 
-    using Sync.JALTALOR;
-    using Sync.JALTALOR.CloudServices;
-    using Sync.JALTALOR.FTMCloud.Model;
-    using Sync.JALTALOR.Services.GeneralClient;
-    using Sync.JALTALOR.Utils;
+    using global::Sync.SMK;
+    using global::Sync.SMK.CloudServices;
+    using global::Sync.SMK.FTMCloud.Model;
+    using global::Sync.SMK.Services.GeneralClient;
+    using global::Sync.SMK.Utils;
 
     using MyFamily.Shared.LocationConfiguration;
 
@@ -76,7 +77,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
         public TreeVaultWidgetViewModel(
             ICloudSyncService cloudSyncService,
             ICloudSyncManagementService cloudSyncManService,
-            IJaltalorCloudTreeUploadService cloudTreeUploadService,
+            ISmkCloudTreeUploadService cloudTreeUploadService,
             ConnectionManager connectionManager,
             IExistenceOriginalFileWatcher tvExistenceFileWatcher,
             ITreeVaultSharingService treeSharingManager,
@@ -255,7 +256,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
             {
                 return;
             }
-            if (ex.HasErrorCode(global::Sync.JALTALOR.FTMCloud.Model.Error.CodeEnum.REACH_TREE_MEDIA_SIZE_LIMIT))
+            if (ex.HasErrorCode(global::Sync.SMK.FTMCloud.Model.Error.CodeEnum.REACH_TREE_MEDIA_SIZE_LIMIT))
             {
                 _lastSyncErrorType = IncrementalUploadErrorType.MediaLimitExceeded;
             }
@@ -285,7 +286,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
         /// thread, so the UI thread is not blocked. The connection-error handler moves to the new
         /// instance so at most one service is observed at a time.
         /// </summary>
-        public IFileSyncJaltalorCloudService FileSyncJaltalorCloudService
+        public IFileSyncSmkCloudService FileSyncJaltalorCloudService
         {
             get
             {
@@ -1035,8 +1036,8 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
 
             switch (e.Data)
             {
-                case IFileSyncJaltalorCloudService _:
-                    FileSyncJaltalorCloudService = (IFileSyncJaltalorCloudService)e.Data;
+                case IFileSyncSmkCloudService _:
+                    FileSyncJaltalorCloudService = (IFileSyncSmkCloudService)e.Data;
                     break;
                 case IDataService _:
                     DataManager = e.Data as DataManager;
@@ -1059,7 +1060,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
 
             switch (e.Data)
             {
-                case IFileSyncJaltalorCloudService _:
+                case IFileSyncSmkCloudService _:
                     FileSyncJaltalorCloudService = null;
                     break;
                 case IDataService _:
@@ -1136,7 +1137,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
             if (DataManager != null)
             {
                 var uploadJournal = DataManager?.NextDB?.TreeVaultJournalJournalProvider;
-                if (string.IsNullOrEmpty(uploadJournal?.SyncId.ToString()))
+                if ((uploadJournal?.SyncId ?? Guid.Empty) == Guid.Empty)
                 {
                     return;
                 }
@@ -1149,7 +1150,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
                     settings.TreeVaultAutoBackup == true,
                     settings.TreeVaultIncludeMedia == true);
 
-                var dlg = new TreeVaultUploadOptionsDialog { DataContext = viewModel };
+                var dlg = new PlanNewProjectPanel.NewTreeVault.TreeVaultUploadOptionsDialog { DataContext = viewModel };
                 var mainFormHnd = System.Windows.Forms.Application.OpenForms[0].Handle;
                 var wnd = new WindowInteropHelper(dlg);
                 wnd.EnsureHandle();
@@ -1330,7 +1331,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
         {
             get => _textStatus;
             // Setter rule: while signed in, any value is stored. While signed out, only Autodetect
-            // is stored and every other value is dropped. The dependent properties below are still
+            // and NotLoggedIn are stored and every other value is dropped. The dependent properties below are still
             // raised either way, so bindings re-read them even when the value was rejected.
             set
             {
@@ -1345,7 +1346,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
                     }
                     RaisePropertyChanged(nameof(TextStatus));
                 }
-                else if (value == TreeVaultTextStatus.Autodetect)
+                else if (value == TreeVaultTextStatus.Autodetect || value == TreeVaultTextStatus.NotLoggedIn)
                 {
                     _textStatus = value;
                     RaisePropertyChanged(nameof(TextStatus));
@@ -1606,6 +1607,14 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
                 _cloudSyncService.CloudServiceRequestCompleted -= this.CloudSyncService_CloudServiceRequestCompleted;
                 _cloudSyncService.ServiceRequestCompleted -= this.CloudSyncService_ServiceRequestCompleted;
                 _cloudSyncService.DocumentsChanged -= this.CloudSyncService_DocumentsChanged;
+                _cloudSyncService.LogoutedByCloud -= CloudSyncService_LogoutedByCloud;
+            }
+
+            _treeSharingManager.GuestCountChanged -= _treeSharingManager_GuestCountChanged;
+            if (_isAlwaysPresent)
+            {
+                _workItem.RootWorkItem.Services.Added -= Services_Added;
+                _workItem.RootWorkItem.Services.Removed -= Services_Removed;
             }
 
             FileSyncJaltalorCloudService = null;
@@ -1693,7 +1702,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
         /// Auto sync is turned off before the cancel so a new sync can't start in between. A null
         /// service does nothing.
         /// </summary>
-        private static async Task CancelUpdate(IFileSyncJaltalorCloudService fileSyncJaltalorCloudService)
+        private static async Task CancelUpdate(IFileSyncSmkCloudService fileSyncJaltalorCloudService)
         {
             if (fileSyncJaltalorCloudService != null)
             {
@@ -1900,7 +1909,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
             var (httpEx, id) = e;
             Func<bool> errorHandlerAction = null;
             if (httpEx.ErrorCode == 503
-                && httpEx.HasErrorCode(global::Sync.JALTALOR.FTMCloud.Model.Error.CodeEnum.SERVER_UNDER_MAINTENANCE))
+                && httpEx.HasErrorCode(global::Sync.SMK.FTMCloud.Model.Error.CodeEnum.SERVER_UNDER_MAINTENANCE))
             {
                 errorHandlerAction = () =>
                     {
@@ -1909,7 +1918,7 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
                             return false;
                         }
 
-                        ServerMaintenanceExplanationUrl = (httpEx.ErrorContent as global::Sync.JALTALOR.FTMCloud.Model.Error).ExplanationURL;
+                        ServerMaintenanceExplanationUrl = (httpEx.ErrorContent as global::Sync.SMK.FTMCloud.Model.Error).ExplanationURL;
                         TextStatus = TreeVaultTextStatus.ServerMaintenance;
                         return true;
                     };

@@ -49,6 +49,26 @@ namespace Sync.SMK.FTMCloud
 
         public IUserProfileService GetUserProfileService() => IsLoggedIn ? _profile : null;
 
+        /// <summary>The store is a folder on this machine: it is always reached.</summary>
+        public bool HasConnectionError => false;
+
+        public event EventHandler<bool> HasConnectionErrorChanged;
+
+        public event EventHandler<(bool Success, FtmServiceId Id)> ServiceRequestCompleted;
+
+        public event EventHandler<(bool Success, FtmServiceId Id)> CloudServiceRequestCompleted;
+
+        public event EventHandler<(Services.GeneralClient.HttpApiException Exception, FtmServiceId Id)> HttpApiException;
+
+        public event EventHandler LogoutedByCloud;
+
+        /// <summary>Tells the watchers that a request to the documents service ended.</summary>
+        private void Completed(bool success)
+        {
+            ServiceRequestCompleted?.Invoke(this, (success, FtmServiceId.Documents));
+            CloudServiceRequestCompleted?.Invoke(this, (success, FtmServiceId.Documents));
+        }
+
         public Task<List<DocumentGetResponse>> GetListOfDocuments(TimeSpan maxAge, CancellationToken cancellationToken)
         {
             return Task.Run(() =>
@@ -66,7 +86,9 @@ namespace Sync.SMK.FTMCloud
                 }
 
                 _listed = DateTime.UtcNow;
-                return _documents = documents;
+                _documents = documents;
+                Completed(true);
+                return documents;
             }, cancellationToken);
         }
 
@@ -172,7 +194,7 @@ namespace Sync.SMK.FTMCloud
                 return Task.Run(() =>
                 {
                     StoredDocument stored = Read();
-                    return new DocumentStatusResponse { Exists = stored != null, DatabaseAlreadyUploaded = stored?.DatabaseAlreadyUploaded };
+                    return new DocumentStatusResponse { Exists = stored != null, DatabaseAlreadyUploaded = stored?.DatabaseAlreadyUploaded == true };
                 }, cancellationToken);
             }
 
@@ -185,6 +207,10 @@ namespace Sync.SMK.FTMCloud
             {
                 return Task.Run(() => Read()?.Guests ?? new List<string>());
             }
+
+            public event EventHandler SharingOperationExecuted;
+
+            public event EventHandler<TreeSharingOperationCompletedEventArgs> SharingOperationCompleted;
 
             public Task<IDisposable> LockDocument(CancellationToken cancellationToken = default(CancellationToken))
             {

@@ -28,6 +28,8 @@ namespace Sync.SMK.FTMCloud
 
         public event EventHandler<bool?> IsMediaAllowedChanged;
 
+        public event EventHandler<bool?> IsExpiredChanged;
+
         public bool? IsExpired => false;
 
         public bool? IsTrialAccount => false;

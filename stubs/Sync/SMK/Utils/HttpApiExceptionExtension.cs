@@ -49,6 +49,18 @@ namespace Sync.SMK.Utils
             return exception.StatusCode == HttpStatusCode.UpgradeRequired;
         }
 
+        /// <summary>The store's database failed on the job (inside the exception or one within it).</summary>
+        public static bool HasSequelizeError(this Exception exception)
+        {
+            return exception.HasErrorCodeRecursive(Error.CodeEnum.SEQUELIZE_DATABASE_ERROR);
+        }
+
+        public static bool TryGetJobId(this Exception exception, out string jobId)
+        {
+            jobId = Flatten(exception).OfType<HttpApiException>().Select(e => e.ErrorContent?.JobId).FirstOrDefault(id => !string.IsNullOrEmpty(id));
+            return jobId != null;
+        }
+
         private static System.Collections.Generic.IEnumerable<Exception> Flatten(Exception exception)
         {
             for (var e = exception; e != null; e = e.InnerException)

@@ -29,6 +29,8 @@ namespace FTM.Data.NextDB.Managers
 
         /// <summary>The name the tree file is being renamed to.</summary>
         string RenameToFileName { get; set; }
+
+        DbSettingsProvider SettingsProvider { get; }
     }
 
     public interface IDbPersonManager

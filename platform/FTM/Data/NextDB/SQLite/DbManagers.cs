@@ -36,6 +36,8 @@ namespace FTM.Data.NextDB.SQLite
             }
         }
 
+        public DbSettingsProvider SettingsProvider { get; } = new DbSettingsProvider();
+
         public int Version
         {
             get => GetInt("SyncVersion");

@@ -15,6 +15,21 @@ namespace FTM.Data.NextDB.SQLite
 
         public Guid SyncId => Guid.TryParse(_db.Scalar("SELECT TreeVaultSyncID FROM Versions LIMIT 1") as string, out var id) ? id : Guid.Empty;
 
-        public bool? IsMediaAllowed => _db.Scalar("SELECT StringValue FROM Setting WHERE Name = @p0", "TreeVaultMediaAllowed") is string value ? value == "1" : (bool?)null;
+        public bool IsMediaAllowed => Setting("TreeVaultMediaAllowed") == "1";
+
+        /// <summary>A job with changes of the tree is still to be merged into its backup.</summary>
+        public bool HasChanges => !string.IsNullOrEmpty(_db.Scalar("SELECT TreeVaultPendingJobID FROM Versions LIMIT 1") as string);
+
+        public event EventHandler<bool> HasChangesChanged;
+
+        public bool IsMediaUploadedToTreeVault => Setting("TreeVaultMediaUploaded") == "1";
+
+        /// <summary>The store's data about the media goes up with the tree itself.</summary>
+        public bool IsServiceMediaUploaded => SyncId != Guid.Empty;
+
+        /// <summary>Forgets what the account allowed, so the next backup asks again.</summary>
+        public void ResetIsMediaAllowed() => _db.Settings["TreeVaultMediaAllowed"] = null;
+
+        private string Setting(string name) => _db.Scalar("SELECT StringValue FROM Setting WHERE Name = @p0", name) as string;
     }
 }

@@ -127,6 +127,11 @@ namespace FTM.UI.Common.CustomMessageBoxes
             return new ButtonInfo("Cancel", null, ButtonInfo.HorizontalAlignment.Right);
         }
 
+        public static ButtonInfo CreateClose()
+        {
+            return new ButtonInfo("Close", null, ButtonInfo.HorizontalAlignment.Right);
+        }
+
         /// <summary>A button that opens the page in the browser.</summary>
         public static ButtonInfo CreateOpenUriButton(string text, Uri uri, ButtonInfo.HorizontalAlignment alignment)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using FTM.Data;
 using FTM.Shared;
 using Microsoft.Practices.CompositeUI;
@@ -18,6 +19,20 @@ namespace FTM.UI.Common.Services
 
         public event EventHandler GuestCountChanged;
 
+        public TreeVaultInviteGuest.TreeInfoViewModel TreeInfo { get; private set; }
+
+        private List<string> _guests = new List<string>();
+
+        public void SendInvitationEmail()
+        {
+            Utils.OpenUrlInBrowser("mailto:?subject=" + Uri.EscapeDataString(string.Format(GlobalStrings.TreeVaultInvitationSubject, TreeInfo?.Name)));
+        }
+
+        public void ShowInvitedPersonDetailsDlg()
+        {
+            System.Windows.Forms.MessageBox.Show(FTMApplicationContext.Instance.MainForm, string.Join(Environment.NewLine, _guests), GlobalStrings.TreeVaultGuests);
+        }
+
         [EventSubscription("FtmDatabaseOpened")]
         public void OnFtmDatabaseOpened(object sender, EventArgs<string> e)
         {
@@ -35,11 +50,16 @@ namespace FTM.UI.Common.Services
             Guid syncId = (WorkItem.Services.Get<IDataService>() as DataManager)?.NextDB?.TreeVaultJournalJournalProvider.SyncId ?? Guid.Empty;
             ICloudSyncService cloud = WorkItem.Services.Get<ICloudSyncService>();
             int count = 0;
+            TreeInfo = null;
             if (syncId != Guid.Empty && cloud?.IsLoggedIn == true)
             {
                 try
                 {
-                    count = (await cloud.Documents.GetDocument(syncId.ToString()).GetGuests()).Count;
+                    var document = cloud.Documents.GetDocument(syncId.ToString());
+                    _guests = await document.GetGuests();
+                    count = _guests.Count;
+                    var model = await document.GetModel();
+                    TreeInfo = new TreeVaultInviteGuest.TreeInfoViewModel { Name = model.DocName, Created = model.CreateDate, Modified = model.ModifyDate };
                 }
                 catch (Exception)
                 {

@@ -14,5 +14,20 @@ namespace FTM.UI.Common.TreeVault
             CustomMessageBoxHelper.CreateSimpleDialog(service, GlobalStrings.CannotDownloadFromTreeVault,
                 string.Format(GlobalStrings.TreeVaultDbErrorReport, jobId, sqliteErrorCode, message, details)).ShowDialog();
         }
+
+        /// <summary>Asks whether to compact the tree and try the failed backup of its changes again.</summary>
+        public static bool UpdateTryCompactDialog(IFTMMessageBoxService service)
+        {
+            var compact = MessageBoxButtonFactory.CreateClosingButton(GlobalStrings.CompactAndRetry);
+            var cancel = MessageBoxPredefinedButtonInfoFactory.CreateCancel();
+            return CustomMessageBoxHelper.CreateStandardDialog(service, GlobalStrings.TreeVaultCloudServices, GlobalStrings.TreeVaultUpdateFailedCompactMessage, null,
+                Shared.Services.MessageBoxService.Image.Warning, new[] { compact, cancel }, compact, cancel).ShowDialog() == 0;
+        }
+
+        /// <summary>Shows the failed job's id, so that the user can report it.</summary>
+        public static void HandleUpdateSendErrorReport(IFTMMessageBoxService service, ICloudSyncService cloudService, string jobId)
+        {
+            CustomMessageBoxHelper.CreateSimpleDialog(service, GlobalStrings.TreeVaultCloudServices, string.Format(GlobalStrings.TreeVaultUpdateErrorReport, jobId)).ShowDialog();
+        }
     }
 }

@@ -9,6 +9,12 @@ namespace FTM.UI.Common.TreeVaultAccountManagerDialog
     /// <summary>The window that shows a page of the cloud backup's web site (account, plans, notices).</summary>
     public class TreeVaultAccountManager : Window
     {
+        /// <summary>Opens on the account site's page for the view.</summary>
+        public TreeVaultAccountManager(Microsoft.Practices.CompositeUI.WorkItem workItem, TreeVaultManagerView view)
+            : this(new Uri(FTM.Services.LocatorService.BaseAddress + "treevault/" + view.ToString().ToLowerInvariant()), workItem.Services.Get<IConnectionManager>())
+        {
+        }
+
         public TreeVaultAccountManager(Uri page, IConnectionManager connectionManager)
         {
             Title = GlobalStrings.TreeVault;

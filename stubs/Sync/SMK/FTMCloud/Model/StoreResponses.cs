@@ -5,7 +5,7 @@ namespace Sync.SMK.FTMCloud.Model
     {
         public bool Exists { get; set; }
 
-        public bool? DatabaseAlreadyUploaded { get; set; }
+        public bool DatabaseAlreadyUploaded { get; set; }
     }
 
     public class SyncStatusResponse
@@ -39,7 +39,10 @@ namespace Sync.SMK.FTMCloud.Model
             SMK_SYNC_NOT_FOUND_BY_SYNCID,
             SMK_SERVER_NOT_ALLOWED_EXCEPTION,
             SMK_OPERATION_POSTPONED_DUE_TO_SERVER_MAINTENANCE_EXCEPTION,
-            SMK_DATABASE_SIZE_EXCEEDS_LIMIT
+            SMK_DATABASE_SIZE_EXCEEDS_LIMIT,
+            REACH_TREE_MEDIA_SIZE_LIMIT,
+            SERVER_UNDER_MAINTENANCE,
+            SEQUELIZE_DATABASE_ERROR
         }
 
         public CodeEnum Code { get; set; }
@@ -49,5 +52,8 @@ namespace Sync.SMK.FTMCloud.Model
 
         /// <summary>A page that tells the user more (maintenance, out-of-date client).</summary>
         public string ExplanationURL { get; set; }
+
+        /// <summary>The store's job that failed.</summary>
+        public string JobId { get; set; }
     }
 }

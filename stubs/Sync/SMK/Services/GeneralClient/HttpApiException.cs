@@ -17,5 +17,7 @@ namespace Sync.SMK.Services.GeneralClient
         public Error ErrorContent { get; }
 
         public HttpStatusCode StatusCode { get; }
+
+        public int ErrorCode => (int)StatusCode;
     }
 }
