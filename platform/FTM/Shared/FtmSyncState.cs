@@ -59,7 +59,9 @@ namespace FTM.Shared
         Syncronize,
         CheckForChanges,
         FileUpload,
-        FileBackUp
+        FileBackUp,
+        /// <summary>The online tree list was synced.</summary>
+        Tree
     }
 
     /// <summary>Where a sync has got to.</summary>

@@ -184,6 +184,30 @@ namespace FTM.Shared
         public static string Lets_Start_Download_From_FamilySearch => "Start a new tree from the FamilySearch Family Tree.";
         public static string Lets_Start_Download_From_TreeVault => "Start from a tree you backed up to the cloud.";
         public static string TreeVaultIndicatorUsageText => "{0:0.##} GB of {1:0.##} GB used ({2:P0})";
+        public static string TreeVaultCloudServices => "Cloud backup";
+        public static string TreeVaultWidgetCaptionWithR => "Cloud Backup";
+        public static string UploadToTreeVaultButton => "Back up to the cloud";
+        public static string ReuploadToTreeVaultButton => "Back up to the cloud again";
+        public static string UploadingMediaInBackgroundTitleWindow => "Your media are being backed up";
+        public static string UploadingMediaInBackgroundTVMessage => "Your media files are backed up to the cloud in the background. You can go on working meanwhile.";
+        public static string TreeVaultAddMediaQuestion => "Do you want to back up this tree's media files to the cloud too?";
+        public static string TreeVaultInvitationSubject => "See my family tree {0}";
+        public static string TreeVaultGuests => "Guests of this tree";
+        public static string CompactAndRetry => "Compact and retry";
+        public static string TreeVaultUpdateFailedCompactMessage => "Your latest changes could not be backed up to the cloud. Compacting the tree may mend this. Compact the tree and try again?";
+        public static string TreeVaultUpdateErrorReport => "Your latest changes could not be backed up to the cloud (job {0}). Tell support this job number.";
+        public static string ConnectToTV => "Connecting to the cloud...";
+        public static string CalculatingSize => "Calculating size...";
+        public static string Verifying => "Verifying...";
+        public static string UploadingData => "Uploading tree data";
+        public static string UploadingMedia => "Uploading media";
+        public static string Upload => "Upload";
+        public static string MediaDeleting => "Removing media";
+        public static string ProgressItems => "{0}%";
+        public static string UpdatingTV => "Updating the cloud backup";
+        public static string UploadingTV => "Backing up to the cloud";
+        public static string ProgressLabelWaiting => "Waiting...";
+        public static string TV_Widget_WarningItemsNotUploadedFormatter => "{0} media files are not backed up";
         public static string MB => "MB";
         public static string GB => "GB";
         public static string PlanCreateInfoTip => "Type your name, sex and birth, and your parents' names. These people become the first people of your new tree; you can change them later.";
@@ -326,6 +350,25 @@ namespace FTM.Shared
         public static string TreeFilters_AncestryLinked => "Synced with online trees";
         public static string TreeFilters_TreeVaultLinked => "Backed up to the cloud";
         public static string TreeFilters_Backups => "Backup files";
+
+        public static string Continue => "Continue";
+        public static string TreeVault_FreeUpperCase => "FREE";
+        public static string ResultsForOriginalFTMTrees => "Results for the original tree files";
+        public static string RestoreTreeButton => "Restore Tree";
+        public static string TVRestoreTreeAlertText => "Restore this tree from its cloud backup?";
+        public static string TVRestoreTreeAlertDesc => "The backup is downloaded and saved as a tree file where you choose, and the tree is opened.";
+        public static string RemoveBackupTitle => "Delete Cloud Backup";
+        public static string RemoveBackupDescription => "The backup of this tree is deleted from the cloud. The tree files on your computer are not changed.";
+        public static string TreeVaultOperationFailedTitle => "Cloud Backup";
+        public static string TreeVaultOperationFailedMessage => "The cloud backup could not do what you asked. Try again?";
+        public static string CannotDownloadFromTreeVault => "The tree could not be downloaded from the cloud";
+        public static string DownloadFromTreeVaultFailedMessageReasonOtherProccess => "Another task on this tree is running in the cloud. Wait for it to finish, then try again.";
+        public static string DownloadToTreeVaultFailedMessage => "The download failed. Check your connection, then try again.";
+        public static string MaintainceWork_Description => "The cloud backup is being serviced until {0} UTC. Your trees are safe; try again later.";
+        public static string MaintainceWorkWithoutTime_Description => "The cloud backup is being serviced. Your trees are safe; try again later.";
+        public static string LearnMore => "Learn More";
+        public static string CannotRestoreTreeMediaNotSupported => "This tree's media are too large for your cloud plan, so the tree cannot be restored with them. Restore it without media.";
+        public static string TreeVaultDbErrorReport => "The downloaded tree could not be written (job {0}, database error {1}: {2}). {3}";
 
         /// <summary>Looks texts up by name (for keys built at run time, e.g. "TreeFilters_" + a filter); null for an unknown name.</summary>
         public static System.Resources.ResourceManager ResourceManager { get; } = new GlobalStringsResourceManager();

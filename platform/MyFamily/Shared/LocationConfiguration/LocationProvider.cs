@@ -8,6 +8,7 @@ namespace MyFamily.Shared.LocationConfiguration
     {
         Uri TreeSyncGetAssistanceSyncURL { get; }
         Uri TreeSyncBestPracticesDownloadURL { get; }
+        Uri TreeVaultDownloadFamousTreesURL { get; }
     }
 
     /// <summary>The addresses of the online service's pages, under the service's base address (LocatorService.BaseAddress: this machine unless a setting names another).</summary>
@@ -19,7 +20,23 @@ namespace MyFamily.Shared.LocationConfiguration
 
         public Uri TreeSyncBestPracticesDownloadURL => new Uri(LocatorService.BaseAddress + "help/sync-best-practices");
 
+        /// <summary>The page of famous people's trees that can be downloaded into the cloud backup.</summary>
+        public Uri TreeVaultDownloadFamousTreesURL => new Uri(LocatorService.BaseAddress + "treevault/famous-trees");
+
         /// <summary>The page that tells what the cloud backup is, shown to a user who is not signed in to it.</summary>
         public Uri TreeVaultAssistanceWelcomeScreenURL => new Uri(LocatorService.BaseAddress + "help/treevault-welcome");
+
+        public Uri TreeVaultAssistanceURL => new Uri(LocatorService.BaseAddress + "help/treevault");
+        public Uri TreeVaultAssistanceLearnMoreURL => new Uri(LocatorService.BaseAddress + "help/treevault-restore");
+        public Uri TreeVaultAssistanceMyHardDriveCrashedURL => new Uri(LocatorService.BaseAddress + "help/treevault-hard-drive-crashed");
+        public Uri TreeVaultAssistanceDeleteMyTreeByAccidentURL => new Uri(LocatorService.BaseAddress + "help/treevault-deleted-by-accident");
+        public Uri TreeVaultAssistanceOtherReasonURL => new Uri(LocatorService.BaseAddress + "help/treevault-other-reason");
+        public Uri TreeVaultAssistanceLostMediaFolderURL => new Uri(LocatorService.BaseAddress + "help/treevault-lost-media");
+        public Uri TreeVaultAssistanceLiveChatTreeRecoveryURL => new Uri(LocatorService.BaseAddress + "chat/treevault-recovery");
+        public Uri TreeVaultAssistanceLiveChatFindSourceURL => new Uri(LocatorService.BaseAddress + "chat/treevault-find-source");
+        public Uri TreeVaultAssistanceLiveChatSourceNotFoundURL => new Uri(LocatorService.BaseAddress + "chat/treevault-source-not-found");
+        public Uri TreeVaultLearnMoreAboutUploadTreeURL => new Uri(LocatorService.BaseAddress + "help/treevault-upload");
+        public Uri TreeVaultLearnMoreAboutSubscription => new Uri(LocatorService.BaseAddress + "help/treevault-subscriptions");
+        public Uri TVClientOutOfDateURL => new Uri(LocatorService.BaseAddress + "help/treevault-update-program");
     }
 }

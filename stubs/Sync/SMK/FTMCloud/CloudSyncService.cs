@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using Sync.SMK.CloudServices;
 using Sync.SMK.FTMCloud.Model;
 
 namespace Sync.SMK.FTMCloud
@@ -44,7 +45,29 @@ namespace Sync.SMK.FTMCloud
 
         public event EventHandler DocumentDeleted;
 
+        public event EventHandler<(string DocumentId, CloudDocumentOperation Operation)> DocumentsChanged;
+
         public IUserProfileService GetUserProfileService() => IsLoggedIn ? _profile : null;
+
+        /// <summary>The store is a folder on this machine: it is always reached.</summary>
+        public bool HasConnectionError => false;
+
+        public event EventHandler<bool> HasConnectionErrorChanged;
+
+        public event EventHandler<(bool Success, FtmServiceId Id)> ServiceRequestCompleted;
+
+        public event EventHandler<(bool Success, FtmServiceId Id)> CloudServiceRequestCompleted;
+
+        public event EventHandler<(Services.GeneralClient.HttpApiException Exception, FtmServiceId Id)> HttpApiException;
+
+        public event EventHandler LogoutedByCloud;
+
+        /// <summary>Tells the watchers that a request to the documents service ended.</summary>
+        private void Completed(bool success)
+        {
+            ServiceRequestCompleted?.Invoke(this, (success, FtmServiceId.Documents));
+            CloudServiceRequestCompleted?.Invoke(this, (success, FtmServiceId.Documents));
+        }
 
         public Task<List<DocumentGetResponse>> GetListOfDocuments(TimeSpan maxAge, CancellationToken cancellationToken)
         {
@@ -63,7 +86,9 @@ namespace Sync.SMK.FTMCloud
                 }
 
                 _listed = DateTime.UtcNow;
-                return _documents = documents;
+                _documents = documents;
+                Completed(true);
+                return documents;
             }, cancellationToken);
         }
 
@@ -103,10 +128,12 @@ namespace Sync.SMK.FTMCloud
                 stored.DBSize = (new FileInfo(treeFile).Length + 1023) / 1024;
                 stored.MediaSize = (mediaBytes + 1023) / 1024;
                 stored.CreateDate = old?.CreateDate ?? DateTime.UtcNow;
+                stored.Guests = old?.Guests;
                 stored.ModifyDate = DateTime.UtcNow;
                 stored.Version = (old?.Version ?? 0) + 1;
                 File.WriteAllText(document.RecordFile, JsonConvert.SerializeObject(stored));
                 _documents = null;
+                DocumentsChanged?.Invoke(this, (id, CloudDocumentOperation.Upload));
                 return (DocumentGetResponse)stored;
             }, cancellationToken);
         }
@@ -123,6 +150,7 @@ namespace Sync.SMK.FTMCloud
                     Directory.Delete(document.FilesFolder, true);
                 _documents = null;
                 DocumentDeleted?.Invoke(this, EventArgs.Empty);
+                DocumentsChanged?.Invoke(this, (documentId, CloudDocumentOperation.Delete));
             });
         }
 
@@ -132,6 +160,9 @@ namespace Sync.SMK.FTMCloud
             public string TreeFileName { get; set; }
 
             public int Version { get; set; }
+
+            /// <summary>The users the document is shared with (the store's sharing page fills it).</summary>
+            public List<string> Guests { get; set; }
         }
 
         /// <summary>One document of the signed-in user.</summary>
@@ -163,13 +194,33 @@ namespace Sync.SMK.FTMCloud
                 return Task.Run(() =>
                 {
                     StoredDocument stored = Read();
-                    return new DocumentStatusResponse { Exists = stored != null, DatabaseAlreadyUploaded = stored?.DatabaseAlreadyUploaded };
+                    return new DocumentStatusResponse { Exists = stored != null, DatabaseAlreadyUploaded = stored?.DatabaseAlreadyUploaded == true };
                 }, cancellationToken);
             }
 
             public Task<SyncStatusResponse> GetSyncStatus(TimeSpan maxAge, CancellationToken cancellationToken = default(CancellationToken))
             {
-                return Task.Run(() => new SyncStatusResponse { Version = Read()?.Version ?? 0 }, cancellationToken);
+                return Task.Run(() => new SyncStatusResponse { Version = (Read()?.Version ?? 0).ToString() }, cancellationToken);
+            }
+
+            public Task<List<string>> GetGuests()
+            {
+                return Task.Run(() => Read()?.Guests ?? new List<string>());
+            }
+
+            public event EventHandler SharingOperationExecuted;
+
+            public event EventHandler<TreeSharingOperationCompletedEventArgs> SharingOperationCompleted;
+
+            public Task<IDisposable> LockDocument(CancellationToken cancellationToken = default(CancellationToken))
+            {
+                return Task.Run(() =>
+                {
+                    if (Read() == null)
+                        throw new FileNotFoundException("The cloud store has no document " + DocumentId);
+                    string lockFile = Path.Combine(UserFolder, DocumentId + ".lock");
+                    return (IDisposable)new FileStream(lockFile, FileMode.Create, FileAccess.Write, FileShare.None, 1, FileOptions.DeleteOnClose);
+                }, cancellationToken);
             }
         }
     }
