@@ -8,7 +8,6 @@ namespace FTM.UI.PlanModule
     using System.Runtime.InteropServices;
     using System.Windows.Forms;
     using FTM.Data;
-    using FTM.EventArgs.DataService;
     using FTM.Services;
     using FTM.Shared;
     using FTM.Shared.Services;

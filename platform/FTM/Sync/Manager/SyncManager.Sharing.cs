@@ -53,6 +53,14 @@ namespace FTM.Sync.Manager
             return state;
         }
 
+        /// <summary>Reads the open tree's online attributes again, so the cached ones tell whether the online tree changed.</summary>
+        public void UpdateOnlineVersionHasChanges()
+        {
+            var state = GetCurrentState(false);
+            if (state != null && state.TreeId > 0)
+                GetTreeAttributes(state.TreeId, true);
+        }
+
         public void DeleteDatabase(string ftmFile, FtmSyncState state, bool removeSyncRecord)
         {
             if (removeSyncRecord && state != null)
