@@ -52,8 +52,6 @@ namespace FTM.Shared
         UserStarted,
         TreeShare,
         InitialDownload,
-        /// <summary>The online tree list was synced.</summary>
-        Tree,
         InitialUpload,
         UploadTree,
         ExplicitUpload,
@@ -61,7 +59,9 @@ namespace FTM.Shared
         Syncronize,
         CheckForChanges,
         FileUpload,
-        FileBackUp
+        FileBackUp,
+        /// <summary>The online tree list was synced.</summary>
+        Tree
     }
 
     /// <summary>Where a sync has got to.</summary>
