@@ -34,8 +34,18 @@ namespace FTM
             using (MainForm form = new MainForm())
             {
                 WorkItem root = CreateRootWorkItem(form);
-                if (args.Length > 0)
-                    root.EventTopics["OpenFtmFile"].Fire(null, new OpenFtmFileEventArgs(args[0], false, args.Length > 1 ? args[1] : null), root);
+                // A tree named on the command line ("/F <file>" from "open in new window", or "<file> [<relink>]"
+                // from a restore or link) is opened by the main panel as it starts.
+                int first = args.Length > 1 && string.Equals(args[0], "/F", StringComparison.OrdinalIgnoreCase) ? 1 : 0;
+                if (args.Length > first)
+                {
+                    root.State["StartupProject"] = args[first];
+                    root.State["StartupProjectRelink"] = args.Length > first + 1 ? args[first + 1] : null;
+                }
+
+                root.Items.AddNew<LoginStatePublisher>();
+                root.Items.AddNew<FTM.UI.PlanModule.PlanModuleInit>().Load();
+                AddMenu(form, root);
                 Application.Run(form);
                 root.Terminate();
             }
@@ -48,6 +58,7 @@ namespace FTM
             FTMApplicationContext.Instance.MainForm = form;
             root.Services.Add<IWorkItemActivationService>(new WorkItemActivationService());
             root.Services.Add<ISyncService>(new FTM.Sync.Composite.SyncManager());
+            root.Services.Add<IWorkingSyncService>((FTM.Sync.Manager.SyncManager)root.Services.Get<ISyncService>());
             root.Services.Add<IConnectionManager>(root.Items.AddNew<ConnectionManager>());
             root.Services.Add<ILocatorService>(new LocatorService());
             root.Services.AddNew<WeatherChecker, IWeatherChecker>();
@@ -62,6 +73,27 @@ namespace FTM
             root.Items.AddNew<TreeBackupController<FTM.UI.PlanModule.BackupFileController>>();
             root.Activate();
             return root;
+        }
+
+        /// <summary>The main window's menu: the module's commands that nothing else in the program runs.</summary>
+        private static void AddMenu(MainForm form, WorkItem root)
+        {
+            var menu = new MenuStrip();
+            var file = new ToolStripMenuItem("&File");
+            var commands = new[]
+            {
+                ("&Open Tree...", "OpenFtmDialog"), ("&Export...", "FileExport"), ("&Back Up...", "BackupFtmDatabase"),
+                ("&Restore...", "RestoreFtmDatabase"), ("Import &Books...", "ImportBooks"), ("Import from Online &Gallery...", "OpenAlbumWalkGallery"),
+                ("&Tree Dashboard", "OpenTreeDashBoard"), ("Dashboard &Options...", "DashboardOptions")
+            };
+            foreach (var (text, command) in commands)
+            {
+                file.DropDownItems.Add(text, null, (sender, e) => root.Commands[command].Execute());
+            }
+
+            menu.Items.Add(file);
+            form.Controls.Add(menu);
+            form.MainMenuStrip = menu;
         }
     }
 }
