@@ -5,7 +5,7 @@ using FTM.Data.NextDB;
 using FTM.Services;
 using FTM.Shared;
 using FTM.Shared.Services;
-using FTM.Shared.Utils;
+using static FTM.Shared.Utils;
 using FTM.Sync.Shared;
 using FTM.UI.Common;
 using FTM.UI.Common.AlbumWalkGallery;
@@ -158,11 +158,11 @@ namespace FTM.UI.PlanModule
                 #endregion
                 if (this._controlLogin_SearchService == SearchService.Ancestry)
                 {
-                    View.UpdateLoggedInState(args.Data, FTMSecurity.GetCredentials().UserName.UserName, this._controlLogin_SearchService);
+                    View.UpdateLoggedInState(args.Data, FTMSecurity.GetCredentials()?.UserName?.UserName, this._controlLogin_SearchService);
                 }
                 else if (this._controlLogin_SearchService == SearchService.FamilySearch)
                 {
-                    View.UpdateLoggedInState(args.Data,FamilySearchSecurity.GetCredentials().UserName.UserName,this._controlLogin_SearchService);
+                    View.UpdateLoggedInState(args.Data,FamilySearchSecurity.GetCredentials()?.UserName?.UserName,this._controlLogin_SearchService);
                 }
             }
         }
@@ -903,7 +903,7 @@ namespace FTM.UI.PlanModule
             else
             {
                 // The date cache is cleared before any open, restore or import action.
-                DateExtensions.ClearDateHash();
+                MyFamily.Shared.DateExtensions.ClearDateHash();
                 var action = FTM.UI.PlanModule.SearchManager.OpenActionUtils.GetOpenActionForFile(fi.Name);
                 switch (action)
                 {
@@ -925,7 +925,7 @@ namespace FTM.UI.PlanModule
                         }
                     case FTM.UI.PlanModule.SearchManager.OpenAction.Import:
                         {
-                            View.ActivateTab(UI.PlanModule.Views.TabName.NewProject, ftmFile);
+                            View.ActivateTab(TabName.NewProject, ftmFile);
                             // Fix Issue 77715: automatically launch Import Wizard
                             ((Microsoft.Practices.SmartClient.Library.Commands.MyCommand)WorkItem.RootWorkItem.Commands["ImportNewDatabase"]).Execute(new FTM.Shared.EventArgs<bool>(false));
                             break;
@@ -985,7 +985,7 @@ namespace FTM.UI.PlanModule
                     dlg.FileName = "";
                     // InitialDirectory is set to the project extension setting here, not to a
                     // folder path.
-                    dlg.InitialDirectory = FTM.Shared.Settings.Default.ProjectExtension;
+                    dlg.InitialDirectory = FTM.Shared.Settings.Default.ProjectFolder;
                 }
 
                 if (dlg.ShowDialog() == DialogResult.OK)
@@ -1539,9 +1539,9 @@ namespace FTM.UI.PlanModule
                 FileInfo fi = new FileInfo(filename);
 
                 // Remove '.FTM' suffix from project name
-                if (-1 != fi.Name.ToUpper().LastIndexOf(GlobalStrings.FTMProjectExtension))
+                if (-1 != fi.Name.ToUpper().LastIndexOf(GlobalStrings.FTMProjectExtension.ToUpper()))
                 {
-                    dlg.ProjectName = fi.Name.Substring(0, fi.Name.ToUpper().LastIndexOf(GlobalStrings.FTMProjectExtension));
+                    dlg.ProjectName = fi.Name.Substring(0, fi.Name.ToUpper().LastIndexOf(GlobalStrings.FTMProjectExtension.ToUpper()));
                 }
                 else
                 {
@@ -1724,7 +1724,7 @@ namespace FTM.UI.PlanModule
                     // Not to create history again within RenameFtmDatabase
                     this.OpenFtmDatabase(newFile, true, newFile);
                 }
-                else
+                else if (this._currFtmDatabase != null)
                 {
                     // The default rename action shifted the current DB from position 1 in the MRU.
                     // Remove and add to position 1
@@ -1984,16 +1984,15 @@ namespace FTM.UI.PlanModule
         /// <returns></returns>
         private static bool HandleSharingViolationError(Exception ex)
         {
-            // Looks at the first Win32Exception, either directly or inside an AggregateException.
-            // The path is read from the outer exception's Data, so an aggregate only matches if
-            // its own Data holds the path.
+            // Looks at the first Win32Exception, either directly or inside an AggregateException,
+            // and reads the path from its Data.
             var winEx = ex is AggregateException aggEx ?
                 aggEx.InnerExceptions.FirstOrDefault(iex => iex is Win32Exception) as Win32Exception :
                 ex as Win32Exception;
 
-            if (winEx != null && winEx.NativeErrorCode == FileUtils.ErrorCodes.ERROR_SHARING_VIOLATION && ex.Data.Contains(ExceptionDataFilePathKey))
+            if (winEx != null && winEx.NativeErrorCode == FileUtils.ErrorCodes.ERROR_SHARING_VIOLATION && winEx.Data.Contains(ExceptionDataFilePathKey))
             {
-                ShowFileAlreadyOpenErrorDlg((string)ex.Data[ExceptionDataFilePathKey]);
+                ShowFileAlreadyOpenErrorDlg((string)winEx.Data[ExceptionDataFilePathKey]);
                 return true;
             }
 

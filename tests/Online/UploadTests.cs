@@ -40,7 +40,7 @@ namespace FTM.Tests.Online
         public void Dispose()
         {
             var projects = new SyncProjects();
-            foreach (var tree in projects.GetAllProjects().Where(p => p.FtmFilePath != null && p.FtmFilePath.StartsWith(_folder)))
+            foreach (var tree in projects.GetAllProjects().Select(p => p.Value).Where(p => p.FtmFilePath != null && p.FtmFilePath.StartsWith(_folder)))
                 projects.RemoveProject(tree);
             projects.SaveChanges();
             FTMSecurity.Logout();

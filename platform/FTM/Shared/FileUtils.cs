@@ -20,6 +20,9 @@ namespace FTM.Shared
             }
         }
 
+        /// <summary>The open tree's file (Settings.CurrentProject).</summary>
+        public static string FtmTreeDataFilePath => Settings.Default.CurrentProject;
+
         /// <summary>The program's own temporary folder, created on first use.</summary>
         public static string TempDirectory
         {
@@ -120,6 +123,20 @@ namespace FTM.Shared
         public static string GetSyncMappingsDbFilePath(string treeFile)
         {
             return treeFile + ".sync";
+        }
+
+        /// <summary>Windows error codes the program tells apart.</summary>
+        public static class ErrorCodes
+        {
+            public const int ERROR_SHARING_VIOLATION = 32;
+            public const int ERROR_HANDLE_DISK_FULL = 39;
+            public const int ERROR_DISK_FULL = 112;
+
+            /// <summary>The Windows error code held in an HRESULT (its low word).</summary>
+            public static int MaskErrorCode(int hresult)
+            {
+                return hresult & 0xFFFF;
+            }
         }
 
         /// <summary>

@@ -39,6 +39,10 @@ namespace FTM.Shared
 
         public HintsSyncState HintsSyncState { get; set; }
 
+        /// <summary>Status.State as a number.</summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public int State => (int)(Status?.State ?? SyncState.None);
+
         public static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
     }
 
@@ -48,6 +52,14 @@ namespace FTM.Shared
         UserStarted,
         TreeShare,
         InitialDownload,
+        InitialUpload,
+        UploadTree,
+        ExplicitUpload,
+        ExplicitDownload,
+        Syncronize,
+        CheckForChanges,
+        FileUpload,
+        FileBackUp,
         /// <summary>The online tree list was synced.</summary>
         Tree,
         Upload,
@@ -69,6 +81,9 @@ namespace FTM.Shared
     /// <summary>Where a sync has got to, and how far (percent).</summary>
     public class SyncStatus
     {
+        /// <summary>The ID of the online tree the status is of.</summary>
+        public long TreeId { get; set; }
+
         public SyncState State { get; set; }
         public int Progress { get; set; }
     }

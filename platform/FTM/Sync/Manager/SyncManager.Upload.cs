@@ -15,8 +15,6 @@ namespace FTM.Sync.Manager
         /// <summary>The mappings of an upload are about to be imported.</summary>
         public event EventHandler<EventArgs<FtmSyncState>> MappingsImportStarting;
 
-        public Exception GetLastError() => Error;
-
         /// <summary>Starts the sync state of an upload of the open tree (kept until the upload saves it).</summary>
         public void UpdateSyncState(Guid projectId, string treeName, int treeRights)
         {

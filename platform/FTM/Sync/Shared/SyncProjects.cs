@@ -18,6 +18,7 @@ namespace FTM.Sync.Shared
         private readonly bool _readOnly;
         private readonly string _path;
         private readonly List<FtmSyncState> _projects;
+        private bool _changed;
 
         public SyncProjects(bool readOnly = false, bool use2012Db = false)
         {
@@ -37,9 +38,16 @@ namespace FTM.Sync.Shared
             return _projects.FirstOrDefault(p => p.TreeId == treeId);
         }
 
-        public List<FtmSyncState> GetAllProjects()
+        /// <summary>The state of the tree file of that ProjectId, or null.</summary>
+        public FtmSyncState FindProject(Guid projectId)
         {
-            return _projects.ToList();
+            return _projects.FirstOrDefault(p => p.FtmId == projectId);
+        }
+
+        /// <summary>Every state, keyed by the ID of its online tree.</summary>
+        public List<KeyValuePair<long, FtmSyncState>> GetAllProjects()
+        {
+            return _projects.Select(p => new KeyValuePair<long, FtmSyncState>(p.TreeId, p)).ToList();
         }
 
         /// <summary>Puts the state in place of the one of its tree and saves.</summary>
@@ -47,23 +55,26 @@ namespace FTM.Sync.Shared
         {
             _projects.RemoveAll(p => p.TreeId == state.TreeId);
             _projects.Add(state);
+            _changed = true;
             SaveChanges();
         }
 
         public void RemoveProject(FtmSyncState state)
         {
             _projects.RemoveAll(p => p.TreeId == state.TreeId);
+            _changed = true;
         }
 
         public void RemoveProject(long treeId)
         {
             _projects.RemoveAll(p => p.TreeId == treeId);
+            _changed = true;
         }
 
-        /// <summary>Writes the record (nothing when read-only).</summary>
+        /// <summary>Writes the record (when read-only, only after the caller changed it: a rename or a removal).</summary>
         public void SaveChanges()
         {
-            if (_readOnly)
+            if (_readOnly && !_changed)
                 return;
             lock (FileLock)
             {
@@ -74,6 +85,7 @@ namespace FTM.Sync.Shared
 
         public void Dispose()
         {
+            SaveChanges();
         }
     }
 }

@@ -84,6 +84,8 @@ namespace MyFamily.Shared.Interfaces
 
         /// <summary>The part of the photo chosen by hand, or null.</summary>
         Rectangle? PreferredMediaFileCrop { get; }
+
+        IPersonFactManager Facts { get; }
     }
 
     public interface ITask : IOwned, ICategorized2<string>
@@ -114,6 +116,8 @@ namespace MyFamily.Shared.Interfaces
         MediaID ID { get; }
 
         string Filename { get; set; }
+
+        string Caption { get; }
 
         /// <summary>The small picture stored with the record, or null.</summary>
         Image Thumbnail { get; }

@@ -8,6 +8,7 @@ namespace MyFamily.Shared.LocationConfiguration
     {
         Uri TreeSyncGetAssistanceSyncURL { get; }
         Uri TreeSyncBestPracticesDownloadURL { get; }
+        Uri TreeVaultDownloadFamousTreesURL { get; }
     }
 
     /// <summary>The addresses of the online service's pages, under the service's base address (LocatorService.BaseAddress: this machine unless a setting names another).</summary>
@@ -18,6 +19,22 @@ namespace MyFamily.Shared.LocationConfiguration
         public Uri TreeSyncGetAssistanceSyncURL => new Uri(LocatorService.BaseAddress + "help/sync-assistance");
 
         public Uri TreeSyncBestPracticesDownloadURL => new Uri(LocatorService.BaseAddress + "help/sync-best-practices");
+
+        // The account pages the dashboard links to.
+        public Uri AncestryURL => new Uri(LocatorService.BaseAddress);
+        public Uri AncestryAccountURL => new Uri(LocatorService.BaseAddress + "account");
+        public Uri AncestryTreesURL => new Uri(LocatorService.BaseAddress + "trees");
+        public Uri AncestryCommunityURL => new Uri(LocatorService.BaseAddress + "community");
+        public Uri AncestryMessagesURL => new Uri(LocatorService.BaseAddress + "messages");
+        public Uri AncestryMessageBoardsURL => new Uri(LocatorService.BaseAddress + "boards");
+        public Uri AncestryConnectActivityURL => new Uri(LocatorService.BaseAddress + "connect");
+        public Uri AncestryRecentActivityURL => new Uri(LocatorService.BaseAddress + "activity");
+
+        /// <summary>The page of the online tree whose global ID group (its tree ID) is given.</summary>
+        public Uri GetAncestryURLForTree(string treeGroup) => new Uri(LocatorService.BaseAddress + "tree/" + treeGroup);
+
+        /// <summary>The page of famous people's trees that can be downloaded into the cloud backup.</summary>
+        public Uri TreeVaultDownloadFamousTreesURL => new Uri(LocatorService.BaseAddress + "treevault/famous-trees");
 
         /// <summary>The page that tells what the cloud backup is, shown to a user who is not signed in to it.</summary>
         public Uri TreeVaultAssistanceWelcomeScreenURL => new Uri(LocatorService.BaseAddress + "help/treevault-welcome");

@@ -41,6 +41,8 @@ namespace Sync.SMK.FTMCloud
 
         public IDocumentsCloudService Documents => this;
 
+        public IAlbumWalkGalleryCloudService AlbumWalkGallery { get; } = new AlbumWalkGalleryService();
+
         public event EventHandler<Tuple<bool, string>> LoginStateChanged;
 
         public event EventHandler DocumentDeleted;
@@ -48,6 +50,26 @@ namespace Sync.SMK.FTMCloud
         public event EventHandler<(string DocumentId, CloudDocumentOperation Operation)> DocumentsChanged;
 
         public IUserProfileService GetUserProfileService() => IsLoggedIn ? _profile : null;
+
+        /// <summary>The store is a folder on this machine: it is always reached.</summary>
+        public bool HasConnectionError => false;
+
+        public event EventHandler<bool> HasConnectionErrorChanged;
+
+        public event EventHandler<(bool Success, FtmServiceId Id)> ServiceRequestCompleted;
+
+        public event EventHandler<(bool Success, FtmServiceId Id)> CloudServiceRequestCompleted;
+
+        public event EventHandler<(Services.GeneralClient.HttpApiException Exception, FtmServiceId Id)> HttpApiException;
+
+        public event EventHandler LogoutedByCloud;
+
+        /// <summary>Tells the watchers that a request to the documents service ended.</summary>
+        private void Completed(bool success)
+        {
+            ServiceRequestCompleted?.Invoke(this, (success, FtmServiceId.Documents));
+            CloudServiceRequestCompleted?.Invoke(this, (success, FtmServiceId.Documents));
+        }
 
         public Task<List<DocumentGetResponse>> GetListOfDocuments(TimeSpan maxAge, CancellationToken cancellationToken)
         {
@@ -66,7 +88,9 @@ namespace Sync.SMK.FTMCloud
                 }
 
                 _listed = DateTime.UtcNow;
-                return _documents = documents;
+                _documents = documents;
+                Completed(true);
+                return documents;
             }, cancellationToken);
         }
 
@@ -172,7 +196,7 @@ namespace Sync.SMK.FTMCloud
                 return Task.Run(() =>
                 {
                     StoredDocument stored = Read();
-                    return new DocumentStatusResponse { Exists = stored != null, DatabaseAlreadyUploaded = stored?.DatabaseAlreadyUploaded };
+                    return new DocumentStatusResponse { Exists = stored != null, DatabaseAlreadyUploaded = stored?.DatabaseAlreadyUploaded == true };
                 }, cancellationToken);
             }
 
@@ -184,6 +208,21 @@ namespace Sync.SMK.FTMCloud
             public Task<List<string>> GetGuests()
             {
                 return Task.Run(() => Read()?.Guests ?? new List<string>());
+            }
+
+            public event EventHandler SharingOperationExecuted;
+
+            public event EventHandler<TreeSharingOperationCompletedEventArgs> SharingOperationCompleted;
+
+            public Task<IDisposable> LockDocument(CancellationToken cancellationToken = default(CancellationToken))
+            {
+                return Task.Run(() =>
+                {
+                    if (Read() == null)
+                        throw new FileNotFoundException("The cloud store has no document " + DocumentId);
+                    string lockFile = Path.Combine(UserFolder, DocumentId + ".lock");
+                    return (IDisposable)new FileStream(lockFile, FileMode.Create, FileAccess.Write, FileShare.None, 1, FileOptions.DeleteOnClose);
+                }, cancellationToken);
             }
         }
     }

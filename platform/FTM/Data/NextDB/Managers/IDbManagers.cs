@@ -32,6 +32,7 @@ namespace FTM.Data.NextDB.Managers
 
         /// <summary>The online tree an upload made and has not finished (empty: none), so a later upload can remove it.</summary>
         string AncestryTempTree { get; set; }
+        DbSettingsProvider SettingsProvider { get; }
     }
 
     public interface IDbPersonManager

@@ -45,6 +45,12 @@ namespace FTM.UI.Common.CustomMessageBoxes
             return new CustomMessageBox(service, title, message, null, new[] { ok }, ok);
         }
 
+        /// <summary>A message box that alerts the user: the message and an OK button.</summary>
+        public static CustomMessageBox CreateAlert(IFTMMessageBoxService service, string title, string message, MessageBoxService.Image image)
+        {
+            return CreateSimpleDialog(service, title, message);
+        }
+
         /// <summary>A message box with the message in bold over its details and the buttons; Escape means cancelButton.</summary>
         public static CustomMessageBox CreateMessageBoxBoldHeader(IFTMMessageBoxService service, string title, string message, string detailedMessage,
             MessageBoxService.Image image, ButtonInfo[] buttons, ButtonInfo cancelButton)
@@ -127,6 +133,11 @@ namespace FTM.UI.Common.CustomMessageBoxes
             return new ButtonInfo("Cancel", null, ButtonInfo.HorizontalAlignment.Right);
         }
 
+        public static ButtonInfo CreateClose()
+        {
+            return new ButtonInfo("Close", null, ButtonInfo.HorizontalAlignment.Right);
+        }
+
         /// <summary>A button that opens the page in the browser.</summary>
         public static ButtonInfo CreateOpenUriButton(string text, Uri uri, ButtonInfo.HorizontalAlignment alignment)
         {
@@ -152,7 +163,7 @@ namespace FTM.UI.Common.CustomMessageBoxes
             MessageBox.Show(string.Format(GlobalStrings.OnlineTreeMissing, treeName), GlobalStrings.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
 
-        public static void ShowNoNetworkAlert(IFTMMessageBoxService service)
+        public static void ShowNoNetworkAlert(IMessageBoxService service)
         {
             MessageBox.Show(GlobalStrings.MakeSureYourComputerIsConnectedToTheInternetAndThenTryAgain, GlobalStrings.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }

@@ -24,5 +24,18 @@ namespace FTM.UI.Common.Services
         {
             CustomMessageBoxHelper.CreateSimpleDialog(service, GlobalStrings.PlanOpenDB_FileDoesNotExistTitle, string.Format(GlobalStrings.PlanOpenDB_FileDoesNotExist, treeFilePath)).ShowDialog();
         }
+
+        public static void ShowCannotFindTreeFileForDeleteMessage(this IFTMMessageBoxService service, string treeFile)
+        {
+            CustomMessageBoxHelper.CreateSimpleDialog(service, GlobalStrings.DeleteProject, string.Format(GlobalStrings.CannotFindTreeFileForDelete, treeFile)).ShowDialog();
+        }
+
+        /// <summary>Asks whether to back the tree up before changing it; true when the user wants the backup.</summary>
+        public static bool ShowBackupWarningDialog(this IFTMMessageBoxService service)
+        {
+            var backUp = new ButtonInfo(GlobalStrings.BackUpFirst, null, ButtonInfo.HorizontalAlignment.Right);
+            var carryOn = new ButtonInfo(GlobalStrings.ContinueWithoutBackup, null, ButtonInfo.HorizontalAlignment.Right);
+            return new CustomMessageBox(service, GlobalStrings.BackupWarningTitle, GlobalStrings.BackupWarningMessage, null, new[] { backUp, carryOn }, backUp).ShowDialog() == 0;
+        }
     }
 }
