@@ -52,12 +52,15 @@ namespace FTM
             root.Services.Add<ICloudSyncService>(new CloudSyncService());
             root.Services.Add<ITreeDownloadAggregatorService>(new TreeDownloadAggregatorService());
             root.Services.AddNew<TreeVaultSharingService, ITreeVaultSharingService>();
+            root.Services.Add<ISmkCloudTreeUploadService>(root.Items.AddNew<TreeVaultUploadService>());
+            root.Services.Add<FTM.Shared.TreeVault.IExistenceOriginalFileWatcher>(root.Items.AddNew<ExistenceOriginalFileWatcher>());
             root.Services.Add<IFamilySearchService>(new FamilySearchService());
             root.Workspaces.Add(form.Workspace, MainWorkspace);
             root.Workspaces.Add(new WindowWorkspace(form), ModalWindows);
             root.Items.Add(form);
             root.Items.AddNew<TreeFileController>();
             root.Items.AddNew<TreeBackupController<FTM.UI.PlanModule.BackupFileController>>();
+            FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault.TreeVaultWidgetInstance.AddTo(root);
             root.Activate();
             return root;
         }

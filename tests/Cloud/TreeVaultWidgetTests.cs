@@ -8,8 +8,10 @@ using FTM.Data;
 using FTM.Data.DB;
 using FTM.Data.NextDB;
 using FTM.Shared;
+using FTM.Shared.TreeVault;
 using FTM.UI.PlanModule.SMKSyncEntities;
 using Microsoft.Practices.CompositeUI;
+using Microsoft.Practices.CompositeUI.EventBroker;
 using MyFamily.Shared.Interfaces;
 using Sync.SMK;
 using Sync.SMK.FTMCloud.Model;
@@ -68,6 +70,41 @@ namespace FTM.Tests.Cloud
                 root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
                 IDataService tree = root.Services.Get<IDataService>();
                 Assert.Equal(new[] { "Ann /Smith/", "John /Smith/", "Mary /Smith/" }, tree.People.GetAll().Select(p => p.Name.Text).OrderBy(n => n));
+                root.Commands["CloseFtmDatabase"].Execute();
+                root.Terminate();
+            }
+        }
+
+        [Fact]
+        public void TheOpenTreeBackedUpAsTheWidgetAsksIsInTheStoreAndLinked()
+        {
+            string file = Path.Combine(_folder, "Smith.ftm");
+            CreateTree(file, "Ann /Smith/", "John /Smith/");
+
+            using (MainForm form = new MainForm())
+            {
+                WorkItem root = Program.CreateRootWorkItem(form);
+                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
+                var finished = new TaskCompletionSource<bool>();
+                root.Services.Get<ISmkCloudTreeUploadService>().UploadFinished += ok => finished.TrySetResult(ok);
+
+                // What the widget's upload command (TreeVaultWidgetViewModel.UploadTree) does for a tree not yet linked.
+                var tree = (DataManager)root.Services.Get<IDataService>();
+                tree.Settings.ResetTreeVaultAutoBackup();
+                root.EventTopics["UpdateTreeVaultSync"].Fire(this, new TreeVaultEventArgs { HasToBeUploaded = true }, root, PublicationScope.Global);
+
+                Assert.True(finished.Task.Wait(TimeSpan.FromSeconds(30)) && finished.Task.Result);
+                DocumentGetResponse listed = root.Services.Get<ICloudSyncService>().Documents.GetListOfDocuments(TimeSpan.Zero, CancellationToken.None).Result.Single();
+                Assert.Equal(new object[] { "Smith", 2, new Uri(file).AbsoluteUri }, new object[] { listed.DocName, listed.PersonsCount, listed.LastFileLocationURI });
+                Assert.Equal(listed.SyncId, tree.NextDB.TreeVaultJournalJournalProvider.SyncId.ToString());
+                Assert.True(tree.Settings.TreeVaultAutoBackup);
+                var watcher = root.Services.Get<IExistenceOriginalFileWatcher>();
+                for (int i = 0; i < 500 && watcher.OriginalFileStatus != OriginalFileStatus.FileExist; i++)
+                {
+                    Thread.Sleep(10);
+                }
+
+                Assert.Equal(file, watcher.OriginalFilePath);
                 root.Commands["CloseFtmDatabase"].Execute();
                 root.Terminate();
             }

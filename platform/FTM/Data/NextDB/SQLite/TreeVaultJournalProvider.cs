@@ -30,6 +30,16 @@ namespace FTM.Data.NextDB.SQLite
         /// <summary>Forgets what the account allowed, so the next backup asks again.</summary>
         public void ResetIsMediaAllowed() => _db.Settings["TreeVaultMediaAllowed"] = null;
 
+        public void SetLink(Guid syncId, string version)
+        {
+            var values = new (string, object)[] { ("TreeVaultSyncID", syncId == Guid.Empty ? null : syncId.ToString()), ("VersionMergedToTreeVault", version) };
+            var id = _db.Scalar("SELECT ID FROM Versions LIMIT 1");
+            if (id == null)
+                _db.Insert("Versions", values);
+            else
+                _db.Update("Versions", Convert.ToInt64(id), values);
+        }
+
         private string Setting(string name) => _db.Scalar("SELECT StringValue FROM Setting WHERE Name = @p0", name) as string;
     }
 }

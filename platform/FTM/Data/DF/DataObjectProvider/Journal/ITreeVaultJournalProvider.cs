@@ -17,6 +17,9 @@ namespace FTM.Data.DF.DataObjectProvider.Journal
 
         void ResetIsMediaAllowed();
 
+        /// <summary>Records the tree's backup document and the version of it the tree holds (Guid.Empty: none).</summary>
+        void SetLink(System.Guid syncId, string version);
+
         /// <summary>The id of the tree's cloud backup document; empty when the tree has none.</summary>
         System.Guid SyncId { get; }
     }

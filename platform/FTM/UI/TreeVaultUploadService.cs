@@ -1,0 +1,168 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using FTM.Data;
+using FTM.Data.DB.SQLite;
+using FTM.Data.NextDB;
+using FTM.Shared;
+using FTM.Shared.TreeVault;
+using FTM.Shared.TreeVault.ArgsEvent;
+using Microsoft.Practices.CompositeUI;
+using Microsoft.Practices.CompositeUI.Commands;
+using Microsoft.Practices.CompositeUI.EventBroker;
+using MyFamily.Shared.Interfaces;
+using Sync.SMK;
+using Sync.SMK.FTMCloud.Model;
+
+namespace FTM.UI
+{
+    /// <summary>
+    /// Backs the open tree up to the cloud store as a whole (a copy of the file, with its media where the
+    /// tree and the plan include them) and links the tree to its document: the upload asked for by the
+    /// UpdateTreeVaultSync event and the REUploadToTreeVault command; UnlinkTree forgets the link.
+    /// </summary>
+    public class TreeVaultUploadService : ISmkCloudTreeUploadService, IUploadProgressReporter
+    {
+        private const int Steps = 3;
+        private CancellationTokenSource _cancel;
+
+        [ServiceDependency]
+        public WorkItem WorkItem { get; set; }
+
+        public bool IsUploading { get; private set; }
+
+        /// <summary>An upload starts as soon as it is asked for.</summary>
+        public bool IsWaitingForUploading => false;
+
+        public int CurrentProgressStep { get; private set; }
+
+        public int CurrentProgressStepCount => Steps;
+
+        public string CurrentProgressMessage { get; private set; }
+
+        public IUploadProgressReporter ProgressUpload => this;
+
+        public event Action UploadStarted;
+
+        public event Action UploadStartWaitingChanged;
+
+        public event Action<int, int, string> UploadProgressChanged;
+
+        public event Action<bool> UploadFinished;
+
+        public event Action<Exception> UploadFailed;
+
+        public event EventHandler<UploadProgressReportArgs> ReportProgress;
+
+        [EventSubscription("UpdateTreeVaultSync")]
+        public void OnUpdateTreeVaultSync(object sender, TreeVaultEventArgs e)
+        {
+            if (e.HasToBeUploaded)
+            {
+                Upload();
+            }
+        }
+
+        [CommandHandler("REUploadToTreeVault")]
+        public void OnReUploadToTreeVault(object sender, EventArgs e)
+        {
+            Upload();
+        }
+
+        [CommandHandler("UnlinkTree")]
+        public void OnUnlinkTree(object sender, EventArgs e)
+        {
+            if (WorkItem.Services.Get<IDataService>() is DataManager data)
+            {
+                data.NextDB.TreeVaultJournalJournalProvider.SetLink(Guid.Empty, null);
+                data.Settings.TreeVaultAutoBackup = null;
+                WorkItem.Services.Get<IExistenceOriginalFileWatcher>()?.CheckExistenceImmediately();
+            }
+        }
+
+        public void CancelUploading()
+        {
+            _cancel?.Cancel();
+        }
+
+        public Task Cancel(CancellationReason reason = CancellationReason.None)
+        {
+            CancelUploading();
+            return Task.CompletedTask;
+        }
+
+        /// <summary>Uploads the open tree unless none is open, nobody is signed in to the store, or an upload runs.</summary>
+        public async void Upload()
+        {
+            var data = WorkItem.Services.Get<IDataService>() as DataManager;
+            var cloud = WorkItem.Services.Get<ICloudSyncService>();
+            if (data == null || cloud?.IsLoggedIn != true || IsUploading)
+            {
+                return;
+            }
+
+            IsUploading = true;
+            _cancel = new CancellationTokenSource();
+            string folder = Path.Combine(FileUtils.TempDirectory, Guid.NewGuid().ToString("N"));
+            try
+            {
+                UploadStarted?.Invoke();
+                Report(0, ProgressState.Start, GlobalStrings.ConnectToTV);
+                string copy = Path.Combine(folder, Path.GetFileName(data.FileName));
+                Directory.CreateDirectory(folder);
+                await Task.Run(() => ((SQLiteStorageProviderNext)data.NextDB.Storage).BackupTo(copy, null).Close()).ConfigureAwait(false);
+                Report(1, ProgressState.Uploading, GlobalStrings.UploadingData);
+
+                var journal = data.NextDB.TreeVaultJournalJournalProvider;
+                var info = DbProviderFactory.Default.GetFileInfo(copy);
+                var model = new DocumentGetResponse
+                {
+                    SyncId = journal.SyncId == Guid.Empty ? null : journal.SyncId.ToString(),
+                    DocName = Path.GetFileNameWithoutExtension(data.FileName),
+                    PersonsCount = info.PeopleCount,
+                    MediaCount = info.MediaCount,
+                    HomePerson = info.HomePersonName,
+                    LastMachine = Environment.MachineName,
+                    LastFileLocationURI = new Uri(data.FileName).AbsoluteUri
+                };
+                bool media = data.Settings.TreeVaultIncludeMedia == true && cloud.GetUserProfileService()?.IsMediaAllowed == true;
+                var stored = await cloud.Documents.UploadDocument(model, copy, media ? data.MediaDirectory : null, _cancel.Token).ConfigureAwait(false);
+                var status = await cloud.Documents.GetDocument(stored.SyncId).GetSyncStatus(TimeSpan.Zero).ConfigureAwait(false);
+                Report(2, ProgressState.Verifying, GlobalStrings.Verifying);
+
+                journal.SetLink(Guid.Parse(stored.SyncId), status.Version);
+                if (data.Settings.TreeVaultAutoBackup == null)
+                {
+                    data.Settings.TreeVaultAutoBackup = true;
+                }
+
+                Report(Steps, ProgressState.LastStep, string.Empty);
+                IsUploading = false;
+                WorkItem.Services.Get<IExistenceOriginalFileWatcher>()?.CheckExistenceImmediately();
+                UploadFinished?.Invoke(true);
+            }
+            catch (Exception ex)
+            {
+                IsUploading = false;
+                UploadFailed?.Invoke(ex);
+                UploadFinished?.Invoke(false);
+            }
+            finally
+            {
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        private void Report(int step, ProgressState state, string message)
+        {
+            CurrentProgressStep = step;
+            CurrentProgressMessage = message;
+            UploadProgressChanged?.Invoke(step, Steps, message);
+            ReportProgress?.Invoke(this, new UploadProgressReportArgs { State = state, UploadAction = ProgressAction.UploadingTree, Percent = step * 100 / Steps });
+        }
+    }
+}
