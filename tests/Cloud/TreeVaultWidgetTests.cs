@@ -110,6 +110,45 @@ namespace FTM.Tests.Cloud
             }
         }
 
+        [Fact]
+        public void BackUpNowSendsTheLinkedTreesChangesToTheStore()
+        {
+            string file = Path.Combine(_folder, "Smith.ftm");
+            CreateTree(file, "Ann /Smith/");
+
+            using (MainForm form = new MainForm())
+            {
+                WorkItem root = Program.CreateRootWorkItem(form);
+                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
+                var tree = (DataManager)root.Services.Get<IDataService>();
+                var finished = new TaskCompletionSource<bool>();
+                root.Services.Get<ISmkCloudTreeUploadService>().UploadFinished += ok => finished.TrySetResult(ok);
+                tree.Settings.TreeVaultAutoBackup = true; // as the widget's upload options set it
+                root.Commands["REUploadToTreeVault"].Execute();
+                Assert.True(finished.Task.Wait(TimeSpan.FromSeconds(30)) && finished.Task.Result);
+
+                IFileSyncSmkCloudService sync = root.Services.Get<IFileSyncSmkCloudService>();
+                Assert.True(sync.AutoSyncEnabled);
+                AddPerson(tree.NextDB, "John /Smith/");
+                sync.SyncNow(false).Wait();
+
+                DocumentGetResponse listed = root.Services.Get<ICloudSyncService>().Documents.GetListOfDocuments(TimeSpan.Zero, CancellationToken.None).Result.Single();
+                Assert.Equal(new object[] { 2, listed.SyncId }, new object[] { listed.PersonsCount, tree.NextDB.TreeVaultJournalJournalProvider.SyncId.ToString() });
+                root.Commands["CloseFtmDatabase"].Execute();
+                Assert.Null(root.Services.Get<IFileSyncSmkCloudService>());
+                root.Terminate();
+            }
+        }
+
+        private static void AddPerson(IFtmDatabaseNext db, string name)
+        {
+            IDbPerson person = db.DbPersonManager.CreatePerson(0, Guid.Empty);
+            IDbFact fact = db.DbFactManager.CreateFact(person, FactTypeID.Name);
+            fact.Text = name;
+            db.DbFactManager.SaveObject(fact);
+            person.SetFactPreferred(fact);
+        }
+
         private static void CreateTree(string file, params string[] names)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -118,11 +157,7 @@ namespace FTM.Tests.Cloud
             IFtmDatabaseNext db = DbProviderFactory.Default.CreateDataProvider(storage, true);
             foreach (string name in names)
             {
-                IDbPerson person = db.DbPersonManager.CreatePerson(0, Guid.Empty);
-                IDbFact fact = db.DbFactManager.CreateFact(person, FactTypeID.Name);
-                fact.Text = name;
-                db.DbFactManager.SaveObject(fact);
-                person.SetFactPreferred(fact);
+                AddPerson(db, name);
             }
 
             new DataManager(db).Close();

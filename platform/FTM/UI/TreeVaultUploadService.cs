@@ -20,12 +20,16 @@ namespace FTM.UI
     /// <summary>
     /// Backs the open tree up to the cloud store as a whole (a copy of the file, with its media where the
     /// tree and the plan include them) and links the tree to its document: the upload asked for by the
-    /// UpdateTreeVaultSync event and the REUploadToTreeVault command; UnlinkTree forgets the link.
+    /// UpdateTreeVaultSync event and the REUploadToTreeVault command; UnlinkTree forgets the link. While a
+    /// tree is open it is also the tree's file sync (IFileSyncSmkCloudService): SyncNow backs the tree up
+    /// again.
     /// </summary>
-    public class TreeVaultUploadService : ISmkCloudTreeUploadService, IUploadProgressReporter
+    public class TreeVaultUploadService : ISmkCloudTreeUploadService, IUploadProgressReporter, IFileSyncSmkCloudService
     {
         private const int Steps = 3;
         private CancellationTokenSource _cancel;
+        private bool _autoSyncEnabled;
+        private bool _suspended;
 
         [ServiceDependency]
         public WorkItem WorkItem { get; set; }
@@ -54,6 +58,128 @@ namespace FTM.UI
         public event Action<Exception> UploadFailed;
 
         public event EventHandler<UploadProgressReportArgs> ReportProgress;
+
+        public event Action<Guid> SyncFinished;
+
+        public event Action SyncStarted;
+
+        public event Action<(int, int)> SyncProgress;
+
+        public event Action<Exception> SyncFailed;
+
+        public event Action<bool?> SyncMediaSizeLimitChanged;
+
+        public event Action DocumentNotFound;
+
+        public event Action<bool> KeepCloudDialogShowing;
+
+        public event Action<bool> AutoSyncEnabledChanged;
+
+        public event EventHandler<bool> HasConnectionErrorChanged;
+
+        /// <summary>The store is a folder on this machine: it is always reached.</summary>
+        public bool HasConnectionError { get; set; }
+
+        public bool AutoSyncEnabled
+        {
+            get => _autoSyncEnabled;
+            set
+            {
+                if (_autoSyncEnabled != value)
+                {
+                    _autoSyncEnabled = value;
+                    AutoSyncEnabledChanged?.Invoke(value);
+                }
+            }
+        }
+
+        public bool IsSyncing { get; private set; }
+
+        /// <summary>The whole tree goes up at once: there is no separate service data or media phase.</summary>
+        public bool IsInitialServiceDataSyncing => false;
+
+        public bool IsServiceDataSyncing => false;
+
+        public bool IsMediaSyncing => false;
+
+        public Uri LocalFileLocationURI => WorkItem.Services.Get<IDataService>() is DataManager data ? new Uri(data.FileName) : null;
+
+        /// <summary>The open tree is synced while it is linked to a document, the user is signed in and auto backup is on.</summary>
+        public void UpdateAutoSyncEnabled()
+        {
+            var data = WorkItem.Services.Get<IDataService>() as DataManager;
+            AutoSyncEnabled = data != null && WorkItem.Services.Get<ICloudSyncService>()?.IsLoggedIn == true
+                && data.NextDB.TreeVaultJournalJournalProvider.SyncId != Guid.Empty && data.Settings.TreeVaultAutoBackup == true;
+        }
+
+        public void SuspendSync() => _suspended = true;
+
+        public void ResumeSync() => _suspended = false;
+
+        /// <summary>No retry timer runs after a failed sync.</summary>
+        public void StopErrorTimer()
+        {
+        }
+
+        Task IFileSyncSmkCloudService.Cancel() => Cancel();
+
+        /// <summary>Backs the linked tree up again (force: even when auto backup is off); a tree whose document the store lost is told of.</summary>
+        public async Task SyncNow(bool force)
+        {
+            var data = WorkItem.Services.Get<IDataService>() as DataManager;
+            var cloud = WorkItem.Services.Get<ICloudSyncService>();
+            Guid syncId = data?.NextDB.TreeVaultJournalJournalProvider.SyncId ?? Guid.Empty;
+            if (syncId == Guid.Empty || cloud?.IsLoggedIn != true || IsSyncing || IsUploading || _suspended || !(force || AutoSyncEnabled))
+            {
+                return;
+            }
+
+            IsSyncing = true;
+            _cancel = new CancellationTokenSource();
+            SyncStarted?.Invoke();
+            try
+            {
+                if (!(await cloud.Documents.GetDocument(syncId.ToString()).GetDocumentStatus(TimeSpan.Zero).ConfigureAwait(false)).Exists)
+                {
+                    IsSyncing = false;
+                    DocumentNotFound?.Invoke();
+                    return;
+                }
+
+                SyncProgress?.Invoke((1, 2));
+                await Store(data, cloud).ConfigureAwait(false);
+                IsSyncing = false;
+                SyncProgress?.Invoke((2, 2));
+                SyncFinished?.Invoke(syncId);
+            }
+            catch (Exception ex)
+            {
+                IsSyncing = false;
+                SyncFailed?.Invoke(ex);
+                SyncFinished?.Invoke(syncId);
+            }
+        }
+
+        /// <summary>The open tree's file sync is this service while a tree is open.</summary>
+        [EventSubscription("FtmDatabaseOpened")]
+        public void OnFtmDatabaseOpened(object sender, EventArgs<string> e)
+        {
+            if (WorkItem.Services.Get<IFileSyncSmkCloudService>() == null)
+            {
+                WorkItem.Services.Add<IFileSyncSmkCloudService>(this);
+            }
+
+            UpdateAutoSyncEnabled();
+        }
+
+        [EventSubscription("FtmDatabaseClosed")]
+        public void OnFtmDatabaseClosed(object sender, EventArgs e)
+        {
+            if (WorkItem.Services.Get<IFileSyncSmkCloudService>() == this)
+            {
+                WorkItem.Services.Remove<IFileSyncSmkCloudService>();
+            }
+        }
 
         [EventSubscription("UpdateTreeVaultSync")]
         public void OnUpdateTreeVaultSync(object sender, TreeVaultEventArgs e)
@@ -104,11 +230,36 @@ namespace FTM.UI
 
             IsUploading = true;
             _cancel = new CancellationTokenSource();
-            string folder = Path.Combine(FileUtils.TempDirectory, Guid.NewGuid().ToString("N"));
             try
             {
                 UploadStarted?.Invoke();
                 Report(0, ProgressState.Start, GlobalStrings.ConnectToTV);
+                await Store(data, cloud).ConfigureAwait(false);
+                if (data.Settings.TreeVaultAutoBackup == null)
+                {
+                    data.Settings.TreeVaultAutoBackup = true;
+                }
+
+                Report(Steps, ProgressState.LastStep, string.Empty);
+                IsUploading = false;
+                UpdateAutoSyncEnabled();
+                WorkItem.Services.Get<IExistenceOriginalFileWatcher>()?.CheckExistenceImmediately();
+                UploadFinished?.Invoke(true);
+            }
+            catch (Exception ex)
+            {
+                IsUploading = false;
+                UploadFailed?.Invoke(ex);
+                UploadFinished?.Invoke(false);
+            }
+        }
+
+        /// <summary>Uploads a copy of the open tree and records the document and its version in the tree.</summary>
+        private async Task Store(DataManager data, ICloudSyncService cloud)
+        {
+            string folder = Path.Combine(FileUtils.TempDirectory, Guid.NewGuid().ToString("N"));
+            try
+            {
                 string copy = Path.Combine(folder, Path.GetFileName(data.FileName));
                 Directory.CreateDirectory(folder);
                 await Task.Run(() => ((SQLiteStorageProviderNext)data.NextDB.Storage).BackupTo(copy, null).Close()).ConfigureAwait(false);
@@ -132,21 +283,6 @@ namespace FTM.UI
                 Report(2, ProgressState.Verifying, GlobalStrings.Verifying);
 
                 journal.SetLink(Guid.Parse(stored.SyncId), status.Version);
-                if (data.Settings.TreeVaultAutoBackup == null)
-                {
-                    data.Settings.TreeVaultAutoBackup = true;
-                }
-
-                Report(Steps, ProgressState.LastStep, string.Empty);
-                IsUploading = false;
-                WorkItem.Services.Get<IExistenceOriginalFileWatcher>()?.CheckExistenceImmediately();
-                UploadFinished?.Invoke(true);
-            }
-            catch (Exception ex)
-            {
-                IsUploading = false;
-                UploadFailed?.Invoke(ex);
-                UploadFinished?.Invoke(false);
             }
             finally
             {
