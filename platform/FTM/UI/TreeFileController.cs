@@ -61,6 +61,7 @@ namespace FTM.UI
             _dataManager = new DataManager(DbProviderFactory.Default.CreateDataProvider(storage, true));
             WorkItem.RootWorkItem.Services.Add<IDataService>(_dataManager);
             WorkItem.RootWorkItem.Services.Add(new CommandManager());
+            (WorkItem.RootWorkItem.Services.Get<FTM.Shared.Services.ISyncService>() as FTM.Sync.Manager.SyncManager)?.OpenDatabase(storage, _dataManager.Settings.ProjectID, true);
 
             Settings.Default.CurrentProject = fileName;
             Settings.Default.MRU.Add(new MRUItem(fileName));
@@ -85,6 +86,7 @@ namespace FTM.UI
                 return;
 
             FtmDatabaseClosing?.Invoke(this, EventArgs.Empty);
+            (WorkItem.RootWorkItem.Services.Get<FTM.Shared.Services.ISyncService>() as FTM.Sync.Manager.SyncManager)?.CloseDatabase();
             WorkItem.RootWorkItem.Services.Remove<IDataService>();
             WorkItem.RootWorkItem.Services.Get<CommandManager>()?.Clear();
             WorkItem.RootWorkItem.Services.Remove<CommandManager>();
