@@ -57,6 +57,7 @@ namespace FTM
             root.Workspaces.Add(new WindowWorkspace(form), ModalWindows);
             root.Items.Add(form);
             root.Items.AddNew<TreeFileController>();
+            root.Items.AddNew<FTM.UI.SignOutController>();
             root.Items.AddNew<TreeBackupController<FTM.UI.PlanModule.BackupFileController>>();
             root.Activate();
             return root;

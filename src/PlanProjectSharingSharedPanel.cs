@@ -886,9 +886,14 @@ namespace FTM.UI.PlanModule
 
         private void logInToAncestryToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (this._connectionState == ConnectionState.Online)
+            if (this._connectionState == ConnectionState.Online && _presenter.IsLoggedIn)
             {
                 _presenter.Logout();
+            }
+            else if (this._connectionState == ConnectionState.Online)
+            {
+                FTMSecurity.EnableLoginDialog();
+                FTMSecurity.Login(false);
             }
             else
             {
