@@ -72,6 +72,7 @@ namespace FTM
             root.Workspaces.Add(new WindowWorkspace(form), ModalWindows);
             root.Items.Add(form);
             root.Items.AddNew<TreeFileController>();
+            root.Items.AddNew<FTM.UI.SignOutController>();
             root.Items.AddNew<TreeBackupController<FTM.UI.PlanModule.BackupFileController>>();
             root.Items.AddNew<InitialSyncController>().CreateDialog = () => new FTM.UI.PlanModule.BulkUploadProgressDialog(false, root.Services.Get<FTM.Shared.Services.IMessageBoxService>());
             FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault.TreeVaultWidgetInstance.AddTo(root);
