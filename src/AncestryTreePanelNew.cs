@@ -27,7 +27,16 @@ namespace FTM.UI.PlanModule
         public AncestryTreePanelNew(PlanNewProjectPanelPresenter presenter, bool gedzDownload)
         {
             var services = presenter.WorkItem.Services;
-            _service = services.Get<IAncestryPanelService>() ?? services.AddNew<AncestryPanelService, IAncestryPanelService>();
+            if (gedzDownload)
+            {
+                var unlinked = presenter.WorkItem.Items.AddNew<AncestryPanelService>();
+                unlinked.LinkAction = LinkedUnlinkedAction.Unlinked;
+                _service = unlinked;
+            }
+            else
+            {
+                _service = services.Get<IAncestryPanelService>() ?? services.AddNew<AncestryPanelService, IAncestryPanelService>();
+            }
             _viewModel = new DownloadTreeVM(_service);
             _viewModel.OnlineTreesUpdated += (sender, e) => OnTreeInfoRefreshed();
             _viewModel.AncestryOnlineTreesNotAvailable += (sender, e) => OnTreeInfoRefreshed();

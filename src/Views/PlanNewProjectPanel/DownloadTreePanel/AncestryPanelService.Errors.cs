@@ -10,6 +10,9 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel
 {
     public partial class AncestryPanelService
     {
+        /// <summary>Whether a downloaded tree is linked to its online tree (the "gedz" panel's copy is not).</summary>
+        public LinkedUnlinkedAction LinkAction { get; set; } = LinkedUnlinkedAction.Linked;
+
         /// <summary>
         /// Logs a failed download, reports it (a lost connection or another error), and tells the user: a lost
         /// connection with the connection dialog, anything else with the message (the view model's, when given).

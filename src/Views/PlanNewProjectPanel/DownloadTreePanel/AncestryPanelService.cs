@@ -166,7 +166,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel
             var timer = Stopwatch.StartNew();
 
             _progressDlg = new BulkDownloadProgressDialog(WorkItem.Services.Get<IFTMMessageBoxService>());
-            _progressDlg.InitBulkDownload(DataService, syncManager, LocatorService, treeToDownload, LinkedUnlinkedAction.Linked, ftmFile);
+            _progressDlg.InitBulkDownload(DataService, syncManager, LocatorService, treeToDownload, LinkAction, ftmFile);
 
             // CancelSync reads this field to find the sync entry to remove, so it must be set
             // before ShowDialog and cleared after, so a late cancel cannot touch a finished
