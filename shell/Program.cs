@@ -61,6 +61,14 @@ namespace FTM
             root.Items.AddNew<TreeFileController>();
             root.Items.AddNew<TreeBackupController<FTM.UI.PlanModule.BackupFileController>>();
             root.Items.AddNew<InitialSyncController>().CreateDialog = () => new FTM.UI.PlanModule.BulkUploadProgressDialog(false, root.Services.Get<FTM.Shared.Services.IMessageBoxService>());
+            var incrementalSync = root.Items.AddNew<IncrementalSyncController>();
+            incrementalSync.CreateChangeLogDialog = (data, amtName, amtChanges, ftmName, ftmChanges, invitees, sync) =>
+            {
+                var dialog = new FTM.UI.PlanModule.Views.SyncUI.IncrementalSyncChangeLogDialog(data, amtName, amtChanges, ftmName, ftmChanges, invitees, sync);
+                root.Items.Add(dialog);
+                dialog.Disposed += (sender, e) => root.Items.Remove(dialog);
+                return dialog;
+            };
             root.Activate();
             return root;
         }

@@ -107,6 +107,10 @@ namespace FTM.Data
 
         public string FamilyName => Text.Split('/').Length > 2 ? Text.Split('/')[1].Trim() : string.Empty;
 
+        public string GivenName => Text.Split('/')[0].Trim();
+
+        public string NameSuffix => Text.Split('/').Length > 2 ? Text.Split('/')[2].Trim() : string.Empty;
+
         public string ToString(string format) => _display;
 
         public string ToString(IFormatProvider formatProvider) =>

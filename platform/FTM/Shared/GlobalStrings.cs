@@ -310,6 +310,14 @@ namespace FTM.Shared
         public static string AnErrorOccurredDuringDataExportInitialization => "An error occurred while preparing the tree for the upload.";
         public static string AnErrorOccurredDuringTheDataExportProcessFromFTM => "An error occurred while reading the tree for the upload.";
         public static string AnErrorOccurredDuringTheDataUploadToAncestry => "An error occurred while uploading the tree. The online tree was not made.";
+        public static string SyncChangeLogPeople => "People";
+        public static string SyncChangeLogMedia => "Media";
+        public static string SyncChangeLogRepositories => "Repositories";
+        public static string SyncChangeLogSources => "Sources";
+        public static string SyncChangeLogCitations => "Citations";
+        public static string SyncWillContinueInSeconds => "The sync continues in {0} seconds.";
+        public static string ChangesFromAncestry => "Changes from the online tree \"{0}\"";
+        public static string ChangesFromFTM => "Changes from the tree file \"{0}\"";
 
         /// <summary>Looks texts up by name (for keys built at run time, e.g. "TreeFilters_" + a filter); null for an unknown name.</summary>
         public static System.Resources.ResourceManager ResourceManager { get; } = new GlobalStringsResourceManager();

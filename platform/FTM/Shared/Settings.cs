@@ -258,5 +258,39 @@ namespace FTM.Shared
             get { return (bool)this[nameof(SyncAuto)]; }
             set { this[nameof(SyncAuto)] = value; }
         }
+
+        /// <summary>The change log of a sync is shown before its changes are made.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool SyncShowChangeLog
+        {
+            get { return (bool)this[nameof(SyncShowChangeLog)]; }
+            set { this[nameof(SyncShowChangeLog)] = value; }
+        }
+
+        /// <summary>The change log of a sync continues by itself after a minute.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool SyncTimerSwitch
+        {
+            get { return (bool)this[nameof(SyncTimerSwitch)]; }
+            set { this[nameof(SyncTimerSwitch)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool UseSystemColors
+        {
+            get { return (bool)this[nameof(UseSystemColors)]; }
+            set { this[nameof(UseSystemColors)] = value; }
+        }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("Window")]
+        public Color WindowColor
+        {
+            get { return (Color)this[nameof(WindowColor)]; }
+            set { this[nameof(WindowColor)] = value; }
+        }
     }
 }

@@ -11,6 +11,15 @@ namespace FTM.Shared
     /// <summary>Small helpers shared by the program's modules.</summary>
     public static class Utils
     {
+        /// <summary>Whether a person of a sync's changes has any: new or deleted, or a fact, citation, note or (includeRelationships) relationship the sync changes.</summary>
+        public static bool SyncPersonHasChanges(FTM.Sync.Data.Person person, bool includeRelationships, FTM.Sync.Data.Project changes, Func<FTM.Sync.Data.Relationship, bool> isRelationshipChanged)
+        {
+            bool Changed(FTM.Sync.Data.Identity identity) => identity != null && identity.Operation != FTM.Sync.Data.OperationType.None && identity.Operation != FTM.Sync.Data.OperationType.Nothing;
+            return person.Operation == FTM.Sync.Data.OperationType.Add || person.Operation == FTM.Sync.Data.OperationType.Delete
+                || person.Facts.Any(Changed) || person.Citations.Any(Changed) || Changed(person.Note) || Changed(person.ResearchNote)
+                || includeRelationships && person.Relationships.Any(isRelationshipChanged);
+        }
+
         /// <summary>Opens the page in the user's browser.</summary>
         public static void OpenUrlInBrowser(this string url)
         {

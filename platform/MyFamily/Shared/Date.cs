@@ -120,6 +120,12 @@ namespace MyFamily.Shared
             return true;
         }
 
+        /// <summary>The date of a number yyyymmdd (as the tree keeps the dates of deleted facts); null for 0.</summary>
+        public static Date CreateInstance(uint value)
+        {
+            return value == 0 ? null : new Date(DateModifier.None, (int)(value / 10000), (int)(value / 100 % 100), (int)(value % 100));
+        }
+
         public override string ToString()
         {
             return DateExtensions.Format(this, ModifierNames[(int)Modifier], MonthNames);

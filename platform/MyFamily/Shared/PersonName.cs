@@ -34,6 +34,8 @@ namespace MyFamily.Shared
 
         public string Suffix { get; }
 
+        public string NameSuffix => Suffix;
+
         public string Text => (GivenName + " /" + FamilyName + "/ " + Suffix).Trim();
 
         /// <summary>

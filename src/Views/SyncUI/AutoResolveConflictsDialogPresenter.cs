@@ -12,6 +12,7 @@ using FTM.Sync.Data;
 using MyFamily.Shared.Interfaces;
 using Microsoft.Practices.CompositeUI.UIElements;
 using Microsoft.Practices.SmartClient;
+using Microsoft.Practices.SmartClient.Library;
 using WebServiceProxies.ServiceProfile;
 using Citation = MyFamily.Shared.Citation;
 using MyFamily.Shared;

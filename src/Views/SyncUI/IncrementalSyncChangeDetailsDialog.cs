@@ -16,6 +16,7 @@ using MyFamily.Shared;
 using MyFamily.Shared.Interfaces;
 using GlobalStrings=FTM.Shared.GlobalStrings;
 using Settings=FTM.UI.PlanModule.Properties.Settings;
+using Date = FTM.Sync.Data.Date;
 
 namespace FTM.UI.PlanModule.Views.SyncUI
 {

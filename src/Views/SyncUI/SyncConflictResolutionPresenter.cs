@@ -20,6 +20,7 @@ using FTM.UI.PlanModule.Views.SyncUI;
 using MyFamily.Shared.Events;
 using FTM.Shared.GedcomEntry;
 using FTM.Shared.Managers;
+using Date = FTM.Sync.Data.Date;
 
 namespace FTM.UI.PlanModule.Views.SyncUI
 {

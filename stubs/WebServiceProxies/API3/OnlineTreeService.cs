@@ -256,7 +256,7 @@ namespace WebServiceProxies.API3
             return found;
         }
 
-        private static string NextId(OnlineTree tree, string prefix)
+        public static string NextId(OnlineTree tree, string prefix)
         {
             tree.Attributes.TryGetValue("next-id", out string last);
             int next = (int.TryParse(last, out int n) ? n : 0) + 1;

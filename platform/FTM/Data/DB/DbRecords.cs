@@ -77,6 +77,8 @@ namespace FTM.Data.DB
 
         string FileName { get; }
 
+        string Caption { get; }
+
         /// <summary>The stored thumbnail image bytes, or null.</summary>
         byte[] Thumbnail { get; }
     }

@@ -76,6 +76,15 @@ namespace FTM.Data.NextDB
 
         /// <summary>Counts the changes that sync has taken into the tree.</summary>
         ISyncVersionManager SyncVersionManager { get; }
+
+        /// <summary>The titles of the records deleted from the tree.</summary>
+        IDbDeletedManager DbDeletedManager { get; }
+    }
+
+    public interface IDbDeletedManager
+    {
+        /// <summary>The title kept of a deleted record of that table and ID (for a fact or citation of the sync model, the part after the person's); null when none is kept.</summary>
+        string GetTitleFromDeletedItem(string id, NextDbUtil.TableID table);
     }
 
     /// <summary>Told of an error of the tree's background work.</summary>

@@ -22,6 +22,9 @@ namespace FTM.Sync.Data
         /// <summary>True for the changes read from the online tree.</summary>
         public bool FromAmt { get; set; }
 
+        /// <summary>True once the names of the deleted records were filled in (for the change log's details).</summary>
+        public bool AmtNamesLoaded { get; set; }
+
         /// <summary>When the tree file was last changed.</summary>
         public DateTime ProjectModificationDate { get; set; }
 

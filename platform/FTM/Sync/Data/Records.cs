@@ -249,6 +249,9 @@ namespace FTM.Sync.Data
 
     public class CitationReference : Identity
     {
+        /// <summary>The ID of the citation pointed at.</summary>
+        public string CitationId { get; set; }
+
         public string PersonId { get; set; }
 
         public string FactId { get; set; }

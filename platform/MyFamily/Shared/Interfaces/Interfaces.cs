@@ -21,6 +21,12 @@ namespace MyFamily.Shared.Interfaces
 
         /// <summary>The surname: the part of Text between slashes.</summary>
         string FamilyName { get; }
+
+        /// <summary>The given names: the part of Text before the surname.</summary>
+        string GivenName { get; }
+
+        /// <summary>The suffix (Jr., III): the part of Text after the surname.</summary>
+        string NameSuffix { get; }
     }
 
     /// <summary>A date as the user gave it (MyFamily.Shared.Date).</summary>

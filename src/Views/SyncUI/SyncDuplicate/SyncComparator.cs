@@ -4,6 +4,7 @@ using MyFamily.Shared;
 using MyFamily.Shared.Interfaces;
 using System;
 using System.Linq;
+using Date = FTM.Sync.Data.Date;
 
 namespace FTM.UI.PlanModule.Views.SyncUI.SyncDuplicate
 {

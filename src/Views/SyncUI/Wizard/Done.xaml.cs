@@ -1,4 +1,5 @@
 using FTM.Shared;
+using FTM.Shared.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 

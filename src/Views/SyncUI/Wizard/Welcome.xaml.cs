@@ -1,4 +1,5 @@
 using FTM.Shared;
+using FTM.Shared.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

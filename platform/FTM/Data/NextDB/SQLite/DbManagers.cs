@@ -425,11 +425,14 @@ namespace FTM.Data.NextDB.SQLite
             ID = Convert.ToInt32(row[0]);
             FileName = (string)row[1];
             Thumbnail = (byte[])row[2];
+            Caption = (string)row[3];
         }
 
         public int ID { get; }
 
         public string FileName { get; }
+
+        public string Caption { get; }
 
         public byte[] Thumbnail { get; }
     }
@@ -447,7 +450,7 @@ namespace FTM.Data.NextDB.SQLite
 
         public IDbMediaFile Get(int id)
         {
-            var row = _db.Query("SELECT ID, FileName, Thumbnail FROM MediaFile WHERE ID = @p0", id).FirstOrDefault();
+            var row = _db.Query("SELECT ID, FileName, Thumbnail, Caption FROM MediaFile WHERE ID = @p0", id).FirstOrDefault();
             return row == null ? null : new DbMediaFile(row);
         }
 

@@ -39,7 +39,12 @@ namespace FTM.Data.NextDB.SQLite
             DbTagManager = new DbTagManager(this);
             DbSourceManager = new DbSourceManager(this);
             DbNoteManager = new DbNoteManager(this);
+            _deleted = new DbDeletedManager(this);
         }
+
+        private readonly DbDeletedManager _deleted;
+
+        public IDbDeletedManager DbDeletedManager => _deleted;
 
         public IFtmFileDatabase Storage => _storage;
 
@@ -251,6 +256,7 @@ namespace FTM.Data.NextDB.SQLite
             lock (_storage.SyncRoot)
             {
                 Journal.Record(this, table, id, true);
+                _deleted.Record(table, id);
                 using (var command = Command($"DELETE FROM {table} WHERE ID = @p0", new object[] { id }))
                 {
                     command.ExecuteNonQuery();

@@ -1,0 +1,343 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Linq;
+using FTM.Data;
+using FTM.Data.NextDB;
+using FTM.Data.NextDB.SQLite;
+using FTM.Export;
+using FTM.Sync.Data;
+using MyFamily.Shared.Interfaces;
+using Newtonsoft.Json;
+using Sync.ATM3.JSON;
+using WebServiceProxies;
+using WebServiceProxies.API3;
+using Sex = FTM.Sync.Data.Sex;
+
+namespace FTM.Sync.Manager
+{
+    /// <summary>
+    /// The sync manager's part in syncing a linked tree (sync now). The online tree as it was after the
+    /// last sync (the base, kept in the mappings database) tells which side changed a record since: the
+    /// tree file's records against the base are the local changes, the online tree's against the base
+    /// the online ones; a field both sides changed to different values is a conflict.
+    /// </summary>
+    public partial class SyncManager
+    {
+        /// <summary>Keeps the online tree as it is now as the base of the next sync.</summary>
+        public void SaveSyncBase(long treeId)
+        {
+            var tree = OnlineTreeStore.GetTree(treeId);
+            using (var connection = OpenMappings())
+            using (var command = new SQLiteCommand("CREATE TABLE IF NOT EXISTS Base (Value TEXT); DELETE FROM Base; INSERT INTO Base (Value) VALUES (@v)", connection))
+            {
+                command.Parameters.AddWithValue("@v", JsonConvert.SerializeObject(tree));
+                command.ExecuteNonQuery();
+            }
+        }
+
+        private OnlineTree ReadSyncBase()
+        {
+            using (var connection = OpenMappings())
+            using (var command = new SQLiteCommand("CREATE TABLE IF NOT EXISTS Base (Value TEXT); SELECT Value FROM Base LIMIT 1", connection))
+            {
+                var json = command.ExecuteScalar() as string;
+                return json == null ? new OnlineTree() : JsonConvert.DeserializeObject<OnlineTree>(json);
+            }
+        }
+
+        /// <summary>True when the relationship is new, deleted or changed by the sync.</summary>
+        public bool IsRelationshipChanged(Relationship relationship)
+        {
+            return relationship.Operation != OperationType.None && relationship.Operation != OperationType.Nothing;
+        }
+
+        /// <summary>The names of the online tree's people of those IDs (by ID).</summary>
+        public IDictionary<string, string> GetTreePeopleNames(long treeId, IEnumerable<string> amtIds)
+        {
+            var people = OnlineTreeStore.GetTree(treeId)?.Persons ?? new List<OnlinePerson>();
+            return people.Where(p => amtIds.Contains(p.Gid)).ToDictionary(p => p.Gid, p => (p.GivenName + " " + p.Surname).Trim());
+        }
+
+        /// <summary>
+        /// The changes of both sides since the last sync: local (the tree file exported now) gives
+        /// ftmChanges, the online tree amtChanges (FromAmt). The records of both carry the desktop ID (Id,
+        /// none for a record new online) and the online one (AmtId, none for a record new here).
+        /// </summary>
+        public ConflictCollection GetIncrementalChanges(Project local, out Project ftmChanges, out Project amtChanges)
+        {
+            var state = GetCurrentState();
+            var baseTree = ReadSyncBase();
+            var online = OnlineTreeStore.GetTree(state.TreeId);
+            ftmChanges = new Project { Id = local.Id, Name = local.Name };
+            amtChanges = new Project { Id = local.Id, Name = online.Name, FromAmt = true };
+            var conflicts = new ConflictCollection { IsSyncConflict = true };
+            var mappedPeople = new HashSet<string>();
+            foreach (var person in local.People)
+            {
+                string gid = GetAmtId("Person", LocalId(person.Id));
+                if (gid == null)
+                {
+                    ftmChanges.People.Add(Copy(person, OperationType.Add, person.Facts.Select(f => Copy(f, OperationType.Add))));
+                    continue;
+                }
+                mappedPeople.Add(gid);
+                var before = baseTree.Persons.FirstOrDefault(p => p.Gid == gid);
+                var now = online.Persons.FirstOrDefault(p => p.Gid == gid);
+                if (now == null)
+                {
+                    amtChanges.People.Add(new Person { Id = person.Id, AmtId = gid, Operation = OperationType.Delete });
+                    continue;
+                }
+                ComparePerson(person, gid, ToFacts(before), ToFacts(now), ftmChanges, amtChanges, conflicts);
+            }
+            foreach (var person in baseTree.Persons.Where(p => !mappedPeople.Contains(p.Gid) && online.Persons.Any(o => o.Gid == p.Gid)))
+            {
+                int id = GetFtmId("Person", person.Gid);
+                if (id != 0)
+                    ftmChanges.People.Add(new Person { Id = id.ToString(), AmtId = person.Gid, AmtName = (person.GivenName + " " + person.Surname).Trim(), Operation = OperationType.Delete });
+            }
+            foreach (var person in online.Persons.Where(p => !mappedPeople.Contains(p.Gid) && GetFtmId("Person", p.Gid) == 0))
+            {
+                var added = new Person { AmtId = person.Gid, Sex = ToSex(person.Sex), Operation = OperationType.Add };
+                added.Facts.AddRange(ToFacts(person).Select(f => Copy(f, OperationType.Add)));
+                amtChanges.People.Add(added);
+            }
+            return conflicts;
+        }
+
+        /// <summary>Compares a linked person's facts (name and sex among them) on the three sides.</summary>
+        private void ComparePerson(Person person, string gid, List<Fact> before, List<Fact> now, Project ftmChanges, Project amtChanges, ConflictCollection conflicts)
+        {
+            var ftmPerson = new Person { Id = person.Id, AmtId = gid, Sex = person.Sex, Operation = OperationType.Merge };
+            var amtPerson = new Person { Id = person.Id, AmtId = gid, Sex = ToSex(now.FirstOrDefault(f => f.AmtId == gid + "-sex")?.Value), Operation = OperationType.Merge };
+            var personConflict = new PersonConflict { Person = new Person { Id = person.Id, AmtId = gid, Operation = OperationType.Merge } };
+            var seen = new HashSet<string>();
+            foreach (var fact in person.Facts.Where(f => f.Token != FactTokenName.Name || f.Preferred))
+            {
+                string factGid = fact.Token == FactTokenName.Name && fact.Preferred ? gid + "-name"
+                    : fact.Token == FactTokenName.FT_local_designation ? gid + "-sex" : GetAmtId("Fact", LocalId(fact.Id));
+                var old = before.FirstOrDefault(f => f.AmtId == factGid);
+                var current = now.FirstOrDefault(f => f.AmtId == factGid);
+                if (factGid == null || old == null && current == null)
+                {
+                    ftmPerson.Facts.Add(Copy(fact, OperationType.Add));
+                    continue;
+                }
+                seen.Add(factGid);
+                bool localChanged = old == null || Value(fact) != Value(old);
+                if (current == null)
+                {
+                    if (!localChanged)
+                        amtPerson.Facts.Add(Copy(fact, OperationType.Delete, factGid));
+                    continue;
+                }
+                bool onlineChanged = old == null || Value(current) != Value(old);
+                var ftmFact = Copy(fact, OperationType.Update, factGid);
+                var amtFact = Copy(current, OperationType.Update, factGid, fact.Id);
+                if (localChanged && onlineChanged && Value(fact) != Value(current))
+                    personConflict.Facts.Add(new FactConflict(ftmFact, amtFact));
+                if (localChanged && !(onlineChanged && Value(fact) == Value(current)))
+                    ftmPerson.Facts.Add(ftmFact);
+                if (onlineChanged && !(localChanged && Value(fact) == Value(current)))
+                    amtPerson.Facts.Add(amtFact);
+            }
+            foreach (var old in before.Where(f => !seen.Contains(f.AmtId) && now.Any(n => n.AmtId == f.AmtId && Value(n) == Value(f))))
+                ftmPerson.Facts.Add(Copy(old, OperationType.Delete, old.AmtId, FactComposite.Create(person.Id, GetFtmId("Fact", old.AmtId).ToString())));
+            foreach (var current in now.Where(f => !seen.Contains(f.AmtId) && before.All(b => b.AmtId != f.AmtId)))
+                amtPerson.Facts.Add(Copy(current, OperationType.Add, current.AmtId, null));
+            if (ftmPerson.Facts.Count > 0)
+                ftmChanges.People.Add(ftmPerson);
+            if (amtPerson.Facts.Count > 0)
+                amtChanges.People.Add(amtPerson);
+            if (personConflict.Facts.Count > 0)
+                conflicts.People.Add(personConflict);
+        }
+
+        /// <summary>
+        /// Sends the local changes to the online tree. A fact of a conflict goes only where its side won
+        /// (keep desktop: UseLeft or ResolveMatchFtm); the online IDs of new records are mapped.
+        /// </summary>
+        public void ApplyToOnline(Project ftmChanges)
+        {
+            long treeId = GetCurrentState().TreeId;
+            var mappings = new List<Tuple<string, int, string>>();
+            OnlineTreeStore.ChangeTree(treeId, tree =>
+            {
+                foreach (var person in ftmChanges.People)
+                {
+                    if (person.Operation == OperationType.Delete)
+                    {
+                        tree.Persons.RemoveAll(p => p.Gid == person.AmtId);
+                        tree.Families.ForEach(f => f.ChildGids.Remove(person.AmtId));
+                        continue;
+                    }
+                    var online = tree.Persons.FirstOrDefault(p => p.Gid == person.AmtId);
+                    if (online == null)
+                    {
+                        tree.Persons.Add(online = new OnlinePerson { Gid = OnlineTreeService.NextId(tree, "I"), Sex = person.Sex == Sex.Male ? "M" : person.Sex == Sex.Female ? "F" : "U" });
+                        mappings.Add(Tuple.Create("Person", LocalId(person.Id), online.Gid));
+                    }
+                    foreach (var fact in person.Facts.Where(f => Wins(f, false)))
+                    {
+                        if (fact.Token == FactTokenName.Name)
+                        {
+                            online.GivenName = fact.Given;
+                            online.Surname = fact.Family;
+                            mappings.Add(Tuple.Create("Fact", LocalId(fact.Id), online.Gid + "-name"));
+                        }
+                        else if (fact.Token == FactTokenName.FT_local_designation)
+                        {
+                            online.Sex = ToSex(fact.Value) == Sex.Male ? "M" : ToSex(fact.Value) == Sex.Female ? "F" : "U";
+                            mappings.Add(Tuple.Create("Fact", LocalId(fact.Id), online.Gid + "-sex"));
+                        }
+                        else if (fact.Operation == OperationType.Delete)
+                        {
+                            online.Facts.RemoveAll(f => f.Gid == fact.AmtId);
+                        }
+                        else
+                        {
+                            var target = online.Facts.FirstOrDefault(f => f.Gid == fact.AmtId);
+                            if (target == null)
+                            {
+                                online.Facts.Add(target = new OnlineFact { Gid = OnlineTreeService.NextId(tree, "F") });
+                                mappings.Add(Tuple.Create("Fact", LocalId(fact.Id), target.Gid));
+                            }
+                            target.Type = fact.Type;
+                            target.Date = fact.Date?.Value;
+                            target.Place = fact.Place?.Value;
+                            target.Description = fact.Value;
+                        }
+                    }
+                }
+                return tree;
+            });
+            ImportMappingsBulk(mappings);
+        }
+
+        /// <summary>Brings the online changes into the tree file (a fact of a conflict only where the online side won).</summary>
+        public void ApplyToTree(DataManager data, Project amtChanges)
+        {
+            var db = (SQLiteDatabaseNext)data.NextDB;
+            var mappings = new List<Tuple<string, int, string>>();
+            using (var transaction = db.BeginTransaction())
+            {
+                foreach (var person in amtChanges.People)
+                {
+                    if (person.Operation == OperationType.Delete)
+                    {
+                        var gone = data.People.Get(LocalId(person.Id));
+                        if (gone != null)
+                            data.People.Delete(gone);
+                        continue;
+                    }
+                    var dbPerson = person.Id == null ? db.DbPersonManager.CreatePerson(0, Guid.NewGuid()) : db.DbPersonManager.Get(LocalId(person.Id));
+                    if (person.Id == null)
+                        mappings.Add(Tuple.Create("Person", dbPerson.ID, person.AmtId));
+                    foreach (var fact in person.Facts.Where(f => Wins(f, true)))
+                    {
+                        var type = fact.Token == FactTokenName.Name ? FactTypeID.Name : fact.Token == FactTokenName.FT_local_designation ? FactTypeID.Gender
+                            : GedcomExportProvider.Tags.FirstOrDefault(t => t.Value == fact.Type).Key;
+                        int id = fact.Id == null ? 0 : LocalId(fact.Id);
+                        if (fact.Operation == OperationType.Delete)
+                        {
+                            if (id != 0)
+                                db.Delete("Fact", id);
+                            continue;
+                        }
+                        if (type == 0)
+                            continue;
+                        var dbFact = id != 0 ? db.DbFactManager.Get(id) : null;
+                        if (dbFact == null)
+                        {
+                            dbFact = db.DbFactManager.CreateFact(dbPerson, type);
+                            mappings.Add(Tuple.Create("Fact", dbFact.ID, fact.AmtId));
+                            if (type == FactTypeID.Name || type == FactTypeID.Gender)
+                                dbPerson.SetFactPreferred(dbFact);
+                        }
+                        dbFact.Text = type == FactTypeID.Name ? (fact.Given + " /" + fact.Family + "/").Trim()
+                            : type == FactTypeID.Gender ? ((int)(ToSex(fact.Value) == Sex.Male ? MyFamily.Shared.Interfaces.Sex.Male : ToSex(fact.Value) == Sex.Female ? MyFamily.Shared.Interfaces.Sex.Female : MyFamily.Shared.Interfaces.Sex.Unknown)).ToString()
+                            : fact.Value;
+                        dbFact.Date = fact.Date?.Value;
+                        dbFact.PlaceId = string.IsNullOrEmpty(fact.Place?.Value) ? 0 : db.DbPlaceManager.GetOrCreate(fact.Place.Value).ID;
+                        db.DbFactManager.SaveObject(dbFact);
+                    }
+                }
+                db.SyncVersionManager.Version++;
+                transaction.Commit();
+            }
+            ImportMappingsBulk(mappings);
+        }
+
+        /// <summary>Whether a changed fact goes to the other side: a fact of a conflict only when its own side won.</summary>
+        private static bool Wins(Fact fact, bool fromAmt)
+        {
+            switch (fact.ConflictResolution)
+            {
+                case ConflictResolutionType.None:
+                    return fact.Operation != OperationType.None;
+                case ConflictResolutionType.UseLeft:
+                case ConflictResolutionType.ResolveMatchFtm:
+                    return !fromAmt;
+                case ConflictResolutionType.UseRight:
+                case ConflictResolutionType.ResolveMatchAmt:
+                    return fromAmt;
+                default:
+                    return fact.Operation != OperationType.None;
+            }
+        }
+
+        /// <summary>An online person's name, sex and facts as sync facts (AmtId: the online ID; the name's and the sex's are the person's with "-name", "-sex").</summary>
+        private static List<Fact> ToFacts(OnlinePerson person)
+        {
+            var facts = new List<Fact>();
+            if (person == null)
+                return facts;
+            facts.Add(new Fact { AmtId = person.Gid + "-name", Token = FactTokenName.Name, Given = person.GivenName, Family = person.Surname, Preferred = true });
+            facts.Add(new Fact { AmtId = person.Gid + "-sex", Token = FactTokenName.FT_local_designation, Value = ToSex(person.Sex).ToString(), Preferred = true });
+            facts.AddRange(person.Facts.Select(f => new Fact
+            {
+                AmtId = f.Gid, Token = FactTokenName.OTHER, Type = f.Type, Value = f.Description,
+                Date = f.Date == null ? null : new Date { Value = f.Date }, Place = f.Place == null ? null : new Place { Value = f.Place }
+            }));
+            return facts;
+        }
+
+        private static Sex ToSex(string value)
+        {
+            return value == "M" || value == "Male" ? Sex.Male : value == "F" || value == "Female" ? Sex.Female : Sex.Unknown;
+        }
+
+        /// <summary>What a fact says, to compare the sides (blank and missing are alike).</summary>
+        private static string Value(Fact fact)
+        {
+            if (fact.Token == FactTokenName.Name)
+                return (fact.Given ?? "").Trim() + "/" + (fact.Family ?? "").Trim();
+            if (fact.Token == FactTokenName.FT_local_designation)
+                return ToSex(fact.Value).ToString();
+            return string.Join("|", fact.Type, fact.Value ?? "", fact.Date?.Value ?? "", fact.Place?.Value ?? "");
+        }
+
+        private static Person Copy(Person person, OperationType operation, IEnumerable<Fact> facts)
+        {
+            var copy = new Person { Id = person.Id, ClientId = person.ClientId, Sex = person.Sex, Operation = operation };
+            copy.Facts.AddRange(facts);
+            return copy;
+        }
+
+        private static Fact Copy(Fact fact, OperationType operation, string amtId = null, string id = "")
+        {
+            return new Fact
+            {
+                Id = id == "" ? fact.Id : id, AmtId = amtId ?? fact.AmtId, Token = fact.Token, Type = fact.Type, Preferred = fact.Preferred, Given = fact.Given,
+                Family = fact.Family, Suffix = fact.Suffix, Value = fact.Value, Date = fact.Date, Place = fact.Place, Operation = operation
+            };
+        }
+
+        /// <summary>The local ID of a record of the sync model (for a fact or citation, the part after the person's).</summary>
+        private static int LocalId(string id)
+        {
+            return int.TryParse(id?.Split(':').Last(), out int local) ? local : 0;
+        }
+    }
+}

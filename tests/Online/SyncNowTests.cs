@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using FTM.Data;
+using FTM.Data.DB;
+using FTM.Data.DF.Utils;
+using FTM.Data.NextDB;
+using FTM.Export;
+using FTM.Shared;
+using FTM.Sync.Data;
+using FTM.Sync.Shared;
+using FTM.UI;
+using FTM.UI.PlanModule.SpecificSyncEntities;
+using Microsoft.Practices.CompositeUI;
+using MyFamily.Shared.Interfaces;
+using WebServiceProxies;
+using Xunit;
+using Sex = MyFamily.Shared.Interfaces.Sex;
+
+namespace FTM.Tests.Online
+{
+    public class SyncNowTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "ftm-tests-" + Guid.NewGuid().ToString("N"));
+
+        public SyncNowTests()
+        {
+            Directory.CreateDirectory(_folder);
+            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", Path.Combine(_folder, "store"));
+            Environment.SetEnvironmentVariable("FTM_ONLINE_USER", "tester");
+            FTMSecurity.Login(true);
+        }
+
+        public void Dispose()
+        {
+            var projects = new SyncProjects();
+            foreach (var tree in projects.GetAllProjects().Where(p => p.FtmFilePath != null && p.FtmFilePath.StartsWith(_folder)))
+                projects.RemoveProject(tree);
+            projects.SaveChanges();
+            FTMSecurity.Logout();
+            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", null);
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void SyncNowCarriesALocalEditAndAnOnlineEditOfOtherPeopleAcrossAndTheChangeLogCountsThem()
+        {
+            Linked((root, data, tree) =>
+            {
+                IFact birth = data.Facts.GetAll().Single(f => f.FactType == FactTypeID.Birth);
+                IDbFact dbBirth = data.NextDB.DbFactManager.Get((int)birth.ID);
+                dbBirth.Date = "1901";
+                data.NextDB.DbFactManager.SaveObject(dbBirth);
+                OnlineTreeStore.ChangeTree(tree, t => t.Persons.Single(p => p.GivenName == "Mary").Surname = "Brown");
+                var rows = new List<string>();
+                var controller = root.Items.FindByType<IncrementalSyncController>().Single();
+                var programDialog = controller.CreateChangeLogDialog;
+                controller.CreateChangeLogDialog = (d, amtName, amt, ftmName, ftm, invitees, sync) => new Shown((Form)programDialog(d, amtName, amt, ftmName, ftm, invitees, sync), rows);
+
+                root.Commands["IncrementalSyncDown"].Execute();
+
+                var online = OnlineTreeStore.GetTree(tree);
+                Assert.Equal("1901", online.Persons.Single(p => p.GivenName == "John").Facts.Single(f => f.Type == "BIRT").Date);
+                Assert.Equal(new[] { "John Smith", "Mary Brown" }, data.People.GetAll().Select(p => p.ToString()).OrderBy(n => n));
+                Assert.Equal(new[] { "Changes from the online tree \"Smith\": People 0 1 0", "Changes from the tree file \"Smith\": People 0 1 0" }, rows);
+            });
+        }
+
+        /// <summary>The change log shown (not modally) by the program's factory: its rows are read, then it is closed as Continue closes it.</summary>
+        private class Shown : IChangeLogDialog
+        {
+            private readonly Form _form;
+            private readonly List<string> _rows;
+
+            public Shown(Form form, List<string> rows)
+            {
+                _form = form;
+                _rows = rows;
+            }
+
+            public DialogResult ShowDialog()
+            {
+                _form.Show();
+                var list = (ListView)_form.Controls.Find("lstSyncInfo", true)[0];
+                _rows.AddRange(list.Items.Cast<ListViewItem>().Select(i => i.Group.Header + ": " + string.Join(" ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))));
+                _form.Close();
+                return DialogResult.OK;
+            }
+
+            public void Dispose() => _form.Dispose();
+        }
+
+        /// <summary>Makes John Smith (born 1900) and Mary Jones, opens the tree as the program does, uploads it as UploadTests does and runs test on the linked tree.</summary>
+        private void Linked(Action<WorkItem, DataManager, long> test)
+        {
+            string file = Path.Combine(_folder, "Smith.ftm");
+            IFtmFileDatabase storage = DbProviderFactory.Default.CreateStorageProvider(file);
+            Assert.True(storage.Create());
+            IFtmDatabaseNext db = DbProviderFactory.Default.CreateDataProvider(storage, true);
+            using (IDQTransaction transaction = db.BeginTransaction())
+            {
+                Fact(db, Person(db, "John /Smith/", Sex.Male), FactTypeID.Birth, null, "1900");
+                Person(db, "Mary /Jones/", Sex.Female);
+                transaction.Commit();
+            }
+            db.Close();
+
+            using (MainForm form = new MainForm())
+            {
+                WorkItem root = Program.CreateRootWorkItem(form);
+                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
+                var data = (DataManager)root.Services.Get<IDataService>();
+                var upload = root.Items.FindByType<InitialSyncController>().Single();
+                var sync = upload.OpenSync(data);
+                var exporter = new VeldaniaSyncExportGenerator { GenerateProjectOnly = true, IncludeGUID = true, SyncManager = sync };
+                Assert.True(exporter.InitExport(data, Path.Combine(_folder, "export.tmp"), false));
+                exporter.IncludeLivingPeople = true;
+                Assert.True(exporter.RunExport());
+                exporter.Project.Name = "Smith";
+                var options = new SyncImportOptions { TreeName = "Smith", FtmFullFilename = file };
+                Assert.True(upload.Upload(new BulkUploadEntity(sync, data.Settings.ProjectID, exporter.Project, new List<MediaUploaded>(), options, data), CancellationToken.None));
+
+                test(root, data, OnlineTreeStore.ListTrees("tester").Single().TreeId);
+
+                root.Commands["CloseFtmDatabase"].Execute();
+                root.Terminate();
+            }
+        }
+
+        private static IDbPerson Person(IFtmDatabaseNext db, string name, Sex sex)
+        {
+            IDbPerson person = db.DbPersonManager.CreatePerson(0, Guid.Empty);
+            person.SetFactPreferred(Fact(db, person, FactTypeID.Name, name, null));
+            person.SetFactPreferred(Fact(db, person, FactTypeID.Gender, sex.ToString("D"), null));
+            return person;
+        }
+
+        private static IDbFact Fact(IFtmDatabaseNext db, IDbPerson person, FactTypeID type, string text, string date)
+        {
+            IDbFact fact = db.DbFactManager.CreateFact(person, type);
+            fact.Text = text;
+            fact.Date = date;
+            db.DbFactManager.SaveObject(fact);
+            return fact;
+        }
+    }
+}
