@@ -53,6 +53,12 @@ namespace FTM.Data
 
         public IPersonName Name => new StoredName(Get("Name") as string, Get("FullName") as string);
 
+        public IEnumerable<IChild> GetChildren()
+        {
+            return Data.Db.Query("SELECT ChildRelationship.PersonID FROM ChildRelationship JOIN Relationship ON Relationship.ID = ChildRelationship.RelationshipID WHERE @p0 IN (Relationship.Person1ID, Relationship.Person2ID)", Id)
+                .Select(row => new ChildLink(Data.People.Get(Convert.ToInt32(row[0])))).ToList();
+        }
+
         public Sex Sex => (Sex)GetInt("Sex");
 
         public IMedia Photo => Data.Media.Get(PreferredMediaFileId);
@@ -255,6 +261,9 @@ namespace FTM.Data
 
         public RelationshipStatus Status => (RelationshipStatus)GetInt("Status");
 
+        /// <summary>The tree keeps no nature of a couple: a couple is by birth.</summary>
+        public RelationshipNature Nature => RelationshipNature.Birth;
+
         public override string ToString() => string.Join(" & ", new[] { Primary, Secondary }.Where(person => person != null));
     }
 
@@ -302,6 +311,8 @@ namespace FTM.Data
             }
         }
 
+        public string Caption => Get("Caption") as string;
+
         public override string ToString() => Get("Caption") as string ?? Path.GetFileName(Filename);
     }
 
@@ -347,6 +358,8 @@ namespace FTM.Data
         public string Page => Get("Page") as string ?? string.Empty;
 
         public override string ToString() => string.IsNullOrEmpty(Page) ? MasterSource?.Title ?? string.Empty : MasterSource?.Title + ", " + Page;
+
+        public string ToString(string format) => ToString();
     }
 
     internal sealed class FactRecord : Record, IFact
@@ -364,6 +377,9 @@ namespace FTM.Data
 
         public string Date => Get("Date") as string;
 
+        /// <summary>A fact of a couple is shared by both partners.</summary>
+        public IFactType Type => new MyFamily.Shared.FactType(FactType, GetInt("LinkTableID") == (int)TableID.RELATIONSHIP);
+
         public override string ToString() => Text;
     }
 
@@ -376,8 +392,29 @@ namespace FTM.Data
 
         public NoteID ID => Id;
 
-        public string Text => Get("Text") as string ?? string.Empty;
+        public string Text
+        {
+            get => Get("Text") as string ?? string.Empty;
+            set => Set("Text", value);
+        }
 
         public override string ToString() => Text;
+    }
+
+    /// <summary>A child of a person; the tree keeps no nature of a child's link: the child is by birth.</summary>
+    internal sealed class ChildLink : IChild, IChildRelationship
+    {
+        public ChildLink(IPerson person)
+        {
+            Person = person;
+        }
+
+        public IPerson Person { get; }
+
+        public IChildRelationship RelationshipWithFather => this;
+
+        public IChildRelationship RelationshipWithMother => this;
+
+        public RelationshipNature Nature => RelationshipNature.Birth;
     }
 }

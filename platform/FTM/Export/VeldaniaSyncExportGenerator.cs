@@ -9,6 +9,7 @@ using MyFamily.Shared.Interfaces;
 using Newtonsoft.Json;
 using Sex = MyFamily.Shared.Interfaces.Sex;
 using TableID = FTM.Data.NextDB.NextDbUtil.TableID;
+using RelationshipNature = FTM.Sync.Data.RelationshipNature;
 
 namespace FTM.Export
 {

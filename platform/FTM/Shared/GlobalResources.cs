@@ -10,6 +10,7 @@ namespace FTM.Shared
 
         public static Bitmap EditFactPencilIcon => Image(nameof(EditFactPencilIcon), 16);
         public static Bitmap Filter => Image(nameof(Filter), 16);
+        public static Bitmap sync_conflict => Image(nameof(sync_conflict), 48);
         public static Bitmap OpenProject => Image(nameof(OpenProject), 16);
         public static Bitmap ShowColumns => Image(nameof(ShowColumns), 16);
         public static Bitmap female_pink => Image(nameof(female_pink), 48);

@@ -11,13 +11,34 @@ namespace FTM.Shared
     /// <summary>Small helpers shared by the program's modules.</summary>
     public static class Utils
     {
+        /// <summary>The text with each word capitalized ("call number" gives "Call Number").</summary>
+        public static string ToProper(this string text)
+        {
+            return System.Globalization.CultureInfo.CurrentCulture.TextInfo.ToTitleCase(text ?? string.Empty);
+        }
+
         /// <summary>Whether a person of a sync's changes has any: new or deleted, or a fact, citation, note or (includeRelationships) relationship the sync changes.</summary>
-        public static bool SyncPersonHasChanges(FTM.Sync.Data.Person person, bool includeRelationships, FTM.Sync.Data.Project changes, Func<FTM.Sync.Data.Relationship, bool> isRelationshipChanged)
+        public static bool SyncPersonHasChanges(FTM.Sync.Data.Person person, bool includeRelationships, FTM.Sync.Data.Project changes = null, Func<FTM.Sync.Data.Relationship, bool> isRelationshipChanged = null)
         {
             bool Changed(FTM.Sync.Data.Identity identity) => identity != null && identity.Operation != FTM.Sync.Data.OperationType.None && identity.Operation != FTM.Sync.Data.OperationType.Nothing;
             return person.Operation == FTM.Sync.Data.OperationType.Add || person.Operation == FTM.Sync.Data.OperationType.Delete
                 || person.Facts.Any(Changed) || person.Citations.Any(Changed) || Changed(person.Note) || Changed(person.ResearchNote)
-                || includeRelationships && person.Relationships.Any(isRelationshipChanged);
+                || includeRelationships && person.Relationships.Any(isRelationshipChanged ?? Changed);
+        }
+
+        /// <summary>What the sync does to the citation of the fact (citation: the person's citation that supports it; None when there is none).</summary>
+        public static FTM.Sync.Data.OperationType SyncGetFactCitationRef(FTM.Sync.Data.Fact fact, FTM.Sync.Data.Person person, out FTM.Sync.Data.Citation citation)
+        {
+            citation = person.Citations.FirstOrDefault(c => c.References.Any(r => r.FactId == fact.Id || !string.IsNullOrEmpty(r.AmtId) && r.AmtId == fact.AmtId));
+            return citation?.Operation ?? FTM.Sync.Data.OperationType.None;
+        }
+
+        /// <summary>The two texts (plain or RTF) as one plain text, the second after the first (on a new line, or after a space).</summary>
+        public static string RtfAppend(string first, string second, bool newLine)
+        {
+            string Plain(string text) => text != null && text.Contains("rtf1") ? MyFamily.Shared.Data.RtfUtils.RtfToText(text, false) : text ?? string.Empty;
+            string a = Plain(first), b = Plain(second);
+            return a.Length == 0 ? b : b.Length == 0 ? a : a + (newLine ? Environment.NewLine : " ") + b;
         }
 
         /// <summary>Opens the page in the user's browser.</summary>

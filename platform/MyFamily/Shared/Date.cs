@@ -120,6 +120,18 @@ namespace MyFamily.Shared
             return true;
         }
 
+        public int CompareTo(IDate other)
+        {
+            var date = (Date)other;
+            return Year != date.Year ? Year.CompareTo(date.Year) : Month != date.Month ? Month.CompareTo(date.Month) : Day.CompareTo(date.Day);
+        }
+
+        /// <summary>The date of a text (null when it is none).</summary>
+        public static Date CreateInstance(string text)
+        {
+            return Parse(text, out _);
+        }
+
         /// <summary>The date of a number yyyymmdd (as the tree keeps the dates of deleted facts); null for 0.</summary>
         public static Date CreateInstance(uint value)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using MyFamily.Shared.Interfaces;
 
 namespace MyFamily.Shared
 {
@@ -17,15 +18,23 @@ namespace MyFamily.Shared
         public override string ToString() => string.Join(", ", new[] { Geo3, Geo2, Geo1, Country }.Where(p => !string.IsNullOrEmpty(p)));
     }
 
-    /// <summary>A place of a fact, by its name.</summary>
-    public class Place
+    /// <summary>A place of a fact, by its name (a place not in the tree: ID 0).</summary>
+    public class Place : IPlace
     {
+        public Place()
+        {
+        }
+
         public Place(PlaceName name)
         {
             Name = name;
         }
 
         public PlaceName Name { get; set; }
+
+        PlaceID IPlace.ID => 0;
+
+        string IPlace.Name => ToString();
 
         public override string ToString() => Name?.ToString() ?? string.Empty;
     }

@@ -17,6 +17,8 @@ using MyFamily.Shared.Interfaces;
 using GlobalStrings=FTM.Shared.GlobalStrings;
 using Settings=FTM.UI.PlanModule.Properties.Settings;
 using Date = FTM.Sync.Data.Date;
+using Place = FTM.Sync.Data.Place;
+using Citation = FTM.Sync.Data.Citation;
 
 namespace FTM.UI.PlanModule.Views.SyncUI
 {
@@ -453,13 +455,13 @@ namespace FTM.UI.PlanModule.Views.SyncUI
 
 			if (0 < count)
 			{
-				lvi.Text = string.Format(GlobalStrings.SyncChangeLogSourceAction, count);
+				lvi.Text = string.Format(GlobalStrings.SyncChangeLogSourceCount, count);
 			}
 			else
 			{
 				((List<ListViewItem>)listView.Tag).Remove(lvi);
 			}
-			SetListViewGroupHeader(listView, lvg, GlobalStrings.SyncChangeLogSourceAction, count);
+			SetListViewGroupHeader(listView, lvg, GlobalStrings.SyncChangeLogSourceCount, count);
 		}
 
 		private void LoadCitations(ListView listView, ListViewGroup lvg, List<Person> list)

@@ -16,6 +16,7 @@ using Microsoft.Practices.CompositeUI.EventBroker;
 using MyFamily.Shared;
 using MyFamily.Shared.Interfaces;
 using Newtonsoft.Json.Linq;
+using Citation = FTM.Sync.Data.Citation;
 
 namespace FTM.UI.PlanModule.Views.SyncUI
 {

@@ -21,6 +21,8 @@ using MyFamily.Shared.Events;
 using FTM.Shared.GedcomEntry;
 using FTM.Shared.Managers;
 using Date = FTM.Sync.Data.Date;
+using Sex = MyFamily.Shared.Interfaces.Sex;
+using Note = FTM.Sync.Data.Note;
 
 namespace FTM.UI.PlanModule.Views.SyncUI
 {

@@ -11,7 +11,7 @@ namespace MyFamily.Shared.Data
         /// The plain text of rtf; text that is not RTF comes back as it is. With singleLine, line
         /// breaks become spaces, for one-line places such as list cells.
         /// </summary>
-        public static string RtfToText(string rtf, bool singleLine)
+        public static string RtfToText(this string rtf, bool singleLine)
         {
             string text = rtf ?? string.Empty;
             if (text.TrimStart().StartsWith(@"{\rtf", StringComparison.Ordinal))

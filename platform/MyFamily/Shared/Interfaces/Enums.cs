@@ -44,6 +44,25 @@ namespace MyFamily.Shared.Interfaces
         Marriage = 1
     }
 
+    /// <summary>How a child is related to a parent, or how a couple is related.</summary>
+    public enum RelationshipNature
+    {
+        Unknown,
+        Birth,
+        Adopt,
+        Foster,
+        Sealing,
+        ImmigrationSponsor,
+        Inlaw,
+        Step,
+        Physical,
+        Sponsor,
+        God,
+        WitnessFriend,
+        CombinePss,
+        Midwife
+    }
+
     /// <summary>What the records of a category (a tag) are.</summary>
     public enum CategoryType
     {

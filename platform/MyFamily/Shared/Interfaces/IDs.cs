@@ -14,6 +14,8 @@ namespace MyFamily.Shared.Interfaces
 
         public bool IsValid => _value > 0;
         public static implicit operator PersonID(int value) => new PersonID(value);
+        /// <summary>The ID of a record of the sync model (for a fact or citation "personId:id", the part after the person's); 0 when it is none.</summary>
+        public static implicit operator PersonID(string id) => new PersonID(int.TryParse(id?.Split(':')[id.Split(':').Length - 1], out int value) ? value : 0);
         public static explicit operator int(PersonID id) => id._value;
         public static bool operator ==(PersonID a, PersonID b) => a._value == b._value;
         public static bool operator !=(PersonID a, PersonID b) => a._value != b._value;
@@ -35,6 +37,8 @@ namespace MyFamily.Shared.Interfaces
 
         public bool IsValid => _value > 0;
         public static implicit operator RelationshipID(int value) => new RelationshipID(value);
+        /// <summary>The ID of a record of the sync model (for a fact or citation "personId:id", the part after the person's); 0 when it is none.</summary>
+        public static implicit operator RelationshipID(string id) => new RelationshipID(int.TryParse(id?.Split(':')[id.Split(':').Length - 1], out int value) ? value : 0);
         public static explicit operator int(RelationshipID id) => id._value;
         public static bool operator ==(RelationshipID a, RelationshipID b) => a._value == b._value;
         public static bool operator !=(RelationshipID a, RelationshipID b) => a._value != b._value;
@@ -98,6 +102,8 @@ namespace MyFamily.Shared.Interfaces
 
         public bool IsValid => _value > 0;
         public static implicit operator MediaID(int value) => new MediaID(value);
+        /// <summary>The ID of a record of the sync model (for a fact or citation "personId:id", the part after the person's); 0 when it is none.</summary>
+        public static implicit operator MediaID(string id) => new MediaID(int.TryParse(id?.Split(':')[id.Split(':').Length - 1], out int value) ? value : 0);
         public static explicit operator int(MediaID id) => id._value;
         public static bool operator ==(MediaID a, MediaID b) => a._value == b._value;
         public static bool operator !=(MediaID a, MediaID b) => a._value != b._value;
@@ -119,6 +125,8 @@ namespace MyFamily.Shared.Interfaces
 
         public bool IsValid => _value > 0;
         public static implicit operator SourceID(int value) => new SourceID(value);
+        /// <summary>The ID of a record of the sync model (for a fact or citation "personId:id", the part after the person's); 0 when it is none.</summary>
+        public static implicit operator SourceID(string id) => new SourceID(int.TryParse(id?.Split(':')[id.Split(':').Length - 1], out int value) ? value : 0);
         public static explicit operator int(SourceID id) => id._value;
         public static bool operator ==(SourceID a, SourceID b) => a._value == b._value;
         public static bool operator !=(SourceID a, SourceID b) => a._value != b._value;
@@ -140,6 +148,8 @@ namespace MyFamily.Shared.Interfaces
 
         public bool IsValid => _value > 0;
         public static implicit operator RepositoryID(int value) => new RepositoryID(value);
+        /// <summary>The ID of a record of the sync model (for a fact or citation "personId:id", the part after the person's); 0 when it is none.</summary>
+        public static implicit operator RepositoryID(string id) => new RepositoryID(int.TryParse(id?.Split(':')[id.Split(':').Length - 1], out int value) ? value : 0);
         public static explicit operator int(RepositoryID id) => id._value;
         public static bool operator ==(RepositoryID a, RepositoryID b) => a._value == b._value;
         public static bool operator !=(RepositoryID a, RepositoryID b) => a._value != b._value;
@@ -161,6 +171,8 @@ namespace MyFamily.Shared.Interfaces
 
         public bool IsValid => _value > 0;
         public static implicit operator FactID(int value) => new FactID(value);
+        /// <summary>The ID of a record of the sync model (for a fact or citation "personId:id", the part after the person's); 0 when it is none.</summary>
+        public static implicit operator FactID(string id) => new FactID(int.TryParse(id?.Split(':')[id.Split(':').Length - 1], out int value) ? value : 0);
         public static explicit operator int(FactID id) => id._value;
         public static bool operator ==(FactID a, FactID b) => a._value == b._value;
         public static bool operator !=(FactID a, FactID b) => a._value != b._value;
@@ -182,6 +194,8 @@ namespace MyFamily.Shared.Interfaces
 
         public bool IsValid => _value > 0;
         public static implicit operator NoteID(int value) => new NoteID(value);
+        /// <summary>The ID of a record of the sync model (for a fact or citation "personId:id", the part after the person's); 0 when it is none.</summary>
+        public static implicit operator NoteID(string id) => new NoteID(int.TryParse(id?.Split(':')[id.Split(':').Length - 1], out int value) ? value : 0);
         public static explicit operator int(NoteID id) => id._value;
         public static bool operator ==(NoteID a, NoteID b) => a._value == b._value;
         public static bool operator !=(NoteID a, NoteID b) => a._value != b._value;

@@ -32,6 +32,8 @@ namespace MyFamily.Shared.Interfaces
     /// <summary>A date as the user gave it (MyFamily.Shared.Date).</summary>
     public interface IDate
     {
+        /// <summary>Earlier dates first (by year, month, day; an unknown month or day first).</summary>
+        int CompareTo(IDate other);
     }
 
     /// <summary>A place name as standardized for the tree ("Town, County, State, Country").</summary>
@@ -79,6 +81,9 @@ namespace MyFamily.Shared.Interfaces
 
     public interface IPerson : IFormattableEx, ITaskContainer
     {
+        /// <summary>The person's children (of all the person's couples), each with how the child is related to the parents.</summary>
+        IEnumerable<IChild> GetChildren();
+
         PersonID ID { get; }
 
         IPersonName Name { get; }
@@ -117,6 +122,8 @@ namespace MyFamily.Shared.Interfaces
 
     public interface IMedia
     {
+        string Caption { get; }
+
         MediaID ID { get; }
 
         string Filename { get; set; }
@@ -141,6 +148,9 @@ namespace MyFamily.Shared.Interfaces
 
     public interface ICitation
     {
+        /// <summary>The citation as text in that format (CitationFormatInfo).</summary>
+        string ToString(string format);
+
         SourceID ID { get; }
 
         IMasterSource MasterSource { get; }
@@ -150,6 +160,8 @@ namespace MyFamily.Shared.Interfaces
 
     public interface IFact
     {
+        IFactType Type { get; }
+
         FactID ID { get; }
 
         FactTypeID FactType { get; }
@@ -164,12 +176,15 @@ namespace MyFamily.Shared.Interfaces
     {
         NoteID ID { get; }
 
-        string Text { get; }
+        /// <summary>Setting it writes the note.</summary>
+        string Text { get; set; }
     }
 
     /// <summary>A couple; either partner may be missing.</summary>
     public interface IRelationship
     {
+        RelationshipNature Nature { get; }
+
         RelationshipID ID { get; }
 
         IPerson Primary { get; }

@@ -15,6 +15,9 @@ namespace MyFamily.Shared.LocationConfiguration
     {
         public static LocationProvider Current { get; } = new LocationProvider();
 
+        /// <summary>An image of the program's web pages (the sync change log's header).</summary>
+        public Uri GetFamilyTreeMakerImageURL(string image) => new Uri(LocatorService.BaseAddress + "images/" + image);
+
         public Uri TreeSyncGetAssistanceSyncURL => new Uri(LocatorService.BaseAddress + "help/sync-assistance");
 
         public Uri TreeSyncBestPracticesDownloadURL => new Uri(LocatorService.BaseAddress + "help/sync-best-practices");

@@ -5,6 +5,8 @@ using MyFamily.Shared.Interfaces;
 using System;
 using System.Linq;
 using Date = FTM.Sync.Data.Date;
+using Place = FTM.Sync.Data.Place;
+using Citation = FTM.Sync.Data.Citation;
 
 namespace FTM.UI.PlanModule.Views.SyncUI.SyncDuplicate
 {
