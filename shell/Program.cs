@@ -69,6 +69,18 @@ namespace FTM
                 dialog.Disposed += (sender, e) => root.Items.Remove(dialog);
                 return dialog;
             };
+            incrementalSync.CreateConflictsDialog = () =>
+            {
+                var dialog = root.Items.AddNew<FTM.UI.PlanModule.Views.SyncUI.AutoResolveConflictsDialog>();
+                dialog.Disposed += (sender, e) => root.Items.Remove(dialog);
+                return dialog;
+            };
+            incrementalSync.PairDuplicates = (sync, ftmChanges, amtChanges) => new FTM.UI.PlanModule.Views.SyncUI.SyncDuplicate.DuplicateResolver(sync).FixDuplicate(ftmChanges, amtChanges);
+            incrementalSync.ShowChangeDetails = (data, amtChanges, ftmChanges) =>
+            {
+                using (var dialog = new FTM.UI.PlanModule.Views.SyncUI.IncrementalSyncChangeDetailsDialog(data, amtChanges, ftmChanges))
+                    dialog.ShowDialog(form);
+            };
             root.Activate();
             return root;
         }

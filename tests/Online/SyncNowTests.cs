@@ -14,6 +14,7 @@ using FTM.Sync.Data;
 using FTM.Sync.Shared;
 using FTM.UI;
 using FTM.UI.PlanModule.SpecificSyncEntities;
+using FTM.UI.PlanModule.Views.SyncUI;
 using Microsoft.Practices.CompositeUI;
 using MyFamily.Shared.Interfaces;
 using WebServiceProxies;
@@ -67,6 +68,65 @@ namespace FTM.Tests.Online
                 Assert.Equal(new[] { "John Smith", "Mary Brown" }, data.People.GetAll().Select(p => p.ToString()).OrderBy(n => n));
                 Assert.Equal(new[] { "Changes from the online tree \"Smith\": People 0 1 0", "Changes from the tree file \"Smith\": People 0 1 0" }, rows);
             });
+        }
+
+        [Fact]
+        public void ANameChangedOnBothSidesIsAConflictAndKeepDesktopLeavesTheDesktopNameOnBothSides()
+        {
+            Linked((root, data, tree) =>
+            {
+                IDbFact name = data.NextDB.DbFactManager.Get((int)data.Facts.GetAll().Single(f => f.FactType == FactTypeID.Name && f.Text.StartsWith("John")).ID);
+                name.Text = "Johnny /Smith/";
+                data.NextDB.DbFactManager.SaveObject(name);
+                OnlineTreeStore.ChangeTree(tree, t => t.Persons.Single(p => p.GivenName == "John").GivenName = "Jon");
+                var rows = new List<string>();
+                var controller = root.Items.FindByType<IncrementalSyncController>().Single();
+                var programLog = controller.CreateChangeLogDialog;
+                controller.CreateChangeLogDialog = (d, amtName, amt, ftmName, ftm, invitees, sync) => new Shown((Form)programLog(d, amtName, amt, ftmName, ftm, invitees, sync), new List<string>());
+                var programConflicts = controller.CreateConflictsDialog;
+                controller.CreateConflictsDialog = () => new KeepDesktop((AutoResolveConflictsDialog)programConflicts(), rows);
+
+                root.Commands["IncrementalSyncDown"].Execute();
+
+                Assert.Equal(new[] { "Person | Johnny Smith | Name" }, rows.Select(r => r.Substring(0, r.IndexOf(" (")) + r.Substring(r.LastIndexOf(" |"))));
+                Assert.Equal("Johnny", OnlineTreeStore.GetTree(tree).Persons.Single(p => p.Surname == "Smith").GivenName);
+                Assert.Equal("Johnny Smith", data.People.GetAll().Single(p => p.Name.FamilyName == "Smith").ToString());
+            });
+        }
+
+        /// <summary>The program's conflicts dialog shown (not modally): its rows are read, then "keep desktop" is chosen and Continue clicked.</summary>
+        private class KeepDesktop : IConflictsDialog
+        {
+            private readonly AutoResolveConflictsDialog _dialog;
+            private readonly List<string> _rows;
+
+            public KeepDesktop(AutoResolveConflictsDialog dialog, List<string> rows)
+            {
+                _dialog = dialog;
+                _rows = rows;
+            }
+
+            public ConflictCollection Conflicts { get => _dialog.Conflicts; set => _dialog.Conflicts = value; }
+
+            public Project OriginalAmtProject { get => _dialog.OriginalAmtProject; set => _dialog.OriginalAmtProject = value; }
+
+            public bool IsSyncConflict { get => _dialog.IsSyncConflict; set => _dialog.IsSyncConflict = value; }
+
+            public DialogResult ShowDialog()
+            {
+                _dialog.Show();
+                var list = (ListView)_dialog.Controls.Find("listViewConflicts", true)[0];
+                _rows.AddRange(list.Items.Cast<ListViewItem>().Select(i => string.Join(" | ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))));
+                ((RadioButton)_dialog.Controls.Find("radioButtonFTM", true)[0]).Checked = true;
+                ((Button)_dialog.Controls.Find("buttonContinue", true)[0]).PerformClick();
+                return _dialog.DialogResult;
+            }
+
+            public Project AmtProject(Project amtChanges) => _dialog.AmtProject(amtChanges);
+
+            public Project FtmProject(Project ftmChanges) => _dialog.FtmProject(ftmChanges);
+
+            public void Dispose() => _dialog.Dispose();
         }
 
         /// <summary>The change log shown (not modally) by the program's factory: its rows are read, then it is closed as Continue closes it.</summary>

@@ -54,6 +54,9 @@ namespace FTM.UI
 
         public Func<IConflictsDialog> CreateConflictsDialog { get; set; }
 
+        /// <summary>Pairs the records new on both sides (the sync manager, the local changes, the online changes).</summary>
+        public Action<SyncManager, Project, Project> PairDuplicates { get; set; }
+
         /// <summary>Makes the change log: the data, the online tree's name and changes, the tree file's name and changes, the invitees, the sync manager.</summary>
         public Func<DataManager, string, Project, string, Project, Dictionary<Guid, TreeInvitee>, SyncManager, IChangeLogDialog> CreateChangeLogDialog { get; set; }
 
@@ -100,6 +103,7 @@ namespace FTM.UI
             if (!exporter.RunExport())
                 return false;
             var conflicts = sync.GetIncrementalChanges(exporter.Project, out Project ftmChanges, out Project amtChanges);
+            PairDuplicates?.Invoke(sync, ftmChanges, amtChanges);
             if (conflicts.People.Count > 0)
             {
                 if (CreateConflictsDialog == null)

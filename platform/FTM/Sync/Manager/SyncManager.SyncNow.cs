@@ -164,7 +164,7 @@ namespace FTM.Sync.Manager
             var mappings = new List<Tuple<string, int, string>>();
             OnlineTreeStore.ChangeTree(treeId, tree =>
             {
-                foreach (var person in ftmChanges.People)
+                foreach (var person in ftmChanges.People.Where(p => p.Operation != OperationType.FM_UPDATE))
                 {
                     if (person.Operation == OperationType.Delete)
                     {
@@ -222,7 +222,7 @@ namespace FTM.Sync.Manager
             var mappings = new List<Tuple<string, int, string>>();
             using (var transaction = db.BeginTransaction())
             {
-                foreach (var person in amtChanges.People)
+                foreach (var person in amtChanges.People.Where(p => p.Operation != OperationType.FM_UPDATE))
                 {
                     if (person.Operation == OperationType.Delete)
                     {
