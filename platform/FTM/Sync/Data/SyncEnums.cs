@@ -6,15 +6,16 @@ namespace FTM.Sync.Data
         None,
         Nothing,
         Add,
-        New,
         Merge,
         Update,
-        Changed,
         Delete,
-        Deleted,
         FM_NONE,
         FM_INSERT,
-        FM_UPDATE
+        FM_UPDATE,
+        /// <summary>The change log's details name Add, Merge and Delete so.</summary>
+        New = Add,
+        Changed = Merge,
+        Deleted = Delete
     }
 
     /// <summary>How a conflict is resolved. Left is the desktop side, right the online side.</summary>
