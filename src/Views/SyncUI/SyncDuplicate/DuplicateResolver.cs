@@ -294,7 +294,7 @@ namespace FTM.UI.PlanModule.Views.SyncUI.SyncDuplicate
                 }
                 else if (amtSource.Note != null && string.IsNullOrEmpty(amtSource.Note.Value) && ftmSource.Note == null)
                 {
-                    ftmSource.Note = new Note { Value = "", AmtId = amtSource.AmtId, Operation = ftmSource.Operation };
+                    ftmSource.Note = new Note { Value = "", AmtId = amtSource.Note.AmtId, Operation = ftmSource.Operation };
                 }
             }
         }
