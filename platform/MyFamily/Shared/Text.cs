@@ -1,15 +1,13 @@
 namespace MyFamily.Shared
 {
-    /// <summary>The text of a fact (plain or RTF) as a value.</summary>
+    /// <summary>The value of a fact that holds only a text (an ID, a description).</summary>
     public class Text
     {
         public Text(string value)
         {
-            Value = value ?? string.Empty;
+            Value = value;
         }
 
         public string Value { get; }
-
-        public override string ToString() => Value;
     }
 }

@@ -21,7 +21,7 @@ namespace MyFamily.Shared.Data
 
         public IFactType Type => Data.Type;
 
-        public string Text => Data.Text?.ToString();
+        public string Text => Data.Text?.Value;
 
         public string Date => Data.Date?.ToString();
 
