@@ -34,8 +34,6 @@ namespace FTM.Sync.Manager
         {
             bool completed = state.Status?.State == SyncState.Completed || state.Status?.State == SyncState.Success;
             SetSyncState(state, syncFinished && completed && state.TreeId > 0);
-            if (syncFinished && completed && state.TreeId > 0)
-                SaveSyncBase(state.TreeId);
         }
 
         /// <summary>ValidateSyncState with the person data of the hints (not kept).</summary>

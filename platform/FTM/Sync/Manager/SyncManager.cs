@@ -112,6 +112,7 @@ namespace FTM.Sync.Manager
                 {
                     var record = new SyncAttributes { SyncId = state.SyncId, DateLastSync = state.LastSync, ClientFilename = state.FtmFilePath };
                     OnlineTreeStore.SetAttribute(state.TreeId, MachineKey, JsonConvert.SerializeObject(record));
+                    SaveSyncBase(state.TreeId);
                 }
                 finally
                 {
