@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
 using FTM.Data;
+using FTM.Data.DB;
 using FTM.Data.NextDB;
 using FTM.Data.NextDB.SQLite;
 using FTM.Export;
@@ -103,7 +104,68 @@ namespace FTM.Sync.Manager
                 added.Facts.AddRange(ToFacts(person).Select(f => Copy(f, OperationType.Add)));
                 amtChanges.People.Add(added);
             }
+            CompareFamilies(local, baseTree, online, ftmChanges, amtChanges);
             return conflicts;
+        }
+
+        /// <summary>
+        /// The couples and child links new on either side since the last sync, as relationships added to
+        /// the child (Role Father, Mother: to the parents) or the first partner (Role Spouse); by desktop
+        /// IDs in ftmChanges, by online IDs in amtChanges.
+        /// </summary>
+        private void CompareFamilies(Project local, OnlineTree baseTree, OnlineTree online, Project ftmChanges, Project amtChanges)
+        {
+            var people = local.People.ToDictionary(p => p.Id);
+            string Gid(string id) => id == null ? null : GetAmtId("Person", LocalId(id));
+            bool Couple(OnlineFamily f, string a, string b) => f.FatherGid == a && f.MotherGid == b || f.FatherGid == b && f.MotherGid == a;
+            foreach (var couple in local.People.SelectMany(p => p.Relationships).GroupBy(r => r.FamilyId))
+            {
+                var parents = couple.Where(r => r.Role != Role.Child).Select(r => r.Role == Role.Spouse ? r.Source : r.Target).Distinct()
+                    .OrderBy(id => people[id].Sex == Sex.Female).ToList();
+                string father = parents.ElementAtOrDefault(0), mother = parents.ElementAtOrDefault(1);
+                var known = new[] { baseTree, online }.Select(t => t.Families.FirstOrDefault(f => (Gid(father) != null || Gid(mother) != null) && Couple(f, Gid(father), Gid(mother)))).ToList();
+                if (mother != null && known.All(f => f == null))
+                    Add(ftmChanges, people[father], new Relationship { Source = father, Target = mother, Role = Role.Spouse, Operation = OperationType.Add });
+                foreach (var child in couple.Where(r => r.Role == Role.Father || r.Role == Role.Mother).Select(r => r.Source).Distinct())
+                {
+                    if (known.Any(f => f != null && f.ChildGids.Contains(Gid(child) ?? "")))
+                        continue;
+                    foreach (var parent in new[] { Tuple.Create(father, Role.Father), Tuple.Create(mother, Role.Mother) }.Where(p => p.Item1 != null))
+                        Add(ftmChanges, people[child], new Relationship { Source = child, Target = parent.Item1, Role = parent.Item2, Operation = OperationType.Add });
+                }
+            }
+            foreach (var family in online.Families)
+            {
+                var before = baseTree.Families.FirstOrDefault(f => f.Gid == family.Gid);
+                if (before == null && family.FatherGid != null && family.MotherGid != null)
+                    Add(amtChanges, family.FatherGid, new Relationship { Source = family.FatherGid, Target = family.MotherGid, Role = Role.Spouse, Operation = OperationType.Add });
+                foreach (var child in family.ChildGids.Where(c => before == null || !before.ChildGids.Contains(c)))
+                {
+                    foreach (var parent in new[] { Tuple.Create(family.FatherGid, Role.Father), Tuple.Create(family.MotherGid, Role.Mother) }.Where(p => p.Item1 != null))
+                        Add(amtChanges, child, new Relationship { Source = child, Target = parent.Item1, Role = parent.Item2, Operation = OperationType.Add });
+                }
+            }
+        }
+
+        /// <summary>Puts the relationship on its person of the local changes, who is added as merged when they lack him.</summary>
+        private void Add(Project ftmChanges, Person person, Relationship relationship)
+        {
+            var target = ftmChanges.People.FirstOrDefault(p => p.Id == person.Id);
+            if (target == null)
+                ftmChanges.People.Add(target = new Person { Id = person.Id, AmtId = GetAmtId("Person", LocalId(person.Id)), Sex = person.Sex, Operation = OperationType.Merge });
+            target.Relationships.Add(relationship);
+        }
+
+        /// <summary>Puts the relationship on the person of that online ID of the online changes, who is added as merged when they lack him.</summary>
+        private void Add(Project amtChanges, string gid, Relationship relationship)
+        {
+            var target = amtChanges.People.FirstOrDefault(p => p.AmtId == gid);
+            if (target == null)
+            {
+                int id = GetFtmId("Person", gid);
+                amtChanges.People.Add(target = new Person { Id = id == 0 ? null : id.ToString(), AmtId = gid, Operation = OperationType.Merge });
+            }
+            target.Relationships.Add(relationship);
         }
 
         /// <summary>Compares a linked person's facts (name and sex among them) on the three sides.</summary>
@@ -210,6 +272,25 @@ namespace FTM.Sync.Manager
                         }
                     }
                 }
+                string Gid(string id) => mappings.FirstOrDefault(m => m.Item1 == "Person" && m.Item2 == LocalId(id))?.Item3 ?? GetAmtId("Person", LocalId(id));
+                OnlineFamily Family(string father, string mother)
+                {
+                    var family = tree.Families.FirstOrDefault(f => f.FatherGid == father && f.MotherGid == mother || f.FatherGid == mother && f.MotherGid == father);
+                    if (family == null)
+                        tree.Families.Add(family = new OnlineFamily { Gid = OnlineTreeService.NextId(tree, "FAM"), FatherGid = father, MotherGid = mother });
+                    return family;
+                }
+                foreach (var person in ftmChanges.People.Where(p => p.Operation != OperationType.Delete && p.Operation != OperationType.FM_UPDATE))
+                {
+                    var added = person.Relationships.Where(r => r.Operation == OperationType.Add).ToList();
+                    foreach (var spouse in added.Where(r => r.Role == Role.Spouse))
+                        Family(Gid(spouse.Source), Gid(spouse.Target));
+                    if (added.Any(r => r.Role == Role.Father || r.Role == Role.Mother))
+                    {
+                        var family = Family(Gid(added.FirstOrDefault(r => r.Role == Role.Father)?.Target), Gid(added.FirstOrDefault(r => r.Role == Role.Mother)?.Target));
+                        family.ChildGids.Add(Gid(person.Id));
+                    }
+                }
                 return tree;
             });
             ImportMappingsBulk(mappings);
@@ -261,6 +342,26 @@ namespace FTM.Sync.Manager
                         dbFact.Date = fact.Date?.Value;
                         dbFact.PlaceId = string.IsNullOrEmpty(fact.Place?.Value) ? 0 : db.DbPlaceManager.GetOrCreate(fact.Place.Value).ID;
                         db.DbFactManager.SaveObject(dbFact);
+                    }
+                }
+                int Id(string gid) => mappings.FirstOrDefault(m => m.Item1 == "Person" && m.Item3 == gid)?.Item2 ?? GetFtmId("Person", gid);
+                IDbRelationship Couple(int father, int mother)
+                {
+                    var id = db.Scalar("SELECT ID FROM Relationship WHERE IFNULL(Person1ID, 0) = @p0 AND IFNULL(Person2ID, 0) = @p1 OR IFNULL(Person1ID, 0) = @p1 AND IFNULL(Person2ID, 0) = @p0", father, mother);
+                    return id != null ? db.DbRelationshipManager.Get(Convert.ToInt32(id))
+                        : db.DbRelationshipManager.CreateRelationship(father == 0 ? null : db.DbPersonManager.Get(father), mother == 0 ? null : db.DbPersonManager.Get(mother));
+                }
+                foreach (var person in amtChanges.People.Where(p => p.Operation != OperationType.Delete && p.Operation != OperationType.FM_UPDATE))
+                {
+                    var added = person.Relationships.Where(r => r.Operation == OperationType.Add).ToList();
+                    foreach (var spouse in added.Where(r => r.Role == Role.Spouse))
+                        Couple(Id(spouse.Source), Id(spouse.Target));
+                    if (added.Any(r => r.Role == Role.Father || r.Role == Role.Mother))
+                    {
+                        var couple = Couple(Id(added.FirstOrDefault(r => r.Role == Role.Father)?.Target), Id(added.FirstOrDefault(r => r.Role == Role.Mother)?.Target));
+                        int child = Id(person.AmtId);
+                        if (child != 0 && db.Scalar("SELECT ID FROM ChildRelationship WHERE RelationshipID = @p0 AND PersonID = @p1", couple.ID, child) == null)
+                            db.DbChildRelationshipManager.SaveObject(couple.CreateChildRelationship(db.DbPersonManager.Get(child)));
                     }
                 }
                 db.SyncVersionManager.Version++;
