@@ -76,6 +76,26 @@ namespace FTM
             root.Items.AddNew<TreeBackupController<FTM.UI.PlanModule.BackupFileController>>();
             root.Items.AddNew<InitialSyncController>().CreateDialog = () => new FTM.UI.PlanModule.BulkUploadProgressDialog(false, root.Services.Get<FTM.Shared.Services.IMessageBoxService>());
             FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault.TreeVaultWidgetInstance.AddTo(root);
+            var incrementalSync = root.Items.AddNew<IncrementalSyncController>();
+            incrementalSync.CreateChangeLogDialog = (data, amtName, amtChanges, ftmName, ftmChanges, invitees, sync) =>
+            {
+                var dialog = new FTM.UI.PlanModule.Views.SyncUI.IncrementalSyncChangeLogDialog(data, amtName, amtChanges, ftmName, ftmChanges, invitees, sync);
+                root.Items.Add(dialog);
+                dialog.Disposed += (sender, e) => root.Items.Remove(dialog);
+                return dialog;
+            };
+            incrementalSync.CreateConflictsDialog = () =>
+            {
+                var dialog = root.Items.AddNew<FTM.UI.PlanModule.Views.SyncUI.AutoResolveConflictsDialog>();
+                dialog.Disposed += (sender, e) => root.Items.Remove(dialog);
+                return dialog;
+            };
+            incrementalSync.PairDuplicates = (sync, ftmChanges, amtChanges) => new FTM.UI.PlanModule.Views.SyncUI.SyncDuplicate.DuplicateResolver(sync).FixDuplicate(ftmChanges, amtChanges);
+            incrementalSync.ShowChangeDetails = (data, amtChanges, ftmChanges) =>
+            {
+                using (var dialog = new FTM.UI.PlanModule.Views.SyncUI.IncrementalSyncChangeDetailsDialog(data, amtChanges, ftmChanges))
+                    dialog.ShowDialog(form);
+            };
             root.Activate();
             return root;
         }

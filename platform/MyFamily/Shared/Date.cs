@@ -127,6 +127,24 @@ namespace MyFamily.Shared
             return true;
         }
 
+        public int CompareTo(IDate other)
+        {
+            var date = (Date)other;
+            return Year != date.Year ? Year.CompareTo(date.Year) : Month != date.Month ? Month.CompareTo(date.Month) : Day.CompareTo(date.Day);
+        }
+
+        /// <summary>The date of a text (null when it is none).</summary>
+        public static Date CreateInstance(string text)
+        {
+            return Parse(text, out _);
+        }
+
+        /// <summary>The date of a number yyyymmdd (as the tree keeps the dates of deleted facts); null for 0.</summary>
+        public static Date CreateInstance(uint value)
+        {
+            return value == 0 ? null : new Date(DateModifier.None, (int)(value / 10000), (int)(value / 100 % 100), (int)(value % 100));
+        }
+
         public override string ToString()
         {
             return DateExtensions.Format(this, ModifierNames[(int)Modifier], MonthNames);

@@ -4,6 +4,9 @@ using MyFamily.Shared;
 using MyFamily.Shared.Interfaces;
 using System;
 using System.Linq;
+using Date = FTM.Sync.Data.Date;
+using Place = FTM.Sync.Data.Place;
+using Citation = FTM.Sync.Data.Citation;
 
 namespace FTM.UI.PlanModule.Views.SyncUI.SyncDuplicate
 {
