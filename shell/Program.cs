@@ -44,6 +44,7 @@ namespace FTM
                 }
 
                 root.Items.AddNew<LoginStatePublisher>();
+                root.Items.AddNew<FTM.WNotifier.WeatherNotifier>();
                 root.Items.AddNew<FTM.UI.PlanModule.PlanModuleInit>().Load();
                 AddMenu(form, root);
                 Application.Run(form);
@@ -73,6 +74,9 @@ namespace FTM
             root.Items.Add(form);
             root.Items.AddNew<TreeFileController>();
             root.Items.AddNew<FTM.UI.SignOutController>();
+            root.Items.AddNew<FTM.UI.SyncLinkController>();
+            root.Items.AddNew<FTM.UI.FileStatisticsController>();
+            root.Items.AddNew<FTM.UI.TreeVaultAccountController>();
             root.Items.AddNew<TreeBackupController<FTM.UI.PlanModule.BackupFileController>>();
             root.Items.AddNew<InitialSyncController>().CreateDialog = () => new FTM.UI.PlanModule.BulkUploadProgressDialog(false, root.Services.Get<FTM.Shared.Services.IMessageBoxService>());
             FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault.TreeVaultWidgetInstance.AddTo(root);

@@ -216,7 +216,8 @@ namespace FTM.Export
             {
                 var path = string.IsNullOrEmpty(row[1] as string) ? null : Path.GetFullPath(Path.Combine(Data.MediaDirectory, (string)row[1]));
                 project.Artifacts.Add(new Artifact { Id = row[0].ToString(), Name = row[2] as string ?? Path.GetFileName(path), Location = path, IsTreeOwned = true, Operation = OperationType.Add });
-                if (path != null && File.Exists(path))
+                // A file that is not there goes too: its upload fails, and the failure lists it with the tree's problematic media.
+                if (path != null)
                     MediaToUpload[Convert.ToInt32(row[0])] = new MediaFileToUpload { LocalFilePath = path, WatermarkOptions = UseWatermarkForMedia };
             }
 

@@ -22,6 +22,9 @@ namespace FTM.UI
         [EventPublication("UserLoggedIn", PublicationScope.Global)]
         public event EventHandler<EventArgs<bool>> UserLoggedIn;
 
+        [EventPublication("UserLoggedInFS", PublicationScope.Global)]
+        public event EventHandler<EventArgs<bool>> UserLoggedInFS;
+
         public void Dispose()
         {
             FTMSecurity.LoginChanged -= OnOnlineTreesLoginChanged;
@@ -36,6 +39,7 @@ namespace FTM.UI
         private void OnFamilySearchLoginChanged(object sender, EventArgs e)
         {
             Publish(SearchService.FamilySearch, FamilySearchSecurity.IsLoggedIn);
+            UserLoggedInFS?.Invoke(this, new EventArgs<bool>(FamilySearchSecurity.IsLoggedIn));
         }
 
         private void Publish(SearchService service, bool loggedIn)

@@ -196,6 +196,13 @@ namespace FTM.UI
             Upload();
         }
 
+        /// <summary>Backs the open tree up to the cloud store under the name of the backup file it was asked for as (State "SmkCloudCreateBackupFileName").</summary>
+        [CommandHandler("SmkCloudCreateBackup")]
+        public void OnSmkCloudCreateBackup(object sender, EventArgs e)
+        {
+            Upload(Path.GetFileNameWithoutExtension(WorkItem.RootWorkItem.State["SmkCloudCreateBackupFileName"] as string));
+        }
+
         [CommandHandler("UnlinkTree")]
         public void OnUnlinkTree(object sender, EventArgs e)
         {
@@ -219,7 +226,7 @@ namespace FTM.UI
         }
 
         /// <summary>Uploads the open tree unless none is open, nobody is signed in to the store, or an upload runs.</summary>
-        public async void Upload()
+        public async void Upload(string name = null)
         {
             var data = WorkItem.Services.Get<IDataService>() as DataManager;
             var cloud = WorkItem.Services.Get<ICloudSyncService>();
@@ -234,7 +241,7 @@ namespace FTM.UI
             {
                 UploadStarted?.Invoke();
                 Report(0, ProgressState.Start, GlobalStrings.ConnectToTV);
-                await Store(data, cloud).ConfigureAwait(false);
+                await Store(data, cloud, name).ConfigureAwait(false);
                 if (data.Settings.TreeVaultAutoBackup == null)
                 {
                     data.Settings.TreeVaultAutoBackup = true;
@@ -254,8 +261,8 @@ namespace FTM.UI
             }
         }
 
-        /// <summary>Uploads a copy of the open tree and records the document and its version in the tree.</summary>
-        private async Task Store(DataManager data, ICloudSyncService cloud)
+        /// <summary>Uploads a copy of the open tree (as a document of that name; none: the tree's) and records the document and its version in the tree.</summary>
+        private async Task Store(DataManager data, ICloudSyncService cloud, string name = null)
         {
             string folder = Path.Combine(FileUtils.TempDirectory, Guid.NewGuid().ToString("N"));
             try
@@ -270,7 +277,7 @@ namespace FTM.UI
                 var model = new DocumentGetResponse
                 {
                     SyncId = journal.SyncId == Guid.Empty ? null : journal.SyncId.ToString(),
-                    DocName = Path.GetFileNameWithoutExtension(data.FileName),
+                    DocName = string.IsNullOrEmpty(name) ? Path.GetFileNameWithoutExtension(data.FileName) : name,
                     PersonsCount = info.PeopleCount,
                     MediaCount = info.MediaCount,
                     HomePerson = info.HomePersonName,

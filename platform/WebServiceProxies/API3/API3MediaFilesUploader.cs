@@ -21,6 +21,9 @@ namespace WebServiceProxies.API3
         /// <summary>Raised after each file (from the worker tasks) with the number done so far.</summary>
         public event Action<int> MediaFileProcessed;
 
+        /// <summary>Raised (from the worker tasks) for each file of the project's upload that could not be uploaded, with the error.</summary>
+        public event Action<Project, MediaUploaded, System.Exception> MediaFailed;
+
         protected void OnMediaFileProcessed(int processedCount)
         {
             MediaFileProcessed?.Invoke(processedCount);
@@ -38,6 +41,7 @@ namespace WebServiceProxies.API3
             if (MediaToUploadCout == 0)
                 return;
             var queue = new Queue<MediaUploaded>(mediaToUpload);
+            var owner = project;
             int done = 0;
             var workers = Enumerable.Range(0, Math.Max(1, Math.Min(maxTaskCount, mediaToUpload.Count))).Select(_ => Task.Run(() =>
             {
@@ -60,13 +64,15 @@ namespace WebServiceProxies.API3
                             failedMediaIDs.Add(Tuple.Create(media.Id, error));
                         processed = ++done;
                     }
+                    if (error != null)
+                        MediaFailed?.Invoke(owner, media, error);
                     OnMediaFileProcessed(processed);
                 }
             })).ToArray();
             Task.WaitAll(workers);
         }
 
-        private static System.Exception Upload(MediaUploaded media, Action<int> unsupported, int tries)
+        internal static System.Exception Upload(MediaUploaded media, Action<int> unsupported, int tries)
         {
             if (!File.Exists(media.Path))
                 return new FileNotFoundException("The media file is missing.", media.Path);

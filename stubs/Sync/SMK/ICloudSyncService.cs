@@ -13,6 +13,11 @@ namespace Sync.SMK
         /// <summary>Whether a user is signed in to the cloud store.</summary>
         bool IsLoggedIn { get; }
 
+        /// <summary>Signs the account's user in (true when signed in).</summary>
+        bool Login();
+
+        void Logout();
+
         IDocumentsCloudService Documents { get; }
 
         IAlbumWalkGalleryCloudService AlbumWalkGallery { get; }

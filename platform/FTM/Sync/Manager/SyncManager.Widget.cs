@@ -51,6 +51,7 @@ namespace FTM.Sync.Manager
                 Execute("UPDATE Sync_Media SET Status = @p0, Path = @p1 WHERE ID = @p2", MediaStatus.Queued.ToString(), media.Path, media.Id);
                 media.Status = MediaStatus.Queued;
             }
+            SendQueuedMedia(items);
         }
     }
 

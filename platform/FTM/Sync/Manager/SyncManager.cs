@@ -14,6 +14,7 @@ using FTM.Sync.Shared;
 using Newtonsoft.Json;
 using Sync.ATM3.JSON;
 using WebServiceProxies;
+using WebServiceProxies.API3;
 using WebServiceProxies.API3.Exception;
 using WebServiceProxies.API3.ServiceProvider;
 using WebServiceProxies.ServiceStatus;
@@ -64,12 +65,15 @@ namespace FTM.Sync.Manager
         public void OpenDatabase(IFtmFileDatabase database, Guid ftmId, bool loadOnDemand)
         {
             _database = (SQLiteStorageProviderNext)database;
+            API3MediaFilesUploader.Instance.MediaFailed -= OnMediaFailed;
+            API3MediaFilesUploader.Instance.MediaFailed += OnMediaFailed;
             _ftmId = ftmId;
             _state = loadOnDemand ? null : ReadState();
         }
 
         public void CloseDatabase()
         {
+            API3MediaFilesUploader.Instance.MediaFailed -= OnMediaFailed;
             _database = null;
             _state = null;
         }
@@ -171,21 +175,7 @@ namespace FTM.Sync.Manager
         public static void RemoveSyncTables(string treeFile)
         {
             using (var connection = ConnectionGenerator.Open(treeFile, false))
-            {
-                var tables = new List<string>();
-                using (var command = new SQLiteCommand("SELECT name FROM sqlite_master WHERE type = 'table' AND name LIKE 'Sync$_%' ESCAPE '$'", connection))
-                using (var reader = command.ExecuteReader())
-                {
-                    while (reader.Read())
-                        tables.Add(reader.GetString(0));
-                }
-
-                foreach (var table in tables)
-                {
-                    using (var command = new SQLiteCommand("DROP TABLE \"" + table + "\"", connection))
-                        command.ExecuteNonQuery();
-                }
-            }
+                DropSyncTables(connection);
         }
 
         /// <summary>Deletes a downloaded tree file with its mappings database and the download of the state.</summary>

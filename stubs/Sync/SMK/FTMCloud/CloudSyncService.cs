@@ -1,8 +1,8 @@
 // Stand-in for the cloud backup store (a server) and its sign-in: the store is a folder on this machine
 // that the FTM_CLOUD_STORE environment variable names (default FTM/CloudStore under the user's local
 // application data), one folder a user holding one <id>.json record a document and an <id> folder with
-// its tree file and media; the user that FTM_CLOUD_USER names is signed in (none when unset). Nothing
-// leaves this machine.
+// its tree file and media; the user that FTM_CLOUD_USER names is signed in (none when unset) until
+// Logout, and again after Login. Nothing leaves this machine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -20,6 +20,7 @@ namespace Sync.SMK.FTMCloud
         private readonly UserProfileService _profile = new UserProfileService();
         private List<DocumentGetResponse> _documents;
         private DateTime _listed;
+        private bool _signedOut;
 
         public static string Folder
         {
@@ -37,7 +38,29 @@ namespace Sync.SMK.FTMCloud
         /// <summary>The signed-in user's folder in the store.</summary>
         internal static string UserFolder => Path.Combine(Folder, UserName ?? string.Empty);
 
-        public bool IsLoggedIn => !string.IsNullOrEmpty(UserName);
+        public bool IsLoggedIn => !_signedOut && !string.IsNullOrEmpty(UserName);
+
+        public bool Login()
+        {
+            if (!IsLoggedIn && !string.IsNullOrEmpty(UserName))
+            {
+                _signedOut = false;
+                _documents = null;
+                LoginStateChanged?.Invoke(this, Tuple.Create(true, UserName));
+            }
+
+            return IsLoggedIn;
+        }
+
+        public void Logout()
+        {
+            if (IsLoggedIn)
+            {
+                _signedOut = true;
+                _documents = null;
+                LoginStateChanged?.Invoke(this, Tuple.Create(false, UserName));
+            }
+        }
 
         public IDocumentsCloudService Documents => this;
 
