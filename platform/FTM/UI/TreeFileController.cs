@@ -68,6 +68,13 @@ namespace FTM.UI
             Settings.Default.TrySave();
 
             FtmDatabaseOpened?.Invoke(this, new EventArgs<string>(fileName));
+
+            // A tree opened to be linked (a restored backup, or the found original of one) becomes the original
+            // of its cloud backup: it is backed up from where it is now, which the store then records.
+            if (e is OpenFtmFileEventArgs open && !string.IsNullOrEmpty(open.Relink) && _dataManager.NextDB.TreeVaultJournalJournalProvider.SyncId != Guid.Empty)
+            {
+                WorkItem.RootWorkItem.Commands["REUploadToTreeVault"].Execute();
+            }
         }
 
         /// <summary>

@@ -70,11 +70,12 @@ namespace FTM.Sync.Manager
                 media.Path, status, DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture), (long)media.Id);
         }
 
-        /// <summary>Sends the queued media files to the open tree's online tree: each sent one leaves the list, one that fails again stays on it.</summary>
+        /// <summary>Sends the queued media files to the open tree's online tree: each sent one leaves the list, one that fails again stays on it; then tells that the media are done.</summary>
         private void SendQueuedMedia(IEnumerable<MediaEntity> items)
         {
             long treeId = GetCurrentState()?.TreeId ?? 0;
-            foreach (var item in items.Where(m => m.FtmMediaId > 0 && string.IsNullOrEmpty(m.DownloadUrl)).ToList())
+            var queued = items.Where(m => m.FtmMediaId > 0 && string.IsNullOrEmpty(m.DownloadUrl)).ToList();
+            foreach (var item in queued)
             {
                 var media = new MediaUploaded((int)item.FtmMediaId.Value, item.Path, null);
                 var error = API3MediaFilesUploader.Upload(media, null, 1);
@@ -97,6 +98,9 @@ namespace FTM.Sync.Manager
 
                 RecordFailedMedia(media, error ?? new InvalidOperationException("The tree is not linked."));
             }
+
+            if (queued.Count > 0)
+                OnSyncMediaProgress(true, 0, queued.Count);
         }
     }
 }
