@@ -35,6 +35,10 @@ namespace FTM.UI
         [EventPublication("FtmDatabaseClosed", PublicationScope.Global)]
         public event EventHandler FtmDatabaseClosed;
 
+        /// <summary>The open tree was changed (a change made, undone or redone through its command manager), and when.</summary>
+        [EventPublication("DatabaseHasChanged", PublicationScope.Global)]
+        public event EventHandler<EventArgs<DateTime>> DatabaseHasChanged;
+
         /// <summary>
         /// Opens the file of e.Data.Item1 in place of the open tree; Item2 set skips the check that no
         /// other program holds the file.
@@ -60,7 +64,9 @@ namespace FTM.UI
 
             _dataManager = new DataManager(DbProviderFactory.Default.CreateDataProvider(storage, true));
             WorkItem.RootWorkItem.Services.Add<IDataService>(_dataManager);
-            WorkItem.RootWorkItem.Services.Add(new CommandManager());
+            var commands = new CommandManager();
+            commands.Changed += OnTreeChanged;
+            WorkItem.RootWorkItem.Services.Add(commands);
             (WorkItem.RootWorkItem.Services.Get<FTM.Shared.Services.ISyncService>() as FTM.Sync.Manager.SyncManager)?.OpenDatabase(storage, _dataManager.Settings.ProjectID, true);
 
             Settings.Default.CurrentProject = fileName;
@@ -95,12 +101,22 @@ namespace FTM.UI
             FtmDatabaseClosing?.Invoke(this, EventArgs.Empty);
             (WorkItem.RootWorkItem.Services.Get<FTM.Shared.Services.ISyncService>() as FTM.Sync.Manager.SyncManager)?.CloseDatabase();
             WorkItem.RootWorkItem.Services.Remove<IDataService>();
-            WorkItem.RootWorkItem.Services.Get<CommandManager>()?.Clear();
+            var commands = WorkItem.RootWorkItem.Services.Get<CommandManager>();
+            if (commands != null)
+            {
+                commands.Changed -= OnTreeChanged;
+                commands.Clear();
+            }
             WorkItem.RootWorkItem.Services.Remove<CommandManager>();
             DataManager closing = _dataManager;
             _dataManager = null;
             closing.Close();
             FtmDatabaseClosed?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void OnTreeChanged(object sender, EventArgs e)
+        {
+            DatabaseHasChanged?.Invoke(this, new EventArgs<DateTime>(DateTime.Now));
         }
 
         private static bool IsFileFree(string fileName)
