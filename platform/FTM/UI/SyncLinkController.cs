@@ -30,11 +30,13 @@ namespace FTM.UI
             Ask(GlobalStrings.SyncIsInvalidQuestion, MessageBoxIcon.Warning);
         }
 
-        /// <summary>Unlinks the open tree, then tells the panels that it is no longer linked.</summary>
+        /// <summary>Unlinks the open tree, then tells the panels that it is no longer linked; the check of the link that is gone no longer stands.</summary>
         public void Unlink()
         {
             if ((WorkItem.Services.Get<ISyncService>() as SyncManager)?.UnlinkOpenTree() == true)
             {
+                Settings.Default.SyncValidateState = SyncValidateState.Valid;
+                Settings.Default.TrySave();
                 SyncOnlineChanged?.Invoke(this, new EventArgs<FtmSyncState>(null));
             }
         }

@@ -57,7 +57,7 @@ namespace FTM.UI
         [CommandHandler("HistoricalWeather")]
         public void OnHistoricalWeather(object sender, EventArgs e)
         {
-            Show(new TreeVaultAccountManager(new Uri(LocatorService.BaseAddress + "treevault/historicalweather"), WorkItem.Services.Get<IConnectionManager>()));
+            Show(new Uri(LocatorService.BaseAddress + "treevault/historicalweather"));
         }
 
         [EventSubscription("ShowUrlOnManageTreeVaultWindow", ThreadOption.UserInterface)]
@@ -81,18 +81,20 @@ namespace FTM.UI
                 if (form.ShowDialog(FTMApplicationContext.Instance.MainForm) == DialogResult.OK && enabled.Checked != Settings.Default.TreeVaultEnabled)
                 {
                     Settings.Default.TreeVaultEnabled = enabled.Checked;
-                    Settings.Default.Save();
+                    Settings.Default.TrySave();
                 }
             }
         }
 
         private void ShowPage(TreeVaultManagerView view)
         {
-            Show(new TreeVaultAccountManager(WorkItem, view));
+            Show(new Uri(LocatorService.BaseAddress + "treevault/" + view.ToString().ToLowerInvariant()));
         }
 
-        private static void Show(TreeVaultAccountManager window)
+        /// <summary>Shows the page in the account window (WPF only inside, so that this class loads where WPF is missing).</summary>
+        private void Show(Uri page)
         {
+            var window = new TreeVaultAccountManager(page, WorkItem.Services.Get<IConnectionManager>());
             var helper = new System.Windows.Interop.WindowInteropHelper(window);
             helper.EnsureHandle();
             helper.Owner = FTMApplicationContext.Instance.MainForm.Handle;
