@@ -301,6 +301,10 @@ namespace FTM.Shared
         public static string SafeConnectionFailOnDownloadDetailedMessage => "No tree was made. Check your internet connection, then download the tree again.";
         public static string SuccessWillShowSuccessDialogAndOpenFile => "Download succeeded; opening ";
         public static string SyncError => "Sync Error";
+        public static string UnlinkTree => "Unlink Tree";
+        public static string UnlinkTreeQuestion => "Unlink this tree from its online tree? Changes will no longer be synced; the online tree is kept, and you can upload this tree again later.";
+        public static string SyncIsInvalidQuestion => "This tree and its online tree are out of step and cannot be synced. Unlink the tree from its online tree? You can then upload it again.";
+        public static string FileStatistics => "Tree Statistics";
         public static string TheLastSyncFailed => "The download failed while: {0}";
         public static string ThereWasAnErrorConnectingToYourOnlineTree => "There was an error connecting to your online tree.";
         public static string ThereWasAnErrorImportingTheOnlineTreeIntoFTM => "There was an error importing the online tree into a tree file.";
@@ -411,10 +415,6 @@ namespace FTM.Shared
         public static string AnErrorOccurredDuringDataExportInitialization => "An error occurred while preparing the tree for the upload.";
         public static string AnErrorOccurredDuringTheDataExportProcessFromFTM => "An error occurred while reading the tree for the upload.";
         public static string AnErrorOccurredDuringTheDataUploadToAncestry => "An error occurred while uploading the tree. The online tree was not made.";
-        public static string UnlinkTree => "Unlink Tree";
-        public static string UnlinkTreeQuestion => "Unlink this tree from its online tree? Changes will no longer be synced; the online tree is kept, and you can upload this tree again later.";
-        public static string SyncIsInvalidQuestion => "This tree and its online tree are out of step and cannot be synced. Unlink the tree from its online tree? You can then upload it again.";
-        public static string FileStatistics => "Tree Statistics";
 
         /// <summary>Looks texts up by name (for keys built at run time, e.g. "TreeFilters_" + a filter); null for an unknown name.</summary>
         public static System.Resources.ResourceManager ResourceManager { get; } = new GlobalStringsResourceManager();
