@@ -58,6 +58,9 @@ namespace FTM
             WorkItem root = new WorkItem();
             FTMApplicationContext.Instance.MainForm = form;
             root.Services.Add<IWorkItemActivationService>(new WorkItemActivationService());
+            root.Services.Add<FTM.UI.Common.Services.IFTMMessageBoxService>(FTM.UI.Common.Services.FTMMessageBoxService.Default);
+            root.Services.Add<FTM.Shared.Services.IMessageBoxService>(FTM.UI.Common.Services.FTMMessageBoxService.Default);
+            root.Services.Add<FTM.Services.ITransferService>(WebServiceProxies.API3.API3MediaFilesUploader.Instance);
             root.Services.Add<ISyncService>(new FTM.Sync.Composite.SyncManager());
             root.Services.Add<IWorkingSyncService>((FTM.Sync.Manager.SyncManager)root.Services.Get<ISyncService>());
             root.Services.Add<IConnectionManager>(root.Items.AddNew<ConnectionManager>());
@@ -67,6 +70,7 @@ namespace FTM
             root.Services.Add<ITreeDownloadAggregatorService>(new TreeDownloadAggregatorService());
             root.Services.AddNew<TreeVaultSharingService, ITreeVaultSharingService>();
             root.Services.Add<ISmkCloudTreeUploadService>(root.Items.AddNew<TreeVaultUploadService>());
+            root.Services.Add<MyFamily.Shared.IFileSyncSmkCloudServiceController>((TreeVaultUploadService)root.Services.Get<ISmkCloudTreeUploadService>());
             root.Services.Add<FTM.Shared.TreeVault.IExistenceOriginalFileWatcher>(root.Items.AddNew<ExistenceOriginalFileWatcher>());
             root.Services.Add<IFamilySearchService>(new FamilySearchService());
             root.Workspaces.Add(form.Workspace, MainWorkspace);

@@ -52,7 +52,7 @@ namespace FTM.UI
             var options = new SyncImportOptions { TreeName = Path.GetFileNameWithoutExtension(data.FileName), FtmFullFilename = data.FileName };
             using (var dialog = CreateDialog())
             {
-                dialog.InitBulkUpload(data, syncManager, options, null);
+                dialog.InitBulkUpload(data, syncManager, options, WorkItem.Services.Get<ITransferService>());
                 if (dialog.ShowDialog() != DialogResult.OK || dialog.SyncEntity == null)
                     return;
                 if (!Upload(dialog.SyncEntity, CancellationToken.None))

@@ -24,7 +24,7 @@ namespace FTM.UI
     /// tree is open it is also the tree's file sync (IFileSyncSmkCloudService): SyncNow backs the tree up
     /// again.
     /// </summary>
-    public class TreeVaultUploadService : ISmkCloudTreeUploadService, IUploadProgressReporter, IFileSyncSmkCloudService
+    public class TreeVaultUploadService : ISmkCloudTreeUploadService, IUploadProgressReporter, IFileSyncSmkCloudService, MyFamily.Shared.IFileSyncSmkCloudServiceController
     {
         private const int Steps = 3;
         private CancellationTokenSource _cancel;

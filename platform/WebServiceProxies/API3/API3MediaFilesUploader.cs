@@ -9,7 +9,7 @@ using FTM.Sync.Data;
 namespace WebServiceProxies.API3
 {
     /// <summary>Uploads the media files of a tree to the online service (before the tree is made), several at a time.</summary>
-    public class API3MediaFilesUploader
+    public class API3MediaFilesUploader : FTM.Services.ITransferService
     {
         private static readonly string[] Supported = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".tif", ".tiff", ".pdf", ".txt", ".rtf", ".doc", ".docx", ".mp3", ".wav", ".mp4", ".avi", ".mov" };
 

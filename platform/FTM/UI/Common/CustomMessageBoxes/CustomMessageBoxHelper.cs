@@ -94,20 +94,7 @@ namespace FTM.UI.Common.CustomMessageBoxes
         /// <summary>The index of the button clicked, null when the box was closed.</summary>
         public int? ShowDialog()
         {
-            if (_service != null)
-            {
-                return _service.Show(this);
-            }
-
-            int? clicked = null;
-            var buttons = Buttons.Select((b, i) => new ButtonInfo(b.Text, () => { clicked = i; b.Click?.Invoke(); }, b.Alignment)).ToArray();
-            int index = Array.IndexOf(Buttons, DefaultButton);
-            using (var form = CustomMessageBoxHelper.CreateAncestrySyncDialog(null, Title, Message, DetailedMessage, buttons, index < 0 ? null : buttons[index]))
-            {
-                form.ShowDialog();
-            }
-
-            return clicked;
+            return (_service ?? FTMMessageBoxService.Default).Show(this);
         }
     }
 
