@@ -20,6 +20,7 @@ using MyFamily.Shared.Interfaces;
 using WebServiceProxies;
 using Xunit;
 using Sex = MyFamily.Shared.Interfaces.Sex;
+using TableID = FTM.Data.NextDB.NextDbUtil.TableID;
 
 namespace FTM.Tests.Online
 {
@@ -94,6 +95,54 @@ namespace FTM.Tests.Online
             });
         }
 
+        [Fact]
+        public void ALocalEditOfASourceNoteAndAnOnlineEditOfACitationNoteAreCarriedAcrossAndCounted()
+        {
+            Linked((root, data, tree) =>
+            {
+                data.Notes.GetAll().Single(n => n.Text == "Parish book").Text = "Parish book, volume 2";
+                OnlineTreeStore.ChangeTree(tree, t => t.Citations.Single().Note = "Entry 12, checked");
+                var rows = new List<string>();
+                var controller = root.Items.FindByType<IncrementalSyncController>().Single();
+                var programDialog = controller.CreateChangeLogDialog;
+                controller.CreateChangeLogDialog = (d, amtName, amt, ftmName, ftm, invitees, sync) => new Shown((Form)programDialog(d, amtName, amt, ftmName, ftm, invitees, sync), rows);
+
+                root.Commands["IncrementalSyncDown"].Execute();
+
+                Assert.Equal("Parish book, volume 2", OnlineTreeStore.GetTree(tree).Sources.Single().Note);
+                Assert.Contains(data.Notes.GetAll(), n => n.Text == "Entry 12, checked");
+                Assert.Equal(new[] { "Changes from the online tree \"Smith\": People 0 1 0", "Changes from the online tree \"Smith\": Citations 0 1 0",
+                    "Changes from the tree file \"Smith\": Sources 0 1 0" }, rows);
+            }, (db, john, mary, birth) =>
+            {
+                int source = db.DbSourceManager.CreateMasterSource("Parish register", 0);
+                db.DbNoteManager.CreateNote(TableID.SOURCE, source, "Parish book");
+                db.DbNoteManager.CreateNote(TableID.CITATION, db.DbSourceManager.CreateCitation(source, "p. 12", TableID.FACT, birth.ID), "Entry 12");
+            });
+        }
+
+        [Fact]
+        public void AChildLinkRemovedOnlineIsRemovedFromTheTreeFile()
+        {
+            Linked((root, data, tree) =>
+            {
+                OnlineTreeStore.ChangeTree(tree, t => { t.Families.Single().ChildGids.Clear(); return t; });
+                var controller = root.Items.FindByType<IncrementalSyncController>().Single();
+                var programDialog = controller.CreateChangeLogDialog;
+                controller.CreateChangeLogDialog = (d, amtName, amt, ftmName, ftm, invitees, sync) => new Shown((Form)programDialog(d, amtName, amt, ftmName, ftm, invitees, sync), new List<string>());
+
+                root.Commands["IncrementalSyncDown"].Execute();
+
+                Assert.Empty(data.People.GetAll().Single(p => p.ToString() == "John Smith").GetChildren());
+                Assert.Single(data.Relationships.GetAll());
+                Assert.Equal(3, data.People.GetAll().Count);
+            }, (db, john, mary, birth) =>
+            {
+                var couple = db.DbRelationshipManager.CreateRelationship(john, mary);
+                db.DbChildRelationshipManager.SaveObject(couple.CreateChildRelationship(Person(db, "Tom /Smith/", Sex.Male)));
+            });
+        }
+
         /// <summary>The program's conflicts dialog shown (not modally): its rows are read, then "keep desktop" is chosen and Continue clicked.</summary>
         private class KeepDesktop : IConflictsDialog
         {
@@ -153,8 +202,8 @@ namespace FTM.Tests.Online
             public void Dispose() => _form.Dispose();
         }
 
-        /// <summary>Makes John Smith (born 1900) and Mary Jones, opens the tree as the program does, uploads it as UploadTests does and runs test on the linked tree.</summary>
-        private void Linked(Action<WorkItem, DataManager, long> test)
+        /// <summary>Makes John Smith (born 1900) and Mary Jones (and what more adds to them), opens the tree as the program does, uploads it as UploadTests does and runs test on the linked tree.</summary>
+        private void Linked(Action<WorkItem, DataManager, long> test, Action<IFtmDatabaseNext, IDbPerson, IDbPerson, IDbFact> more = null)
         {
             string file = Path.Combine(_folder, "Smith.ftm");
             IFtmFileDatabase storage = DbProviderFactory.Default.CreateStorageProvider(file);
@@ -162,8 +211,10 @@ namespace FTM.Tests.Online
             IFtmDatabaseNext db = DbProviderFactory.Default.CreateDataProvider(storage, true);
             using (IDQTransaction transaction = db.BeginTransaction())
             {
-                Fact(db, Person(db, "John /Smith/", Sex.Male), FactTypeID.Birth, null, "1900");
-                Person(db, "Mary /Jones/", Sex.Female);
+                IDbPerson john = Person(db, "John /Smith/", Sex.Male);
+                IDbFact birth = Fact(db, john, FactTypeID.Birth, null, "1900");
+                IDbPerson mary = Person(db, "Mary /Jones/", Sex.Female);
+                more?.Invoke(db, john, mary, birth);
                 transaction.Commit();
             }
             db.Close();

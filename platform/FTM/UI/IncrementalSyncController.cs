@@ -100,11 +100,12 @@ namespace FTM.UI
             if (!exporter.InitExport(data, Path.Combine(FileUtils.GetNextTempDir(), "sync.tmp"), false))
                 return false;
             exporter.IncludeLivingPeople = true;
+            exporter.IncludeMedia = true;
             if (!exporter.RunExport())
                 return false;
             var conflicts = sync.GetIncrementalChanges(exporter.Project, out Project ftmChanges, out Project amtChanges);
             PairDuplicates?.Invoke(sync, ftmChanges, amtChanges);
-            if (conflicts.People.Count > 0)
+            if (conflicts.People.Count + conflicts.Repositories.Count + conflicts.Sources.Count + conflicts.Artifacts.Count > 0)
             {
                 if (CreateConflictsDialog == null)
                     return false;
@@ -130,7 +131,7 @@ namespace FTM.UI
             }
 
             sync.ApplyToOnline(ftmChanges);
-            sync.ApplyToTree(data, amtChanges);
+            (sync as FTM.Sync.Composite.SyncManager)?.AddMediaToDownload(sync.ApplyToTree(data, amtChanges), true);
             state.LastSync = DateTime.Now;
             state.Status = new SyncStatus { State = SyncState.Completed, Progress = 100 };
             sync.UpdateFtmState(state, true);

@@ -8,12 +8,14 @@ using FTM.Data.NextDB;
 using FTM.Data.NextDB.SQLite;
 using FTM.Export;
 using FTM.Sync.Data;
+using FTM.Sync.Shared;
 using MyFamily.Shared.Interfaces;
 using Newtonsoft.Json;
 using Sync.ATM3.JSON;
 using WebServiceProxies;
 using WebServiceProxies.API3;
 using Sex = FTM.Sync.Data.Sex;
+using TableID = FTM.Data.NextDB.NextDbUtil.TableID;
 
 namespace FTM.Sync.Manager
 {
@@ -74,6 +76,7 @@ namespace FTM.Sync.Manager
             amtChanges = new Project { Id = local.Id, Name = online.Name, FromAmt = true };
             var conflicts = new ConflictCollection { IsSyncConflict = true };
             var mappedPeople = new HashSet<string>();
+            var owners = local.People.SelectMany(p => p.Facts.Select(f => (Fact: LocalId(f.Id), Person: p.Id))).ToLookup(x => x.Fact, x => x.Person);
             foreach (var person in local.People)
             {
                 string gid = GetAmtId("Person", LocalId(person.Id));
@@ -90,7 +93,7 @@ namespace FTM.Sync.Manager
                     amtChanges.People.Add(new Person { Id = person.Id, AmtId = gid, Operation = OperationType.Delete });
                     continue;
                 }
-                ComparePerson(person, gid, ToFacts(before), ToFacts(now), ftmChanges, amtChanges, conflicts);
+                ComparePerson(person, gid, ToFacts(before, baseTree), ToFacts(now, online), owners, ftmChanges, amtChanges, conflicts);
             }
             foreach (var person in baseTree.Persons.Where(p => !mappedPeople.Contains(p.Gid) && online.Persons.Any(o => o.Gid == p.Gid)))
             {
@@ -101,28 +104,32 @@ namespace FTM.Sync.Manager
             foreach (var person in online.Persons.Where(p => !mappedPeople.Contains(p.Gid) && GetFtmId("Person", p.Gid) == 0))
             {
                 var added = new Person { AmtId = person.Gid, Sex = ToSex(person.Sex), Operation = OperationType.Add };
-                added.Facts.AddRange(ToFacts(person).Select(f => Copy(f, OperationType.Add)));
+                added.Facts.AddRange(ToFacts(person, null).Select(f => Copy(f, OperationType.Add)));
                 amtChanges.People.Add(added);
             }
             CompareFamilies(local, baseTree, online, ftmChanges, amtChanges);
+            CompareRecords(local, baseTree, online, ftmChanges, amtChanges, conflicts);
             return conflicts;
         }
 
         /// <summary>
         /// The couples and child links new on either side since the last sync, as relationships added to
         /// the child (Role Father, Mother: to the parents) or the first partner (Role Spouse); by desktop
-        /// IDs in ftmChanges, by online IDs in amtChanges.
+        /// IDs in ftmChanges, by online IDs in amtChanges. Those one side removed since are such
+        /// relationships deleted.
         /// </summary>
         private void CompareFamilies(Project local, OnlineTree baseTree, OnlineTree online, Project ftmChanges, Project amtChanges)
         {
             var people = local.People.ToDictionary(p => p.Id);
             string Gid(string id) => id == null ? null : GetAmtId("Person", LocalId(id));
             bool Couple(OnlineFamily f, string a, string b) => f.FatherGid == a && f.MotherGid == b || f.FatherGid == b && f.MotherGid == a;
+            var couples = new List<Tuple<string, string, List<string>>>();
             foreach (var couple in local.People.SelectMany(p => p.Relationships).GroupBy(r => r.FamilyId))
             {
                 var parents = couple.Where(r => r.Role != Role.Child).Select(r => r.Role == Role.Spouse ? r.Source : r.Target).Distinct()
                     .OrderBy(id => people[id].Sex == Sex.Female).ToList();
                 string father = parents.ElementAtOrDefault(0), mother = parents.ElementAtOrDefault(1);
+                couples.Add(Tuple.Create(Gid(father), Gid(mother), couple.Where(r => r.Role == Role.Father || r.Role == Role.Mother).Select(r => Gid(r.Source)).ToList()));
                 var known = new[] { baseTree, online }.Select(t => t.Families.FirstOrDefault(f => (Gid(father) != null || Gid(mother) != null) && Couple(f, Gid(father), Gid(mother)))).ToList();
                 if (mother != null && known.All(f => f == null))
                     Add(ftmChanges, people[father], new Relationship { Source = father, Target = mother, Role = Role.Spouse, Operation = OperationType.Add });
@@ -132,6 +139,36 @@ namespace FTM.Sync.Manager
                         continue;
                     foreach (var parent in new[] { Tuple.Create(father, Role.Father), Tuple.Create(mother, Role.Mother) }.Where(p => p.Item1 != null))
                         Add(ftmChanges, people[child], new Relationship { Source = child, Target = parent.Item1, Role = parent.Item2, Operation = OperationType.Add });
+                }
+            }
+            string Here(string gid)
+            {
+                string id = gid == null ? null : GetFtmId("Person", gid).ToString();
+                return id != null && people.ContainsKey(id) ? id : null;
+            }
+            foreach (var before in baseTree.Families)
+            {
+                var now = online.Families.FirstOrDefault(f => f.Gid == before.Gid);
+                var mine = couples.FirstOrDefault(c => Couple(before, c.Item1, c.Item2));
+                var parents = new[] { Tuple.Create(before.FatherGid, Role.Father), Tuple.Create(before.MotherGid, Role.Mother) }.Where(p => p.Item1 != null).ToList();
+                if (parents.Count == 0)
+                    continue;
+                if (now == null && mine != null)
+                    Add(amtChanges, parents[0].Item1, new Relationship { Source = before.FatherGid, Target = before.MotherGid, Role = Role.Spouse, Operation = OperationType.Delete });
+                else if (now != null && mine == null && parents.All(p => Here(p.Item1) != null) && Couple(now, before.FatherGid, before.MotherGid) && now.ChildGids.SequenceEqual(before.ChildGids))
+                    Add(ftmChanges, people[Here(parents[0].Item1)], new Relationship { Source = Here(before.FatherGid), Target = Here(before.MotherGid), Role = Role.Spouse, Operation = OperationType.Delete });
+                foreach (var child in before.ChildGids.Where(c => now != null && mine != null && now.ChildGids.Contains(c) != mine.Item3.Contains(c)))
+                {
+                    bool keptOnline = now.ChildGids.Contains(child);
+                    if (keptOnline && Here(child) == null)
+                        continue;
+                    foreach (var parent in parents)
+                    {
+                        if (keptOnline)
+                            Add(ftmChanges, people[Here(child)], new Relationship { Source = Here(child), Target = Here(parent.Item1), Role = parent.Item2, Operation = OperationType.Delete });
+                        else
+                            Add(amtChanges, child, new Relationship { Source = child, Target = parent.Item1, Role = parent.Item2, Operation = OperationType.Delete });
+                    }
                 }
             }
             foreach (var family in online.Families)
@@ -150,29 +187,21 @@ namespace FTM.Sync.Manager
         /// <summary>Puts the relationship on its person of the local changes, who is added as merged when they lack him.</summary>
         private void Add(Project ftmChanges, Person person, Relationship relationship)
         {
-            var target = ftmChanges.People.FirstOrDefault(p => p.Id == person.Id);
-            if (target == null)
-                ftmChanges.People.Add(target = new Person { Id = person.Id, AmtId = GetAmtId("Person", LocalId(person.Id)), Sex = person.Sex, Operation = OperationType.Merge });
-            target.Relationships.Add(relationship);
+            PersonOf(ftmChanges, person.Id).Relationships.Add(relationship);
         }
 
         /// <summary>Puts the relationship on the person of that online ID of the online changes, who is added as merged when they lack him.</summary>
         private void Add(Project amtChanges, string gid, Relationship relationship)
         {
-            var target = amtChanges.People.FirstOrDefault(p => p.AmtId == gid);
-            if (target == null)
-            {
-                int id = GetFtmId("Person", gid);
-                amtChanges.People.Add(target = new Person { Id = id == 0 ? null : id.ToString(), AmtId = gid, Operation = OperationType.Merge });
-            }
-            target.Relationships.Add(relationship);
+            int id = GetFtmId("Person", gid);
+            PersonOf(amtChanges, id == 0 ? gid : id.ToString()).Relationships.Add(relationship);
         }
 
         /// <summary>Compares a linked person's facts (name and sex among them) on the three sides.</summary>
-        private void ComparePerson(Person person, string gid, List<Fact> before, List<Fact> now, Project ftmChanges, Project amtChanges, ConflictCollection conflicts)
+        private void ComparePerson(Person person, string gid, List<Fact> before, List<Fact> now, ILookup<int, string> owners, Project ftmChanges, Project amtChanges, ConflictCollection conflicts)
         {
-            var ftmPerson = new Person { Id = person.Id, AmtId = gid, Sex = person.Sex, Operation = OperationType.Merge };
-            var amtPerson = new Person { Id = person.Id, AmtId = gid, Sex = ToSex(now.FirstOrDefault(f => f.AmtId == gid + "-sex")?.Value), Operation = OperationType.Merge };
+            var ftmPerson = new Person { Id = person.Id, ClientId = person.Id, AmtId = gid, Sex = person.Sex, Operation = OperationType.Merge };
+            var amtPerson = new Person { Id = person.Id, ClientId = person.Id, AmtId = gid, Sex = ToSex(now.FirstOrDefault(f => f.AmtId == gid + "-sex")?.Value), Operation = OperationType.Merge };
             var personConflict = new PersonConflict { Person = new Person { Id = person.Id, AmtId = gid, Operation = OperationType.Merge } };
             var seen = new HashSet<string>();
             foreach (var fact in person.Facts.Where(f => f.Token != FactTokenName.Name || f.Preferred))
@@ -183,7 +212,9 @@ namespace FTM.Sync.Manager
                 var current = now.FirstOrDefault(f => f.AmtId == factGid);
                 if (factGid == null || old == null && current == null)
                 {
+                    // A couple's fact (on both partners) names the other partner as its client ID.
                     ftmPerson.Facts.Add(Copy(fact, OperationType.Add));
+                    ftmPerson.Facts.Last().ClientId = owners[LocalId(fact.Id)].FirstOrDefault(p => p != person.Id);
                     continue;
                 }
                 seen.Add(factGid);
@@ -256,13 +287,17 @@ namespace FTM.Sync.Manager
                         else if (fact.Operation == OperationType.Delete)
                         {
                             online.Facts.RemoveAll(f => f.Gid == fact.AmtId);
+                            tree.Families.ForEach(family => family.Facts.RemoveAll(f => f.Gid == fact.AmtId));
                         }
                         else
                         {
-                            var target = online.Facts.FirstOrDefault(f => f.Gid == fact.AmtId);
+                            string factGid = fact.AmtId ?? mappings.FirstOrDefault(m => m.Item1 == "Fact" && m.Item2 == LocalId(fact.Id))?.Item3;
+                            var target = online.Facts.Concat(tree.Families.SelectMany(f => f.Facts)).FirstOrDefault(f => f.Gid == factGid);
                             if (target == null)
                             {
-                                online.Facts.Add(target = new OnlineFact { Gid = OnlineTreeService.NextId(tree, "F") });
+                                // A couple's new fact goes to the couple's family.
+                                var facts = fact.ClientId == null ? online.Facts : online.Sex == "F" ? Family(Gid(fact.ClientId), online.Gid).Facts : Family(online.Gid, Gid(fact.ClientId)).Facts;
+                                facts.Add(target = new OnlineFact { Gid = OnlineTreeService.NextId(tree, "F") });
                                 mappings.Add(Tuple.Create("Fact", LocalId(fact.Id), target.Gid));
                             }
                             target.Type = fact.Type;
@@ -273,9 +308,10 @@ namespace FTM.Sync.Manager
                     }
                 }
                 string Gid(string id) => mappings.FirstOrDefault(m => m.Item1 == "Person" && m.Item2 == LocalId(id))?.Item3 ?? GetAmtId("Person", LocalId(id));
+                OnlineFamily Find(string father, string mother) => tree.Families.FirstOrDefault(f => f.FatherGid == father && f.MotherGid == mother || f.FatherGid == mother && f.MotherGid == father);
                 OnlineFamily Family(string father, string mother)
                 {
-                    var family = tree.Families.FirstOrDefault(f => f.FatherGid == father && f.MotherGid == mother || f.FatherGid == mother && f.MotherGid == father);
+                    var family = Find(father, mother);
                     if (family == null)
                         tree.Families.Add(family = new OnlineFamily { Gid = OnlineTreeService.NextId(tree, "FAM"), FatherGid = father, MotherGid = mother });
                     return family;
@@ -290,14 +326,23 @@ namespace FTM.Sync.Manager
                         var family = Family(Gid(added.FirstOrDefault(r => r.Role == Role.Father)?.Target), Gid(added.FirstOrDefault(r => r.Role == Role.Mother)?.Target));
                         family.ChildGids.Add(Gid(person.Id));
                     }
+                    var removed = person.Relationships.Where(r => r.Operation == OperationType.Delete).ToList();
+                    foreach (var spouse in removed.Where(r => r.Role == Role.Spouse))
+                        tree.Families.Remove(Find(Gid(spouse.Source), Gid(spouse.Target)));
+                    if (removed.Any(r => r.Role == Role.Father || r.Role == Role.Mother))
+                        Find(Gid(removed.FirstOrDefault(r => r.Role == Role.Father)?.Target), Gid(removed.FirstOrDefault(r => r.Role == Role.Mother)?.Target))?.ChildGids.Remove(Gid(person.Id));
                 }
+                ApplyRecordsToOnline(tree, treeId, ftmChanges, mappings);
                 return tree;
             });
             ImportMappingsBulk(mappings);
         }
 
-        /// <summary>Brings the online changes into the tree file (a fact of a conflict only where the online side won).</summary>
-        public void ApplyToTree(DataManager data, Project amtChanges)
+        /// <summary>
+        /// Brings the online changes into the tree file (a fact of a conflict only where the online side won);
+        /// returns the media files the online tree gained, to fetch into the tree's media folder.
+        /// </summary>
+        public List<MediaDownloadInfo> ApplyToTree(DataManager data, Project amtChanges)
         {
             var db = (SQLiteDatabaseNext)data.NextDB;
             var mappings = new List<Tuple<string, int, string>>();
@@ -319,10 +364,10 @@ namespace FTM.Sync.Manager
                     {
                         var type = fact.Token == FactTokenName.Name ? FactTypeID.Name : fact.Token == FactTokenName.FT_local_designation ? FactTypeID.Gender
                             : GedcomExportProvider.Tags.FirstOrDefault(t => t.Value == fact.Type).Key;
-                        int id = fact.Id == null ? 0 : LocalId(fact.Id);
+                        int id = fact.Id == null ? mappings.FirstOrDefault(m => m.Item1 == "Fact" && m.Item3 == fact.AmtId)?.Item2 ?? 0 : LocalId(fact.Id);
                         if (fact.Operation == OperationType.Delete)
                         {
-                            if (id != 0)
+                            if (id != 0 && db.DbFactManager.Get(id) != null)
                                 db.Delete("Fact", id);
                             continue;
                         }
@@ -331,7 +376,8 @@ namespace FTM.Sync.Manager
                         var dbFact = id != 0 ? db.DbFactManager.Get(id) : null;
                         if (dbFact == null)
                         {
-                            dbFact = db.DbFactManager.CreateFact(dbPerson, type);
+                            // A couple's new fact (ClientId: the other partner) goes to the couple.
+                            dbFact = fact.ClientId == null ? db.DbFactManager.CreateFact(dbPerson, type) : db.DbFactManager.CreateFact(Couple(dbPerson.ID, Id(fact.ClientId)), type);
                             mappings.Add(Tuple.Create("Fact", dbFact.ID, fact.AmtId));
                             if (type == FactTypeID.Name || type == FactTypeID.Gender)
                                 dbPerson.SetFactPreferred(dbFact);
@@ -345,9 +391,15 @@ namespace FTM.Sync.Manager
                     }
                 }
                 int Id(string gid) => mappings.FirstOrDefault(m => m.Item1 == "Person" && m.Item3 == gid)?.Item2 ?? GetFtmId("Person", gid);
+                object Find(int father, int mother) => db.Scalar("SELECT ID FROM Relationship WHERE IFNULL(Person1ID, 0) = @p0 AND IFNULL(Person2ID, 0) = @p1 OR IFNULL(Person1ID, 0) = @p1 AND IFNULL(Person2ID, 0) = @p0", father, mother);
+                void Drop(string table, string sql, object couple, int person = 0)
+                {
+                    foreach (var row in couple == null ? new List<object[]>() : db.Query("SELECT ID FROM " + table + " WHERE " + sql, couple, person, TableID.RELATIONSHIP))
+                        db.Delete(table, Convert.ToInt64(row[0]));
+                }
                 IDbRelationship Couple(int father, int mother)
                 {
-                    var id = db.Scalar("SELECT ID FROM Relationship WHERE IFNULL(Person1ID, 0) = @p0 AND IFNULL(Person2ID, 0) = @p1 OR IFNULL(Person1ID, 0) = @p1 AND IFNULL(Person2ID, 0) = @p0", father, mother);
+                    var id = Find(father, mother);
                     return id != null ? db.DbRelationshipManager.Get(Convert.ToInt32(id))
                         : db.DbRelationshipManager.CreateRelationship(father == 0 ? null : db.DbPersonManager.Get(father), mother == 0 ? null : db.DbPersonManager.Get(mother));
                 }
@@ -363,15 +415,26 @@ namespace FTM.Sync.Manager
                         if (child != 0 && db.Scalar("SELECT ID FROM ChildRelationship WHERE RelationshipID = @p0 AND PersonID = @p1", couple.ID, child) == null)
                             db.DbChildRelationshipManager.SaveObject(couple.CreateChildRelationship(db.DbPersonManager.Get(child)));
                     }
+                    var removed = person.Relationships.Where(r => r.Operation == OperationType.Delete).ToList();
+                    foreach (var couple in removed.Where(r => r.Role == Role.Spouse).Select(r => Find(Id(r.Source), Id(r.Target))))
+                    {
+                        Drop("ChildRelationship", "RelationshipID = @p0", couple);
+                        Drop("Fact", "LinkTableID = @p2 AND LinkID = @p0", couple);
+                        Drop("Relationship", "ID = @p0", couple);
+                    }
+                    if (removed.Any(r => r.Role == Role.Father || r.Role == Role.Mother))
+                        Drop("ChildRelationship", "RelationshipID = @p0 AND PersonID = @p1", Find(Id(removed.FirstOrDefault(r => r.Role == Role.Father)?.Target), Id(removed.FirstOrDefault(r => r.Role == Role.Mother)?.Target)), Id(person.AmtId));
                 }
+                var media = ApplyRecordsToTree(db, GetCurrentState().TreeId, amtChanges, mappings);
                 db.SyncVersionManager.Version++;
                 transaction.Commit();
+                ImportMappingsBulk(mappings);
+                return media;
             }
-            ImportMappingsBulk(mappings);
         }
 
         /// <summary>Whether a changed fact goes to the other side: a fact of a conflict only when its own side won.</summary>
-        private static bool Wins(Fact fact, bool fromAmt)
+        private static bool Wins(Identity fact, bool fromAmt)
         {
             switch (fact.ConflictResolution)
             {
@@ -388,8 +451,11 @@ namespace FTM.Sync.Manager
             }
         }
 
-        /// <summary>An online person's name, sex and facts as sync facts (AmtId: the online ID; the name's and the sex's are the person's with "-name", "-sex").</summary>
-        private static List<Fact> ToFacts(OnlinePerson person)
+        /// <summary>
+        /// An online person's name, sex and facts as sync facts (AmtId: the online ID; the name's and the sex's are the
+        /// person's with "-name", "-sex"), with the facts of the person's couples in the tree (ClientId: the other partner).
+        /// </summary>
+        private static List<Fact> ToFacts(OnlinePerson person, OnlineTree tree)
         {
             var facts = new List<Fact>();
             if (person == null)
@@ -401,6 +467,12 @@ namespace FTM.Sync.Manager
                 AmtId = f.Gid, Token = FactTokenName.OTHER, Type = f.Type, Value = f.Description,
                 Date = f.Date == null ? null : new Date { Value = f.Date }, Place = f.Place == null ? null : new Place { Value = f.Place }
             }));
+            foreach (var family in tree?.Families.Where(f => f.FatherGid == person.Gid || f.MotherGid == person.Gid) ?? new OnlineFamily[0])
+            {
+                var couple = ToFacts(new OnlinePerson { Facts = family.Facts }, null).Skip(2).ToList();
+                couple.ForEach(f => f.ClientId = family.FatherGid == person.Gid ? family.MotherGid : family.FatherGid);
+                facts.AddRange(couple);
+            }
             return facts;
         }
 
@@ -430,7 +502,7 @@ namespace FTM.Sync.Manager
         {
             return new Fact
             {
-                Id = id == "" ? fact.Id : id, AmtId = amtId ?? fact.AmtId, Token = fact.Token, Type = fact.Type, Preferred = fact.Preferred, Given = fact.Given,
+                Id = id == "" ? fact.Id : id, AmtId = amtId ?? fact.AmtId, ClientId = fact.ClientId, Token = fact.Token, Type = fact.Type, Preferred = fact.Preferred, Given = fact.Given,
                 Family = fact.Family, Suffix = fact.Suffix, Value = fact.Value, Date = fact.Date, Place = fact.Place, Operation = operation
             };
         }
