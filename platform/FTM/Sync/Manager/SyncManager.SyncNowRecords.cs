@@ -74,15 +74,23 @@ namespace FTM.Sync.Manager
                 var now = online.Persons.FirstOrDefault(p => p.Gid == gid)?.MediaGids ?? new List<string>();
                 var links = person.Artifacts.Select(a => Tuple.Create(a.Id, Gid("Media", a.Id))).ToList();
                 foreach (var link in links.Where(l => gid == null || l.Item2 == null || !before.Contains(l.Item2) && !now.Contains(l.Item2)))
-                    PersonOf(ftmChanges, person.Id).Artifacts.Add(new ArtifactReference { Id = link.Item1, AmtId = link.Item2, Operation = OperationType.Add });
+                    PersonOf(ftmChanges, person.Id).Artifacts.Add(Link(link.Item1, link.Item2, person.Id, OperationType.Add));
                 foreach (var removed in before.Where(g => now.Contains(g) && links.All(l => l.Item2 != g)))
-                    PersonOf(ftmChanges, person.Id).Artifacts.Add(new ArtifactReference { AmtId = removed, Operation = OperationType.Delete });
+                    PersonOf(ftmChanges, person.Id).Artifacts.Add(Link(Ftm("Media", removed), removed, person.Id, OperationType.Delete));
                 foreach (var changed in now.Where(g => !before.Contains(g) && links.All(l => l.Item2 != g)).Select(g => Tuple.Create(g, OperationType.Add))
                     .Concat(before.Where(g => !now.Contains(g) && links.Any(l => l.Item2 == g)).Select(g => Tuple.Create(g, OperationType.Delete))))
-                    PersonOf(amtChanges, person.Id).Artifacts.Add(new ArtifactReference { AmtId = changed.Item1, Operation = changed.Item2 });
+                    PersonOf(amtChanges, person.Id).Artifacts.Add(Link(Ftm("Media", changed.Item1), changed.Item1, person.Id, changed.Item2));
             }
             foreach (var person in amtChanges.People.Where(p => p.Operation == OperationType.Add).ToList())
-                person.Artifacts.AddRange(online.Persons.First(p => p.Gid == person.AmtId).MediaGids.Select(g => new ArtifactReference { AmtId = g, Operation = OperationType.Add }));
+                person.Artifacts.AddRange(online.Persons.First(p => p.Gid == person.AmtId).MediaGids.Select(g => Link(Ftm("Media", g), g, person.AmtId, OperationType.Add)));
+        }
+
+        /// <summary>A person's link to a media item (Id: the local one, where there is one) added or removed, as the change log's details read it.</summary>
+        private static ArtifactReference Link(string id, string gid, string personId, OperationType operation)
+        {
+            var link = new ArtifactReference { Id = int.TryParse(id, out _) ? id : null, AmtId = gid, Operation = OperationType.Merge };
+            link.PersonReferences.Add(new PersonReference { Id = personId, Operation = operation });
+            return link;
         }
 
         /// <summary>
@@ -212,11 +220,11 @@ namespace FTM.Sync.Manager
             foreach (var person in changes.People.Where(p => p.Operation != OperationType.Delete))
             {
                 var online = tree.Persons.FirstOrDefault(p => p.Gid == Gid("Person", person.Id));
-                foreach (var link in person.Artifacts.Where(a => online != null && (a.Operation == OperationType.Add || a.Operation == OperationType.Delete)))
+                foreach (var link in person.Artifacts.Where(a => online != null && a.PersonReferences.Count > 0))
                 {
                     string gid = link.AmtId ?? Gid("Media", link.Id);
                     online.MediaGids.Remove(gid);
-                    if (link.Operation == OperationType.Add && gid != null)
+                    if (link.PersonReferences[0].Operation == OperationType.Add && gid != null)
                         online.MediaGids.Add(gid);
                 }
             }
@@ -286,12 +294,12 @@ namespace FTM.Sync.Manager
             foreach (var person in changes.People.Where(p => p.Operation != OperationType.Delete))
             {
                 int id = Id("Person", person.Id ?? person.AmtId);
-                foreach (var link in person.Artifacts.Where(a => id != 0 && Id("Media", a.Id ?? a.AmtId) != 0))
+                foreach (var link in person.Artifacts.Where(a => id != 0 && a.PersonReferences.Count > 0 && Id("Media", a.Id ?? a.AmtId) != 0))
                 {
                     var rows = db.Query("SELECT ID FROM MediaLink WHERE MediaFileID = @p0 AND LinkTableID = @p1 AND LinkID = @p2", Id("Media", link.Id ?? link.AmtId), TableID.PERSON, id);
-                    if (link.Operation == OperationType.Delete)
+                    if (link.PersonReferences[0].Operation == OperationType.Delete)
                         rows.ForEach(row => db.Delete("MediaLink", Convert.ToInt64(row[0])));
-                    else if (link.Operation == OperationType.Add && rows.Count == 0)
+                    else if (link.PersonReferences[0].Operation == OperationType.Add && rows.Count == 0)
                         db.DbMediaFileManager.LinkMediaFile(Id("Media", link.Id ?? link.AmtId), TableID.PERSON, id);
                 }
             }
