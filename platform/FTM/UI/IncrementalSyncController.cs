@@ -131,7 +131,8 @@ namespace FTM.UI
             }
 
             sync.ApplyToOnline(ftmChanges);
-            (sync as FTM.Sync.Composite.SyncManager)?.AddMediaToDownload(sync.ApplyToTree(data, amtChanges), true);
+            var media = sync.ApplyToTree(data, amtChanges);
+            (sync as FTM.Sync.Composite.SyncManager)?.AddMediaToDownload(media, true);
             state.LastSync = DateTime.Now;
             state.Status = new SyncStatus { State = SyncState.Completed, Progress = 100 };
             sync.UpdateFtmState(state, true);
