@@ -16,6 +16,7 @@ using FTM.UI;
 using FTM.UI.PlanModule.SpecificSyncEntities;
 using FTM.UI.PlanModule.Views.SyncUI;
 using Microsoft.Practices.CompositeUI;
+using Sync.ATM3.JSON;
 using MyFamily.Shared.Interfaces;
 using WebServiceProxies;
 using Xunit;
@@ -118,6 +119,27 @@ namespace FTM.Tests.Online
                 int source = db.DbSourceManager.CreateMasterSource("Parish register", 0);
                 db.DbNoteManager.CreateNote(TableID.SOURCE, source, "Parish book");
                 db.DbNoteManager.CreateNote(TableID.CITATION, db.DbSourceManager.CreateCitation(source, "p. 12", TableID.FACT, birth.ID), "Entry 12");
+            });
+        }
+
+        [Fact]
+        public void APersonAddedOnBothSidesIsPairedAndNotDoubled()
+        {
+            Linked((root, data, tree) =>
+            {
+                IDbPerson local = Person(data.NextDB, "Peter /Smith/", Sex.Male);
+                local.SetFactPreferred(Fact(data.NextDB, local, FactTypeID.Birth, null, "1930"));
+                var peter = new OnlinePerson { Gid = "I99", GivenName = "Peter", Surname = "Smith", Sex = "M" };
+                peter.Facts.Add(new OnlineFact { Gid = "F99", Type = "BIRT", Date = "1930" });
+                OnlineTreeStore.ChangeTree(tree, t => { t.Persons.Add(peter); return t; });
+                var controller = root.Items.FindByType<IncrementalSyncController>().Single();
+                var programDialog = controller.CreateChangeLogDialog;
+                controller.CreateChangeLogDialog = (d, amtName, amt, ftmName, ftm, invitees, sync) => new Shown((Form)programDialog(d, amtName, amt, ftmName, ftm, invitees, sync), new List<string>());
+
+                root.Commands["IncrementalSyncDown"].Execute();
+
+                Assert.Single(data.People.GetAll(), p => p.ToString() == "Peter Smith");
+                Assert.Single(OnlineTreeStore.GetTree(tree).Persons, p => p.GivenName == "Peter");
             });
         }
 

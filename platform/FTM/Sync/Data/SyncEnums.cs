@@ -10,8 +10,9 @@ namespace FTM.Sync.Data
         Update,
         Delete,
         FM_NONE,
-        FM_INSERT,
         FM_UPDATE,
+        /// <summary>The duplicate resolver names a record new on its side so.</summary>
+        FM_INSERT = Add,
         /// <summary>The change log's details name Add, Merge and Delete so.</summary>
         New = Add,
         Changed = Merge,

@@ -462,9 +462,11 @@ namespace FTM.Sync.Manager
                 return facts;
             facts.Add(new Fact { AmtId = person.Gid + "-name", Token = FactTokenName.Name, Given = person.GivenName, Family = person.Surname, Preferred = true });
             facts.Add(new Fact { AmtId = person.Gid + "-sex", Token = FactTokenName.FT_local_designation, Value = ToSex(person.Sex).ToString(), Preferred = true });
+            // Births, deaths and marriages take the tokens the export gives them; the first of a kind is the preferred one.
             facts.AddRange(person.Facts.Select(f => new Fact
             {
-                AmtId = f.Gid, Token = FactTokenName.OTHER, Type = f.Type, Value = f.Description,
+                AmtId = f.Gid, Type = f.Type, Value = f.Description, Preferred = person.Facts.First(o => o.Type == f.Type) == f,
+                Token = f.Type == "BIRT" ? FactTokenName.LockBirthDate : f.Type == "DEAT" ? FactTokenName.LockDeathDate : f.Type == "MARR" ? FactTokenName.LockMarriageDate : FactTokenName.OTHER,
                 Date = f.Date == null ? null : new Date { Value = f.Date }, Place = f.Place == null ? null : new Place { Value = f.Place }
             }));
             foreach (var family in tree?.Families.Where(f => f.FatherGid == person.Gid || f.MotherGid == person.Gid) ?? new OnlineFamily[0])
