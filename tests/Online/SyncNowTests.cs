@@ -123,6 +123,31 @@ namespace FTM.Tests.Online
         }
 
         [Fact]
+        public void APersonsNoteEditedLocallyGoesOnlineAndAnotherPersonsNoteEditedOnlineComesIntoTheTreeFile()
+        {
+            Linked((root, data, tree) =>
+            {
+                Assert.Equal("Born in Leeds", OnlineTreeStore.GetTree(tree).Persons.Single(p => p.GivenName == "Mary").Note);
+                data.Notes.GetAll().Single(n => n.Text == "Farmer").Text = "Farmer and smith";
+                OnlineTreeStore.ChangeTree(tree, t => t.Persons.Single(p => p.GivenName == "Mary").Note = "Born in York");
+                var rows = new List<string>();
+                var controller = root.Items.FindByType<IncrementalSyncController>().Single();
+                var programDialog = controller.CreateChangeLogDialog;
+                controller.CreateChangeLogDialog = (d, amtName, amt, ftmName, ftm, invitees, sync) => new Shown((Form)programDialog(d, amtName, amt, ftmName, ftm, invitees, sync), rows);
+
+                root.Commands["IncrementalSyncDown"].Execute();
+
+                Assert.Equal("Farmer and smith", OnlineTreeStore.GetTree(tree).Persons.Single(p => p.GivenName == "John").Note);
+                Assert.Equal(new[] { "Born in York", "Farmer and smith" }, data.Notes.GetAll().Select(n => n.Text).OrderBy(t => t));
+                Assert.Equal(new[] { "Changes from the online tree \"Smith\": People 0 1 0", "Changes from the tree file \"Smith\": People 0 1 0" }, rows);
+            }, (db, john, mary, birth) =>
+            {
+                db.DbNoteManager.CreateNote(TableID.PERSON, john.ID, "Farmer");
+                db.DbNoteManager.CreateNote(TableID.PERSON, mary.ID, "Born in Leeds");
+            });
+        }
+
+        [Fact]
         public void APersonAddedOnBothSidesIsPairedAndNotDoubled()
         {
             Linked((root, data, tree) =>

@@ -50,7 +50,7 @@ namespace FTM.Export
             ProcessingTextChanged?.Invoke(this, new ProcessEventArgs(GlobalStrings.PreparingDataToBeUploadedToAncestry));
             (int, int) Owner(object[] row) => (Convert.ToInt32(row[0]), Convert.ToInt32(row[1]));
             var facts = db.Query("SELECT LinkTableID, LinkID, ID, FactTypeID, Text, Date, (SELECT Name FROM Place WHERE ID = Fact.PlaceID), Preferred FROM Fact ORDER BY Preferred DESC, ID").ToLookup(Owner);
-            var notes = db.Query("SELECT LinkTableID, LinkID, Text FROM Note ORDER BY ID").ToLookup(Owner);
+            var notes = db.Query("SELECT LinkTableID, LinkID, Text, ID FROM Note ORDER BY ID").ToLookup(Owner);
             var citations = db.Query("SELECT CitationLink.LinkTableID, CitationLink.LinkID, Citation.ID, Citation.MasterSourceID, Citation.Page FROM CitationLink "
                 + "JOIN Citation ON Citation.ID = CitationLink.CitationID ORDER BY CitationLink.ID").ToLookup(Owner);
             var mediaLinks = db.Query("SELECT LinkTableID, LinkID, MediaFileID FROM MediaLink ORDER BY ID").ToLookup(Owner);
@@ -67,7 +67,7 @@ namespace FTM.Export
             var byId = new Dictionary<int, Person>();
             var usedSources = new HashSet<int>();
             var usedMedia = new HashSet<int>();
-            Note NoteOf(TableID table, int id) => notes[((int)table, id)].Select(n => new Note { Id = id.ToString(), Value = n[2] as string, Operation = OperationType.Add }).FirstOrDefault();
+            Note NoteOf(TableID table, int id) => notes[((int)table, id)].Select(n => new Note { Id = n[3].ToString(), Value = n[2] as string, Operation = OperationType.Add }).FirstOrDefault();
 
             // The facts of a record (of a person, or of a couple for both partners), with their citations and media.
             void AddFacts(Person person, TableID table, int owner)

@@ -234,6 +234,7 @@ namespace FTM.Import
                 }
             }
 
+            AddNote(TableID.PERSON, person.ID, online.Note);
             person.Save();
             OnIndividual();
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using FTM.Data;
 using FTM.Export;
@@ -109,6 +110,8 @@ namespace FTM.UI
             {
                 if (CreateConflictsDialog == null)
                     return false;
+                // The dialog gives a person of a conflict the conflict's note: a note changed on one side only is kept.
+                var notes = ftmChanges.People.Concat(amtChanges.People).Where(p => p.Note != null && !conflicts.People.Any(c => c.Person.Id == p.Id && c.Person.Note != null)).Select(p => Tuple.Create(p, p.Note)).ToList();
                 using (var dialog = CreateConflictsDialog())
                 {
                     dialog.IsSyncConflict = true;
@@ -118,6 +121,7 @@ namespace FTM.UI
                         return false;
                     ftmChanges = dialog.FtmProject(ftmChanges);
                     amtChanges = dialog.AmtProject(amtChanges);
+                    notes.ForEach(n => n.Item1.Note = n.Item2);
                 }
             }
             if (Settings.Default.SyncShowChangeLog && CreateChangeLogDialog != null)

@@ -188,6 +188,7 @@ namespace WebServiceProxies.API3
             }
             online.Facts = person.Events.Select(e => Fact(tree, e, response)).ToList();
             online.MediaGids = person.MediaGids.Select(g => g.Id).ToList();
+            online.Note = person.Note;
             var father = person.Relatives.FirstOrDefault(r => r.T == "F")?.Gid.Id;
             var mother = person.Relatives.FirstOrDefault(r => r.T == "M")?.Gid.Id;
             if (father != null || mother != null)

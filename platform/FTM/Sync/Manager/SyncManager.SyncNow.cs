@@ -93,7 +93,7 @@ namespace FTM.Sync.Manager
                     amtChanges.People.Add(new Person { Id = person.Id, AmtId = gid, Operation = OperationType.Delete });
                     continue;
                 }
-                ComparePerson(person, gid, ToFacts(before, baseTree), ToFacts(now, online), owners, ftmChanges, amtChanges, conflicts);
+                ComparePerson(person, gid, ToFacts(before, baseTree), ToFacts(now, online), before?.Note, now.Note, owners, ftmChanges, amtChanges, conflicts);
             }
             foreach (var person in baseTree.Persons.Where(p => !mappedPeople.Contains(p.Gid) && online.Persons.Any(o => o.Gid == p.Gid)))
             {
@@ -103,7 +103,7 @@ namespace FTM.Sync.Manager
             }
             foreach (var person in online.Persons.Where(p => !mappedPeople.Contains(p.Gid) && GetFtmId("Person", p.Gid) == 0))
             {
-                var added = new Person { AmtId = person.Gid, Sex = ToSex(person.Sex), Operation = OperationType.Add };
+                var added = new Person { AmtId = person.Gid, Sex = ToSex(person.Sex), Note = string.IsNullOrEmpty(person.Note) ? null : new Note { Value = person.Note, Operation = OperationType.Add }, Operation = OperationType.Add };
                 added.Facts.AddRange(ToFacts(person, null).Select(f => Copy(f, OperationType.Add)));
                 amtChanges.People.Add(added);
             }
@@ -197,8 +197,8 @@ namespace FTM.Sync.Manager
             PersonOf(amtChanges, id == 0 ? gid : id.ToString()).Relationships.Add(relationship);
         }
 
-        /// <summary>Compares a linked person's facts (name and sex among them) on the three sides.</summary>
-        private void ComparePerson(Person person, string gid, List<Fact> before, List<Fact> now, ILookup<int, string> owners, Project ftmChanges, Project amtChanges, ConflictCollection conflicts)
+        /// <summary>Compares a linked person's facts (name and sex among them) and note on the three sides.</summary>
+        private void ComparePerson(Person person, string gid, List<Fact> before, List<Fact> now, string noteBefore, string noteNow, ILookup<int, string> owners, Project ftmChanges, Project amtChanges, ConflictCollection conflicts)
         {
             var ftmPerson = new Person { Id = person.Id, ClientId = person.Id, AmtId = gid, Sex = person.Sex, Operation = OperationType.Merge };
             var amtPerson = new Person { Id = person.Id, ClientId = person.Id, AmtId = gid, Sex = ToSex(now.FirstOrDefault(f => f.AmtId == gid + "-sex")?.Value), Operation = OperationType.Merge };
@@ -239,11 +239,20 @@ namespace FTM.Sync.Manager
                 ftmPerson.Facts.Add(Copy(old, OperationType.Delete, old.AmtId, FactComposite.Create(person.Id, GetFtmId("Fact", old.AmtId).ToString())));
             foreach (var current in now.Where(f => !seen.Contains(f.AmtId) && before.All(b => b.AmtId != f.AmtId)))
                 amtPerson.Facts.Add(Copy(current, OperationType.Add, current.AmtId, null));
-            if (ftmPerson.Facts.Count > 0)
+            // The note: the conflict's note (its resolution set, not None) has the desktop note's ID and the online text.
+            string mine = person.Note?.Value ?? "", was = noteBefore ?? "", theirs = noteNow ?? "";
+            Note Changed(string text, ConflictResolutionType resolution = ConflictResolutionType.None) => new Note { Id = person.Note?.Id, AmtId = gid, Value = text, Operation = OperationType.Merge, ConflictResolution = resolution };
+            if (mine != was && !(theirs != was && mine == theirs))
+                ftmPerson.Note = Changed(mine);
+            if (theirs != was && !(mine != was && mine == theirs))
+                amtPerson.Note = Changed(theirs);
+            if (mine != was && theirs != was && mine != theirs)
+                personConflict.Person.Note = Changed(theirs, ConflictResolutionType.UseLeft);
+            if (ftmPerson.Facts.Count > 0 || ftmPerson.Note != null)
                 ftmChanges.People.Add(ftmPerson);
-            if (amtPerson.Facts.Count > 0)
+            if (amtPerson.Facts.Count > 0 || amtPerson.Note != null)
                 amtChanges.People.Add(amtPerson);
-            if (personConflict.Facts.Count > 0)
+            if (personConflict.Facts.Count > 0 || personConflict.Person.Note != null)
                 conflicts.People.Add(personConflict);
         }
 
@@ -495,7 +504,7 @@ namespace FTM.Sync.Manager
 
         private static Person Copy(Person person, OperationType operation, IEnumerable<Fact> facts)
         {
-            var copy = new Person { Id = person.Id, ClientId = person.ClientId, Sex = person.Sex, Operation = operation };
+            var copy = new Person { Id = person.Id, ClientId = person.ClientId, Sex = person.Sex, Note = person.Note, Operation = operation };
             copy.Facts.AddRange(facts);
             return copy;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using FTM.Data.NextDB.SQLite;
@@ -220,6 +221,9 @@ namespace FTM.Sync.Manager
             foreach (var person in changes.People.Where(p => p.Operation != OperationType.Delete))
             {
                 var online = tree.Persons.FirstOrDefault(p => p.Gid == Gid("Person", person.Id));
+                // Keep desktop (ResolveMatchFtm) on a note conflict sends the desktop note as it is.
+                if (online != null && person.Note != null && Wins(person.Note, false))
+                    online.Note = person.Note.ConflictResolution == ConflictResolutionType.ResolveMatchFtm ? LocalNote(person.Note.Id) : person.Note.Value;
                 foreach (var link in person.Artifacts.Where(a => online != null && a.PersonReferences.Count > 0))
                 {
                     string gid = link.AmtId ?? Gid("Media", link.Id);
@@ -294,6 +298,8 @@ namespace FTM.Sync.Manager
             foreach (var person in changes.People.Where(p => p.Operation != OperationType.Delete))
             {
                 int id = Id("Person", person.Id ?? person.AmtId);
+                if (id != 0 && person.Note != null && Wins(person.Note, true))
+                    SetNote(TableID.PERSON, id, person.Note.Value);
                 foreach (var link in person.Artifacts.Where(a => id != 0 && a.PersonReferences.Count > 0 && Id("Media", a.Id ?? a.AmtId) != 0))
                 {
                     var rows = db.Query("SELECT ID FROM MediaLink WHERE MediaFileID = @p0 AND LinkTableID = @p1 AND LinkID = @p2", Id("Media", link.Id ?? link.AmtId), TableID.PERSON, id);
@@ -304,6 +310,17 @@ namespace FTM.Sync.Manager
                 }
             }
             return media;
+        }
+
+        /// <summary>The text of the tree file's note of that ID (none: null).</summary>
+        private string LocalNote(string id)
+        {
+            lock (_database.SyncRoot)
+            using (var command = new SQLiteCommand("SELECT Text FROM Note WHERE ID = @p0", _database.Connection))
+            {
+                command.Parameters.AddWithValue("@p0", LocalId(id));
+                return command.ExecuteScalar() as string;
+            }
         }
 
         private static Note ToNote(string text) => string.IsNullOrEmpty(text) ? null : new Note { Value = text };

@@ -32,6 +32,7 @@ namespace Sync.ATM3.JSON
         public string Surname { get; set; }
         /// <summary>"M", "F" or "U".</summary>
         public string Sex { get; set; }
+        public string Note { get; set; }
         public List<OnlineFact> Facts { get; set; } = new List<OnlineFact>();
         public List<string> MediaGids { get; set; } = new List<string>();
     }

@@ -101,9 +101,10 @@ namespace Sync.ATM3.Model
         public Gid RootPersonGid { get; set; }
     }
 
-    /// <summary>A person: names (G given, S surname), genders, events (facts), relatives and media.</summary>
+    /// <summary>A person: names (G given, S surname), genders, events (facts), relatives, media and note.</summary>
     public class TreePerson : EntityBase
     {
+        public string Note { get; set; }
         public List<PersonNameItem> Names { get; set; } = new List<PersonNameItem>();
         public List<GenderItem> Genders { get; set; } = new List<GenderItem>();
         public List<EventItem> Events { get; set; } = new List<EventItem>();

@@ -223,7 +223,7 @@ namespace FTM.Sync.Shared.API3
                 var person = people[i];
                 if (!MapGid.TryGetValue(TempPerson(person.Id), out var gid) || failedPersons?.Contains(gid) == true)
                     continue;
-                var item = new TreePerson { Gid = gid, Us = EntityBase.UsEnum.Replace };
+                var item = new TreePerson { Gid = gid, Us = EntityBase.UsEnum.Replace, Note = person.Note?.Value };
                 foreach (var fact in person.Facts)
                 {
                     if (fact.Token == FactTokenName.Name)
