@@ -92,8 +92,7 @@ namespace FTM.Export
                     }
                     else if (GedcomExportProvider.Tags.TryGetValue(type, out var tag))
                     {
-                        fact.Token = type == FactTypeID.Birth ? FactTokenName.LockBirthDate : type == FactTypeID.Death ? FactTokenName.LockDeathDate
-                            : type == FactTypeID.Marriage ? FactTokenName.LockMarriageDate : FactTokenName.OTHER;
+                        fact.Token = SyncTransforms.Default.GetFactTokenName(type);
                         fact.Type = tag;
                         fact.Value = row[4] as string;
                         fact.Date = row[5] == null ? null : new Date { Value = row[5] as string };

@@ -82,23 +82,6 @@ namespace FTM.Import
             return true;
         }
 
-        /// <summary>Imports each record; false when the import is cancelled.</summary>
-        private bool Each<T>(IEnumerable<T> records, Action<T> import, CancellationToken cancellationToken)
-        {
-            foreach (var record in records)
-            {
-                if (IsCancelling || cancellationToken.IsCancellationRequested)
-                {
-                    return false;
-                }
-
-                import(record);
-                OnRecordProcessed();
-            }
-
-            return true;
-        }
-
         private void ImportPerson(ProjectPerson online)
         {
             var person = Db.DbPersonManager.CreatePerson(0, Guid.Empty);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -254,6 +255,23 @@ namespace FTM.Import
         {
             NumItems++;
             IncrementRecordsProcessed?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Imports each record; false when the import is cancelled.</summary>
+        protected bool Each<T>(IEnumerable<T> records, Action<T> import, CancellationToken cancellationToken)
+        {
+            foreach (var record in records)
+            {
+                if (IsCancelling || cancellationToken.IsCancellationRequested)
+                {
+                    return false;
+                }
+
+                import(record);
+                OnRecordProcessed();
+            }
+
+            return true;
         }
 
         protected void OnError(string message)

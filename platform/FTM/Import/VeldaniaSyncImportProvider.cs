@@ -150,23 +150,6 @@ namespace FTM.Import
             return kinds.SelectMany(k => k.Ids.Select(id => Tuple.Create(k.Kind, id.Value, id.Key))).ToList();
         }
 
-        /// <summary>Imports each record; false when the import is cancelled.</summary>
-        private bool Each<T>(IEnumerable<T> records, Action<T> import, CancellationToken cancellationToken)
-        {
-            foreach (var record in records)
-            {
-                if (IsCancelling || cancellationToken.IsCancellationRequested)
-                {
-                    return false;
-                }
-
-                import(record);
-                OnRecordProcessed();
-            }
-
-            return true;
-        }
-
         private int ImportRepository(OnlineRepository repository)
         {
             int id = Db.DbSourceManager.CreateRepository(repository.Name ?? repository.Gid);
