@@ -190,6 +190,24 @@ namespace FTM.Tests.Online
             });
         }
 
+        [Fact]
+        public void AMediaFileAddedOnlineWithNoPersonStaysOnlineAfterTheNextSync()
+        {
+            Linked((root, data, tree) =>
+            {
+                OnlineTreeStore.ChangeTree(tree, t => { t.Media.Add(new OnlineMedia { Gid = "M99", Title = "Letter", FileName = "letter.jpg" }); return t; });
+                var controller = root.Items.FindByType<IncrementalSyncController>().Single();
+                var programDialog = controller.CreateChangeLogDialog;
+                controller.CreateChangeLogDialog = (d, amtName, amt, ftmName, ftm, invitees, sync) => new Shown((Form)programDialog(d, amtName, amt, ftmName, ftm, invitees, sync), new List<string>());
+
+                root.Commands["IncrementalSyncDown"].Execute();
+                root.Commands["IncrementalSyncDown"].Execute();
+
+                Assert.Single(data.Media.GetAll());
+                Assert.Single(OnlineTreeStore.GetTree(tree).Media, m => m.Title == "Letter");
+            });
+        }
+
         /// <summary>The program's conflicts dialog shown (not modally): its rows are read, then "keep desktop" is chosen and Continue clicked.</summary>
         private class KeepDesktop : IConflictsDialog
         {

@@ -212,7 +212,7 @@ namespace FTM.Export
             var usedRepositories = new HashSet<string>(project.Sources.Select(s => s.RepositoryId));
             project.Repositories.AddRange(db.Query("SELECT ID, Name FROM Repository ORDER BY ID").Where(row => !IncludeOnlySelectedItems || usedRepositories.Contains(row[0].ToString()))
                 .Select(row => new Repository { Id = row[0].ToString(), Name = row[1] as string, Address = NoteOf(TableID.REPOSITORY, Convert.ToInt32(row[0]))?.Value, Operation = OperationType.Add }));
-            foreach (var row in db.Query("SELECT ID, FileName, Caption FROM MediaFile ORDER BY ID").Where(row => IncludeMedia && usedMedia.Contains(Convert.ToInt32(row[0]))))
+            foreach (var row in db.Query("SELECT ID, FileName, Caption FROM MediaFile ORDER BY ID").Where(row => IncludeMedia && (!IncludeOnlySelectedItems || usedMedia.Contains(Convert.ToInt32(row[0])))))
             {
                 var path = string.IsNullOrEmpty(row[1] as string) ? null : Path.GetFullPath(Path.Combine(Data.MediaDirectory, (string)row[1]));
                 project.Artifacts.Add(new Artifact { Id = row[0].ToString(), Name = row[2] as string ?? Path.GetFileName(path), Location = path, IsTreeOwned = true, Operation = OperationType.Add });
