@@ -12,6 +12,7 @@ using FTM.Shared;
 using FTM.Shared.Services;
 using FTM.Sync.Data;
 using FTM.Sync.Shared;
+using FTM.Tests.Online;
 using FTM.UI;
 using FTM.UI.PlanModule.SpecificSyncEntities;
 using FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.ProblematicMedia.Models;
@@ -25,29 +26,8 @@ using Sex = MyFamily.Shared.Interfaces.Sex;
 namespace FTM.Tests.Current
 {
     /// <summary>The open tree's link with its online tree: the media its upload missed, and unlinking it.</summary>
-    public class SharingLinkTests : IDisposable
+    public class SharingLinkTests : OnlineStoreFolder
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "ftm-tests-" + Guid.NewGuid().ToString("N"));
-
-        public SharingLinkTests()
-        {
-            Directory.CreateDirectory(_folder);
-            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", Path.Combine(_folder, "store"));
-            Environment.SetEnvironmentVariable("FTM_ONLINE_USER", "tester");
-            FTMSecurity.Login(true);
-        }
-
-        public void Dispose()
-        {
-            var projects = new SyncProjects();
-            foreach (var tree in projects.GetAllProjects().Select(p => p.Value).Where(p => p.FtmFilePath != null && p.FtmFilePath.StartsWith(_folder)))
-                projects.RemoveProject(tree);
-            projects.SaveChanges();
-            FTMSecurity.Logout();
-            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", null);
-            Directory.Delete(_folder, true);
-        }
-
         [Fact]
         public void AMediaFileThatFailedToUploadIsListedAndARetryAfterItIsBackUploadsIt()
         {

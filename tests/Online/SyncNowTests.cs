@@ -25,29 +25,8 @@ using TableID = FTM.Data.NextDB.NextDbUtil.TableID;
 
 namespace FTM.Tests.Online
 {
-    public class SyncNowTests : IDisposable
+    public class SyncNowTests : OnlineStoreFolder
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "ftm-tests-" + Guid.NewGuid().ToString("N"));
-
-        public SyncNowTests()
-        {
-            Directory.CreateDirectory(_folder);
-            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", Path.Combine(_folder, "store"));
-            Environment.SetEnvironmentVariable("FTM_ONLINE_USER", "tester");
-            FTMSecurity.Login(true);
-        }
-
-        public void Dispose()
-        {
-            var projects = new SyncProjects();
-            foreach (var tree in projects.GetAllProjects().Select(p => p.Value).Where(p => p.FtmFilePath != null && p.FtmFilePath.StartsWith(_folder)))
-                projects.RemoveProject(tree);
-            projects.SaveChanges();
-            FTMSecurity.Logout();
-            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", null);
-            Directory.Delete(_folder, true);
-        }
-
         [Fact]
         public void SyncNowCarriesALocalEditAndAnOnlineEditOfOtherPeopleAcrossAndTheChangeLogCountsThem()
         {

@@ -23,31 +23,8 @@ using Xunit;
 
 namespace FTM.Tests.Online
 {
-    public class UploadTests : IDisposable
+    public class UploadTests : OnlineStoreFolder
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "ftm-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly string _store;
-
-        public UploadTests()
-        {
-            Directory.CreateDirectory(_folder);
-            _store = Path.Combine(_folder, "store");
-            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", _store);
-            Environment.SetEnvironmentVariable("FTM_ONLINE_USER", "tester");
-            FTMSecurity.Login(true);
-        }
-
-        public void Dispose()
-        {
-            var projects = new SyncProjects();
-            foreach (var tree in projects.GetAllProjects().Select(p => p.Value).Where(p => p.FtmFilePath != null && p.FtmFilePath.StartsWith(_folder)))
-                projects.RemoveProject(tree);
-            projects.SaveChanges();
-            FTMSecurity.Logout();
-            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", null);
-            Directory.Delete(_folder, true);
-        }
-
         [Fact]
         public void AnUploadedTreeBecomesAnOnlineTreeWithTheSamePeopleAndFamiliesAndTheFileIsLinked()
         {
