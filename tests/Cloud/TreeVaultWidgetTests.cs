@@ -20,26 +20,8 @@ using Xunit;
 
 namespace FTM.Tests.Cloud
 {
-    public class TreeVaultWidgetTests : IDisposable
+    public class TreeVaultWidgetTests : CloudStoreFolder
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "ftm-tests-" + Guid.NewGuid().ToString("N"));
-
-        public TreeVaultWidgetTests()
-        {
-            Directory.CreateDirectory(_folder);
-            Environment.SetEnvironmentVariable("FTM_CLOUD_STORE", Path.Combine(_folder, "store"));
-            Environment.SetEnvironmentVariable("FTM_CLOUD_USER", "tester");
-            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", Path.Combine(_folder, "online"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("FTM_CLOUD_STORE", null);
-            Environment.SetEnvironmentVariable("FTM_CLOUD_USER", null);
-            Environment.SetEnvironmentVariable("FTM_ONLINE_STORE", null);
-            Directory.Delete(_folder, true);
-        }
-
         [Fact]
         public void ANewerVersionInTheStoreDownloadedThroughTheEntityReplacesTheTreesPeople()
         {
