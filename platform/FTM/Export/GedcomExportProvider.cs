@@ -42,7 +42,7 @@ namespace FTM.Export
     {
         Standard,
 
-        /// <summary>Family Tree Maker 15 and 16, which read media records in the GEDCOM 5.5 form.</summary>
+        /// <summary>FTM 15 and 16, which read media records in the GEDCOM 5.5 form.</summary>
         Ftm15
     }
 
@@ -311,7 +311,7 @@ namespace FTM.Export
             _lines.Clear();
             Line(0, "HEAD");
             Line(1, "SOUR", "FTM");
-            Line(2, "NAME", "Family Tree Maker");
+            Line(2, "NAME", "FTM");
             Line(1, "DEST", GedcomDest == GedcomDest.File && GedcomTarget == GedcomTarget.Standard ? null : OldMedia ? "FTW" : "FTM");
             Line(1, "DATE", now.ToString("d MMM yyyy", CultureInfo.InvariantCulture).ToUpperInvariant());
             Line(2, "TIME", now.ToString("HH:mm:ss", CultureInfo.InvariantCulture));

@@ -21,9 +21,9 @@ namespace FTM.Import
 
         public static string OutOfMemoryMessage => "There is not enough memory to import this file. Close other programs and try again, or press Ctrl+Shift+I in the tree name box to import with less memory.";
         public static string ImportFailedUnknownErrorWarning => "The file could not be imported. It may be damaged or not of the format its name says.";
-        public static string ImportFTWFailedUnknownErrorWarning => "The Family Tree Maker file could not be imported. It may be damaged or of a version that cannot be imported.";
+        public static string ImportFTWFailedUnknownErrorWarning => "The FTM file could not be imported. It may be damaged or of a version that cannot be imported.";
         public static string UnsupportedFileFormat => "The format of \"{0}\" is not supported; only GEDCOM files can be imported.";
-        public static string ImportBooksNotAFtwFile => "Choose a Family Tree Maker file (.ftw or .fbk) to import books from.";
+        public static string ImportBooksNotAFtwFile => "Choose an FTM file (.ftw or .fbk) to import books from.";
         public static string ImportBooksSuccessFormat => "{0} books with {1} items were imported.";
 
         public static string ImportSummaryTitle => "Import Summary";

@@ -34,7 +34,7 @@ namespace FTM.Import
         }
     }
 
-    /// <summary>A Family Tree Maker for Windows family file (.ftw, .fbk).</summary>
+    /// <summary>An FTM for Windows family file (.ftw, .fbk).</summary>
     public class FTWImportProvider : UnsupportedFormatImportProvider
     {
         public FTWImportProvider(string fileToImport)
@@ -44,7 +44,7 @@ namespace FTM.Import
         }
     }
 
-    /// <summary>The books of a Family Tree Maker for Windows family file, added to the open tree.</summary>
+    /// <summary>The books of an FTM for Windows family file, added to the open tree.</summary>
     public class FTWImportBooksProvider : UnsupportedFormatImportProvider
     {
         public FTWImportBooksProvider(string fileToImport, DataManager dataManager)

@@ -120,7 +120,7 @@ namespace FTM.Shared
         public static string DeleteTaskCompletedTitle => "Delete Completed Tasks";
         public static string DeleteTaskCompletedConfirmation => "Are you sure you want to delete all completed tasks?";
 
-        public static string ProductName => "Family Tree Maker";
+        public static string ProductName => "FTM";
         public static string ErrorCaption => "Error";
         public static string PleaseWait => "Please wait...";
         public static string File => "File:";
@@ -161,7 +161,7 @@ namespace FTM.Shared
 
         public static string ProgressDialogCancel => "Cancel";
         public static string ProgressDialogPercentComplete => "{0}% complete";
-        public static string CannotOpenOldFtmFiles => "This tree was made by an older version of Family Tree Maker, which this version cannot import.";
+        public static string CannotOpenOldFtmFiles => "This tree was made by an older version of FTM, which this version cannot import.";
         public static string FileExtensionNotSupportedForImportFormat => "Files of type \"{0}\" cannot be imported. Choose a GEDCOM file (.ged).";
         public static string ErrorImportingFTW4OrOlder => "The format or version of this file cannot be imported. Save it as GEDCOM (.ged) in the program that made it, and import that file.";
         public static string LowMemoryImport => "The next import will build the tree directly in its file. This uses less memory but takes longer.";
@@ -175,24 +175,24 @@ namespace FTM.Shared
         public static string PlanTreeExistsCaption => "Tree Exists";
         public static string PlanTreeExistsWarningFormat => "A tree named \"{0}\" already exists in this folder. Do you want to replace it?";
 
-        public static string ExportOptionFamilyTreeMaker2019 => "Family Tree Maker 2019 (.ftmb)";
-        public static string ExportOptionFamilyTreeMaker2019_v24_0 => "Family Tree Maker 2019 version 24.0 (.ftmb)";
-        public static string ExportOptionFamilyTreeMaker2017 => "Family Tree Maker 2017 (.ftmb)";
-        public static string ExportOptionFamilyTreeMaker2017_23 => "Family Tree Maker 2017 version 23 (.ftmb)";
-        public static string ExportOptionFamilyTreeMaker2014_1 => "Family Tree Maker 2014.1 (.ftmb)";
-        public static string ExportOptionFamilyTreeMaker2014 => "Family Tree Maker 2014 (.ftmb)";
-        public static string ExportOptionFamilyTreeMaker2012 => "Family Tree Maker 2012 (.ftmb)";
-        public static string ExportOptionFamilyTreeMaker2011 => "Family Tree Maker 2011 (.ftmb)";
-        public static string ExportOptionFamilyTreeMaker2010 => "Family Tree Maker 2010 (.ftmb)";
-        public static string ExportOptionFamilyTreeMaker2008_2009 => "Family Tree Maker 2008/2009 (.ftmb)";
+        public static string ExportOptionFamilyTreeMaker2019 => "FTM 2019 (.ftmb)";
+        public static string ExportOptionFamilyTreeMaker2019_v24_0 => "FTM 2019 version 24.0 (.ftmb)";
+        public static string ExportOptionFamilyTreeMaker2017 => "FTM 2017 (.ftmb)";
+        public static string ExportOptionFamilyTreeMaker2017_23 => "FTM 2017 version 23 (.ftmb)";
+        public static string ExportOptionFamilyTreeMaker2014_1 => "FTM 2014.1 (.ftmb)";
+        public static string ExportOptionFamilyTreeMaker2014 => "FTM 2014 (.ftmb)";
+        public static string ExportOptionFamilyTreeMaker2012 => "FTM 2012 (.ftmb)";
+        public static string ExportOptionFamilyTreeMaker2011 => "FTM 2011 (.ftmb)";
+        public static string ExportOptionFamilyTreeMaker2010 => "FTM 2010 (.ftmb)";
+        public static string ExportOptionFamilyTreeMaker2008_2009 => "FTM 2008/2009 (.ftmb)";
         public static string GEDCOM => "GEDCOM 5.5.1 (.ged)";
         public static string GedcomOther => "Other (standard GEDCOM 5.5.1)";
-        public static string GedcomFTM16 => "Family Tree Maker 16 (.ged)";
-        public static string GedcomFTM2008 => "Family Tree Maker 2008";
-        public static string GedcomFTM2009 => "Family Tree Maker 2009";
-        public static string GedcomFTM2010 => "Family Tree Maker 2010";
-        public static string GedcomFTM2011 => "Family Tree Maker 2011";
-        public static string GedcomFTM2012 => "Family Tree Maker 2012";
+        public static string GedcomFTM16 => "FTM 16 (.ged)";
+        public static string GedcomFTM2008 => "FTM 2008";
+        public static string GedcomFTM2009 => "FTM 2009";
+        public static string GedcomFTM2010 => "FTM 2010";
+        public static string GedcomFTM2011 => "FTM 2011";
+        public static string GedcomFTM2012 => "FTM 2012";
         public static string ExportStatusTitle => "Export";
         public static string ExportSuccessMessage => "The export is complete.";
         public static string NotEnoughSpace => "The export file could not be written. There may not be enough space on the drive, or the folder may be read-only.";
@@ -202,7 +202,7 @@ namespace FTM.Shared
         public static string Error => "Error";
 
         public static string GettingStartedNewTree => "Start your tree with yourself and your parents. You can add more people later.";
-        public static string GettingStartedImportTree => "Start a new tree from a file made by Family Tree Maker or another family history program.";
+        public static string GettingStartedImportTree => "Start a new tree from a file made by FTM or another family history program.";
         public static string GettingStartedDownloadTree => "Start a new tree from one of your online trees.";
         public static string Lets_Start_Download_From_FamilySearch => "Start a new tree from the FamilySearch Family Tree.";
         public static string Lets_Start_Download_From_TreeVault => "Start from a tree you backed up to the cloud.";
@@ -340,7 +340,7 @@ namespace FTM.Shared
         public static string NoResultsFound => "No results found";
         public static string IncorrectPersonIDCaption => "Incorrect Person ID";
         public static string CannotCreateTreeInFolderDesc => "A tree cannot be created in the folder {0}. Choose another folder or name.";
-        public static string SaveFileDialogImportExportTree => "Family Tree Maker trees (*.ftm)|*.ftm";
+        public static string SaveFileDialogImportExportTree => "FTM trees (*.ftm)|*.ftm";
         public static string FTMProjectExtension => ".ftm";
 
         // The tree dashboard (the window that lists trees from every source).
@@ -372,7 +372,7 @@ namespace FTM.Shared
         public static string FTMTreesNotLinkedToAncestryTree => "No tree file on this computer is linked to this online tree.";
         public static string YouDoNotHaveRightsDirectory => "You do not have permission to use this folder. Choose another folder.";
         public static string TreeFilters_All => "All trees";
-        public static string TreeFilters_Ftm => "Family Tree Maker trees";
+        public static string TreeFilters_Ftm => "FTM trees";
         public static string TreeFilters_Gedcom => "GEDCOM files";
         public static string TreeFilters_AncestryLinked => "Synced with online trees";
         public static string TreeFilters_TreeVaultLinked => "Backed up to the cloud";
