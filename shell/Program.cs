@@ -45,11 +45,30 @@ namespace FTM
 
                 root.Items.AddNew<LoginStatePublisher>();
                 root.Items.AddNew<FTM.WNotifier.WeatherNotifier>();
-                root.Items.AddNew<FTM.UI.PlanModule.PlanModuleInit>().Load();
+                CreateModuleWorkItem(root).Items.AddNew<FTM.UI.PlanModule.PlanModuleInit>().Load();
                 AddMenu(form, root);
                 Application.Run(form);
-                root.Terminate();
+                Exit(root);
             }
+        }
+
+        /// <summary>
+        /// The module's own WorkItem under the root, active, as the framework's module loading gives each
+        /// module: its panels find what the start shares through their WorkItem's Parent.
+        /// </summary>
+        public static WorkItem CreateModuleWorkItem(WorkItem root)
+        {
+            WorkItem module = root.WorkItems.AddNew<WorkItem>("PlanModule");
+            module.Activate();
+            return module;
+        }
+
+        /// <summary>The start's exit path, when the main window has closed: the open tree is closed and the settings saved.</summary>
+        public static void Exit(WorkItem root)
+        {
+            root.Commands["CloseFtmDatabase"].Execute();
+            Settings.Default.TrySave();
+            root.Terminate();
         }
 
         /// <summary>Builds the root WorkItem around the main form, as the program and the tests run it.</summary>
@@ -121,12 +140,33 @@ namespace FTM
             };
             foreach (var (text, command) in commands)
             {
-                file.DropDownItems.Add(text, null, (sender, e) => root.Commands[command].Execute());
+                ToolStripItem item = file.DropDownItems.Add(text, null, (sender, e) => Run(root, command));
+                if (command == "ImportBooks")
+                {
+                    // Books are imported into the open tree.
+                    file.DropDownOpening += (sender, e) => item.Enabled = root.Services.Get<MyFamily.Shared.Interfaces.IDataService>() != null;
+                }
             }
 
             menu.Items.Add(file);
             form.Controls.Add(menu);
             form.MainMenuStrip = menu;
+        }
+
+        /// <summary>Runs the menu's command; a restore first asks for the backup, as the panels' open dialogs do.</summary>
+        private static void Run(WorkItem root, string command)
+        {
+            if (command == "RestoreFtmDatabase")
+            {
+                using (var dialog = new OpenFileDialog { Title = GlobalStrings.RestoreDialogTitle, Filter = GlobalStrings.PlanOpenDialogFileFilter, FilterIndex = 3, InitialDirectory = Settings.Default.ProjectFolder })
+                {
+                    if (dialog.ShowDialog() != DialogResult.OK)
+                        return;
+                    root.State["RestoreFileName"] = dialog.FileName;
+                }
+            }
+
+            root.Commands[command].Execute();
         }
     }
 }

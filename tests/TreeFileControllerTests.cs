@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using FTM.Data.NextDB;
 using FTM.Shared;
 using Microsoft.Practices.CompositeUI;
@@ -58,6 +60,29 @@ namespace FTM.Tests
                 Assert.Null(root.Services.Get<IDataService>());
                 Assert.Equal(true, root.State["CommandExecutionResult"]);
                 root.Terminate();
+            }
+        }
+
+        [Fact]
+        public void AFileThatIsNotATreeIsRefusedAndTheOpenTreeStaysOpen()
+        {
+            string file = Path.Combine(_folder, "Smith.ftm");
+            string notes = Path.Combine(_folder, "Notes.ftm");
+            Assert.True(DbProviderFactory.Default.CreateStorageProvider(file).Create());
+            File.WriteAllText(notes, "Notes, not a tree");
+
+            using (MainForm form = new MainForm())
+            using (var timer = new Timer { Interval = 50 })
+            {
+                WorkItem root = Program.CreateRootWorkItem(form);
+                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
+                timer.Tick += (sender, e) => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList().ForEach(f => f.Close());
+                timer.Start();
+
+                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(notes, false)), root);
+
+                Assert.Equal(file, root.Services.Get<IDataService>().FileName);
+                Program.Exit(root);
             }
         }
     }

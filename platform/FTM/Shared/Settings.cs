@@ -11,14 +11,16 @@ namespace FTM.Shared
         public static Settings Default { get; } = (Settings)Synchronized(new Settings());
 
         /// <summary>
-        /// Saves the settings. Each one is read first: Mono writes a setting never read in this run
-        /// as empty, losing its default.
+        /// Saves the settings. Each one is set to its value first: Mono writes a setting not set in
+        /// this run as empty, losing its default.
         /// </summary>
         public override void Save()
         {
             foreach (SettingsProperty property in Properties)
             {
                 _ = this[property.Name];
+                SettingsPropertyValue value = PropertyValues[property.Name];
+                value.PropertyValue = value.PropertyValue;
             }
 
             base.Save();

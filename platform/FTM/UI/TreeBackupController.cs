@@ -46,6 +46,7 @@ namespace FTM.UI
         public void OnRestoreFtmDatabase(object sender, EventArgs e)
         {
             string backupFile = (string)WorkItem.RootWorkItem.State["RestoreFileName"];
+            WorkItem.RootWorkItem.State["RestoreFileName"] = null;
             BackupIniProperties ini = ReadBackup(backupFile);
             if (ini == null)
                 return;

@@ -53,14 +53,14 @@ namespace FTM.UI
                 return;
             }
 
-            CloseTree();
-
             IFtmFileDatabase storage = DbProviderFactory.Default.CreateStorageProvider(fileName);
             if (!storage.Open(false))
             {
                 MessageBox.Show($"\"{fileName}\" is not a family tree file, or it could not be opened.", "Open tree");
                 return;
             }
+
+            CloseTree();
 
             _dataManager = new DataManager(DbProviderFactory.Default.CreateDataProvider(storage, true));
             WorkItem.RootWorkItem.Services.Add<IDataService>(_dataManager);
