@@ -620,9 +620,8 @@ namespace FTM.UI.PlanModule
 			catch (ImportException e)
 			{
 				rslt = false;
-				if (e.Type == ImportExceptionType.UnsupportedVersion)
-					MessageBox.Show(GlobalStrings.ErrorImportingFTW4OrOlder, ImportStrings.ImportErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
-				else
+				// A refused format (UnsupportedVersion) has its CriticalError, which DoImport tells through ImportFailed.
+				if (e.Type != ImportExceptionType.UnsupportedVersion)
 				{
 					// FTW imports always show their failure message, even after a cancel, unlike
 					// the other providers.

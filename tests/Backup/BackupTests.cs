@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using FTM.Data;
 using FTM.Data.DB;
 using FTM.Data.NextDB;
+using FTM.Export;
 using FTM.Shared;
 using FTM.UI;
 using FTM.UI.PlanModule;
@@ -67,6 +68,30 @@ namespace FTM.Tests.Backup
                 Assert.Equal(new[] { "photo.jpg", "scan.png" }, data.Media.GetAll().Select(m => m.Filename));
                 Assert.True(File.Exists(Path.Combine(_folder, "Restored", "Jones Media", "scan.png")));
                 Assert.Equal(0, Scalar(data, "SELECT count(*) FROM sqlite_master WHERE name = 'Sync_State'"));
+                root.Terminate();
+            }
+        }
+
+        [Fact]
+        public void AnExportedPackageRestoresAsABackupDoes()
+        {
+            string tree = MakeTree(3, out _);
+            string package = Path.Combine(_folder, "Backups", "Smith.ftmb");
+            using (var form = new MainForm())
+            {
+                WorkItem root = Open(form, tree);
+                // As ExportDialog.RunExport drives it for a tree package with media.
+                var exporter = new FTMExportProvider { FileExt = "ftmb", ZipPassword = string.Empty };
+                Assert.True(exporter.InitExport((DataManager)root.Services.Get<IDataService>(), package, true));
+                Assert.True(exporter.RunExport());
+
+                string restored = Path.Combine(_folder, "Restored", "Jones.ftm");
+                var restorer = root.Items.FindByType<TreeBackupController<BackupFileController>>().Single();
+                Assert.Empty(Answering(() => Assert.True(restorer.Restore(package, restored)), null));
+                var data = (DataManager)root.Services.Get<IDataService>();
+                Assert.Equal(new[] { "Person 0", "Person 1", "Person 2" }, data.People.GetAll().Select(p => p.ToString()).OrderBy(n => n));
+                Assert.Equal(new[] { "photo.jpg", "scan.png" }, data.Media.GetAll().Select(m => m.Filename));
+                Assert.True(File.Exists(Path.Combine(_folder, "Restored", "Jones Media", "scan.png")));
                 root.Terminate();
             }
         }
@@ -161,7 +186,7 @@ namespace FTM.Tests.Backup
 
         // Runs the action while a timer answers the windows it shows: message boxes are closed (their
         // captions are returned), a CompactFileView is handed to answer.
-        private static List<string> Answering(Action action, Action<Form> answer)
+        internal static List<string> Answering(Action action, Action<Form> answer)
         {
             var captions = new List<string>();
             using (var timer = new Timer { Interval = 50 })

@@ -11,6 +11,7 @@ using FTM.Data.NextDB;
 using FTM.Export;
 using FTM.Import;
 using FTM.Shared;
+using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Practices.CompositeUI;
 using MyFamily.Shared.Interfaces;
 using Xunit;
@@ -71,6 +72,42 @@ namespace FTM.Tests.Export
             db.Close();
 
             Assert.Equal(Describe(tree), Describe(imported));
+        }
+
+        [Fact]
+        public void APrivatizedPackageHoldsNoFactOrNoteOfALivingCouple()
+        {
+            string tree = MakeTree();
+            string package = Path.Combine(_folder, "Smith_private.ftmb");
+            using (var form = new MainForm())
+            {
+                WorkItem root = Program.CreateRootWorkItem(form);
+                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(tree, false)), root);
+                var data = (DataManager)root.Services.Get<IDataService>();
+                IFtmDatabaseNext db = data.NextDB;
+                IDbRelationship couple = db.DbRelationshipManager.CreateRelationship(Person(db, "Bob /Brown/", Sex.Male, (FactTypeID.Birth, "1960", null, null)), Person(db, "Eve /Green/", Sex.Female));
+                IDbFact marriage = db.DbFactManager.CreateFact(couple, FactTypeID.Marriage);
+                marriage.Date = "1985";
+                db.DbFactManager.SaveObject(marriage);
+                db.DbNoteManager.CreateNote(TableID.FACT, marriage.ID, "Married at the town hall.");
+                db.DbNoteManager.CreateNote(TableID.RELATIONSHIP, couple.ID, "Met at school.");
+
+                // As ExportDialog.RunExport drives it for a tree package with "Privatize living people" checked.
+                var exporter = new FTMExportProvider { FileExt = "ftmb", ZipPassword = string.Empty, IncludeLivingPeople = false };
+                Assert.True(exporter.InitExport(data, package, true));
+                Assert.True(exporter.RunExport());
+                root.Commands["CloseFtmDatabase"].Execute();
+                root.Terminate();
+            }
+
+            new FastZip().ExtractZip(package, Path.Combine(_folder, "package"), null);
+            using (SQLiteConnection connection = ConnectionGenerator.Generate(Path.Combine(_folder, "package", "Smith_private.ftm")))
+            using (var command = new SQLiteCommand("SELECT (SELECT group_concat(Date) FROM Fact WHERE LinkTableID = 3), (SELECT count(*) FROM Note WHERE LinkTableID <> 1)", connection))
+            using (SQLiteDataReader reader = command.ExecuteReader())
+            {
+                Assert.True(reader.Read());
+                Assert.Equal(new object[] { "6 JUN 1929", 0L }, new[] { reader.GetValue(0), reader.GetValue(1) });
+            }
         }
 
         /// <summary>John and José Smith, with a son and a daughter: events with dates, places and texts, a citation and a note.</summary>

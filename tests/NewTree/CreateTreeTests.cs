@@ -81,7 +81,8 @@ namespace FTM.Tests.NewTree
 
         private static T Find<T>(Control panel, string name) where T : Control => (T)panel.Controls.Find(name, true)[0];
 
-        private sealed class NewTreeView : IPlanNewProjectPanel
+        /// <summary>The new tree view the presenter is given: a control, which the import's dialog takes its owner from.</summary>
+        internal sealed class NewTreeView : UserControl, IPlanNewProjectPanel
         {
             public void ClearForms() { }
             public void OpenNewTreeView() { }

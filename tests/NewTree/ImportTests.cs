@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using FTM.Import;
 using FTM.Shared;
+using FTM.Tests.Backup;
 using FTM.UI.PlanModule;
 using Microsoft.Practices.CompositeUI;
 using MyFamily.Shared.Interfaces;
@@ -116,6 +118,25 @@ namespace FTM.Tests.NewTree
             var refused = Assert.Throws<ArgumentException>(() => new ImportDialog(file, tree, true));
             Assert.Equal(string.Format(GlobalStrings.FileExtensionNotSupportedForImportFormat, ".TXT"), refused.Message);
             Assert.False(File.Exists(tree));
+        }
+
+        [Fact]
+        public void AFileOfARefusedFormatImportedNotInMemoryLeavesNoTreeFile()
+        {
+            string file = Path.Combine(_folder, "family.paf");
+            File.WriteAllText(file, "PAF");
+            using (MainForm form = new MainForm())
+            {
+                WorkItem root = Program.CreateRootWorkItem(form);
+                PlanNewProjectPanelPresenter presenter = root.Items.AddNew<PlanNewProjectPanelPresenter>();
+                presenter.View = new CreateTreeTests.NewTreeView();
+
+                // As the import panel runs it after Ctrl+Shift+I (the tree built in its file, not in memory); the panel shows the message.
+                Assert.Empty(BackupTests.Answering(() => Assert.Equal(string.Format(ImportStrings.UnsupportedFileFormat, "family.paf"),
+                    Assert.Throws<Exception>(() => presenter.ImportFile(file, Path.Combine(_folder, "Family.ftm"), false)).Message), null));
+                Assert.Equal(new[] { file }, Directory.GetFileSystemEntries(_folder));
+                root.Terminate();
+            }
         }
 
         // Runs the import as the New Tree panel does; a timer reads the summary dialog that it shows

@@ -4,14 +4,15 @@ using System.Data.SQLite;
 using System.IO;
 using FTM.Data.DF.Utils;
 using FTM.Shared;
+using InLib;
 
 namespace FTM.Export
 {
     /// <summary>
     /// Exports the tree as a tree file: a copy of the whole tree (FullBackupTo), then cut down to the people
     /// chosen and the options, turned into an older format by FileConverter when one is given. Packed
-    /// (a .ftmb), it holds "&lt;name&gt;.ftm" and, with IncludeMedia, the media files in "&lt;name&gt; Media\",
-    /// as a backup does.
+    /// (a .ftmb), it holds "&lt;name&gt;.ftm", "&lt;name&gt; Media\backup.ini" and, with IncludeMedia, the media files
+    /// in "&lt;name&gt; Media\", as a backup does, so that it restores as one.
     /// </summary>
     public class FTMExportProvider : ExportProvider
     {
@@ -116,8 +117,16 @@ UPDATE Setting SET StringValue = CASE Name WHEN 'HomePerson' THEN '0' WHEN 'Home
     WHERE Name IN ('HomePerson', 'HomePersonName', 'HomePersonSex', 'HomePersonPicture')
     AND (SELECT StringValue FROM Setting WHERE Name = 'HomePerson') NOT IN (SELECT CAST(ID AS TEXT) FROM Person);";
 
-        /// <summary>Living people keep their name (given names: "Living") and sex, and lose everything else.</summary>
+        /// <summary>
+        /// Living people keep their name (given names: "Living") and sex, and lose everything else; their couples
+        /// lose their facts, notes, citations and media links, as in the GEDCOM export.
+        /// </summary>
         private const string PrivatizeLiving = @"
+CREATE TEMP TABLE LivingCouple AS SELECT ID FROM Relationship WHERE Person1ID IN (SELECT ID FROM Living) OR Person2ID IN (SELECT ID FROM Living);
+DELETE FROM Fact WHERE LinkTableID = 3 AND LinkID IN (SELECT ID FROM LivingCouple);
+DELETE FROM Note WHERE LinkTableID = 3 AND LinkID IN (SELECT ID FROM LivingCouple);
+DELETE FROM MediaLink WHERE LinkTableID = 3 AND LinkID IN (SELECT ID FROM LivingCouple);
+DELETE FROM CitationLink WHERE LinkTableID = 3 AND LinkID IN (SELECT ID FROM LivingCouple);
 DELETE FROM Fact WHERE LinkTableID = 1 AND LinkID IN (SELECT ID FROM Living) AND FactTypeID NOT IN (1, 2);
 UPDATE Person SET Name = (SELECT Text FROM Fact WHERE ID = Person.NameFactID), PreferredMediaFileID = NULL, PreferredMediaFileCrop = NULL WHERE ID IN (SELECT ID FROM Living);
 UPDATE Person SET FullName = trim(replace(replace(Name, '/', ' '), '  ', ' ')) WHERE ID IN (SELECT ID FROM Living);
@@ -147,11 +156,21 @@ DELETE FROM MediaFile WHERE ID NOT IN (SELECT MediaFileID FROM MediaLink) AND ID
         /// <summary>
         /// Packed with media, the files go to "&lt;name&gt; Media\" (by their path in the tree's media folder, else
         /// by their name) and the copy names them there; otherwise the copy names the tree's files by full path.
+        /// The package's backup.ini names no media folder: the media are named as they are to be restored.
         /// </summary>
         private void PlaceMedia(string file, List<KeyValuePair<string, string>> extras, Sql sql)
         {
             var source = Path.GetFullPath(Data.MediaDirectory);
             var folder = Path.GetFileNameWithoutExtension(file) + " Media";
+            var ini = new BackupIniProperties();
+            ini.ProcessMainSection(file, null);
+            if (CreateZip && IncludeMedia)
+            {
+                ini.ProcessMediaOption();
+            }
+
+            ini.Save(Path.ChangeExtension(file, ".ini"));
+            extras.Add(new KeyValuePair<string, string>(Path.ChangeExtension(file, ".ini"), Path.Combine(folder, "backup.ini")));
             var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             foreach (var row in sql.Rows("SELECT ID, FileName FROM MediaFile WHERE FileName IS NOT NULL AND FileName <> ''"))
             {

@@ -8,7 +8,8 @@ namespace FTM.Import
 {
     /// <summary>
     /// A file of another program's own format. This build has no description of these formats, so the import
-    /// refuses the file with an ImportException (UnsupportedVersion), which the import dialogs report.
+    /// refuses the file with an ImportException (UnsupportedVersion), which the import dialogs report, and a
+    /// CriticalError, on which they take away the tree file they made for it.
     /// </summary>
     public abstract class UnsupportedFormatImportProvider : ImportProvider
     {
@@ -30,7 +31,8 @@ namespace FTM.Import
 
         protected override bool Import(CancellationToken cancellationToken)
         {
-            throw new ImportException(ImportExceptionType.UnsupportedVersion, string.Format(ImportStrings.UnsupportedFileFormat, Path.GetFileName(ImportFileName)));
+            CriticalError = string.Format(ImportStrings.UnsupportedFileFormat, Path.GetFileName(ImportFileName));
+            throw new ImportException(ImportExceptionType.UnsupportedVersion, CriticalError);
         }
     }
 
