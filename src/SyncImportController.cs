@@ -381,7 +381,8 @@ namespace FTM.UI.PlanModule
             // reuses the storage behind the provider it was given.
             if (_isIncrementalSync == false)
             {
-                // create the file...
+                // create the file (and its folder, which may not exist yet)...
+                Utils.CheckIfPathForFileExists(_dbFileToSave, true);
                 _dbStorage = DbProviderFactory.Default.CreateStorageProvider(_dbFileToSave);
                 _dbStorage.Create(true, true, true, false, UseMemoryDbIfNotIncrementalSync);
 

@@ -42,10 +42,10 @@ namespace FTM.Tests.Online
         }
 
         [Fact]
-        public void ADownloadedOnlineTreeBecomesALinkedTreeFileWithTheSamePeopleFamiliesAndSources()
+        public void ADownloadedOnlineTreeBecomesALinkedTreeFileInANewFolderWithTheSamePeopleFamiliesAndSources()
         {
             _treeId = OnlineTreeStore.CreateTree(SmithTree(0));
-            string tree = Path.Combine(_trees, "Smith.ftm");
+            string tree = Path.Combine(_trees, "Family Trees", "Smith.ftm");
             var syncManager = new FTM.Sync.Composite.SyncManager();
 
             Assert.True(Download(syncManager, tree, Fetch(syncManager), null));

@@ -187,6 +187,40 @@ namespace FTM.Tests.Online
             });
         }
 
+        [Fact]
+        public void TheSharingStateReadsInSyncAfterTheUploadAndAgainAfterASyncNowOfEditsOnBothSides()
+        {
+            var tasks = new List<SyncType>();
+            Linked((root, data, tree) =>
+            {
+                var sync = (FTM.Sync.Manager.SyncManager)root.Services.Get<FTM.Shared.Services.ISyncService>();
+                Assert.True(InSync(data, sync));
+                data.Notes.GetAll().Single().Text = "Farmer and smith";
+                OnlineTreeStore.ChangeTree(tree, t => t.Persons.Single(p => p.GivenName == "Mary").Surname = "Brown");
+                Assert.False(InSync(data, sync));
+                root.Items.FindByType<IncrementalSyncController>().Single().CreateChangeLogDialog = null;
+
+                root.Commands["IncrementalSyncDown"].Execute();
+
+                Assert.True(InSync(data, sync));
+                Assert.Equal(new[] { SyncType.UploadTree, SyncType.ExplicitDownload }, tasks.ToArray());
+            }, (db, john, mary, birth) => db.DbNoteManager.CreateNote(TableID.PERSON, john.ID, "Farmer"), root =>
+            {
+                root.Items.FindByType<InitialSyncController>().Single().SyncUIComplete += (sender, e) => tasks.Add(e.Data.TaskType);
+                root.Items.FindByType<IncrementalSyncController>().Single().SyncUIComplete += (sender, e) => tasks.Add(e.Data.TaskType);
+            });
+        }
+
+        /// <summary>
+        /// Neither side changed since the last sync, as PlanProjectSharingPresenter works it out (its panels host WPF, which
+        /// Mono lacks): the online tree is no newer than the state records, the tree file's latest version is below its sync version.
+        /// </summary>
+        private static bool InSync(DataManager data, FTM.Sync.Manager.SyncManager sync)
+        {
+            var state = sync.GetCurrentState();
+            return sync.GetTreeAttributes(state.TreeId, true).DateModified <= state.TreeModified && data.NextDB.SyncVersionManager.Version - 1 >= data.NextDB.GetLatestVersion();
+        }
+
         /// <summary>The program's conflicts dialog shown (not modally): its rows are read, then "keep desktop" is chosen and Continue clicked.</summary>
         private class KeepDesktop : IConflictsDialog
         {
@@ -247,7 +281,7 @@ namespace FTM.Tests.Online
         }
 
         /// <summary>Makes John Smith (born 1900) and Mary Jones (and what more adds to them), opens the tree as the program does, uploads it as UploadTests does and runs test on the linked tree.</summary>
-        private void Linked(Action<WorkItem, DataManager, long> test, Action<IFtmDatabaseNext, IDbPerson, IDbPerson, IDbFact> more = null)
+        private void Linked(Action<WorkItem, DataManager, long> test, Action<IFtmDatabaseNext, IDbPerson, IDbPerson, IDbFact> more = null, Action<WorkItem> opening = null)
         {
             string file = Path.Combine(_folder, "Smith.ftm");
             IFtmFileDatabase storage = DbProviderFactory.Default.CreateStorageProvider(file);
@@ -266,6 +300,7 @@ namespace FTM.Tests.Online
             using (MainForm form = new MainForm())
             {
                 WorkItem root = Program.CreateRootWorkItem(form);
+                opening?.Invoke(root);
                 root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
                 var data = (DataManager)root.Services.Get<IDataService>();
                 var upload = root.Items.FindByType<InitialSyncController>().Single();
@@ -275,6 +310,7 @@ namespace FTM.Tests.Online
                 exporter.IncludeLivingPeople = true;
                 Assert.True(exporter.RunExport());
                 exporter.Project.Name = "Smith";
+                data.NextDB.SyncVersionManager.Version = exporter.Project.ProjectSyncVersion + 1;
                 var options = new SyncImportOptions { TreeName = "Smith", FtmFullFilename = file };
                 Assert.True(upload.Upload(new BulkUploadEntity(sync, data.Settings.ProjectID, exporter.Project, new List<MediaUploaded>(), options, data), CancellationToken.None));
 

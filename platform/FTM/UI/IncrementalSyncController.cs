@@ -138,6 +138,8 @@ namespace FTM.UI
             var media = sync.ApplyToTree(data, amtChanges);
             (sync as FTM.Sync.Composite.SyncManager)?.AddMediaToDownload(media, true);
             state.LastSync = DateTime.Now;
+            state.TaskType = SyncType.ExplicitDownload;
+            sync.UpdateOnlineTreeModified(state);
             state.Status = new SyncStatus { State = SyncState.Completed, Progress = 100 };
             sync.UpdateFtmState(state, true);
             SyncUIComplete?.Invoke(this, new EventArgs<FtmSyncState>(state));

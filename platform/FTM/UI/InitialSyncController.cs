@@ -24,6 +24,9 @@ namespace FTM.UI
         DialogResult ShowDialog();
 
         ISpecificSyncEntity SyncEntity { get; }
+
+        /// <summary>Why the upload may not run (empty when it may).</summary>
+        string AuthorizeErrorMessage { get; }
     }
 
     /// <summary>
@@ -54,7 +57,11 @@ namespace FTM.UI
             {
                 dialog.InitBulkUpload(data, syncManager, options, WorkItem.Services.Get<ITransferService>());
                 if (dialog.ShowDialog() != DialogResult.OK || dialog.SyncEntity == null)
+                {
+                    if (!string.IsNullOrEmpty(dialog.AuthorizeErrorMessage))
+                        MessageBox.Show(dialog.AuthorizeErrorMessage, GlobalStrings.UploadProgress, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
+                }
                 if (!Upload(dialog.SyncEntity, CancellationToken.None))
                     MessageBox.Show(GlobalStrings.AnErrorOccurredDuringTheDataUploadToAncestry, GlobalStrings.UploadProgress, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
@@ -80,7 +87,10 @@ namespace FTM.UI
             bool done = !task.IsFaulted && !task.IsCanceled && task.Result;
             var state = (WorkItem.Services.Get<ISyncService>())?.GetCurrentState();
             if (done)
+            {
+                state.TaskType = SyncType.UploadTree;
                 SyncUIComplete?.Invoke(this, new EventArgs<FtmSyncState>(state));
+            }
             return done;
         }
     }

@@ -195,10 +195,10 @@ namespace FTM.Sync.Manager
 
         #region Online trees
 
-        /// <summary>Whether the user may sync now: signed in and the service answers (Error tells why not).</summary>
+        /// <summary>Whether the user may sync now: signed in (an upload signs in after this) and the service answers (Error tells why not).</summary>
         public bool AuthorizeSync(SyncOperation operation)
         {
-            Error = !FTMSecurity.IsLoggedIn ? new API3ResponseException("Not signed in to the online tree service.")
+            Error = !FTMSecurity.IsLoggedIn && operation != SyncOperation.Add ? new API3ResponseException("Not signed in to the online tree service.")
                 : !OnlineTreeStore.IsAvailable ? new RestServiceProviderException("The online tree service does not answer.") : null;
             return Error == null;
         }

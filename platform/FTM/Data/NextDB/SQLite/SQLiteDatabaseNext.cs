@@ -161,20 +161,20 @@ namespace FTM.Data.NextDB.SQLite
         /// <summary>The tree is a privatized copy (living people hidden), which is not synced.</summary>
         public bool IsPrivitized => Settings["Privatized"] == "True";
 
-        /// <summary>The count of writes to the tree's records (the Setting DataVersion).</summary>
+        /// <summary>The sync version at the latest write to the tree's records (the Setting DataVersion): below the sync version when nothing changed since the last sync.</summary>
         public long GetLatestVersion() => Convert.ToInt64(Scalar("SELECT StringValue FROM Setting WHERE Name = 'DataVersion'") ?? 0);
 
         /// <summary>When a record of the tree was last written (UTC; MinValue: never).</summary>
         public DateTime GetLatestChange() => Scalar("SELECT StringValue FROM Setting WHERE Name = 'DataChanged'") is string date
             ? DateTime.Parse(date, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind) : DateTime.MinValue;
 
-        /// <summary>Counts a write to a record (settings are not records) for GetLatestVersion and GetLatestChange.</summary>
+        /// <summary>Stamps a write to a record (settings are not records) with the sync version for GetLatestVersion, and its time for GetLatestChange.</summary>
         private void Changed(string table)
         {
             if (table == "Setting")
                 return;
-            using (var command = Command("UPDATE Setting SET StringValue = CAST(StringValue AS INTEGER) + 1 WHERE Name = 'DataVersion'; "
-                + "INSERT INTO Setting (Name, StringValue) SELECT 'DataVersion', '1' WHERE changes() = 0; "
+            using (var command = Command("UPDATE Setting SET StringValue = IFNULL((SELECT StringValue FROM Setting WHERE Name = 'SyncVersion'), '0') WHERE Name = 'DataVersion'; "
+                + "INSERT INTO Setting (Name, StringValue) SELECT 'DataVersion', IFNULL((SELECT StringValue FROM Setting WHERE Name = 'SyncVersion'), '0') WHERE changes() = 0; "
                 + "UPDATE Setting SET StringValue = @p0 WHERE Name = 'DataChanged'; "
                 + "INSERT INTO Setting (Name, StringValue) SELECT 'DataChanged', @p0 WHERE changes() = 0", new object[] { DateTime.UtcNow.ToString("o") }))
             {
