@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using FTM.Communication;
+using FTM.Data;
 using FTM.Shared;
 using FTM.Shared.Controls.ResearchService;
 using FTM.Shared.Interfaces;
@@ -83,6 +84,30 @@ namespace FTM.Tests.FamilySearch
                 Query(tree, "SELECT coalesce(f1.Text, '') || '+' || coalesce(f2.Text, '') || ':' || coalesce((SELECT group_concat(fc.Text) FROM ChildRelationship c "
                     + "JOIN Fact fc ON fc.LinkID = c.PersonID AND fc.FactTypeID = 92 WHERE c.RelationshipID = r.ID), '') AS Family FROM Relationship r "
                     + "LEFT JOIN Fact f1 ON f1.LinkID = r.Person1ID AND f1.FactTypeID = 92 LEFT JOIN Fact f2 ON f2.LinkID = r.Person2ID AND f2.FactTypeID = 92 ORDER BY Family"));
+        }
+
+        [Fact]
+        public void ADownloadWithATreeOpenEndsWithTheNewTreeOpen()
+        {
+            string open = Path.Combine(_trees, "Open.ftm"), tree = Path.Combine(_trees, "Reed.ftm");
+            Assert.True(Download("KW7S-VQJ", 1, 0, open) && Download("KW7S-VQJ", 2, 1, tree));
+
+            using (MainForm form = new MainForm())
+            {
+                WorkItem root = Program.CreateRootWorkItem(form);
+                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(open, false)), root);
+                // The end of DownloadTree: the panel's service gave the downloader the data service and forwards its OpenFtmFile;
+                // the downloader opens the new file, then builds thumbnails through the data manager it was given.
+                var held = (DataManager)root.Services.Get<IDataService>();
+                var downloader = new TreeDownloader();
+                downloader.OpenFtmFile += (sender, e) => root.EventTopics["OpenFtmFile"].Fire(sender, e, root);
+                typeof(TreeDownloader).GetMethod("OpenNewFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(downloader, new object[] { tree, false });
+                held.NextDB?.GenerateAllMediaThumbnailsThreaded();
+
+                Assert.Equal(tree, root.Services.Get<IDataService>().FileName);
+                root.Commands["CloseFtmDatabase"].Execute();
+                root.Terminate();
+            }
         }
 
         [Fact]

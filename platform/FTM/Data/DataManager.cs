@@ -41,7 +41,8 @@ namespace FTM.Data
             DynamicFilter = new DynamicFilterManager(this);
         }
 
-        public IFtmDatabaseNext NextDB { get; }
+        /// <summary>The tree's data provider; null once the tree is closed.</summary>
+        public IFtmDatabaseNext NextDB { get; private set; }
 
         public DataSettings Settings { get; }
 
@@ -137,6 +138,7 @@ namespace FTM.Data
         {
             Dispose();
             NextDB.Close();
+            NextDB = null;
         }
 
         /// <summary>Lets go of the reader; the data provider stays open.</summary>
