@@ -5,9 +5,12 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using FTM.Data;
+using FTM.Data.Commands.CommandCreators;
+using FTM.Data.Commands.Tasks;
 using FTM.Data.DB;
 using FTM.Data.NextDB;
 using FTM.Shared;
+using FTM.Shared.Commands;
 using FTM.Shared.TreeVault;
 using FTM.UI.PlanModule.SMKSyncEntities;
 using Microsoft.Practices.CompositeUI;
@@ -118,6 +121,37 @@ namespace FTM.Tests.Cloud
                 Assert.Equal(new object[] { 2, listed.SyncId }, new object[] { listed.PersonsCount, tree.NextDB.TreeVaultJournalJournalProvider.SyncId.ToString() });
                 root.Commands["CloseFtmDatabase"].Execute();
                 Assert.Null(root.Services.Get<IFileSyncSmkCloudService>());
+                root.Terminate();
+            }
+        }
+
+        [Fact]
+        public void AnEditOfALinkedTreeWithAutoBackupOnGivesTheStoreANewVersion()
+        {
+            string file = Path.Combine(_folder, "Smith.ftm");
+            CreateTree(file, "Ann /Smith/");
+
+            using (MainForm form = new MainForm())
+            {
+                WorkItem root = Program.CreateRootWorkItem(form);
+                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
+                var tree = (DataManager)root.Services.Get<IDataService>();
+                var uploaded = new TaskCompletionSource<bool>();
+                root.Services.Get<ISmkCloudTreeUploadService>().UploadFinished += ok => uploaded.TrySetResult(ok);
+                tree.Settings.TreeVaultAutoBackup = true; // as the widget's upload options set it
+                root.Commands["REUploadToTreeVault"].Execute();
+                Assert.True(uploaded.Task.Wait(TimeSpan.FromSeconds(30)) && uploaded.Task.Result);
+                var synced = new TaskCompletionSource<Guid>();
+                root.Services.Get<IFileSyncSmkCloudService>().SyncFinished += id => synced.TrySetResult(id);
+
+                using (TaskCommandCreator.Create<CommandCreateTask>(CommandOwner.NoOwner))
+                {
+                    tree.Tasks.Create(new TaskData { Text = "Visit the archive" });
+                }
+
+                Assert.True(synced.Task.Wait(TimeSpan.FromSeconds(30)));
+                Assert.Equal("2", root.Services.Get<ICloudSyncService>().Documents.GetDocument(synced.Task.Result.ToString()).GetSyncStatus(TimeSpan.Zero).Result.Version);
+                root.Commands["CloseFtmDatabase"].Execute();
                 root.Terminate();
             }
         }

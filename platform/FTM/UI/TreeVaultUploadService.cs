@@ -181,6 +181,13 @@ namespace FTM.UI
             }
         }
 
+        /// <summary>A change to the open tree goes to its cloud copy while auto backup is on (SyncNow checks).</summary>
+        [EventSubscription("DatabaseHasChanged")]
+        public async void OnDatabaseHasChanged(object sender, EventArgs<DateTime> e)
+        {
+            await SyncNow(false);
+        }
+
         [EventSubscription("UpdateTreeVaultSync")]
         public void OnUpdateTreeVaultSync(object sender, TreeVaultEventArgs e)
         {
