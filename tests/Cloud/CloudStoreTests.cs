@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -80,12 +81,7 @@ namespace FTM.Tests.Cloud
                 aggregator.DownloadStarted += (sender, e) => events.Add("started " + e.Data);
                 aggregator.DownloadFinished += (sender, e) => events.Add("finished " + e.Data);
 
-                string tempFile = FileUtils.CreateTempFile("Smith", ".ftm"), tempMedia = FileUtils.GetNextTempDir(true);
-                aggregator.CreateDownloadService(cloud.Documents.GetDocument(id), tempFile, tempMedia, null, false).DownloadAsync(true).Wait();
-                File.Copy(tempFile, target, true);
-                File.Delete(tempFile);
-                Directory.Delete(tempMedia, true);
-                root.EventTopics["OpenFtmFile"].Fire(this, new OpenFtmFileEventArgs(target, false, target), root);
+                Restore(root, id, target);
 
                 Assert.Equal(new[] { "started " + id, "finished " + id }, events);
                 Assert.False(aggregator.HasAnyDownloads);
@@ -95,6 +91,44 @@ namespace FTM.Tests.Cloud
                 root.Commands["CloseFtmDatabase"].Execute();
                 root.Terminate();
             }
+        }
+
+        [Fact]
+        public void ARestoredFirstBackupIsLinkedToItsBackup()
+        {
+            string file = Path.Combine(_folder, "Jones.ftm");
+            CreateTree(file, "Ann /Jones/");
+            string target = Path.Combine(_folder, "Jones-1.ftm");
+
+            using (MainForm form = new MainForm())
+            {
+                WorkItem root = Program.CreateRootWorkItem(form);
+                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
+                var uploads = new BlockingCollection<bool>();
+                root.Services.Get<ISmkCloudTreeUploadService>().UploadFinished += uploads.Add;
+                root.Commands["REUploadToTreeVault"].Execute();
+                Assert.True(uploads.TryTake(out bool uploaded, 30000) && uploaded);
+                string id = ((DataManager)root.Services.Get<IDataService>()).NextDB.TreeVaultJournalJournalProvider.SyncId.ToString();
+
+                Restore(root, id, target);
+
+                Assert.True(uploads.TryTake(out bool relinked, 30000) && relinked);
+                DocumentGetResponse listed = root.Services.Get<ICloudSyncService>().Documents.GetListOfDocuments(TimeSpan.Zero, CancellationToken.None).Result.Single();
+                Assert.Equal(new[] { id, new Uri(target).AbsoluteUri }, new[] { ((DataManager)root.Services.Get<IDataService>()).NextDB.TreeVaultJournalJournalProvider.SyncId.ToString(), listed.LastFileLocationURI });
+                root.Commands["CloseFtmDatabase"].Execute();
+                root.Terminate();
+            }
+        }
+
+        /// <summary>Downloads the document through the program's aggregator into temporary files, copies the tree to target and opens it to be linked.</summary>
+        private void Restore(WorkItem root, string id, string target)
+        {
+            string tempFile = FileUtils.CreateTempFile(Path.GetFileNameWithoutExtension(target), ".ftm"), tempMedia = FileUtils.GetNextTempDir(true);
+            root.Services.Get<ITreeDownloadAggregatorService>().CreateDownloadService(root.Services.Get<ICloudSyncService>().Documents.GetDocument(id), tempFile, tempMedia, null, false).DownloadAsync(true).Wait();
+            File.Copy(tempFile, target, true);
+            File.Delete(tempFile);
+            Directory.Delete(tempMedia, true);
+            root.EventTopics["OpenFtmFile"].Fire(this, new OpenFtmFileEventArgs(target, false, target), root);
         }
 
         /// <summary>Runs the UI thread's messages (the indicator's refresh goes on there) until done holds.</summary>

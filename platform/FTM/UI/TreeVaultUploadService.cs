@@ -276,14 +276,25 @@ namespace FTM.UI
             {
                 string copy = Path.Combine(folder, Path.GetFileName(data.FileName));
                 Directory.CreateDirectory(folder);
-                await Task.Run(() => ((SQLiteStorageProviderNext)data.NextDB.Storage).BackupTo(copy, null).Close()).ConfigureAwait(false);
+                var journal = data.NextDB.TreeVaultJournalJournalProvider;
+                // A first upload names its new document here and links the copy to it, so that a restore of the store's copy is linked.
+                Guid linked = journal.SyncId, syncId = linked == Guid.Empty ? Guid.NewGuid() : linked;
+                await Task.Run(() =>
+                {
+                    IFtmDatabaseNext stored = DbProviderFactory.Default.CreateDataProvider(((SQLiteStorageProviderNext)data.NextDB.Storage).BackupTo(copy, null), true);
+                    if (linked == Guid.Empty)
+                    {
+                        stored.TreeVaultJournalJournalProvider.SetLink(syncId, null);
+                    }
+
+                    stored.Close();
+                }).ConfigureAwait(false);
                 Report(1, ProgressState.Uploading, GlobalStrings.UploadingData);
 
-                var journal = data.NextDB.TreeVaultJournalJournalProvider;
                 var info = DbProviderFactory.Default.GetFileInfo(copy);
                 var model = new DocumentGetResponse
                 {
-                    SyncId = journal.SyncId == Guid.Empty ? null : journal.SyncId.ToString(),
+                    SyncId = syncId.ToString(),
                     DocName = string.IsNullOrEmpty(name) ? Path.GetFileNameWithoutExtension(data.FileName) : name,
                     PersonsCount = info.PeopleCount,
                     MediaCount = info.MediaCount,
