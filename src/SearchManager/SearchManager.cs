@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using FTM.Shared;
@@ -11,10 +12,11 @@ using FTM.UI.PlanModule.SearchManager.Interfaces;
 namespace FTM.UI.PlanModule.SearchManager
 {
     /// <summary>
-    /// Searches the online trees and the cloud backups for a tree name, in the background.
+    /// Searches the trees on this computer, the online trees and the cloud backups for a tree name, in the background.
     /// </summary>
     public class SearchManager
     {
+        private readonly LocalSearchEngine _localEngine = new LocalSearchEngine();
         private readonly AncestrySearchEngine _ancestryEngine;
         private readonly BackupsSearchEngine _backupsEngine;
 
@@ -37,6 +39,7 @@ namespace FTM.UI.PlanModule.SearchManager
             {
                 try
                 {
+                    Report(() => _localEngine.Search(text, cancellationToken).Where(model => model != null), cancellationToken);
                     if (_ancestryEngine != null)
                         Report(() => _ancestryEngine.Search(text, cancellationToken), cancellationToken);
                     if (_backupsEngine != null)

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using FTM.Data.NextDB;
+using FTM.Shared;
 using FTM.UI.PlanModule.SearchManager;
 using Newtonsoft.Json;
 using Sync.ATM3.JSON;
@@ -12,10 +14,11 @@ using Xunit;
 
 namespace FTM.Tests.Dashboard
 {
-    /// <summary>The tree dashboard's search over online trees and cloud backups, and what it does with a picked file.</summary>
+    /// <summary>The tree dashboard's search over the trees on this computer, online trees and cloud backups, and what it does with a picked file.</summary>
     public class SearchTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "ftm-search-" + Guid.NewGuid().ToString("N"));
+        private readonly string _projectFolder = (string)Settings.Default["ProjectFolder"];
 
         public SearchTests()
         {
@@ -28,6 +31,7 @@ namespace FTM.Tests.Dashboard
 
         public void Dispose()
         {
+            Settings.Default.ProjectFolder = _projectFolder;
             FTMSecurity.Logout();
             foreach (var name in new[] { "FTM_ONLINE_STORE", "FTM_ONLINE_USER", "FTM_CLOUD_STORE", "FTM_CLOUD_USER" })
             {
@@ -66,6 +70,20 @@ namespace FTM.Tests.Dashboard
             searchManager.StartSearch("Smyth", new CancellationToken(true));
             Assert.True(finished.Wait(TimeSpan.FromSeconds(30)));
             Assert.Equal(0, found);
+        }
+
+        [Fact]
+        public void SearchFindsTheTreesInTheTreesFolder()
+        {
+            Settings.Default.ProjectFolder = Path.Combine(_folder, "trees");
+            Directory.CreateDirectory(Settings.Default.ProjectFolder);
+            foreach (var name in new[] { "Smith", "Smith Family", "Smithson", "Jones" })
+            {
+                Assert.True(DbProviderFactory.Default.CreateStorageProvider(Path.Combine(Settings.Default.ProjectFolder, name + ".ftm")).Create());
+            }
+
+            var found = new LocalSearchEngine().FindTrees("Smith", CancellationToken.None);
+            Assert.Equal(new[] { "Smith Family.ftm", "Smith.ftm", "Smithson.ftm" }, found.Select(Path.GetFileName).OrderBy(name => name, StringComparer.Ordinal));
         }
 
         [Fact]

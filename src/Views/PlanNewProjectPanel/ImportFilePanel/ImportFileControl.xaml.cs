@@ -69,6 +69,17 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.ImportFilePanel
 		{
 			InitializeComponent();
 		}
+
+		// The new tree name's keys go to the view model, which reads the key and its modifiers.
+		private void NewTreeName_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+		{
+			((ImportFileViewModel)DataContext).NewTreeNameTextKeyDownCommand.Execute(e);
+		}
+
+		private void NewTreeName_PreviewKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
+		{
+			((ImportFileViewModel)DataContext).NewTreeNameTextKeyUpCommand.Execute(e);
+		}
 	}
 
 }
