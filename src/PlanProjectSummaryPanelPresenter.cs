@@ -294,7 +294,7 @@ namespace FTM.UI.PlanModule
                 PersonID id = WorkItem.FindPerson(person, null, null);
                 if ((id.IsValid) && (id != currentId))
                 {
-                    using (FTM.Data.Commands.CommandCreators.PersonCommandCreator.Create<FTM.Data.Commands.Person.CommandSetHomePerson>(person.ToString(), (int)id))
+                    using (FTM.Data.Commands.CommandCreators.PersonCommandCreator.Create<FTM.Data.Commands.Person.CommandSetHomePerson>(_dbManager.People.Get(id).ToString(), (int)id))
                     {
                         _dbManager.HomePerson = id;
                         HomePersonChanged.Raise(this, new FTM.Shared.EventArgs<IPerson>(_dbManager.People.Get(id)));

@@ -111,7 +111,7 @@ namespace FTM.Tests.Data
                 IPerson john = data.People.Create(new PersonData { Name = "John /Smith/", Sex = Sex.Male });
                 data.HomePerson = ann.ID;
 
-                using (PersonCommandCreator.Create<CommandSetHomePerson>(ann.ToString(), (int)john.ID))
+                using (PersonCommandCreator.Create<CommandSetHomePerson>(john.ToString(), (int)john.ID))
                 {
                     data.HomePerson = john.ID;
                 }
@@ -156,7 +156,7 @@ namespace FTM.Tests.Data
                 commands.Undo();
                 Assert.Empty(data.Tasks.GetAll());
                 Assert.Empty(data.NextDB.DbTagManager.GetUniqueNameSortedTagsForTable(9));
-                Assert.Equal(new[] { "Set home person: Ann Smith" }, commands.UndoCommands.Select(command => command.Description));
+                Assert.Equal(new[] { "Set home person: John Smith" }, commands.UndoCommands.Select(command => command.Description));
                 Assert.Equal(new[] { "Delete task: Visit the archive", "Add task: Visit the archive" }, commands.RedoCommands.Select(command => command.Description));
             }
             finally

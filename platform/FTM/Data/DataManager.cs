@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using FTM.Data.Commands;
+using FTM.Shared.Commands;
 using FTM.Data.NextDB;
 using FTM.Data.NextDB.SQLite;
 using MyFamily.Shared.Interfaces;
@@ -118,6 +122,10 @@ namespace FTM.Data
                 }
             }
         }
+
+        /// <summary>The changes the tree file keeps (done and not undone), newest first; none in a read-only file made before it kept them.</summary>
+        public IList<Command> Changes => Db.Scalar("SELECT name FROM sqlite_master WHERE type = 'table' AND name = 'ChangeLog'") == null ? new List<Command>()
+            : Db.Query("SELECT Date, Owner, ItemID, Description FROM ChangeLog ORDER BY ID DESC").Select(row => (Command)new LoggedChange(row)).ToList();
 
         public CategoryType GetCategoryTypeById(int id)
         {

@@ -28,7 +28,7 @@ namespace FTM.Shared.Commands
         /// <summary>The ID of the changed record in the owner's table, or null.</summary>
         public int? ItemId { get; protected internal set; }
 
-        public DateTime Date { get; } = DateTime.Now;
+        public DateTime Date { get; protected internal set; } = DateTime.Now;
 
         public abstract void Undo();
 

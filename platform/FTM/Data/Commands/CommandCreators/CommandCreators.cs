@@ -4,7 +4,7 @@ using MyFamily.Shared.Interfaces;
 
 namespace FTM.Data.Commands.CommandCreators
 {
-    /// <summary>Opens command scopes on people: using (PersonCommandCreator.Create&lt;CommandSetHomePerson&gt;(name, id)) { ... }.</summary>
+    /// <summary>Opens command scopes on people: using (PersonCommandCreator.Create&lt;CommandSetHomePerson&gt;(name, id)) { ... }, name and id being the changed person's.</summary>
     public static class PersonCommandCreator
     {
         public static T Create<T>(string personName, int personId)

@@ -102,6 +102,14 @@ namespace FTM.Data.DB.SQLite
                     return false;
                 }
 
+                if (!readOnly)
+                {
+                    using (var command = new SQLiteCommand(Schema.ChangeLog, connection))
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                }
+
                 if (exclusive)
                 {
                     using (var command = new SQLiteCommand("PRAGMA locking_mode = EXCLUSIVE", connection))

@@ -31,8 +31,12 @@ CREATE TABLE TagLink (ID INTEGER PRIMARY KEY, TagID INTEGER NOT NULL, LinkID INT
 CREATE TABLE Versions (ID INTEGER PRIMARY KEY, TreeVaultSyncID TEXT, VersionMergedToTreeVault TEXT, TreeVaultPendingJobID TEXT);
 CREATE TABLE FilterGroup (ID INTEGER PRIMARY KEY, Name TEXT NOT NULL);
 CREATE TABLE FilterGroupPerson (ID INTEGER PRIMARY KEY, FilterGroupID INTEGER NOT NULL, PersonID INTEGER NOT NULL);
+" + ChangeLog + @"
 INSERT INTO Setting (Name, StringValue) VALUES ('HomePerson', '0'), ('HomePersonName', ''), ('HomePersonSex', 'Unknown'),
     ('HomePersonPicture', ''), ('CurrentPerson', '0'), ('TreeVaultAutoBackup', '0');";
+
+        /// <summary>The changes the change log shows (see Journal.Log); a tree file made without it gets it when opened.</summary>
+        public const string ChangeLog = "CREATE TABLE IF NOT EXISTS ChangeLog (ID INTEGER PRIMARY KEY, Date TEXT NOT NULL, Owner INTEGER NOT NULL, ItemID INTEGER, Description TEXT);";
 
         public const string Indexes = @"
 CREATE INDEX IF NOT EXISTS IX_Fact_Link ON Fact (LinkTableID, LinkID);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using FTM.Shared.Commands;
 
 namespace FTM.Data.NextDB.SQLite
 {
@@ -40,6 +41,12 @@ namespace FTM.Data.NextDB.SQLite
             {
                 journal._entries.Add(new Entry { Db = db, Table = table, Id = id, Before = existed ? db.ReadRow(table, id) : null });
             }
+        }
+
+        /// <summary>Keeps what a recording command did in the tree file (table ChangeLog) among its changes, so undoing it drops the record.</summary>
+        internal void Log(Command command)
+        {
+            _entries[0].Db.Insert("ChangeLog", ("Date", command.Date.ToString("o")), ("Owner", command.Owner), ("ItemID", command.ItemId), ("Description", command.Description));
         }
 
         internal void Undo()

@@ -168,10 +168,10 @@ namespace FTM.Data.NextDB.SQLite
         public DateTime GetLatestChange() => Scalar("SELECT StringValue FROM Setting WHERE Name = 'DataChanged'") is string date
             ? DateTime.Parse(date, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind) : DateTime.MinValue;
 
-        /// <summary>Counts a write to a record (settings are not records) for GetLatestVersion and GetLatestChange.</summary>
+        /// <summary>Counts a write to a record (settings and the change log are not records) for GetLatestVersion and GetLatestChange.</summary>
         private void Changed(string table)
         {
-            if (table == "Setting")
+            if (table == "Setting" || table == "ChangeLog")
                 return;
             using (var command = Command("UPDATE Setting SET StringValue = CAST(StringValue AS INTEGER) + 1 WHERE Name = 'DataVersion'; "
                 + "INSERT INTO Setting (Name, StringValue) SELECT 'DataVersion', '1' WHERE changes() = 0; "

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Linq;
 using ICommand = System.Windows.Input.ICommand;
 using FTM.Shared.Commands;
 using Microsoft.Practices.CompositeUI;
@@ -23,8 +22,8 @@ namespace FTM.UI.Common.ChangeLogControl
     }
 
     /// <summary>
-    /// The change log of the open tree: the changes on its undo list (its CommandManager), newest
-    /// first, each of which can reveal the record it changed.
+    /// The change log of the open tree: the changes its file keeps (read again each time its
+    /// CommandManager's undo list changes), newest first, each of which can reveal the record it changed.
     /// </summary>
     public class ChangeLogViewModel
     {
@@ -49,7 +48,7 @@ namespace FTM.UI.Common.ChangeLogControl
         /// <summary>Reveals the record of the entry given as parameter.</summary>
         public ICommand RevealCommand { get; }
 
-        /// <summary>Follows the undo list of the tree just opened; the entries are filled on the next Refresh.</summary>
+        /// <summary>Follows the tree just opened; the entries are read from it on the next Refresh.</summary>
         public void OnDatabaseOpened(IDataService data, CommandManager commands)
         {
             Detach();
@@ -67,16 +66,16 @@ namespace FTM.UI.Common.ChangeLogControl
             Refresh(true);
         }
 
-        /// <summary>Empties the list, and unless clearOnly fills it again from the undo list.</summary>
+        /// <summary>Empties the list, and unless clearOnly fills it again from the tree file.</summary>
         public void Refresh(bool clearOnly)
         {
             Entries.Clear();
-            if (clearOnly || _commands == null)
+            if (clearOnly || _data == null)
             {
                 return;
             }
 
-            foreach (Command command in _commands.UndoCommands.Reverse())
+            foreach (Command command in ((FTM.Data.DataManager)_data).Changes)
             {
                 Entries.Add(command);
             }
