@@ -168,10 +168,10 @@ namespace FTM.Data.NextDB.SQLite
         public DateTime GetLatestChange() => Scalar("SELECT StringValue FROM Setting WHERE Name = 'DataChanged'") is string date
             ? DateTime.Parse(date, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind) : DateTime.MinValue;
 
-        /// <summary>Stamps a write to a record (settings are not records) with the sync version for GetLatestVersion, and its time for GetLatestChange.</summary>
+        /// <summary>Stamps a write to a record (settings and the change log are not records) with the sync version for GetLatestVersion, and its time for GetLatestChange.</summary>
         private void Changed(string table)
         {
-            if (table == "Setting")
+            if (table == "Setting" || table == "ChangeLog")
                 return;
             using (var command = Command("UPDATE Setting SET StringValue = IFNULL((SELECT StringValue FROM Setting WHERE Name = 'SyncVersion'), '0') WHERE Name = 'DataVersion'; "
                 + "INSERT INTO Setting (Name, StringValue) SELECT 'DataVersion', IFNULL((SELECT StringValue FROM Setting WHERE Name = 'SyncVersion'), '0') WHERE changes() = 0; "
