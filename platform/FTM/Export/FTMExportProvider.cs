@@ -77,6 +77,12 @@ namespace FTM.Export
                 }
 
                 sql.Execute("DELETE FROM Versions");
+                if (connection.IsTableExist("ChangeLog", false))
+                {
+                    // Nor does it carry this tree's change log, whose entries name people it may leave out or privatize.
+                    sql.Execute("DELETE FROM ChangeLog");
+                }
+
                 PlaceMedia(file, extras, sql);
                 transaction.Commit();
                 foreach (var (counter, table) in new[] { (Counter.Individuals, "Person"), (Counter.Families, "Relationship"), (Counter.Sources, "MasterSource") })
