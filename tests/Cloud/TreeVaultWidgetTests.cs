@@ -103,15 +103,8 @@ namespace FTM.Tests.Cloud
 
             using (MainForm form = new MainForm())
             {
-                WorkItem root = Program.CreateRootWorkItem(form);
-                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
+                WorkItem root = OpenBackedUp(form, file);
                 var tree = (DataManager)root.Services.Get<IDataService>();
-                var finished = new TaskCompletionSource<bool>();
-                root.Services.Get<ISmkCloudTreeUploadService>().UploadFinished += ok => finished.TrySetResult(ok);
-                tree.Settings.TreeVaultAutoBackup = true; // as the widget's upload options set it
-                root.Commands["REUploadToTreeVault"].Execute();
-                Assert.True(finished.Task.Wait(TimeSpan.FromSeconds(30)) && finished.Task.Result);
-
                 IFileSyncSmkCloudService sync = root.Services.Get<IFileSyncSmkCloudService>();
                 Assert.True(sync.AutoSyncEnabled);
                 AddPerson(tree.NextDB, "John /Smith/");
@@ -133,14 +126,8 @@ namespace FTM.Tests.Cloud
 
             using (MainForm form = new MainForm())
             {
-                WorkItem root = Program.CreateRootWorkItem(form);
-                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
+                WorkItem root = OpenBackedUp(form, file);
                 var tree = (DataManager)root.Services.Get<IDataService>();
-                var uploaded = new TaskCompletionSource<bool>();
-                root.Services.Get<ISmkCloudTreeUploadService>().UploadFinished += ok => uploaded.TrySetResult(ok);
-                tree.Settings.TreeVaultAutoBackup = true; // as the widget's upload options set it
-                root.Commands["REUploadToTreeVault"].Execute();
-                Assert.True(uploaded.Task.Wait(TimeSpan.FromSeconds(30)) && uploaded.Task.Result);
                 var synced = new TaskCompletionSource<Guid>();
                 root.Services.Get<IFileSyncSmkCloudService>().SyncFinished += id => synced.TrySetResult(id);
 
@@ -154,6 +141,19 @@ namespace FTM.Tests.Cloud
                 root.Commands["CloseFtmDatabase"].Execute();
                 root.Terminate();
             }
+        }
+
+        // Opens the tree and backs it up to the store with auto backup on, as the widget's upload options do.
+        private WorkItem OpenBackedUp(MainForm form, string file)
+        {
+            WorkItem root = Program.CreateRootWorkItem(form);
+            root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
+            var uploaded = new TaskCompletionSource<bool>();
+            root.Services.Get<ISmkCloudTreeUploadService>().UploadFinished += ok => uploaded.TrySetResult(ok);
+            ((DataManager)root.Services.Get<IDataService>()).Settings.TreeVaultAutoBackup = true;
+            root.Commands["REUploadToTreeVault"].Execute();
+            Assert.True(uploaded.Task.Wait(TimeSpan.FromSeconds(30)) && uploaded.Task.Result);
+            return root;
         }
 
         private static void AddPerson(IFtmDatabaseNext db, string name)
