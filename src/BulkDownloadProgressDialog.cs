@@ -324,6 +324,7 @@ namespace FTM.UI.PlanModule
             catch (API3ResponseException responseException)
             {
                 FTM.Sync.Shared.SyncLog.AddLogEntry(responseException, "BulkDownloadProgressDialog.API3DownloadTree ServiceProviderAPI3.SendRequest failed");
+                _success = false;
             }
             catch (RestServiceProviderException ex)
             {
@@ -557,7 +558,15 @@ namespace FTM.UI.PlanModule
             _syncManager.DownloadComplete += _syncManager_DownloadComplete;
 
             SyncLog.AddLogEntry(string.Format(GlobalStrings.CallingInitiateBulkDownloadForTreeName, _treeToDownload.Name, _treeToDownload.TreeId));
-            _syncManager.InitiateBulkDownload(_treeToDownload.Name, _treeToDownload.TreeId);
+            try
+            {
+                _syncManager.InitiateBulkDownload(_treeToDownload.Name, _treeToDownload.TreeId);
+            }
+            catch (Exception ex)
+            {
+                SyncLog.AddLogEntry(ex, "BulkDownloadProgressDialog.DownloadThread InitiateBulkDownload failed");
+                _downloadResetEvent.Set();
+            }
         }
 
         private void _syncManager_AmtRequestProcessingChanged(object sender, EventArgs<SyncStatus> e)
