@@ -204,6 +204,7 @@ namespace FTM.UI.PlanModule
       IFtmFileDatabase db = null;
       IFtmDatabaseNext ftmfilemanager = null;
       IExceptionNotifyee backup = null;
+      IExceptionNotifyee mainBackup = _dataManager.NextDB.GetExceptionNotifyee();
       try
       {
         _dataManager.NextDB.SaveAllChanges();
@@ -270,7 +271,7 @@ namespace FTM.UI.PlanModule
         }
         // The original exception notifyee is put back on the main database as well, and this runs
         // even when the fast providers were never created.
-        _dataManager.NextDB.SetExceptionNotifyee(backup);
+        _dataManager.NextDB.SetExceptionNotifyee(mainBackup);
         WeakEventManagerHelper.IsDisabled = false;
         ftmfilemanager?.Close();
         db?.Close();
