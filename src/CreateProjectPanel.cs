@@ -299,7 +299,7 @@ namespace FTM.UI.PlanModule
                     }
                                         
                 }
-                catch (AccessViolationException )
+                catch (UnauthorizedAccessException )
                 {
                     MessageBox.Show(String.Format(GlobalStrings.CannotCreateAFileInBecauseYouDoNotHaveRightsInThatDirectory, Path.GetDirectoryName(_filepath)), GlobalStrings.Error, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     _projectCreated = false; 
