@@ -497,6 +497,10 @@ namespace FTM.UI.PlanModule
                 _progressDlg.StepTo(progress);
                 return !IsCancelling;
             });
+            if (IsCancelling)
+            {
+                return false;
+            }
             // The bar is parked at 99 rather than 100 while the database is closed.
             _progressDlg.StepTo(99);
 
