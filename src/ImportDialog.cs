@@ -490,6 +490,8 @@ namespace FTM.UI.PlanModule
             // The storage is closed and released here, on the import thread, so DbStorage is null
             // after a successful save.
             _dbStorage.Close();
+            if (IsCancelling)
+                return false;
             _dbStorage = null;
 
             return true;
