@@ -154,7 +154,7 @@ namespace FTM.UI.PlanModule
 
 			Task.Factory.
 				StartNew(() => DetermineSyncState())
-				.ContinueWith(t => View.OnlineStateChanged(t.Result), TaskContinuationOptions.OnlyOnRanToCompletion);
+				.ContinueWith(t => View.OnlineStateChanged(t.Result), CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 
 		private void ValidateEditLockState()
