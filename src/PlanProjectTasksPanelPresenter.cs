@@ -48,9 +48,9 @@ public class PlanProjectTasksPanelPresenter : Presenter<IPlanProjectTasksPanel>
     }
 
     /// <summary>
-    /// This runs on a background thread, but ForcedRefresh leads to view calls.
+    /// This runs on the UI thread, because ForcedRefresh leads to view calls.
     /// </summary>
-    [EventSubscription("FtmDatabaseOpened", ThreadOption.Background)]
+    [EventSubscription("FtmDatabaseOpened", ThreadOption.UserInterface)]
     public void OnFtmDatabaseOpened(object sender, EventArgs eventArgs)
     {
         ForcedRefresh();
@@ -381,11 +381,21 @@ public class PlanProjectTasksPanelPresenter : Presenter<IPlanProjectTasksPanel>
         }
 
         var person = owner as IPerson;
-        // Unlike UpdateTask, this does not call Update on the command and does not set _dirty.
-        // Refreshing relies on HandleTaskChanged seeing this presenter as the sender.
-        using (person != null ? TaskCommandCreator.Create<CommandEditTask>(person) : TaskCommandCreator.Create<CommandEditTask>(task))
+        // Like UpdateTask, this calls Update on the command and sets _dirty before raising
+        // TaskChanged.
+        using (var command = person != null ? TaskCommandCreator.Create<CommandEditTask>(person) : TaskCommandCreator.Create<CommandEditTask>(task))
         {
             task.IsComplete = completed;
+            if (person != null)
+            {
+                command.Update(person);
+            }
+            else
+            {
+                command.Update(task);
+            }
+
+            _dirty = true;
             TaskChanged?.Raise(this, new EventArgs<ITask>(task));
         }
     }
