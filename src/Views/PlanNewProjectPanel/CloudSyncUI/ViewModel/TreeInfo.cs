@@ -23,7 +23,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 
         public TreeInfo(DocumentGetResponse doc, Dispatcher dispatcher)
         {
-            // With a null document the cloud path is never created, so reading CloudPath throws.
+            // With a null document the cloud path is never created, so CloudPath returns null.
             if (doc != null)
             {
                 HomePerson = doc.HomePerson;
@@ -111,7 +111,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 
         public long Size { get; private set; }
 
-        public CloudPathViewModel CloudPath => _cloudPathViewModel.Value;
+        public CloudPathViewModel CloudPath => _cloudPathViewModel?.Value;
 
         public bool CompleteDownloadItem => true;
     }
