@@ -370,7 +370,8 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel.ViewMode
         }
         private async void RefreshExecute()
         {
-            // Refresh stays disabled until the paging loop finishes a page, which re-enables it.
+            // Refresh stays disabled until the paging loop finishes a page or the load ends, which
+            // re-enables it.
             RefreshCanExecute = false;
             RaisePropertyChanged(nameof(RefreshCanExecute));
 
@@ -468,6 +469,11 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel.ViewMode
                 // Runs on every exit path, including the early return, so a later DisplayView is
                 // never blocked.
                 _isInDisplayView = false;
+                if (!RefreshCanExecute)
+                {
+                    RefreshCanExecute = true;
+                    RaisePropertyChanged(nameof(RefreshCanExecute));
+                }
                 OnlineTreesUpdated?.Invoke(this, EventArgs.Empty);
             }
         }
