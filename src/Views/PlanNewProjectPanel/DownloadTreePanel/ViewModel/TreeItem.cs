@@ -171,6 +171,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.DownloadTreePanel.ViewMode
             TreeInfoCache.Instance.AddTreeInfo(newTree);
             RaisePersonInfo();
             CompleteDownloadItem = true;
+            RaisePropertyChanged(nameof(IsDetailInformation));
         }
 
         private void RaisePersonInfo()
