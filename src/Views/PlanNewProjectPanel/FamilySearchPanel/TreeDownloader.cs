@@ -76,6 +76,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
             _projectLocationText = treeDownloaderArgs.ProjectLocationText;
             _syncManager = treeDownloaderArgs.SyncManager;
             _dbManager = treeDownloaderArgs.DbManager;
+            _canceled = false;
             // The overall bar has three steps: 0 to 1 is the download, 1 to 2 the read into a
             // project, 2 to 3 the import and save. The inner bar starts at 0 to 100 and is reset
             // by each stage.
