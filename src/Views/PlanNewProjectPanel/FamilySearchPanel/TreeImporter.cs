@@ -369,6 +369,10 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
             // The bar stops at 99; the caller moves it to 100 when it finishes.
             _progress.ProgressValue = 99.0;
             _dbStorage.Close();
+            if (IsCancelling)
+            {
+                return false;
+            }
             _dbStorage = null;
             return true;
         }
