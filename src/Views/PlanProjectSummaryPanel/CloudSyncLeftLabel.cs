@@ -30,7 +30,12 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel
         public override string Text
         {
             get => _text;
-            set => _text = value;
+            set
+            {
+                _text = value;
+                Invalidate();
+                OnTextChanged(EventArgs.Empty);
+            }
         }
 
         public Font TradeMarkFont { get; set; }
@@ -39,10 +44,10 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel
         {
             // Text is cleared around base.OnPaint so the base draws only background and border,
             // then restored.
-            var tmpText = Text;
-            Text = string.Empty;
+            var tmpText = _text;
+            _text = string.Empty;
             base.OnPaint(e);
-            Text = tmpText;
+            _text = tmpText;
             if (string.IsNullOrEmpty(tmpText))
             {
                 return;
