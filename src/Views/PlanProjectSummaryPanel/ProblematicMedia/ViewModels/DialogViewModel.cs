@@ -63,9 +63,9 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.ProblematicMedia.ViewM
             // are ignored.
             if (System.Collections.Specialized.NotifyCollectionChangedAction.Reset == e.Action)
             {
-                Items = new ObservableCollection<ProblematicMediaViewModel>(e.Items.Select(x => {
+                Items = new ObservableCollection<ProblematicMediaViewModel>(e.Items?.Select(x => {
                     return new ProblematicMediaViewModel(x);                
-                }));
+                }) ?? Enumerable.Empty<ProblematicMediaViewModel>());
                 OnPropertyChanged("Items");
             }
         }
