@@ -299,10 +299,11 @@ namespace FTM.UI.PlanModule.Views.PlanProjectSummaryPanel.TreeVault
                     if (value == null)
                     {
                         _activeModel.HideUploadingStatus();
+                        var oldService = _activeModel.FileSyncJaltalorCloudService;
                         Task.Run(
                             () =>
                                 {
-                                    return CancelUpdate(_activeModel.FileSyncJaltalorCloudService);
+                                    return CancelUpdate(oldService);
                                 });
                     }
                     if (_activeModel.FileSyncJaltalorCloudService != null)
