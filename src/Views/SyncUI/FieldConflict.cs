@@ -45,11 +45,11 @@ namespace FTM.UI.PlanModule.Views.SyncUI
             // so a blank desktop value never overrides Amt.
             if (amtType is Note)
             {
-                string ftmString = ftmType is Note ? (ftmType as Note).Value : "";
-                string amtString = (amtType as Note).Value;
+                string ftmString = ftmType is Note ? ((ftmType as Note).Value ?? "") : "";
+                string amtString = (amtType as Note).Value ?? "";
                 if (string.IsNullOrEmpty(ftmString) && string.IsNullOrEmpty(amtString))
                     return ConflictResolutionType.None;
-                // A null Amt note value with a non-empty Ftm value makes Contains throw.
+                // A null note value is treated as empty text.
                 if (amtString.Contains(ftmString))
                     return ConflictResolutionType.UseRight;
             }
