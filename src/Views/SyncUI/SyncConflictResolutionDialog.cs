@@ -124,6 +124,7 @@ namespace FTM.UI.PlanModule.Views.SyncUI
         {
             if (listViewMergePeople.SelectedItems.Count > 0 && listViewMergePeople.SelectedItems[0].Tag != null)
             {
+                _conflictFontTimer.Stop();
                 _conflictFontTimer.Start();
 
                 var entity = listViewMergePeople.SelectedItems[0].Tag;
