@@ -96,6 +96,7 @@ namespace FTM.UI.PlanModule.Views.SyncUI
         public void PrepareResultConflicts()
         {
             Dictionary<string, RelationshipConflict> preparedRelationships = new Dictionary<string, RelationshipConflict>();
+            List<CitationConflict> preparedCitations = new List<CitationConflict>();
             foreach (var p in _conflictMgr.Conflicts.People)
             {
                 if (p.FamilySearch != null)
@@ -125,8 +126,9 @@ namespace FTM.UI.PlanModule.Views.SyncUI
                     // for them.
                     if (!c.Amt.IsSelfClosing)
                     {
-                        if (this._manuallyResolvedConflicts.ContainsKey(c))
+                        if (this._manuallyResolvedConflicts.ContainsKey(c) && !preparedCitations.Contains(c))
                         {
+                            preparedCitations.Add(c);
                             CitationFieldConflict result = this._manuallyResolvedConflicts[c] as CitationFieldConflict;
                             ConflictResolutionType type = ConflictResolutionType.Amalgamated;
                             if (FtmDataNeedsEdit(result, out type))
@@ -842,14 +844,20 @@ namespace FTM.UI.PlanModule.Views.SyncUI
                     var tempNote = CreateNoteControl(c.Person.Note);
                     // The tag's bool tells the note handler which note changed: false is the
                     // person note, true is the research note.
-                    tempNote.Tag = new System.Tuple<PersonConflict, bool>(c, false);
-                    results.Add(tempNote);
+                    if (tempNote != null)
+                    {
+                        tempNote.Tag = new System.Tuple<PersonConflict, bool>(c, false);
+                        results.Add(tempNote);
+                    }
                 }
                 if (c.Person.ResearchNote != null && c.Person.ResearchNote.ConflictResolution != ConflictResolutionType.None)
                 {
                     var tempNote = CreateNoteControl(c.Person.ResearchNote, true);
-                    tempNote.Tag = new System.Tuple<PersonConflict, bool>(c, true);
-                    results.Add(tempNote);
+                    if (tempNote != null)
+                    {
+                        tempNote.Tag = new System.Tuple<PersonConflict, bool>(c, true);
+                        results.Add(tempNote);
+                    }
                 }
                 foreach (var w in c.Weblinks)
                 {
