@@ -127,7 +127,7 @@ namespace FTM.Tests.Online
         }
 
         [Fact]
-        public void APersonAddedOnBothSidesIsPairedAndNotDoubled()
+        public void APersonAddedOnBothSidesIsPairedAndNotDoubledAndAnotherNameIsNotPaired()
         {
             Linked((root, data, tree) =>
             {
@@ -135,7 +135,10 @@ namespace FTM.Tests.Online
                 local.SetFactPreferred(Fact(data.NextDB, local, FactTypeID.Birth, null, "1930"));
                 var peter = new OnlinePerson { Gid = "I99", GivenName = "Peter", Surname = "Smith", Sex = "M" };
                 peter.Facts.Add(new OnlineFact { Gid = "F99", Type = "BIRT", Date = "1930" });
-                OnlineTreeStore.ChangeTree(tree, t => { t.Persons.Add(peter); return t; });
+                // Born the same year, but another name: not the same man.
+                var john = new OnlinePerson { Gid = "I98", GivenName = "John", Surname = "Brown", Sex = "M" };
+                john.Facts.Add(new OnlineFact { Gid = "F98", Type = "BIRT", Date = "1930" });
+                OnlineTreeStore.ChangeTree(tree, t => { t.Persons.Add(john); t.Persons.Add(peter); return t; });
                 var controller = root.Items.FindByType<IncrementalSyncController>().Single();
                 var programDialog = controller.CreateChangeLogDialog;
                 controller.CreateChangeLogDialog = (d, amtName, amt, ftmName, ftm, invitees, sync) => new Shown((Form)programDialog(d, amtName, amt, ftmName, ftm, invitees, sync), new List<string>());
@@ -143,6 +146,7 @@ namespace FTM.Tests.Online
                 root.Commands["IncrementalSyncDown"].Execute();
 
                 Assert.Single(data.People.GetAll(), p => p.ToString() == "Peter Smith");
+                Assert.Single(data.People.GetAll(), p => p.ToString() == "John Brown");
                 Assert.Single(OnlineTreeStore.GetTree(tree).Persons, p => p.GivenName == "Peter");
             });
         }

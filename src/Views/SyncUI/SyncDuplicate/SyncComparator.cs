@@ -81,6 +81,7 @@ namespace FTM.UI.PlanModule.Views.SyncUI.SyncDuplicate
 
             switch (a.Token)
             {
+                case FactTokenName.Name:
                 case FactTokenName.FT_name_other:
                     return ComparisonUtils.AreValuesEqual(a.Family, b.Family) &&
                     ComparisonUtils.AreValuesEqual(a.Given, b.Given) &&
