@@ -13,20 +13,28 @@ namespace FTM.UI.PlanModule.Views.TreeDashBoard.Helpers
     {
         /// <summary>
         /// Inherits lets Templates be set once on an ancestor and still reach every item container
-        /// below it. Elements with no value of their own all share one default TemplateCollection
-        /// instance.
+        /// below it. An element with no value of their own is given its own TemplateCollection
+        /// when the list is first read through GetTemplates.
         /// </summary>
         public static readonly DependencyProperty TemplatesProperty = DependencyProperty.RegisterAttached(
                                                                                                            "Templates",
                                                                                                            typeof(TemplateCollection),
                                                                                                            typeof(DynamicTemplateSelector),
                                                                                                            new FrameworkPropertyMetadata(
-                                                                                                                                         new TemplateCollection(),
+                                                                                                                                         null,
                                                                                                                                          FrameworkPropertyMetadataOptions.Inherits));
 
         public static TemplateCollection GetTemplates(UIElement element)
         {
-            return (TemplateCollection)element.GetValue(TemplatesProperty);
+            var collection = (TemplateCollection)element.GetValue(TemplatesProperty);
+            if (collection == null)
+            {
+                collection = new TemplateCollection();
+                element.SetValue(TemplatesProperty,
+                                 collection);
+            }
+
+            return collection;
         }
 
         public static void SetTemplates(UIElement element, TemplateCollection collection)
@@ -51,7 +59,7 @@ namespace FTM.UI.PlanModule.Views.TreeDashBoard.Helpers
                 // The first Template whose Value equals the item wins, so list order decides
                 // between duplicates. Equals is exact: a Value written as a string in XAML does
                 // not match an enum item. The ?? also covers Templates explicitly set to null.
-                var template = (GetTemplates(relativeElement) ?? new TemplateCollection()).FirstOrDefault(template => object.Equals(template.Value,
+                var template = ((TemplateCollection)relativeElement.GetValue(TemplatesProperty) ?? new TemplateCollection()).FirstOrDefault(template => object.Equals(template.Value,
                                                                                                                                      item));
                 if (template != null)
                 {
