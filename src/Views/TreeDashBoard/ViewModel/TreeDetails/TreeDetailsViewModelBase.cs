@@ -45,6 +45,8 @@ namespace FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.TreeDetails
             {
                 if(!_modelBase.IsIconLoaded)
                     InitImage();
+                else
+                    _image = _modelBase.Icon;
                 return _image;
             }
             private set
@@ -103,7 +105,8 @@ namespace FTM.UI.PlanModule.Views.TreeDashBoard.ViewModel.TreeDetails
                 _modelBase.Icon = null;
             }
             // Frozen so the bitmap can be used from the UI thread even if it was made elsewhere.
-            _modelBase.Icon?.Freeze();
+            if (_modelBase.Icon?.CanFreeze == true)
+                _modelBase.Icon.Freeze();
             _modelBase.IsIconLoaded = true;
             Image = _modelBase.Icon;
         }
