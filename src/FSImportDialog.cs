@@ -615,7 +615,7 @@ namespace FTM.UI.PlanModule
                     System.Windows.Forms.MessageBox.Show(ImportStrings.OutOfMemoryMessage, ImportStrings.ImportErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
-            catch (AccessViolationException)
+            catch (UnauthorizedAccessException)
             {
                 ok = false;
                 if (!IsCancelling)

@@ -604,7 +604,7 @@ namespace FTM.UI.PlanModule
 				if (!IsCancelling)
                     MessageBox.Show(ImportStrings.OutOfMemoryMessage, ImportStrings.ImportErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
-			catch (AccessViolationException)
+			catch (UnauthorizedAccessException)
 			{
 				rslt = false;
 				// Eat this exception if the user clicked cancel.

@@ -270,7 +270,7 @@ namespace FTM.UI.PlanModule
                     }
                 }
             }
-            catch (AccessViolationException)
+            catch (UnauthorizedAccessException)
             {
                 complete = false;
 

@@ -908,7 +908,7 @@ namespace FTM.UI.PlanModule
                         MessageBoxButtons.OK, MessageBoxIcon.Stop);
                 }
             }
-            catch (AccessViolationException)
+            catch (UnauthorizedAccessException)
             {
                 ImportComplete = false;
                 if (!IsCancelling)

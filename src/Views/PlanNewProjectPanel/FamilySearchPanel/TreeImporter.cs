@@ -287,7 +287,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
                         System.Windows.Forms.MessageBox.Show(global::FTM.Import.ImportStrings.OutOfMemoryMessage, global::FTM.Import.ImportStrings.ImportErrorTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
                     }
                 }
-                catch (AccessViolationException)
+                catch (UnauthorizedAccessException)
                 {
                     flag = false;
                     if (!cancelToken.IsCancellationRequested)
