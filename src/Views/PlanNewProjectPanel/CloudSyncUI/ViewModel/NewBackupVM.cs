@@ -1137,7 +1137,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
             {
                 // Falls back to the last file location recorded in the cloud path when the item
                 // has no local path.
-                filePath = SelectedItem?.TreeInfo.CloudPath.LastFileLocationPath;
+                filePath = SelectedItem?.TreeInfo.CloudPath?.LastFileLocationPath;
             }
 
             if (string.IsNullOrEmpty(filePath))
@@ -1156,7 +1156,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 		/// The open button is shown only for a single selection, or when no multi-selection list is
 		/// set, and only when a local file is present.
 		/// </summary>
-		public bool OpenTreeButtonVisible => (SelectedItems == null || SelectedItems.Count == 1) ? (SelectedItem?.TreeInfo.CloudPath.LocalFilePresent ?? false) : false;
+		public bool OpenTreeButtonVisible => (SelectedItems == null || SelectedItems.Count == 1) ? (SelectedItem?.TreeInfo.CloudPath?.LocalFilePresent ?? false) : false;
         #endregion
 
         #region AlertMissingTree
