@@ -926,7 +926,7 @@ namespace FTM.UI.PlanModule
                     case FTM.UI.PlanModule.SearchManager.OpenAction.Import:
                         {
                             View.ActivateTab(TabName.NewProject, ftmFile);
-                            // Fix Issue 77715: automatically launch Import Wizard
+                            // automatically launch Import Wizard
                             ((Microsoft.Practices.SmartClient.Library.Commands.MyCommand)WorkItem.RootWorkItem.Commands["ImportNewDatabase"]).Execute(new FTM.Shared.EventArgs<bool>(false));
                             break;
                         }
