@@ -312,7 +312,7 @@ namespace FTM.UI.PlanModule
 			if (_importProvider != null)
 				_importProvider.Cleanup(false);
 			DeleteDbFile();
-			ImportCancelled?.Invoke(this, (EventArgs)null);
+			ImportCancelled?.Invoke(this, null);
 		}
 
         private void DeleteDbFile()

@@ -685,7 +685,7 @@ namespace FTM.UI.PlanModule.Views.SyncUI
                             // are shown as an ordinary relationship row.
                             if (relationship.Amt.Role != Role.Mother && relationship.Amt.Role != Role.Father)
                             {
-                                RelationshipFieldConflict rfc = new RelationshipFieldConflict(relationship) as RelationshipFieldConflict;
+                                RelationshipFieldConflict rfc = new RelationshipFieldConflict(relationship);
                                 if (rfc.HasConflicts)
                                 {
                                     int relationshipId = 0;
@@ -735,7 +735,7 @@ namespace FTM.UI.PlanModule.Views.SyncUI
             {
                 foreach (var c in _conflictMgr.Conflicts.Repositories)
                 {
-                    RepositoryFieldConflict rfc = new RepositoryFieldConflict(c) as RepositoryFieldConflict;
+                    RepositoryFieldConflict rfc = new RepositoryFieldConflict(c);
                     int repositoryId = 0;
                     // A repository whose local ID is not an integer is not listed, even if it has
                     // conflicts.
@@ -752,7 +752,7 @@ namespace FTM.UI.PlanModule.Views.SyncUI
             {
                 foreach (var c in _conflictMgr.Conflicts.Sources)
                 {
-                    SourceFieldConflict sfc = new SourceFieldConflict(c) as SourceFieldConflict;
+                    SourceFieldConflict sfc = new SourceFieldConflict(c);
                     if (sfc.HasConflicts)
                     {
                         System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(DataManager.MasterSources.Get((SourceID)c.Ftm.Id).ToString(), group);
@@ -774,7 +774,7 @@ namespace FTM.UI.PlanModule.Views.SyncUI
                         if (!citationConflicts.Contains(citationConflict))
                         {
                             citationConflicts.Add(citationConflict);
-                            CitationFieldConflict cfc = new CitationFieldConflict(citationConflict) as CitationFieldConflict;
+                            CitationFieldConflict cfc = new CitationFieldConflict(citationConflict);
                             if (cfc.HasConflicts)
                             {
                                 // The citation's formatted text is RTF and is converted to plain
@@ -792,7 +792,7 @@ namespace FTM.UI.PlanModule.Views.SyncUI
             {
                 foreach (var a in _conflictMgr.Conflicts.Artifacts)
                 {
-                    ArtifactFieldConflict afc = new ArtifactFieldConflict(a) as ArtifactFieldConflict;
+                    ArtifactFieldConflict afc = new ArtifactFieldConflict(a);
                     if (afc.HasConflicts)
                     {
                         System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(DataManager.Media.Get((MediaID)a.Ftm.Id).ToString(), group);
