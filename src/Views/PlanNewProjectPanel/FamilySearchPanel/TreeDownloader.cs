@@ -240,13 +240,12 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
 
         private bool ShowIncompleteDownloadDialog()
         {
-            FTM.Shared.Services.MessageBoxService.ButtonInfo buttonInfo = MessageBoxButtonFactory.CreateClosingButton(GlobalStrings.ButtonImport);
-            FTM.Shared.Services.MessageBoxService.ButtonInfo buttonInfo2 = MessageBoxButtonFactory.CreateClosingButton(GlobalStrings.Cancel);
-            int? num = CustomMessageBoxHelper.CreateStandardDialog(_messageBoxService, GlobalStrings.ProductName, GlobalStrings.IncompleteDownloadFromFamilySearch, GlobalStrings.AnErrorOccurredSomePartsOfTheTreeHaveNotBeenDownloaded, FTM.Shared.Services.MessageBoxService.Image.Warning, new FTM.Shared.Services.MessageBoxService.ButtonInfo[2] { buttonInfo2, buttonInfo }, buttonInfo2, buttonInfo2).ShowDialog();
-            int num2 = 1;
+            FTM.Shared.Services.MessageBoxService.ButtonInfo importButton = MessageBoxButtonFactory.CreateClosingButton(GlobalStrings.ButtonImport);
+            FTM.Shared.Services.MessageBoxService.ButtonInfo cancelButton = MessageBoxButtonFactory.CreateClosingButton(GlobalStrings.Cancel);
+            int? result = CustomMessageBoxHelper.CreateStandardDialog(_messageBoxService, GlobalStrings.ProductName, GlobalStrings.IncompleteDownloadFromFamilySearch, GlobalStrings.AnErrorOccurredSomePartsOfTheTreeHaveNotBeenDownloaded, FTM.Shared.Services.MessageBoxService.Image.Warning, new FTM.Shared.Services.MessageBoxService.ButtonInfo[2] { cancelButton, importButton }, cancelButton, cancelButton).ShowDialog();
             // The result is 1 only for the Import button, which is the second of the two buttons.
             // A closed dialog or a null result counts as cancel.
-            return num.GetValueOrDefault() == num2 && num.HasValue;
+            return result == 1;
         }
 
         private async Task<bool> ImportTree(Project project, CancellationToken token)

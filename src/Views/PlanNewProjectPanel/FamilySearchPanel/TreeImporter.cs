@@ -259,7 +259,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
         {
             return Task.Factory.StartNew(delegate
             {
-                bool flag = false;
+                bool success = false;
                 try
                 {
                     // A handler is attached again on each call. Tables are indexed only when the
@@ -273,15 +273,15 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
                     };
                     // This runs on a worker thread, so the progress updates and message boxes
                     // below come from outside the UI thread.
-                    flag = _importProvider.DoImport(cancelToken);
-                    if (flag)
+                    success = _importProvider.DoImport(cancelToken);
+                    if (success)
                     {
-                        flag = SaveToFile();
+                        success = SaveToFile();
                     }
                 }
                 catch (OutOfMemoryException)
                 {
-                    flag = false;
+                    success = false;
                     if (!cancelToken.IsCancellationRequested)
                     {
                         System.Windows.Forms.MessageBox.Show(global::FTM.Import.ImportStrings.OutOfMemoryMessage, global::FTM.Import.ImportStrings.ImportErrorTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
@@ -289,7 +289,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
                 }
                 catch (UnauthorizedAccessException)
                 {
-                    flag = false;
+                    success = false;
                     if (!cancelToken.IsCancellationRequested)
                     {
                         System.Windows.Forms.MessageBox.Show(string.Format(GlobalStrings.CannotCreateAFileInBecauseYouDoNotHaveRightsInThatDirectory, Path.GetDirectoryName(_dbFileToSave)), global::FTM.Import.ImportStrings.ImportErrorTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
@@ -297,7 +297,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
                 }
                 catch (FtmDbException)
                 {
-                    flag = false;
+                    success = false;
                     if (!cancelToken.IsCancellationRequested)
                     {
                         System.Windows.Forms.MessageBox.Show(global::FTM.Import.ImportStrings.ImportFailedUnknownErrorWarning, global::FTM.Import.ImportStrings.ImportErrorTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
@@ -305,7 +305,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
                 }
                 catch (ImportException ex)
                 {
-                    flag = false;
+                    success = false;
                     // A wrong-version error is shown even after a cancel. Every other failure
                     // stays silent once cancel is requested.
                     if (ex.Type == ImportExceptionType.UnsupportedVersion)
@@ -319,7 +319,7 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
                 }
                 catch (Exception)
                 {
-                    flag = false;
+                    success = false;
                     if (!cancelToken.IsCancellationRequested)
                     {
                         System.Windows.Forms.MessageBox.Show(global::FTM.Import.ImportStrings.ImportFailedUnknownErrorWarning, global::FTM.Import.ImportStrings.ImportErrorTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
@@ -335,12 +335,12 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.FamilySearchPanel
                     }
                     // Only a successful import with fact media turns on the global display
                     // setting.
-                    if (flag && _importProvider.HasFactMedia)
+                    if (success && _importProvider.HasFactMedia)
                     {
                         global::FTM.Shared.Settings.Default.DisplayFactMedia = true;
                     }
                 }
-                return flag;
+                return success;
             }, cancelToken);
         }
 

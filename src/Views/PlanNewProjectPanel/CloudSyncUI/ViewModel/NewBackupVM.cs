@@ -1014,9 +1014,9 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 				if (Uri.TryCreate(UserProfileService?.ClientOutOfDateDetailsUrl, UriKind.Absolute, out var explanationUrl))
 				{
 					Window window = new TreeVaultAccountManager(explanationUrl, WorkItem.Services.Get<IConnectionManager>());
-					WindowInteropHelper obj = new WindowInteropHelper(window);
-					obj.EnsureHandle();
-					obj.Owner = FTMApplicationContext.Instance.MainForm.Handle;
+					WindowInteropHelper helper = new WindowInteropHelper(window);
+					helper.EnsureHandle();
+					helper.Owner = FTMApplicationContext.Instance.MainForm.Handle;
 					window.ShowDialog();
 				}
 				EmergencyTreeRestoreState = EmergencyTreeRestoreStates.TreeView;
@@ -1191,9 +1191,9 @@ namespace FTM.UI.PlanModule.Views.PlanNewProjectPanel.CloudSyncUI.ViewModel
 			}
 
 			Window window = new TreeVaultAccountManager(result, WorkItem.Services.Get<IConnectionManager>());
-			WindowInteropHelper obj = new WindowInteropHelper(window);
-			obj.EnsureHandle();
-			obj.Owner = FTMApplicationContext.Instance.MainForm.Handle;
+			WindowInteropHelper helper = new WindowInteropHelper(window);
+			helper.EnsureHandle();
+			helper.Owner = FTMApplicationContext.Instance.MainForm.Handle;
 			window.ShowDialog();
         }
 
