@@ -13,7 +13,7 @@ namespace FTM.UI.PlanModule.Views.TreeDashBoard.Helpers
     {
         /// <summary>
         /// Inherits lets Templates be set once on an ancestor and still reach every item container
-        /// below it. An element with no value of their own is given its own TemplateCollection
+        /// below it. An element with no value of its own is given its own TemplateCollection
         /// when the list is first read through GetTemplates.
         /// </summary>
         public static readonly DependencyProperty TemplatesProperty = DependencyProperty.RegisterAttached(
