@@ -495,8 +495,8 @@ namespace FTM.UI.PlanModule
                 backgroundWorker.DoWork += DownloadThread;
                 _downloadResetEvent = new AutoResetEvent(false);
                 backgroundWorker.RunWorkerAsync();
-                // Blocks until _syncManager_DownloadComplete calls Set. That handler is the only
-                // place that sets the event.
+                // Blocks until _syncManager_DownloadComplete calls Set, or DownloadThread does when
+                // the download cannot start.
                 _downloadResetEvent.WaitOne();
                 backgroundWorker.DoWork -= DownloadThread;
                 // _downloadSuccess is only set true in the DownloadComplete handler, when the
