@@ -74,27 +74,11 @@ namespace FTM.Tests.Current
         /// <summary>Opens the tree as the program does and uploads it as the InitialSyncToAncestry handler does (exported by the upload dialog's export), then runs test on the linked tree.</summary>
         private void UploadAndLink(string file, Action<WorkItem, DataManager, FTM.Sync.Composite.SyncManager> test)
         {
-            using (MainForm form = new MainForm())
+            Upload(file, (root, controller, data, entity) =>
             {
-                WorkItem root = Program.CreateRootWorkItem(form);
-                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
-                var data = (DataManager)root.Services.Get<IDataService>();
-                var controller = root.Items.FindByType<InitialSyncController>().Single();
-                var sync = controller.OpenSync(data);
-                var options = new SyncImportOptions { TreeName = "John", FtmFullFilename = file };
-                var exporter = new VeldaniaSyncExportGenerator { GenerateProjectOnly = true, IncludeGUID = true, SyncManager = sync };
-                Assert.True(exporter.InitExport(data, Path.Combine(_folder, "export.tmp"), false));
-                exporter.IncludeLivingPeople = true;
-                exporter.IncludeMedia = true;
-                Assert.True(exporter.RunExport());
-                var media = exporter.MediaToUpload.Select(m => new MediaUploaded(m.Key, m.Value.LocalFilePath, m.Value.WatermarkOptions)).ToList();
-                exporter.Project.Name = options.TreeName;
-                Assert.True(controller.Upload(new BulkUploadEntity(sync, data.Settings.ProjectID, exporter.Project, media, options, data), CancellationToken.None));
-
+                Assert.True(controller.Upload(entity, CancellationToken.None));
                 test(root, data, (FTM.Sync.Composite.SyncManager)root.Services.Get<ISyncService>());
-                root.Commands["CloseFtmDatabase"].Execute();
-                root.Terminate();
-            }
+            });
         }
 
         /// <summary>John Smith with a portrait whose file is not there (photo: where it belongs).</summary>

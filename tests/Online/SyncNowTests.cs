@@ -324,22 +324,5 @@ namespace FTM.Tests.Online
                 root.Terminate();
             }
         }
-
-        private static IDbPerson Person(IFtmDatabaseNext db, string name, Sex sex)
-        {
-            IDbPerson person = db.DbPersonManager.CreatePerson(0, Guid.Empty);
-            person.SetFactPreferred(Fact(db, person, FactTypeID.Name, name, null));
-            person.SetFactPreferred(Fact(db, person, FactTypeID.Gender, sex.ToString("D"), null));
-            return person;
-        }
-
-        private static IDbFact Fact(IFtmDatabaseNext db, IDbPerson person, FactTypeID type, string text, string date)
-        {
-            IDbFact fact = db.DbFactManager.CreateFact(person, type);
-            fact.Text = text;
-            fact.Date = date;
-            db.DbFactManager.SaveObject(fact);
-            return fact;
-        }
     }
 }

@@ -78,38 +78,6 @@ namespace FTM.Tests.Online
             });
         }
 
-        /// <summary>
-        /// Opens the tree as the program does and prepares its upload as BulkUploadProgressDialog's workers do
-        /// (the export to the sync model, then the upload entity), then lets test run it through the program's
-        /// InitialSyncToAncestry handler.
-        /// </summary>
-        private void Upload(string file, Action<WorkItem, InitialSyncController, DataManager, BulkUploadEntity> test)
-        {
-            using (MainForm form = new MainForm())
-            {
-                WorkItem root = Program.CreateRootWorkItem(form);
-                root.EventTopics["OpenFtmFile"].Fire(this, new EventArgs<Tuple<string, bool>>(Tuple.Create(file, false)), root);
-                var data = (DataManager)root.Services.Get<IDataService>();
-                var controller = root.Items.FindByType<InitialSyncController>().Single();
-                var sync = controller.OpenSync(data);
-                var options = new SyncImportOptions { TreeName = "Smith", FtmFullFilename = file };
-
-                var exporter = new VeldaniaSyncExportGenerator { GenerateProjectOnly = true, IncludeGUID = true, SyncManager = sync };
-                string temp = Path.Combine(_folder, "export.tmp");
-                Assert.True(exporter.InitExport(data, temp, false));
-                exporter.IncludeLivingPeople = true;
-                exporter.IncludeMedia = true;
-                Assert.True(exporter.RunExport());
-                var project = exporter.Project;
-                var media = exporter.MediaToUpload.Select(m => new MediaUploaded(m.Key, m.Value.LocalFilePath, m.Value.WatermarkOptions)).ToList();
-                project.Name = options.TreeName;
-                test(root, controller, data, new BulkUploadEntity(sync, data.Settings.ProjectID, project, media, options, data));
-
-                root.Commands["CloseFtmDatabase"].Execute();
-                root.Terminate();
-            }
-        }
-
         /// <summary>John Smith (born 1900, cited from a register kept by the city archive, with a portrait) married Mary Jones; their daughter Ann.</summary>
         private string SmithTree()
         {
@@ -141,23 +109,6 @@ namespace FTM.Tests.Online
 
             db.Close();
             return file;
-        }
-
-        private static IDbPerson Person(IFtmDatabaseNext db, string name, Sex sex)
-        {
-            IDbPerson person = db.DbPersonManager.CreatePerson(0, Guid.Empty);
-            person.SetFactPreferred(Fact(db, person, FactTypeID.Name, name, null));
-            person.SetFactPreferred(Fact(db, person, FactTypeID.Gender, sex.ToString("D"), null));
-            return person;
-        }
-
-        private static IDbFact Fact(IFtmDatabaseNext db, object owner, FactTypeID type, string text, string date)
-        {
-            IDbFact fact = owner is IDbPerson person ? db.DbFactManager.CreateFact(person, type) : db.DbFactManager.CreateFact((IDbRelationship)owner, type);
-            fact.Text = text;
-            fact.Date = date;
-            db.DbFactManager.SaveObject(fact);
-            return fact;
         }
     }
 }
