@@ -12,6 +12,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 namespace FTM.UI.PlanModule
@@ -40,6 +41,7 @@ namespace FTM.UI.PlanModule
         private FTM.Data.NextDB.IFtmDatabaseNext _dbProvider;
         private FTM.Data.DB.IFtmFileDatabase _dbStorage = null;
         private ProgressDialog _progressDlg = null;
+        private TaskCompletionSource<bool> _importThreadCompleted;
         internal Stopwatch _stopwatch = null;
         private bool _summaryShown = false;
 
@@ -554,6 +556,8 @@ namespace FTM.UI.PlanModule
             th.IsBackground = true;
             th.Priority = ThreadPriority.Lowest;
 
+            // ImportThread completes it last, so the cancel cleanup waits for the worker to stop.
+            _importThreadCompleted = new TaskCompletionSource<bool>();
             _progressDlg = new ProgressDialog(info.Title, false, info.Maximum, th, labels);
             _progressDlg.StartPosition = FormStartPosition.CenterParent;
             _progressDlg.Canceled += new EventHandler(CancelImporting);
@@ -683,6 +687,7 @@ namespace FTM.UI.PlanModule
                 {
                     _progressDlg.HideOnError();
                 }
+                _importThreadCompleted.SetResult(ok);
             }
         }
 
@@ -691,11 +696,12 @@ namespace FTM.UI.PlanModule
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">Event arguments.</param>
-        private void CancelImporting(object sender, EventArgs e)
+        private async void CancelImporting(object sender, EventArgs e)
         {
-            // The provider is flagged before cleanup so it stops work before the file and log are
-            // deleted.
+            // The provider is flagged, and the file and log are deleted once the worker has
+            // stopped.
             _importProvider.IsCancelling = true;
+            await _importThreadCompleted.Task;
             OnImportCancelled();
         }
 

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 using FTM.Data;
@@ -25,6 +26,7 @@ namespace FTM.UI.PlanModule
         private ImportProvider _importProvider;
         private IFtmDatabaseNext _dbProvider;
         private ProgressDialog _progressDlg;
+        private TaskCompletionSource<bool> _importThreadCompleted;
         internal Stopwatch _stopwatch;
         private bool _importComplete;
 
@@ -230,6 +232,8 @@ namespace FTM.UI.PlanModule
             // mid-import.
             importThread.IsBackground = true;
             importThread.Priority = ThreadPriority.Lowest;
+            // ImportThread completes it last, so the cancel cleanup waits for the worker to stop.
+            _importThreadCompleted = new TaskCompletionSource<bool>();
             this._progressDlg = new ProgressDialog(
                 info.Title, false, info.Maximum, importThread, fieldNames);
 
@@ -340,13 +344,15 @@ namespace FTM.UI.PlanModule
                 {
                     _progressDlg.HideOnError();
                 }
+                _importThreadCompleted.SetResult(complete);
             }
         }
 
-        private void CancelImporting(object sender, EventArgs e)
+        private async void CancelImporting(object sender, EventArgs e)
         {
-            // Sets the flag and runs Cleanup at once, while the worker may still be running.
+            // Sets the flag, then runs Cleanup once the worker has stopped.
             this._importProvider.IsCancelling = true;
+            await _importThreadCompleted.Task;
             this.OnImportCancelled();
         }
 

@@ -22,6 +22,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 
@@ -62,6 +63,7 @@ namespace FTM.UI.PlanModule
         private IFtmFileDatabase _dbStorage = null;
 
         private SyncProgressDialog _progressDlg = null;
+        private TaskCompletionSource<bool> _importThreadCompleted;
         private bool _allowHideProgressDialog = false;
         internal Stopwatch _stopwatch = null;
 
@@ -836,6 +838,8 @@ namespace FTM.UI.PlanModule
         {
             _importThread = new BackgroundWorker();
             _importThread.DoWork += ImportThread;
+            // ImportThread completes it, so the cancel cleanup waits for the worker to stop.
+            _importThreadCompleted = new TaskCompletionSource<bool>();
 
             if (_progressDlg == null)
             {
@@ -966,20 +970,23 @@ namespace FTM.UI.PlanModule
                 { 
                     _progressDlg.HideOnError();
                 }
+                _importThreadCompleted.SetResult(ImportComplete);
             }
             // This must come last, because DoImport's polling loop returns as soon as it is false.
             _importThreadIsWorking = false;
         }
 
         /// <summary>
-        /// Flags the provider first so its loop stops, then cleans up and raises ImportCancelled.
+        /// Flags the provider first so its loop stops, then, once the worker has stopped, cleans up
+        /// and raises ImportCancelled.
         /// </summary>
-        private void CancelImporting(object sender, EventArgs e)
+        private async void CancelImporting(object sender, EventArgs e)
         {
             if (_importProvider != null)
             {
                 _importProvider.IsCancelling = true;
             }
+            await _importThreadCompleted.Task;
             OnImportCancelled();
         }
         #endregion
