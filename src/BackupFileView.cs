@@ -366,6 +366,7 @@ namespace FTM.UI.PlanModule
                         }
                     }
                     removableDriveList.SelectedIndex = index;
+                    rbtnRemovableMedia.Enabled = true;
                 }
                 else
                 {

@@ -1891,7 +1891,7 @@ namespace FTM.UI.PlanModule
 
                         // If user saved backup files directly into my-projects together with FTM file
                         // move it to the windows recycle bin as well
-                        foreach (FileInfo backupFile in dir.GetFiles($"*{Path.GetFileNameWithoutExtension(ftmFilename)}.*.xml"))
+                        foreach (FileInfo backupFile in dir.GetFiles($"{Path.GetFileNameWithoutExtension(ftmFilename)}.*.xml"))
                         {
                             RecycleFile(backupFile.FullName);
                         }

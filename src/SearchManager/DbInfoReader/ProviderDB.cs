@@ -577,10 +577,10 @@ namespace FTM.UI.PlanModule.SearchManager.DbInfoReader
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is OperationCanceledException))
             {
                 // Failures are recorded in Errors, and the partially filled model is still
-                // returned.
+                // returned. A cancel goes on to the caller.
                 this.WriteErrorToResult("Open Connection Fail error \"" + ex.Message + "\"", modelBase);
             }
             finally

@@ -146,12 +146,13 @@ namespace FTM.UI.PlanModule.Views.SyncUI
 
 		private void bgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
-			// This runs on the UI thread once the worker is finished or cancelled. After a cancel
-			// the lists may hold only part of the rows.
+			// This runs on the UI thread once the worker is finished, cancelled or failed. After a
+			// cancel the lists may hold only part of the rows; a failure on the AMT side leaves the
+			// FTM list unmade.
 			lvAMT.VirtualListSize = _amtLviList.Count;
 			lvAMT.EndUpdate();
 
-			lvFTM.VirtualListSize = _ftmLviList.Count;
+			lvFTM.VirtualListSize = _ftmLviList?.Count ?? 0;
 			lvFTM.EndUpdate();
 		}
 		#endregion
